@@ -26,7 +26,6 @@ using Aspose.Email.Charset;
 using Aspose.Email.AutoDiscover;
 using NReco.PdfGenerator;
 using iTextSharp.text.pdf;
-using iTextSharp.text.pdf.parser;
 using iTextSharp.text.xml.xmp;
 using iTextSharp.text;
 namespace QuadeRio

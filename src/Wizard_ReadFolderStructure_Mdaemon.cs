@@ -2435,7 +2435,7 @@ namespace QuadeRio
                                                                 iTextSharp.text.pdf.PdfGState gState = new iTextSharp.text.pdf.PdfGState();
                                                                 gState.FillOpacity = 0.4f;
                                                                 cb.SetGState(gState);
-                                                                cb.SetColorFill(iTextSharp.text.BaseColor.BLUE);
+                                                                cb.SetColorFill(iTextSharp.text.BaseColor.Blue);
                                                                 cb.BeginText();
                                                                 cb.ShowTextAligned(iTextSharp.text.Element.ALIGN_CENTER, "Order Licensed Version to Remove Watermark", r.Width / 2.0f, r.Height / 2.0f, 45);
                                                                 cb.EndText();

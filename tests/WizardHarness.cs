@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace QuadeRio.Tests
+{
+    /// <summary>
+    /// Runs the wizard as Main does, on a UI thread of its own, and answers its dialogs: message
+    /// boxes (recording their text) and the sign-in window.
+    /// </summary>
+    public sealed class WizardHarness : IDisposable
+    {
+        private static readonly Type messageBoxFormType = typeof(Form).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm");
+
+        public Wizard Wizard;
+        public readonly List<string> Messages = new List<string>();
+        /// <summary>The answer to every message box; OK where a box has no such button.</summary>
+        public DialogResult Answer = DialogResult.Yes;
+        /// <summary>The account typed into the sign-in window; null cancels the sign-in.</summary>
+        public string SignInAccount;
+        private volatile bool watching = true;
+
+        public static WizardHarness Start()
+        {
+            WizardHarness harness = new WizardHarness();
+            ManualResetEventSlim shown = new ManualResetEventSlim();
+            Thread uiThread = new Thread(() =>
+            {
+                harness.Wizard = new Wizard();
+                harness.Wizard.Shown += (sender, e) => shown.Set();
+                Application.Run(harness.Wizard);
+            });
+            uiThread.SetApartmentState(ApartmentState.STA);
+            uiThread.IsBackground = true;
+            uiThread.Start();
+            Assert.True(shown.Wait(TimeSpan.FromSeconds(60)), "the wizard did not open");
+            new Thread(harness.WatchDialogs) { IsBackground = true }.Start();
+            return harness;
+        }
+
+        public T Ui<T>(Func<T> function)
+        {
+            return (T)Wizard.Invoke(function);
+        }
+
+        public void Ui(Action action)
+        {
+            Wizard.Invoke(action);
+        }
+
+        public T Get<T>(string name)
+        {
+            return Ui(() => (T)typeof(Wizard).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Wizard));
+        }
+
+        public void Set(string name, object value)
+        {
+            Ui(() => typeof(Wizard).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Wizard, value));
+        }
+
+        public object Call(string name, params object[] arguments)
+        {
+            return Ui(() => typeof(Wizard).GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .First(method => method.Name == name && method.GetParameters().Length == arguments.Length)
+                .Invoke(Wizard, arguments));
+        }
+
+        /// <summary>
+        /// Clicks a button of the wizard by its field name, as a user does.
+        /// </summary>
+        public void Click(string name)
+        {
+            Ui(() => Get<Button>(name).PerformClick());
+        }
+
+        public static void WaitUntil(Func<bool> condition, string what, int seconds = 60)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+                Thread.Sleep(100);
+            }
+        }
+
+        public bool HasMessage(string part)
+        {
+            lock (Messages)
+                return Messages.Any(message => message.Contains(part));
+        }
+
+        public void WaitForMessage(string part, int seconds = 60)
+        {
+            WaitUntil(() => HasMessage(part), "the message \"" + part + "\"", seconds);
+        }
+
+        private void WatchDialogs()
+        {
+            while (watching)
+            {
+                Form[] forms;
+                try
+                {
+                    forms = Application.OpenForms.Cast<Form>().ToArray();
+                }
+                catch (InvalidOperationException)
+                {
+                    continue;
+                }
+                foreach (Form form in forms)
+                {
+                    try
+                    {
+                        if (form.GetType() == messageBoxFormType && form.Visible)
+                            AnswerMessageBox(form);
+                        else if (form.Name == "SignInForm" && form.Visible)
+                            AnswerSignIn(form);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                Thread.Sleep(100);
+            }
+        }
+
+        private void AnswerMessageBox(Form box)
+        {
+            string text = (string)messageBoxFormType.GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+            MessageBoxButtons buttons = (MessageBoxButtons)messageBoxFormType.GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+            DialogResult answer = Answer;
+            if (buttons == MessageBoxButtons.OK)
+                answer = DialogResult.OK;
+            lock (Messages)
+                Messages.Add(text);
+            box.Invoke((Action)(() => box.DialogResult = answer));
+            WaitUntil(() => !box.Visible, "a message box to close", 10);
+        }
+
+        private void AnswerSignIn(Form signIn)
+        {
+            string account = SignInAccount;
+            signIn.Invoke((Action)(() =>
+            {
+                if (account == null)
+                {
+                    ((Button)signIn.Controls.Find("buttonCancel", true)[0]).PerformClick();
+                }
+                else
+                {
+                    signIn.Controls.Find("textBoxAccount", true)[0].Text = account;
+                    ((Button)signIn.Controls.Find("buttonOK", true)[0]).PerformClick();
+                }
+            }));
+            WaitUntil(() => !signIn.Visible, "the sign-in window to close", 10);
+        }
+
+        public void Dispose()
+        {
+            watching = false;
+            try
+            {
+                Ui(() => Wizard.Hide());
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
