@@ -1667,6 +1667,19 @@ namespace QuadeRio
             this.contextMenuStrip.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
+            // Mono answers InvokeRequired only for a control whose window exists. The windows of the
+            // controls that the worker threads test, and of their parents, are made here, on the
+            // UI thread, from the form down.
+            foreach (System.Windows.Forms.Control control in new System.Windows.Forms.Control[] { this.ProgressText, this.treeViewMail, this.currentProgressBar, this.MailsConvertedCount, this.labelMessagesConverted, this.lblStatus, this.checkBoxBackup })
+            {
+                System.Collections.Generic.Stack<System.Windows.Forms.Control> parents = new System.Collections.Generic.Stack<System.Windows.Forms.Control>();
+                for (System.Windows.Forms.Control parent = control; parent != null; parent = parent.Parent)
+                    parents.Push(parent);
+                foreach (System.Windows.Forms.Control parent in parents)
+                {
+                    System.IntPtr handle = parent.Handle;
+                }
+            }
 
         }
 

@@ -1,3 +1,6 @@
+using System;
+using System.Windows.Forms;
+using BrightIdeasSoftware;
 using Xunit;
 
 namespace QuadeRio.Tests
@@ -9,6 +12,27 @@ namespace QuadeRio.Tests
         {
             using (WizardHarness harness = WizardHarness.Start())
                 Assert.Equal("Calromex Office 365 Backup v4.0 (Trial)", harness.Ui(() => harness.Wizard.Text));
+        }
+
+        [Fact]
+        public void OpensOnTheOffice365LoginPageAndDropsDownTheSavingOptions()
+        {
+            using (WizardHarness harness = WizardHarness.Start())
+            {
+                ObjectListView sources = harness.Get<ObjectListView>("objectListViewSource");
+                Assert.Equal(5, harness.Get<int>("iListViewSelectedIndex"));
+                Assert.Equal("Office 365", harness.Ui(() => sources.Items[sources.SelectedIndex].Text));
+                Assert.Equal(0, harness.Ui(() => harness.Get<TabControl>("tabControlMsg").SelectedIndex));
+                Assert.True(harness.Ui(() => harness.Get<TextBox>("textBoxEmailId").Visible && harness.Get<CheckBox>("checkBoxOffice365Impersonation").Visible));
+                Assert.False(harness.Ui(() => sources.Visible || harness.Get<GroupBox>("groupBoxSourceIMAP").Visible));
+
+                ObjectListView savingOptions = harness.Get<ObjectListView>("objectListViewSavingOptions");
+                harness.Ui(() => harness.Get<TabControl>("tabControlMsg").SelectedIndex = 1);
+                harness.Call("comboBoxSavingType_DropDown", harness.Get<ComboBox>("comboBoxSavingType"), EventArgs.Empty);
+                Assert.True(harness.Ui(() => savingOptions.Visible));
+                Assert.Equal(32, harness.Ui(() => savingOptions.Items.Count));
+                Assert.Equal("IMAP", harness.Ui(() => savingOptions.Items[31].Text));
+            }
         }
     }
 }

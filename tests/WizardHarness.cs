@@ -80,6 +80,28 @@ namespace QuadeRio.Tests
             Ui(() => Get<Button>(name).PerformClick());
         }
 
+        /// <summary>
+        /// Types the address on the login page, presses Next and signs in as the account in the
+        /// sign-in window (null cancels it).
+        /// </summary>
+        public void SignIn(string address, string account)
+        {
+            SignInAccount = account;
+            Ui(() => Get<TextBox>("textBoxEmailId").Text = address);
+            Click("buttonNext");
+        }
+
+        /// <summary>
+        /// Signs in and waits until the folder tree has been loaded.
+        /// </summary>
+        public TreeView SignInAndLoadFolders(string address)
+        {
+            SignIn(address, address);
+            TreeView tree = Get<TreeView>("treeViewMail");
+            WaitUntil(() => Ui(() => tree.Nodes.Count > 0 && !Get<System.ComponentModel.BackgroundWorker>("backgroundSourceWorker").IsBusy), "the folder tree");
+            return tree;
+        }
+
         public static void WaitUntil(Func<bool> condition, string what, int seconds = 60)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
