@@ -20,14 +20,10 @@ namespace Microsoft.Identity.Client
     {
         internal AuthenticationResult(IAccount account)
         {
-            Account = account;
             AccessToken = account.Username;
-            ExpiresOn = DateTimeOffset.UtcNow.AddHours(1);
         }
 
         public string AccessToken { get; }
-        public IAccount Account { get; }
-        public DateTimeOffset ExpiresOn { get; }
     }
 
     public class MsalException : Exception

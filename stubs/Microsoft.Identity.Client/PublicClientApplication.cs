@@ -27,11 +27,7 @@ namespace Microsoft.Identity.Client
         // Client id, redirect URI and authority only matter to the real service, so they are not kept.
         private PublicClientApplicationBuilder() { }
 
-        public static PublicClientApplicationBuilder Create(string clientId)
-        {
-            if (string.IsNullOrEmpty(clientId)) throw new ArgumentNullException(nameof(clientId));
-            return new PublicClientApplicationBuilder();
-        }
+        public static PublicClientApplicationBuilder Create(string clientId) => new PublicClientApplicationBuilder();
 
         public PublicClientApplicationBuilder WithRedirectUri(string redirectUri) => this;
 
