@@ -25,6 +25,10 @@ namespace QuadeRio.Tests
         public DialogResult Answer = DialogResult.Yes;
         /// <summary>The account typed into the sign-in window; null cancels the sign-in.</summary>
         public string SignInAccount;
+        /// <summary>The mailbox picker: each text is typed in its search box and every row it then shows is checked.</summary>
+        public string[] SearchMailsTyped = new string[0];
+        /// <summary>The rows ("name address") the picker showed: first as opened, then after each text typed.</summary>
+        public readonly List<string[]> SearchMailsShown = new List<string[]>();
         private volatile bool watching = true;
 
         public static WizardHarness Start()
@@ -144,6 +148,8 @@ namespace QuadeRio.Tests
                             AnswerMessageBox(form);
                         else if (form.Name == "SignInForm" && form.Visible)
                             AnswerSignIn(form);
+                        else if (form is SearchMails && form.Visible)
+                            AnswerSearchMails(form);
                     }
                     catch (Exception)
                     {
@@ -182,6 +188,25 @@ namespace QuadeRio.Tests
                 }
             }));
             WaitUntil(() => !signIn.Visible, "the sign-in window to close", 10);
+        }
+
+        private void AnswerSearchMails(Form picker)
+        {
+            picker.Invoke((Action)(() =>
+            {
+                ListView list = (ListView)picker.Controls.Find("listViewMailboxes", true)[0];
+                Func<string[]> shown = () => list.Items.Cast<ListViewItem>().Select(item => item.Text + " " + item.SubItems[1].Text).ToArray();
+                SearchMailsShown.Add(shown());
+                foreach (string text in SearchMailsTyped)
+                {
+                    picker.Controls.Find("textBoxSearch", true)[0].Text = text;
+                    SearchMailsShown.Add(shown());
+                    foreach (ListViewItem item in list.Items)
+                        item.Checked = true;
+                }
+                ((Button)picker.Controls.Find("buttonOK", true)[0]).PerformClick();
+            }));
+            WaitUntil(() => !picker.Visible, "the mailbox picker to close", 10);
         }
 
         public void Dispose()
