@@ -30,20 +30,39 @@ namespace QuadeRio.Tests
         /// <summary>The rows ("name address") the picker showed: first as opened, then after each text typed.</summary>
         public readonly List<string[]> SearchMailsShown = new List<string[]>();
         private volatile bool watching = true;
+        /// <summary>
+        /// The first wizard, run as Main runs it. Later wizards open on its UI thread: Mono's X11
+        /// driver reads one display connection for all UI threads, so a second message loop can take
+        /// the event a tree scroll waits for (the test then hangs), and Mono's synchronization
+        /// context posts every worker's completion to the first UI thread anyway.
+        /// </summary>
+        private static Wizard first;
 
         public static WizardHarness Start()
         {
             WizardHarness harness = new WizardHarness();
             ManualResetEventSlim shown = new ManualResetEventSlim();
-            Thread uiThread = new Thread(() =>
+            Action open = () =>
             {
                 harness.Wizard = new Wizard();
                 harness.Wizard.Shown += (sender, e) => shown.Set();
-                Application.Run(harness.Wizard);
-            });
-            uiThread.SetApartmentState(ApartmentState.STA);
-            uiThread.IsBackground = true;
-            uiThread.Start();
+            };
+            if (first != null)
+            {
+                first.Invoke((Action)(() => { open(); harness.Wizard.Show(); }));
+            }
+            else
+            {
+                Thread uiThread = new Thread(() =>
+                {
+                    open();
+                    first = harness.Wizard;
+                    Application.Run(harness.Wizard);
+                });
+                uiThread.SetApartmentState(ApartmentState.STA);
+                uiThread.IsBackground = true;
+                uiThread.Start();
+            }
             Assert.True(shown.Wait(TimeSpan.FromSeconds(60)), "the wizard did not open");
             new Thread(harness.WatchDialogs) { IsBackground = true }.Start();
             return harness;
