@@ -230,6 +230,11 @@ namespace QuadeRio.Tests
 
         public void Dispose()
         {
+            // A run's last message boxes (its status, the trial notice) are answered for this test,
+            // not recorded by the next test's harness.
+            Thread run = Get<Thread>("thread");
+            if (run != null)
+                run.Join(TimeSpan.FromSeconds(60));
             watching = false;
             try
             {
