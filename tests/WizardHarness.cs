@@ -12,12 +12,20 @@ using Xunit;
 namespace QuadeRio.Tests
 {
     /// <summary>
-    /// Runs the wizard as Main does, on a UI thread of its own, and answers its dialogs: message
+    /// Runs the wizard as Main does, on the harness's UI thread, and answers its dialogs: message
     /// boxes (recording their text) and the sign-in window.
     /// </summary>
     public sealed class WizardHarness : IDisposable
     {
         private static readonly Type messageBoxFormType = typeof(Form).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm");
+
+        /// <summary>
+        /// One UI thread runs the wizards of all tests, one after the other. Mono's
+        /// WindowsFormsSynchronizationContext posts every BackgroundWorker completion to the
+        /// thread that first used it, so a UI thread per test would run later tests' completions
+        /// on an earlier test's thread.
+        /// </summary>
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> uiRuns = StartUiThread();
 
         public Wizard Wizard;
         public readonly List<string> Messages = new List<string>();
@@ -26,20 +34,39 @@ namespace QuadeRio.Tests
         /// <summary>The account typed into the sign-in window; null cancels the sign-in.</summary>
         public string SignInAccount;
         private volatile bool watching = true;
+        private readonly ManualResetEventSlim ended = new ManualResetEventSlim();
+
+        private static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
+        {
+            System.Collections.Concurrent.BlockingCollection<Action> runs = new System.Collections.Concurrent.BlockingCollection<Action>();
+            Thread uiThread = new Thread(() =>
+            {
+                foreach (Action run in runs.GetConsumingEnumerable())
+                    run();
+            });
+            uiThread.SetApartmentState(ApartmentState.STA);
+            uiThread.IsBackground = true;
+            uiThread.Start();
+            return runs;
+        }
 
         public static WizardHarness Start()
         {
             WizardHarness harness = new WizardHarness();
             ManualResetEventSlim shown = new ManualResetEventSlim();
-            Thread uiThread = new Thread(() =>
+            uiRuns.Add(() =>
             {
-                harness.Wizard = new Wizard();
-                harness.Wizard.Shown += (sender, e) => shown.Set();
-                Application.Run(harness.Wizard);
+                try
+                {
+                    harness.Wizard = new Wizard();
+                    harness.Wizard.Shown += (sender, e) => shown.Set();
+                    Application.Run(harness.Wizard);
+                }
+                finally
+                {
+                    harness.ended.Set();
+                }
             });
-            uiThread.SetApartmentState(ApartmentState.STA);
-            uiThread.IsBackground = true;
-            uiThread.Start();
             Assert.True(shown.Wait(TimeSpan.FromSeconds(60)), "the wizard did not open");
             new Thread(harness.WatchDialogs) { IsBackground = true }.Start();
             return harness;
@@ -189,11 +216,14 @@ namespace QuadeRio.Tests
             watching = false;
             try
             {
-                Ui(() => Wizard.Hide());
+                // Closing would run the wizard's exit question and end the process; disposing the
+                // window ends Application.Run and frees the UI thread for the next test.
+                Wizard.BeginInvoke((Action)(() => Wizard.Dispose()));
             }
             catch (Exception)
             {
             }
+            ended.Wait(TimeSpan.FromSeconds(30));
         }
     }
 }
