@@ -12,8 +12,9 @@ namespace QuadeRio
     {
         /// <summary>
         /// Message boxes raised from the worker threads. Each one gets its own top-most owner, so
-        /// it never touches the wizard's controls from another thread and is not hidden behind
-        /// the wizard.
+        /// it is not hidden behind the wizard. It is shown on the UI thread of the open window,
+        /// and the worker waits for the answer: Mono's modal loop disables every open window
+        /// from the thread it runs on, and its drawing is not safe from two threads at once.
         /// </summary>
         public static class TopMostMessageBox
         {
@@ -24,6 +25,18 @@ namespace QuadeRio
 
             public static DialogResult Show(string text, string caption, MessageBoxButtons buttons)
             {
+                Form window = null;
+                try
+                {
+                    foreach (Form form in Application.OpenForms)
+                        if (form.IsHandleCreated && !form.IsDisposed) { window = form; break; }
+                }
+                catch (InvalidOperationException)
+                {
+                    // the list changed while being read: the box is shown on this thread
+                }
+                if (window != null && window.InvokeRequired)
+                    return (DialogResult)window.Invoke(new Func<DialogResult>(() => Show(text, caption, buttons)));
                 using (Form topMostForm = new Form())
                 {
                     topMostForm.Size = new Size(1, 1);
