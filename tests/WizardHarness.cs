@@ -12,12 +12,20 @@ using Xunit;
 namespace QuadeRio.Tests
 {
     /// <summary>
-    /// Runs the wizard as Main does, on a UI thread of its own, and answers its dialogs: message
+    /// Runs the wizard as Main does, on the harness's UI thread, and answers its dialogs: message
     /// boxes (recording their text) and the sign-in window.
     /// </summary>
     public sealed class WizardHarness : IDisposable
     {
         private static readonly Type messageBoxFormType = typeof(Form).Assembly.GetType("System.Windows.Forms.MessageBox+MessageBoxForm");
+
+        /// <summary>
+        /// One UI thread runs the wizards of all tests, one after the other. Mono's
+        /// WindowsFormsSynchronizationContext posts every BackgroundWorker completion to the
+        /// thread that first used it, so a UI thread per test would run later tests' completions
+        /// on an earlier test's thread.
+        /// </summary>
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> uiRuns = StartUiThread();
 
         public Wizard Wizard;
         public readonly List<string> Messages = new List<string>();
@@ -30,39 +38,39 @@ namespace QuadeRio.Tests
         /// <summary>The rows ("name address") the picker showed: first as opened, then after each text typed.</summary>
         public readonly List<string[]> SearchMailsShown = new List<string[]>();
         private volatile bool watching = true;
-        /// <summary>
-        /// The first wizard, run as Main runs it. Later wizards open on its UI thread: Mono's X11
-        /// driver reads one display connection for all UI threads, so a second message loop can take
-        /// the event a tree scroll waits for (the test then hangs), and Mono's synchronization
-        /// context posts every worker's completion to the first UI thread anyway.
-        /// </summary>
-        private static Wizard first;
+        private readonly ManualResetEventSlim ended = new ManualResetEventSlim();
+
+        private static System.Collections.Concurrent.BlockingCollection<Action> StartUiThread()
+        {
+            System.Collections.Concurrent.BlockingCollection<Action> runs = new System.Collections.Concurrent.BlockingCollection<Action>();
+            Thread uiThread = new Thread(() =>
+            {
+                foreach (Action run in runs.GetConsumingEnumerable())
+                    run();
+            });
+            uiThread.SetApartmentState(ApartmentState.STA);
+            uiThread.IsBackground = true;
+            uiThread.Start();
+            return runs;
+        }
 
         public static WizardHarness Start()
         {
             WizardHarness harness = new WizardHarness();
             ManualResetEventSlim shown = new ManualResetEventSlim();
-            Action open = () =>
+            uiRuns.Add(() =>
             {
-                harness.Wizard = new Wizard();
-                harness.Wizard.Shown += (sender, e) => shown.Set();
-            };
-            if (first != null)
-            {
-                first.Invoke((Action)(() => { open(); harness.Wizard.Show(); }));
-            }
-            else
-            {
-                Thread uiThread = new Thread(() =>
+                try
                 {
-                    open();
-                    first = harness.Wizard;
+                    harness.Wizard = new Wizard();
+                    harness.Wizard.Shown += (sender, e) => shown.Set();
                     Application.Run(harness.Wizard);
-                });
-                uiThread.SetApartmentState(ApartmentState.STA);
-                uiThread.IsBackground = true;
-                uiThread.Start();
-            }
+                }
+                finally
+                {
+                    harness.ended.Set();
+                }
+            });
             Assert.True(shown.Wait(TimeSpan.FromSeconds(60)), "the wizard did not open");
             new Thread(harness.WatchDialogs) { IsBackground = true }.Start();
             return harness;
@@ -238,11 +246,14 @@ namespace QuadeRio.Tests
             watching = false;
             try
             {
-                Ui(() => Wizard.Hide());
+                // Closing would run the wizard's exit question and end the process; disposing the
+                // window ends Application.Run and frees the UI thread for the next test.
+                Wizard.BeginInvoke((Action)(() => Wizard.Dispose()));
             }
             catch (Exception)
             {
             }
+            ended.Wait(TimeSpan.FromSeconds(30));
         }
     }
 }
