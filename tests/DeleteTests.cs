@@ -10,7 +10,7 @@ namespace QuadeRio.Tests
 {
     /// <summary>
     /// The Start ("Delete") button on the mailbox of the folder-tree test. A logging xdg-open comes
-    /// first on PATH, so the Explorer stand-in opens nothing.
+    /// first on PATH, so the Explorer stand-in hands it the path and nothing is opened.
     /// </summary>
     public sealed class DeleteTests : IDisposable
     {
@@ -122,7 +122,9 @@ namespace QuadeRio.Tests
                 AssertInOrder(LogSince(harness, logStart), "Selected Source : " + Alice, "Folder Path : Office365\\Deleted Items",
                     "Items deleted : 25", "Status : Deleting Email Messages erasing completed successfully");
                 WizardHarness.WaitUntil(() => Opened().Length > 0, "Explorer to open the log");
-                Assert.EndsWith("SavingLog.txt", Assert.Single(Opened()));
+                string opened = Assert.Single(Opened());
+                Assert.EndsWith("SavingLog.txt", opened);
+                Assert.True(File.Exists(opened));
             }
         }
 

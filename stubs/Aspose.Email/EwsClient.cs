@@ -264,22 +264,12 @@ namespace Aspose.Email.Clients.Exchange.WebService
 
         ExchangeFolderInfo FolderInfo(string dir)
         {
-            List<string> items = MailStore.ItemNames(dir);
-            int unread = items.Count(n => MailStore.Extension(n) == ".eml" && !IsReadSafe(Path.Combine(dir, n)));
             return new ExchangeFolderInfo
             {
                 DisplayName = Path.GetFileName(dir),
                 Uri = ToUri(dir),
-                TotalCount = items.Count,
-                ChildFolderCount = MailStore.MailFolders(dir).Count,
-                UnreadCount = unread
+                TotalCount = MailStore.ItemNames(dir).Count
             };
-        }
-
-        static bool IsReadSafe(string path)
-        {
-            try { return MailStore.IsReadFile(path); }
-            catch (Exception) { return false; }
         }
 
         public ExchangeFolderInfo GetFolderInfo(string folderUri)

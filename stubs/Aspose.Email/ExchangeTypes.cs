@@ -27,11 +27,8 @@ namespace Aspose.Email
         internal IList<string> Snapshot { get; }
 
         public int PageOffset { get; set; }
-        public int ItemsPerPage { get; }
-        /// <summary>Number of items in the listing (the snapshot).</summary>
-        public int TotalCount => Snapshot != null ? Snapshot.Count : 0;
+        internal int ItemsPerPage { get; }
         public PageInfo NextPage { get; internal set; }
-        public bool LastPage => NextPage == null;
     }
 }
 
@@ -89,10 +86,6 @@ namespace Aspose.Email.Clients.Exchange
         public string Uri { get; internal set; }
         /// <summary>Number of item files (.eml, .ics, .vcf) directly in the folder.</summary>
         public int TotalCount { get; internal set; }
-        /// <summary>Number of mail folders directly under the folder.</summary>
-        public int ChildFolderCount { get; internal set; }
-        /// <summary>Number of messages directly in the folder whose Status header has no 'R'.</summary>
-        public int UnreadCount { get; internal set; }
     }
 
     public class ExchangeFolderInfoCollection : List<ExchangeFolderInfo>

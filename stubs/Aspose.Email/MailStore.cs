@@ -134,12 +134,6 @@ namespace Aspose.Email.StandIn
             return status != null && status.IndexOf('R') >= 0;
         }
 
-        internal static bool IsReadFile(string path)
-        {
-            using (FileStream stream = File.OpenRead(path))
-                return IsRead(HeaderList.Load(stream));
-        }
-
         internal static void SetRead(HeaderList headers, bool read)
         {
             string status = (headers["Status"] ?? string.Empty).Trim();
