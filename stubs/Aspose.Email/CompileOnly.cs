@@ -3,8 +3,8 @@
 // MBOX writing (Aspose.Email.Storage.Mbox), XPS printing (Aspose.Email.Printing), and the namespaces the code only
 // names in `using` lines.
 // Compile-only, all of it: every method and the constructors that would open something (PersonalStorage.Create,
-// MboxrdStorageWriter) throw NotSupportedException naming the member; constructors of clients only store their
-// arguments; properties only hold values; Dispose does nothing. Enum values are placeholders.
+// MboxrdStorageWriter) throw NotSupportedException naming the member; constructors of clients keep nothing;
+// properties only hold values; Dispose does nothing. Enum values are placeholders.
 using System;
 using System.Collections.Generic;
 using Aspose.Email.Mapi;
@@ -28,12 +28,7 @@ namespace Aspose.Email.Clients
     {
         public SocksProxy(string address, int port)
         {
-            Address = address;
-            Port = port;
         }
-
-        public string Address { get; }
-        public int Port { get; }
     }
 }
 
@@ -43,16 +38,8 @@ namespace Aspose.Email.Clients.Imap
     {
         public ImapClient(string host, int port, string username, string password)
         {
-            Host = host;
-            Port = port;
-            Username = username;
-            Password = password;
         }
 
-        public string Host { get; }
-        public int Port { get; }
-        public string Username { get; }
-        public string Password { get; }
         public Proxy Proxy { get; set; }
         public SecurityOptions SecurityOptions { get; set; }
         public int Timeout { get; set; }
@@ -129,16 +116,8 @@ namespace Aspose.Email.Clients.Pop3
     {
         public Pop3Client(string host, int port, string username, string password)
         {
-            Host = host;
-            Port = port;
-            Username = username;
-            Password = password;
         }
 
-        public string Host { get; }
-        public int Port { get; }
-        public string Username { get; }
-        public string Password { get; }
         public Proxy Proxy { get; set; }
         public SecurityOptions SecurityOptions { get; set; }
 
