@@ -385,12 +385,17 @@ namespace Aspose.Email.Clients.Exchange.WebService
 
         // ---- items ----
 
-        public MailMessage FetchMessage(string uri)
+        string ResolveMessage(string uri)
         {
             string path = ResolveItem(uri);
             if (MailStore.Extension(path) != ".eml")
                 throw new InvalidOperationException("'" + uri + "' is not a mail message.");
-            return new MailMessage(MailStore.LoadMessage(path));
+            return path;
+        }
+
+        public MailMessage FetchMessage(string uri)
+        {
+            return new MailMessage(MailStore.LoadMessage(ResolveMessage(uri)));
         }
 
         public Appointment FetchAppointment(string uri)
@@ -445,9 +450,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
 
         public void SetReadFlag(string messageUri, bool isRead)
         {
-            string path = ResolveItem(messageUri);
-            if (MailStore.Extension(path) != ".eml")
-                throw new InvalidOperationException("'" + messageUri + "' is not a mail message.");
+            string path = ResolveMessage(messageUri);
             MimeMessage message = MailStore.LoadMessage(path);
             if (MailStore.IsRead(message.Headers) == isRead)
                 return;
