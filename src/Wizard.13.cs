@@ -178,8 +178,10 @@ namespace QuadeRio
                         {
                             Client = new ImapClient(strHostTarget, iPortNoTarget, strUserName + strEmailAdd, strMailPasswordTarget);
                             // Keeps the completed address, so that strMailUserNameTarget holds the
-                            // full sign-in name once authentication succeeds.
+                            // full sign-in name for the fallback attempts and once authentication
+                            // succeeds.
                             strUserName += strEmailAdd;
+                            strMailUserNameTarget = strUserName;
                         }
 
                         // Timeout in milliseconds (15 seconds), so a host that is unreachable

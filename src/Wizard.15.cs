@@ -27,7 +27,7 @@ namespace QuadeRio
             }
 
             // Batch mode only loads the first batch entry into the form. If either array is empty
-            // or null, the exception is swallowed by the outer catch and nothing happens.
+            // or null, the outer catch asks for correct login details.
             if (checkBoxBatchMode.Checked)
             {
                 try
@@ -68,12 +68,16 @@ namespace QuadeRio
                                     string text3 = "Please Enter IMAP Port No. to go to Next Step !";
                                     MessageBoxButtons buttons4 = MessageBoxButtons.OK;
                                     MessageBox.Show(text3, strMessageBoxCaption, buttons4, MessageBoxIcon.Exclamation);
+                                    buttonNext.Enabled = true;
+                                    textBoxEmailId.Enabled = true;
+                                    textBoxPassword.Enabled = true;
+                                    checkBoxOffice365Impersonation.Enabled = true;
                                     return;
                                 }
                                 // Entries 15 and 16 need an explicit port. Text that is not
-                                // numeric or is above 32767 throws here. The catch below then
-                                // re-enables only Next.
-                                iPortNoSource = Convert.ToInt16(textBoxPortNoSource.Text);
+                                // numeric throws here. The catch below then re-enables the
+                                // login inputs.
+                                iPortNoSource = Convert.ToInt32(textBoxPortNoSource.Text);
                             }
                             strMailUserName = textBoxEmailId.Text.Trim();
                             strMailPassword = textBoxPassword.Text.Trim();
@@ -112,10 +116,14 @@ namespace QuadeRio
                     catch
                     {
                         buttonNext.Enabled = true;
+                        textBoxEmailId.Enabled = true;
+                        textBoxPassword.Enabled = true;
+                        checkBoxOffice365Impersonation.Enabled = true;
                     }
                 }
                 catch
                 {
+                    MessageBox.Show("Please Enter Correct Login Details to go to Next Step !", strMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
             }
             else
@@ -161,9 +169,13 @@ namespace QuadeRio
                                         string text11 = "Please Enter IMAP Port No. to go to Next Step !";
                                         MessageBoxButtons buttons12 = MessageBoxButtons.OK;
                                         MessageBox.Show(text11, strMessageBoxCaption, buttons12, MessageBoxIcon.Exclamation);
+                                        buttonNext.Enabled = true;
+                                        textBoxEmailId.Enabled = true;
+                                        textBoxPassword.Enabled = true;
+                                        checkBoxOffice365Impersonation.Enabled = true;
                                         return;
                                     }
-                                    iPortNoSource = Convert.ToInt16(textBoxPortNoSource.Text);
+                                    iPortNoSource = Convert.ToInt32(textBoxPortNoSource.Text);
                                 }
                                 // Counts Next presses for this product. The value is read
                                 // elsewhere to decide on automatic host switching.
@@ -192,6 +204,9 @@ namespace QuadeRio
                         catch
                         {
                             buttonNext.Enabled = true;
+                            textBoxEmailId.Enabled = true;
+                            textBoxPassword.Enabled = true;
+                            checkBoxOffice365Impersonation.Enabled = true;
                         }
                     }
                 }
@@ -872,10 +887,9 @@ namespace QuadeRio
                                             imap.Proxy.Port = Convert.ToInt32(strProxyPortNo);
                                             imap.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Http;
                                         }
-                                        // Removes every "mail." occurrence, not only the leading
-                                        // one, so that the second attempt connects to the bare
-                                        // domain.
-                                        strLoginName = strLoginName.Replace("mail.", "");
+                                        // Removes the leading "mail." added above, so that the
+                                        // second attempt connects to the bare domain.
+                                        strLoginName = strLoginName.Substring("mail.".Length);
                                         if (imap.Connect(strLoginName, iPortNoSource))
                                         {
                                             if (imap.Login(text11, strMailPassword))

@@ -516,8 +516,8 @@ namespace QuadeRio
                                                 successForLogin = clientImapChilkat.Login(strMailUserName, strMailPassword);
                                             else
                                             {
-                                                successForLogin = clientImapChilkat.Login(temp_strMailUserName + "@" + strLoginName, strMailPassword);
-                                                temp_strMailUserName += "@" + strLoginName;
+                                                successForLogin = clientImapChilkat.Login(strMailUserName + "@" + strLoginName, strMailPassword);
+                                                temp_strMailUserName = strMailUserName + "@" + strLoginName;
                                             }
                                             // On pass 0 a failed login is not reported here. The
                                             // mailbox listing below decides whether pass 1 runs.
@@ -645,9 +645,9 @@ namespace QuadeRio
                         {
                             MessageStatusConnect(0);
                             client.Dispose();
-                            // The second try uses strLoginName as it is currently held, with every
-                            // "mail." removed from it.
-                            strLoginName = strLoginName.Replace("mail.", "");
+                            // The second try uses strLoginName as it is currently held, with a
+                            // leading "mail." removed from it.
+                            strLoginName = strLoginName.StartsWith("mail.") ? strLoginName.Substring("mail.".Length) : strLoginName;
                             client = new ImapClient(strLoginName, iPortNoSource, strMailUserName, strMailPassword);
                             client.Timeout = 15000;
                             if (checkBoxProxy.Checked)

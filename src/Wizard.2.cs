@@ -325,11 +325,10 @@ namespace QuadeRio
 										}
 									}
 								}
-								if (strTargetAccountsSelected.Count == 0)
+								if ((strTargetAccountsSelected.Count == 0) && (MailboxesTargetAdmin != null))
 								{
-									// This runs only when MailboxesTargetAdmin is non-null; a null
-									// array throws here and is swallowed by the outer catch,
-									// leaving the tab unchanged.
+									// This runs only when MailboxesTargetAdmin is non-null; with no
+									// array the tab is shown with no targets to pick.
 									for (int iIndex = 0; iIndex < MailboxesTargetAdmin.Length; iIndex++)
 									{
 										try
@@ -354,21 +353,22 @@ namespace QuadeRio
 									}
 								}
 								// The tab is removed and re-inserted so it always sits right after
-								// the folder tab: index 4 in batch mode, 3 otherwise.
+								// the settings tab: index 4 in batch mode, 3 otherwise, one more
+								// with a proxy.
 								tabControlMsg.TabPages.Remove(tabExchangeUsers);
 								if (checkBoxBatchMode.Checked)
-									tabControlMsg.TabPages.Insert(4, tabExchangeUsers);
+									tabControlMsg.TabPages.Insert(checkBoxProxy.Checked ? 5 : 4, tabExchangeUsers);
 								else
-									tabControlMsg.TabPages.Insert(3, tabExchangeUsers);
+									tabControlMsg.TabPages.Insert(checkBoxProxy.Checked ? 4 : 3, tabExchangeUsers);
 
 								MailsConvertedCount.Visible = false;
 								MailsConvertedCount.Text = "";
 								currentProgressBar.Visible = false;
 
 								if (checkBoxBatchMode.Checked)
-									tabControlMsg.SelectedIndex = 4;
+									tabControlMsg.SelectedIndex = checkBoxProxy.Checked ? 5 : 4;
 								else
-									tabControlMsg.SelectedIndex = 3;
+									tabControlMsg.SelectedIndex = checkBoxProxy.Checked ? 4 : 3;
 
 								buttonNextTab.Enabled = true;
 
@@ -449,18 +449,18 @@ namespace QuadeRio
 							{
 								tabControlMsg.TabPages.Remove(tabExchangeUsers);
 								if (checkBoxBatchMode.Checked)
-									tabControlMsg.TabPages.Insert(4, tabExchangeUsers);
+									tabControlMsg.TabPages.Insert(checkBoxProxy.Checked ? 5 : 4, tabExchangeUsers);
 								else
-									tabControlMsg.TabPages.Insert(3, tabExchangeUsers);
+									tabControlMsg.TabPages.Insert(checkBoxProxy.Checked ? 4 : 3, tabExchangeUsers);
 
 								MailsConvertedCount.Visible = false;
 								MailsConvertedCount.Text = "";
 								currentProgressBar.Visible = false;
 
 								if (checkBoxBatchMode.Checked)
-									tabControlMsg.SelectedIndex = 4;
+									tabControlMsg.SelectedIndex = checkBoxProxy.Checked ? 5 : 4;
 								else
-									tabControlMsg.SelectedIndex = 3;
+									tabControlMsg.SelectedIndex = checkBoxProxy.Checked ? 4 : 3;
 
 								buttonNextTab.Enabled = true;
 

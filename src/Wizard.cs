@@ -380,7 +380,6 @@ namespace QuadeRio
             else
                 linkLabel3.Text = "https://www.lanvotro.example/delete-all-email-messages/";
 
-            int iImageList = -1;
             // Every source gets the same group text, so BuildGroups on column 1 puts all providers
             // under a single heading.
             List<Source> lstSources = new List<Source>();
@@ -428,13 +427,11 @@ namespace QuadeRio
                     lstSources.Add(new Source(strSourceName, "  Cloud Backup"));
             }
 
-            // The getter returns a running counter instead of reading anything from the row. The
-            // first call gets 0, the next 1, and so on. Icons line up with rows only while the
-            // list asks once per row, in list order.
+            // The getter returns the position of the row's source in lstSources, so each row
+            // keeps its own icon however often, and in whatever order, the list asks.
             sourceColumn.ImageGetter = delegate (object row)
             {
-                iImageList++;
-                return iImageList;
+                return lstSources.FindIndex(source => source.Name == ((Source)row).Name);
             };
 
             List<Source> lstSourceObjects = new List<Source>();
@@ -468,9 +465,6 @@ namespace QuadeRio
                 objectListView1_Click(objectListViewSource, columnClickArgs);
             }
 
-            // The counter is shared with the source getter. Resetting it here makes the
-            // saving-option icons start again at index 0.
-            iImageList = -1;
             List<Source> lstSavingOptions = new List<Source>();
             string[] strSavingNames = new string[] {
                 "PST", "MSG", "EML", "EMLX", "MBOX",
@@ -488,8 +482,7 @@ namespace QuadeRio
 
             SavingOptionColumn.ImageGetter = delegate (object row)
             {
-                iImageList++;
-                return iImageList;
+                return lstSavingOptions.FindIndex(option => option.Name == ((Source)row).Name);
             };
 
             List<Source> lstSavingObjects = new List<Source>();

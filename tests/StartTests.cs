@@ -34,5 +34,23 @@ namespace QuadeRio.Tests
                 Assert.Equal("IMAP", harness.Ui(() => savingOptions.Items[31].Text));
             }
         }
+
+        [Fact]
+        public void EveryRowOfTheSourceAndSavingListsAsksForItsOwnIcon()
+        {
+            using (WizardHarness harness = WizardHarness.Start())
+            {
+                // The list asks a column for a row's icon whenever it draws the row, as often as
+                // it draws it: each ask must give that row's position in the icon list.
+                foreach (string list in new[] { "objectListViewSource", "objectListViewSavingOptions" })
+                {
+                    ObjectListView view = harness.Get<ObjectListView>(list);
+                    OLVColumn column = harness.Ui(() => view.GetColumn(0));
+                    for (int pass = 0; pass < 2; pass++)
+                        foreach (int row in new[] { 0, 5, harness.Ui(() => view.Items.Count) - 1 })
+                            Assert.Equal(row, harness.Ui(() => column.ImageGetter(view.Items[row].Tag)));
+                }
+            }
+        }
     }
 }
