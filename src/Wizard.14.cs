@@ -142,7 +142,7 @@ namespace QuadeRio
                 if (mailMessages.Subject.ToString().Length > 0)
                 {
                     strSubject = mailMessages.Subject.ToString();
-                    strSubject.Trim();
+                    strSubject = strSubject.Trim();
                     strSubject = strSubject.Replace(':', '_');
                     strSubject = strSubject.Replace('*', '_');
                     strSubject = strSubject.Replace('?', '_');
@@ -167,7 +167,7 @@ namespace QuadeRio
                 if (mailMessages.From.ToString().Length > 0)
                 {
                     strFrom = mailMessages.From.ToString();
-                    strFrom.Trim();
+                    strFrom = strFrom.Trim();
                     strFrom = strFrom.Replace(':', '_');
                     strFrom = strFrom.Replace('*', '_');
                     strFrom = strFrom.Replace('?', '_');
@@ -187,10 +187,8 @@ namespace QuadeRio
             }
             try
             {
-                // A date that prints as the default DateTime falls back to the MAPI delivery time.
-                // Note the check compares formatted text, so it depends on how the date is
-                // printed.
-                if (mailMessages.Date.ToString() != "01-01-0001 00:00:00")
+                // A missing date (the default DateTime) falls back to the MAPI delivery time.
+                if (mailMessages.Date != DateTime.MinValue)
                 {
                     // Parts are not zero-padded, so day 5 of month 3 gives "5-3".
                     iDay = mailMessages.Date.Day.ToString();
@@ -205,9 +203,9 @@ namespace QuadeRio
                     iDay = mapiMessage.DeliveryTime.Date.Day.ToString();
                     iMonth = mapiMessage.DeliveryTime.Date.Month.ToString();
                     iYear = mapiMessage.DeliveryTime.Date.Year.ToString();
-                    iHour = mapiMessage.DeliveryTime.Date.Hour.ToString();
-                    iMinute = mapiMessage.DeliveryTime.Date.Minute.ToString();
-                    iSecond = mapiMessage.DeliveryTime.Date.Second.ToString();
+                    iHour = mapiMessage.DeliveryTime.Hour.ToString();
+                    iMinute = mapiMessage.DeliveryTime.Minute.ToString();
+                    iSecond = mapiMessage.DeliveryTime.Second.ToString();
                 }
             }
             catch

@@ -177,8 +177,8 @@ namespace QuadeRio
                             {
                                 // The Attachments folder is created only once a named attachment
                                 // is met, and every message writes into the same folder, so an
-                                // attachment with the same name as an earlier one is saved to the
-                                // same path.
+                                // attachment with the same name as an earlier one is saved as
+                                // "1-name", "2-name" and so on.
                                 string strPathTemp = strFolderPath + "\\" + "Attachments";
                                 if (!Directory.Exists(strPathTemp))
                                     Directory.CreateDirectory(strPathTemp);
@@ -189,6 +189,8 @@ namespace QuadeRio
                                 // folder. A name like "..\x.txt" reduces to "x.txt", and anything
                                 // that still resolves elsewhere is skipped without saving.
                                 string strAttachmentFile = Path.GetFullPath(Path.Combine(strPathTemp, Path.GetFileName(fileName)));
+                                for (int iSuffix = 1; File.Exists(strAttachmentFile); iSuffix++)
+                                    strAttachmentFile = Path.GetFullPath(Path.Combine(strPathTemp, iSuffix.ToString() + "-" + Path.GetFileName(fileName)));
                                 // TrimEnd('\\') matters because Path.GetDirectoryName never
                                 // returns a trailing backslash, so without it the comparison would
                                 // fail when strFolderPath ends with one.
@@ -198,14 +200,15 @@ namespace QuadeRio
                                     attachment.Save(strAttachmentFile);
                                     // strPath is set only after a successful save, so the column
                                     // stays empty when a message has no attachments or none could
-                                    // be saved; a failed save is swallowed by the inner catch and
+                                    // be saved; a failed save is logged by the inner catch and
                                     // the loop moves on to the next attachment.
                                     strPath = strPathTemp;
                                 }
                             }
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            WriteLog("Attachment not saved : " + fileName + " : " + ex.Message);
                         }
                     }
                     strEmailCSVString = strEmailCSVString + chQuote + strPath + chQuote + chComma;
@@ -227,9 +230,8 @@ namespace QuadeRio
         /// </summary>
         public List<string> ExtractEmails(string textToScrape)
         {
-            // Matching is case-insensitive, and the top-level domain must be 2 to 6 letters;
-            // longer TLDs are matched only by their first six letters.
-            Regex emailScraper = new Regex(@"[A-Z0-9._%+-]+@[A-Z0-9.-]+\.[A-Z]{2,6}", RegexOptions.IgnoreCase);
+            // Matching is case-insensitive, and the top-level domain must be 2 or more letters.
+            Regex emailScraper = new Regex(@"[A-Z0-9._%+-]+@[A-Z0-9.-]+\.[A-Z]{2,}", RegexOptions.IgnoreCase);
 
             Match emailMatch = emailScraper.Match(textToScrape);
             List<string> emailList = new List<string>();
@@ -288,7 +290,7 @@ namespace QuadeRio
                                 for (int i = 0; i < strEmailAddressExtracted.Count; i++)
                                 {
                                     string strTemp = strEmailAddressExtracted[i].ToString();
-                                    if (strTemp.IndexOf(strEmailAddress, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                    if (String.Equals(strTemp, strEmailAddress, StringComparison.OrdinalIgnoreCase))
                                     {
                                         bDuplicated = true;
                                         break;
@@ -296,11 +298,11 @@ namespace QuadeRio
                                     else
                                     {
                                         // strDisplayName is non-empty only when the address held a
-                                        // space; then any stored entry containing that first word
-                                        // is also treated as a duplicate.
+                                        // space; then a stored entry equal to that first word is
+                                        // also treated as a duplicate.
                                         if (strDisplayName.Length > 0)
                                         {
-                                            if (strTemp.IndexOf(strDisplayName, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                            if (String.Equals(strTemp, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bDuplicated = true;
                                                 break;
@@ -356,7 +358,7 @@ namespace QuadeRio
                                         for (int j = 0; j < strEmailAddressExtracted.Count; j++)
                                         {
                                             string strTemp = strEmailAddressExtracted[j].ToString();
-                                            if (strTemp.IndexOf(strDisplayEmailAddress, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                            if (String.Equals(strTemp, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bDuplicated = true;
                                                 break;
@@ -365,7 +367,7 @@ namespace QuadeRio
                                             {
                                                 if (strDisplayName.Length > 0)
                                                 {
-                                                    if (strTemp.IndexOf(strDisplayName, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                    if (String.Equals(strTemp, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                                     {
                                                         bDuplicated = true;
                                                         break;
@@ -418,7 +420,7 @@ namespace QuadeRio
                                         for (int j = 0; j < strEmailAddressExtracted.Count; j++)
                                         {
                                             string strTemp = strEmailAddressExtracted[j].ToString();
-                                            if (strTemp.IndexOf(strDisplayEmailAddress, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                            if (String.Equals(strTemp, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bDuplicated = true;
                                                 break;
@@ -427,7 +429,7 @@ namespace QuadeRio
                                             {
                                                 if (strDisplayName.Length > 0)
                                                 {
-                                                    if (strTemp.IndexOf(strDisplayName, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                    if (String.Equals(strTemp, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                                     {
                                                         bDuplicated = true;
                                                         break;
@@ -482,7 +484,7 @@ namespace QuadeRio
                                         for (int j = 0; j < strEmailAddressExtracted.Count; j++)
                                         {
                                             string strTemp = strEmailAddressExtracted[j].ToString();
-                                            if (strTemp.IndexOf(strDisplayEmailAddress, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                            if (String.Equals(strTemp, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bDuplicated = true;
                                                 break;
@@ -491,7 +493,7 @@ namespace QuadeRio
                                             {
                                                 if (strDisplayName.Length > 0)
                                                 {
-                                                    if (strTemp.IndexOf(strDisplayName, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                    if (String.Equals(strTemp, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                                     {
                                                         bDuplicated = true;
                                                         break;
@@ -554,7 +556,7 @@ namespace QuadeRio
                                             for (int j = 0; j < strEmailAddressExtracted.Count; j++)
                                             {
                                                 string strTemp2 = strEmailAddressExtracted[j].ToString();
-                                                if (strTemp2.IndexOf(strDisplayEmailAddress, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                if (String.Equals(strTemp2, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     bDuplicated = true;
                                                     break;
@@ -563,7 +565,7 @@ namespace QuadeRio
                                                 {
                                                     if (strDisplayName.Length > 0)
                                                     {
-                                                        if (strTemp2.IndexOf(strDisplayName, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                        if (String.Equals(strTemp2, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                                         {
                                                             bDuplicated = true;
                                                             break;

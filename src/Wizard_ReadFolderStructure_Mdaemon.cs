@@ -291,8 +291,8 @@ namespace QuadeRio
                             {
                                 // Removes every " (...)" group from the display name, not only the
                                 // last one. For example, "Inbox (12)\Work (3)" becomes
-                                // "Inbox\Work". If a " (" has no closing ")", nothing is removed
-                                // and the next IndexOf finds the same spot again.
+                                // "Inbox\Work". If a " (" has no closing ")", the rest of the name
+                                // is kept as it is.
                                 while (true)
                                 {
                                     int iIndex1 = strDisplayCurrentFolder.IndexOf(" (", 0);
@@ -303,6 +303,8 @@ namespace QuadeRio
                                     int iIndex2 = strDisplayCurrentFolder.IndexOf(')', iIndex1);
                                     if (iIndex2 != -1)
                                         strDisplayCurrentFolder = strDisplayCurrentFolder.Remove(iIndex1, iIndex2 - iIndex1 + 1);
+                                    else
+                                        break;
                                 }
                             }
                             catch
@@ -1592,12 +1594,13 @@ namespace QuadeRio
                                             strFolderTemp = strFolderTemp.Trim();
                                             // The last level always gets its mail file and .sbd
                                             // directory, and its writer becomes the one the saves
-                                            // below write to.
+                                            // below write to. An empty mail file, left by a
+                                            // subfolder exported before it, is opened again.
                                             string strMailFile = folderPath + '\\' + strFolderTemp;
                                             folderPath = folderPath + '\\' + strFolderTemp + ".sbd";
                                             Directory.CreateDirectory(folderPath);
                                             strSavingDateTime = strMailFile;
-                                            if (!System.IO.File.Exists(strSavingDateTime))
+                                            if (!System.IO.File.Exists(strSavingDateTime) || new FileInfo(strSavingDateTime).Length == 0)
                                             {
                                                 if (mboxrdStorageWriter != null)
                                                 {
@@ -2095,14 +2098,11 @@ namespace QuadeRio
                                                             strHtmlContent = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html;charset=" + strCharset + "\"></head><body>";
                                                             try
                                                             {
-                                                                // A date string equal to "01-01-0001 00:00:00"
-                                                                // stands for a missing date, and the delivery date
-                                                                // is shown instead. The check compares
-                                                                // culture-formatted text, so it only matches under a
-                                                                // date format that prints that exact string.
+                                                                // A missing date (the default DateTime) shows the
+                                                                // delivery date instead.
                                                                 if (message2.Date.ToString().Length > 0)
                                                                 {
-                                                                    if (message2.Date.ToString() != "01-01-0001 00:00:00")
+                                                                    if (message2.Date != DateTime.MinValue)
                                                                         strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
                                                                     else
                                                                         strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
@@ -2114,7 +2114,7 @@ namespace QuadeRio
                                                             try
                                                             {
                                                                 if (message2.From.ToString().Length > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>From : " + message2.From.ToString() + "</b><br />";
+                                                                    strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
@@ -2122,7 +2122,7 @@ namespace QuadeRio
                                                             try
                                                             {
                                                                 if (message2.To.ToString().Length > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>To : " + message2.To.ToString() + "</b><br />";
+                                                                    strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
@@ -2130,7 +2130,7 @@ namespace QuadeRio
                                                             try
                                                             {
                                                                 if (message2.CC.Count > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>Cc : " + message2.CC.ToString() + "</b><br />";
+                                                                    strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
@@ -2138,7 +2138,7 @@ namespace QuadeRio
                                                             try
                                                             {
                                                                 if (message2.Bcc.Count > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>BCc : " + message2.Bcc.ToString() + "</b><br />";
+                                                                    strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
@@ -2146,13 +2146,13 @@ namespace QuadeRio
                                                             try
                                                             {
                                                                 if (message2.Subject.ToString().Length > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>Subject : " + message2.Subject.ToString() + "</b><br />";
+                                                                    strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             if (strAttachmentNames.Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Attachment : " + strAttachmentNames.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(strAttachmentNames.ToString()) + "</b><br />";
                                                             strHtmlContent += "\r\n";
                                                             // The saved HTML is placed whole inside the new
                                                             // body, after the header block.
@@ -2272,7 +2272,7 @@ namespace QuadeRio
                                                         {
                                                             if (message2.Date.ToString().Length > 0)
                                                             {
-                                                                if (message2.Date.ToString() != "01-01-0001 00:00:00")
+                                                                if (message2.Date != DateTime.MinValue)
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
                                                                 else
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
@@ -2284,7 +2284,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.From.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>From : " + message2.From.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2292,7 +2292,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.To.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>To : " + message2.To.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2300,7 +2300,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.CC.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + message2.CC.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2308,7 +2308,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.Bcc.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + message2.Bcc.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2316,13 +2316,13 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.Subject.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + message2.Subject.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         if (strAttachmentNames.Length > 0)
-                                                            strHtmlContent = strHtmlContent + "<b>Attachment : " + strAttachmentNames.ToString() + "</b><br />";
+                                                            strHtmlContent = strHtmlContent + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(strAttachmentNames.ToString()) + "</b><br />";
                                                         strHtmlContent += "\r\n";
                                                         strHtmlContent += System.Text.Encoding.UTF8.GetString(byteInitial);
                                                         strHtmlContent += "</body></html>";
@@ -2551,7 +2551,7 @@ namespace QuadeRio
                                                         {
                                                             if (message2.Date.ToString().Length > 0)
                                                             {
-                                                                if (message2.Date.ToString() != "01-01-0001 00:00:00")
+                                                                if (message2.Date != DateTime.MinValue)
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
                                                                 else
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
@@ -2563,7 +2563,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.From.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>From : " + message2.From.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2571,7 +2571,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.To.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>To : " + message2.To.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2579,7 +2579,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.CC.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + message2.CC.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2587,7 +2587,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.Bcc.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + message2.Bcc.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2595,13 +2595,13 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.Subject.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + message2.Subject.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         if (strAttachmentNames.Length > 0)
-                                                            strHtmlContent = strHtmlContent + "<b>Attachment : " + strAttachmentNames.ToString() + "</b><br />";
+                                                            strHtmlContent = strHtmlContent + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(strAttachmentNames.ToString()) + "</b><br />";
                                                         strHtmlContent += "\r\n";
                                                         strHtmlContent += System.Text.Encoding.UTF8.GetString(byteInitial);
                                                         strHtmlContent += "</body></html>";
@@ -2727,7 +2727,7 @@ namespace QuadeRio
                                                         {
                                                             if (message2.Date.ToString().Length > 0)
                                                             {
-                                                                if (message2.Date.ToString() != "01-01-0001 00:00:00")
+                                                                if (message2.Date != DateTime.MinValue)
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
                                                                 else
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
@@ -2739,7 +2739,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.From.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>From : " + message2.From.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2747,7 +2747,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.To.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>To : " + message2.To.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2755,7 +2755,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.CC.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + message2.CC.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2763,7 +2763,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.Bcc.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + message2.Bcc.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2771,13 +2771,13 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.Subject.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + message2.Subject.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         if (strAttachmentNames.Length > 0)
-                                                            strHtmlContent = strHtmlContent + "<b>Attachment : " + strAttachmentNames.ToString() + "</b><br />";
+                                                            strHtmlContent = strHtmlContent + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(strAttachmentNames.ToString()) + "</b><br />";
                                                         strHtmlContent += "\r\n";
                                                         strHtmlContent += System.Text.Encoding.UTF8.GetString(byteInitial);
                                                         strHtmlContent += "</body></html>";
@@ -2899,7 +2899,7 @@ namespace QuadeRio
                                                         {
                                                             if (message2.Date.ToString().Length > 0)
                                                             {
-                                                                if (message2.Date.ToString() != "01-01-0001 00:00:00")
+                                                                if (message2.Date != DateTime.MinValue)
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
                                                                 else
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
@@ -2911,7 +2911,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.From.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>From : " + message2.From.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2919,7 +2919,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.To.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>To : " + message2.To.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2927,7 +2927,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.CC.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + message2.CC.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2935,7 +2935,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.Bcc.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + message2.Bcc.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2943,13 +2943,13 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (message2.Subject.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + message2.Subject.ToString() + "</b><br />";
+                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         if (strAttachmentNames.Length > 0)
-                                                            strHtmlContent = strHtmlContent + "<b>Attachment : " + strAttachmentNames.ToString() + "</b><br />";
+                                                            strHtmlContent = strHtmlContent + "<b>Attachment : " + System.Net.WebUtility.HtmlEncode(strAttachmentNames.ToString()) + "</b><br />";
                                                         strHtmlContent += "\r\n";
                                                         strHtmlContent += System.Text.Encoding.UTF8.GetString(byteInitial);
                                                         strHtmlContent += "</body></html>";
@@ -3031,7 +3031,7 @@ namespace QuadeRio
                                                     {
                                                         DateTime createdTme = message.Date;
                                                         string strTempDates = createdTme.Date.ToString();
-                                                        if (strTempDates != "01-01-0001 00:00:00")
+                                                        if (createdTme != DateTime.MinValue)
                                                             System.IO.File.SetLastWriteTime(strMailFile, createdTme);
                                                         else
                                                         {
@@ -3139,9 +3139,9 @@ namespace QuadeRio
                                                                 }
                                                                 try
                                                                 {
-                                                                    // Missing dates ("01-01-0001 00:00:00" as text) fall
-                                                                    // back to the delivery date for PostedDate.
-                                                                    if (message.Date.ToString() != "01-01-0001 00:00:00")
+                                                                    // Missing dates (the default DateTime) fall back to
+                                                                    // the delivery date for PostedDate.
+                                                                    if (message.Date != DateTime.MinValue)
                                                                         doc.ReplaceItemValue("PostedDate", message.Date);
                                                                     else
                                                                         doc.ReplaceItemValue("PostedDate", mapiMessage.DeliveryTime.Date);
