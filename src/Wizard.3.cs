@@ -801,12 +801,16 @@ namespace QuadeRio
                                     if (success == true)
                                     {
                                         success = zip.WriteZipAndClose();
+                                        // A failed write keeps the source folder and is reported
+                                        // by the outer handler instead of the success message.
+                                        if (success != true)
+                                            throw new IOException("The archive " + strTarGzOutputFile12 + " could not be written.");
                                         MessageStatusZimbra(-2);
 
                                         try
                                         {
-                                            // The source folder is removed only after its files
-                                            // were appended. If the deletion fails, the folder is
+                                            // The source folder is removed only after the archive
+                                            // was written. If the deletion fails, the folder is
                                             // simply left in place.
                                             System.IO.Directory.Delete(strdirpath, true);
                                         }
@@ -849,9 +853,9 @@ namespace QuadeRio
                         bool success = false;
 
                         success = zip.UnlockComponent("CHILKAT_ZIP_UNLOCK_CODE");
-                        // This path is built before the last-dot part is removed from
-                        // FolderNameAsTGZname.
-                        string strTarGzOutputFile = strNextDir + @"\" + FolderNameAsTGZname + ".zip";
+                        // As in the per-folder branch, the path is set once the last-dot part is
+                        // removed from FolderNameAsTGZname.
+                        string strTarGzOutputFile = string.Empty;
                         if (success == true)
                         {
 
@@ -861,6 +865,7 @@ namespace QuadeRio
                             {
                                 FolderNameAsTGZname = FolderNameAsTGZname.Remove(intTempIndex, FolderNameAsTGZname.Length - intTempIndex);
                             }
+                            strTarGzOutputFile = strNextDir + @"\" + FolderNameAsTGZname + ".zip";
 
                             success = zip.NewZip(strTarGzOutputFile);
                             if (success == true)
@@ -869,6 +874,8 @@ namespace QuadeRio
                                 if (success == true)
                                 {
                                     success = zip.WriteZipAndClose();
+                                    if (success != true)
+                                        throw new IOException("The archive " + strTarGzOutputFile + " could not be written.");
                                     MessageStatusZimbra(-2);
 
                                     try
@@ -904,11 +911,13 @@ namespace QuadeRio
 
                 catch
                 {
+                    // A failed listing or archive is shown by the outer handler, not as success.
+                    throw;
                 }
 
 
-                // The final message depends only on blStop, not on whether the archive calls
-                // succeeded.
+                // A failed listing or archive write is thrown above; otherwise the message
+                // depends only on blStop.
                 string strMessageBoxText = string.Empty;
 
                 if (blStop)
@@ -1065,10 +1074,12 @@ namespace QuadeRio
                                         }
 
                                     }
+                                    else
+                                        throw new IOException("The archive " + strTarGzOutputFile12 + " could not be written.");
                                 }
                             }
-                            // The logged path is empty if unlocking, adding the folder or writing
-                            // the archive failed before the path was set.
+                            // The logged path is empty if unlocking or adding the folder failed
+                            // before the path was set.
                             strDestinationPath = strTarGzOutputFile12;
                             try
                             {
@@ -1110,8 +1121,8 @@ namespace QuadeRio
                                     FolderNameAsTGZname = FolderNameAsTGZname.Remove(intTempIndex, FolderNameAsTGZname.Length - intTempIndex);
                                 }
                                 string strTarGzOutputFile = strNextDir + @"\" + FolderNameAsTGZname + ".tgz";
-                                // The destination is recorded before the write, so it is logged
-                                // even if WriteTarGz fails.
+                                // The destination is recorded before the write. A failed
+                                // WriteTarGz is thrown and shown by the outer handler.
                                 strDestinationPath = strTarGzOutputFile;
                                 success = tar.WriteTarGz(@strTarGzOutputFile);
                                 if (success == true)
@@ -1127,6 +1138,8 @@ namespace QuadeRio
 
                                     }
                                 }
+                                else
+                                    throw new IOException("The archive " + strTarGzOutputFile + " could not be written.");
                             }
                         }
                         try
@@ -1148,6 +1161,8 @@ namespace QuadeRio
 
                 catch
                 {
+                    // A failed listing or archive is shown by the outer handler, not as success.
+                    throw;
                 }
 
 

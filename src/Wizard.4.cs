@@ -38,7 +38,7 @@ namespace QuadeRio
                         text2 = text3.Remove(0, strFolderPath.Length + 1);
                         text2 = text2.Replace("\\", "/");
                         bool flag = false;
-                        if (fileInfo.Attributes == FileAttributes.Directory)
+                        if (fileInfo.Attributes.HasFlag(FileAttributes.Directory))
                         {
                             flag = true;
                         }
@@ -69,7 +69,7 @@ namespace QuadeRio
                         int num = 0;
                         try
                         {
-                            if (fileInfo.Attributes != FileAttributes.Directory)
+                            if (!fileInfo.Attributes.HasFlag(FileAttributes.Directory))
                             {
                                 string path2 = path;
                                 byte[] array3 = File.ReadAllBytes(path2);
@@ -108,7 +108,7 @@ namespace QuadeRio
                         };
                         fileStream.Write(buffer4, 0, 8);
                         string text5 = text2;
-                        short num2 = (short)text5.Length;
+                        short num2 = (short)Encoding.UTF8.GetByteCount(text5);
                         byte value3 = (byte)(num2 & 0xFF);
                         fileStream.WriteByte(value3);
                         byte value4 = (byte)((num2 >> 8) & 0xFF);
@@ -145,7 +145,7 @@ namespace QuadeRio
                         fileStream.Write(array6, 0, 4);
                         fileStream.Write(array5, 0, 4);
                         fileStream.Write(array6, 0, 4);
-                        if (fileInfo.Attributes != FileAttributes.Directory)
+                        if (!fileInfo.Attributes.HasFlag(FileAttributes.Directory))
                         {
                             string path3 = path;
                             byte[] buffer9 = File.ReadAllBytes(path3);
@@ -154,6 +154,9 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        // An entry whose local header is already written cannot be skipped
+                        // without corrupting the archive, so the failure ends the archive.
+                        throw;
                     }
                 }
                 long position2 = fileStream.Position;
@@ -176,7 +179,7 @@ namespace QuadeRio
                         text7 = text3.Remove(0, strFolderPath.Length + 1);
                         text7 = text7.Replace("\\", "/");
                         bool flag = false;
-                        if (fileInfo2.Attributes == FileAttributes.Directory)
+                        if (fileInfo2.Attributes.HasFlag(FileAttributes.Directory))
                         {
                             flag = true;
                         }
@@ -205,7 +208,7 @@ namespace QuadeRio
                         int num4 = 0;
                         try
                         {
-                            if (fileInfo2.Attributes != FileAttributes.Directory)
+                            if (!fileInfo2.Attributes.HasFlag(FileAttributes.Directory))
                             {
                                 string path4 = text6;
                                 byte[] array9 = File.ReadAllBytes(path4);
@@ -244,7 +247,7 @@ namespace QuadeRio
                         };
                         fileStream.Write(buffer13, 0, 8);
                         string text9 = text7;
-                        short num5 = (short)text9.Length;
+                        short num5 = (short)Encoding.UTF8.GetByteCount(text9);
                         byte value6 = (byte)(num5 & 0xFF);
                         fileStream.WriteByte(value6);
                         byte value7 = (byte)((num5 >> 8) & 0xFF);
@@ -450,6 +453,8 @@ namespace QuadeRio
             }
             catch
             {
+                // The caller must know the archive is missing or incomplete.
+                throw;
             }
         }
         private static string GetAttachmentPath(string strFolder, string strName)
@@ -493,7 +498,7 @@ namespace QuadeRio
                     for (int i = 0; i < attachments.Count; i++)
                     {
                         MapiAttachment mapiAttachment = attachments[i];
-                        if (mapiMessage.BodyHtml.Contains(mapiAttachment.DisplayName))
+                        if (mapiMessage.BodyHtml != null && mapiAttachment.DisplayName != null && mapiMessage.BodyHtml.Contains(mapiAttachment.DisplayName))
                         {
                             try
                             {
@@ -541,27 +546,27 @@ namespace QuadeRio
                                         }
                                     }
                                     string text11 = text9;
-                                    text9 = text11 + "OPFAttachmentContentExtension=" + "\"" + text10 + "\"" + " ";
-                                    text11 = "E4";
+                                    text9 = text11 + "OPFAttachmentContentExtension=" + "\"" + System.Security.SecurityElement.Escape(text10) + "\"" + " ";
+                                    text11 = "D";
                                     string text12 = length.ToString(text11);
                                     string text13 = text9;
                                     text9 = text13 + "OPFAttachmentContentFileSize=" + "\"" + text12 + "\"" + " ";
                                     if (text6.Length > 0)
                                     {
                                         string text14 = text9;
-                                        text9 = text14 + "OPFAttachmentContentID=" + "\"" + text6 + "\"" + " ";
+                                        text9 = text14 + "OPFAttachmentContentID=" + "\"" + System.Security.SecurityElement.Escape(text6) + "\"" + " ";
                                     }
 
                                     string text15 = text9;
                                     text9 = text15 + "OPFAttachmentContentType=" + "\"" + mapiAttachment.MimeTag.ToString() + "\"" + " ";
                                     string text16 = text9;
-                                    text9 = text16 + "OPFAttachmentName=" + "\"" + text7 + "\"" + " ";
+                                    text9 = text16 + "OPFAttachmentName=" + "\"" + System.Security.SecurityElement.Escape(text7) + "\"" + " ";
                                     string text17 = string.Empty;
                                     string text18 = text8;
                                     text17 = text18.Remove(0, txtPath.Text.ToString().Length + 1);
                                     text17 = text17.Replace("\\", "/");
                                     string text19 = text9;
-                                    text9 = text19 + "OPFAttachmentURL=" + "\"" + text17 + "\"" + "></messageAttachment>";
+                                    text9 = text19 + "OPFAttachmentURL=" + "\"" + System.Security.SecurityElement.Escape(text17) + "\"" + "></messageAttachment>";
                                     text3 += text9;
                                 }
                             }
@@ -590,21 +595,21 @@ namespace QuadeRio
                                         text22 = current.Name.Substring(num2 + 1);
                                     }
                                     string text23 = text21;
-                                    text21 = text23 + "OPFAttachmentContentExtension=" + "\"" + text22 + "\"" + " ";
-                                    text23 = "E4";
+                                    text21 = text23 + "OPFAttachmentContentExtension=" + "\"" + System.Security.SecurityElement.Escape(text22) + "\"" + " ";
+                                    text23 = "D";
                                     string text24 = length2.ToString(text23);
                                     string text25 = text21;
                                     text21 = text25 + "OPFAttachmentContentFileSize=" + "\"" + text24 + "\"" + " ";
                                     string text26 = text21;
                                     text21 = text26 + "OPFAttachmentContentType=" + "\"" + current.ContentType.MediaType.ToString() + "\"" + " ";
                                     string text27 = text21;
-                                    text21 = text27 + "OPFAttachmentName=" + "\"" + current.Name + "\"" + " ";
+                                    text21 = text27 + "OPFAttachmentName=" + "\"" + System.Security.SecurityElement.Escape(current.Name) + "\"" + " ";
                                     string text28 = string.Empty;
                                     string text29 = text20;
                                     text28 = text29.Remove(0, txtPath.Text.ToString().Length + 1);
                                     text28 = text28.Replace("\\", "/");
                                     string text30 = text21;
-                                    text21 = text30 + "OPFAttachmentURL=" + "\"" + text28 + "\"" + "></messageAttachment>";
+                                    text21 = text30 + "OPFAttachmentURL=" + "\"" + System.Security.SecurityElement.Escape(text28) + "\"" + "></messageAttachment>";
                                     text3 += text21;
                                 }
                             }
@@ -673,14 +678,14 @@ namespace QuadeRio
 
                     for (int j = 0; j < mailMessage.CC.Count; j++)
                     {
-                        string user = mailMessage.CC[j].User;
+                        string user = mailMessage.CC[j].DisplayName;
                         string address6 = mailMessage.CC[j].Address;
                         string text38 = text36;
                         text36 = text38 + "<emailAddress xml:space=\"preserve\" ";
                         string text39 = text36;
-                        text36 = text39 + "OPFContactEmailAddressAddress=" + "\"" + address6 + "\"" + " ";
+                        text36 = text39 + "OPFContactEmailAddressAddress=" + "\"" + System.Security.SecurityElement.Escape(address6) + "\"" + " ";
                         string text40 = text36;
-                        text36 = text40 + "OPFContactEmailAddressName=" + "\"" + user + "\"" + " ";
+                        text36 = text40 + "OPFContactEmailAddressName=" + "\"" + System.Security.SecurityElement.Escape(user) + "\"" + " ";
                         text36 += "OPFContactEmailAddressType=\"0\"></emailAddress>";
                     }
                     if (mailMessage.CC.Count > 0)
@@ -709,14 +714,14 @@ namespace QuadeRio
                     text41 = "<OPFMessageCopyFromAddresses xml:space=\"preserve\">";
                     for (int k = 0; k < mailMessage.From.Count; k++)
                     {
-                        string user2 = mailMessage.From[k].User;
+                        string user2 = mailMessage.From[k].DisplayName;
                         string address8 = mailMessage.From[k].Address;
                         string text42 = text41;
                         text41 = text42 + "<emailAddress xml:space=\"preserve\" ";
                         string text43 = text41;
-                        text41 = text43 + "OPFContactEmailAddressAddress=" + "\"" + address8 + "\"" + " ";
+                        text41 = text43 + "OPFContactEmailAddressAddress=" + "\"" + System.Security.SecurityElement.Escape(address8) + "\"" + " ";
                         string text44 = text41;
-                        text41 = text44 + "OPFContactEmailAddressName=" + "\"" + user2 + "\"" + " ";
+                        text41 = text44 + "OPFContactEmailAddressName=" + "\"" + System.Security.SecurityElement.Escape(user2) + "\"" + " ";
                         text41 += "OPFContactEmailAddressType=\"0\"></emailAddress>";
                     }
                     text41 += "</OPFMessageCopyFromAddresses>";
@@ -737,14 +742,14 @@ namespace QuadeRio
                     text45 = "<OPFMessageCopyToAddresses xml:space=\"preserve\">";
                     for (int l = 0; l < mailMessage.To.Count; l++)
                     {
-                        string user3 = mailMessage.To[l].User;
+                        string user3 = mailMessage.To[l].DisplayName;
                         string address10 = mailMessage.To[l].Address;
                         string text46 = text45;
                         text45 = text46 + "<emailAddress xml:space=\"preserve\" ";
                         string text47 = text45;
-                        text45 = text47 + "OPFContactEmailAddressAddress=" + "\"" + address10 + "\"" + " ";
+                        text45 = text47 + "OPFContactEmailAddressAddress=" + "\"" + System.Security.SecurityElement.Escape(address10) + "\"" + " ";
                         string text48 = text45;
-                        text45 = text48 + "OPFContactEmailAddressName=" + "\"" + user3 + "\"" + " ";
+                        text45 = text48 + "OPFContactEmailAddressName=" + "\"" + System.Security.SecurityElement.Escape(user3) + "\"" + " ";
                         text45 += "OPFContactEmailAddressType=\"0\"></emailAddress>";
                     }
                     text45 += "</OPFMessageCopyToAddresses>";
@@ -762,7 +767,7 @@ namespace QuadeRio
                     num10 += value8.Length;
                     text2 = text2.Remove(num9, num10 - num9);
                     string text49 = string.Empty;
-                    text49 = value7 + " xml:space=\"preserve\">" + mapiMessage.Subject + value8;
+                    text49 = value7 + " xml:space=\"preserve\">" + System.Security.SecurityElement.Escape(mapiMessage.Subject) + value8;
                     text2 = text2.Insert(num9, text49);
                 }
                 catch
@@ -776,7 +781,7 @@ namespace QuadeRio
                     int num12 = text2.IndexOf(value10, num11);
                     num12 += value10.Length;
                     text2 = text2.Remove(num11, num12 - num11);
-                    string text50 = mapiMessage.DeliveryTime.Year.ToString() + "-" + mapiMessage.DeliveryTime.Month.ToString() + "-" + mapiMessage.DeliveryTime.Day.ToString() + "T" + mapiMessage.DeliveryTime.Hour.ToString() + ":" + mapiMessage.DeliveryTime.Minute.ToString() + ":" + mapiMessage.DeliveryTime.Second.ToString();
+                    string text50 = mapiMessage.DeliveryTime.ToString("yyyy-MM-dd'T'HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     string text51 = string.Empty;
                     text51 = value9 + " xml:space=\"preserve\">" + text50 + value10;
                     text2 = text2.Insert(num11, text51);
@@ -792,7 +797,7 @@ namespace QuadeRio
                     int num14 = text2.IndexOf(value12, num13);
                     num14 += value12.Length;
                     text2 = text2.Remove(num13, num14 - num13);
-                    string text52 = mapiMessage.DeliveryTime.Year.ToString() + "-" + mapiMessage.DeliveryTime.Month.ToString() + "-" + mapiMessage.DeliveryTime.Day.ToString() + "T" + mapiMessage.DeliveryTime.Hour.ToString() + ":" + mapiMessage.DeliveryTime.Minute.ToString() + ":" + mapiMessage.DeliveryTime.Second.ToString();
+                    string text52 = mapiMessage.DeliveryTime.ToString("yyyy-MM-dd'T'HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     string text53 = string.Empty;
                     text53 = value11 + " xml:space=\"preserve\">" + text52 + value12;
                     text2 = text2.Insert(num13, text53);
@@ -808,7 +813,7 @@ namespace QuadeRio
                     int num16 = text2.IndexOf(value14, num15);
                     num16 += value14.Length;
                     text2 = text2.Remove(num15, num16 - num15);
-                    string text54 = mapiMessage.DeliveryTime.Year.ToString() + "-" + mapiMessage.DeliveryTime.Month.ToString() + "-" + mapiMessage.DeliveryTime.Day.ToString() + "T" + mapiMessage.DeliveryTime.Hour.ToString() + ":" + mapiMessage.DeliveryTime.Minute.ToString() + ":" + mapiMessage.DeliveryTime.Second.ToString();
+                    string text54 = mapiMessage.DeliveryTime.ToString("yyyy-MM-dd'T'HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                     string text55 = string.Empty;
                     text55 = value13 + " xml:space=\"preserve\">" + text54 + value14;
                     text2 = text2.Insert(num15, text55);

@@ -66,11 +66,11 @@ namespace QuadeRio
                                 string filename = "Outlook for Mac Archive_" + DateTime.Now.ToString("dd-MM-yyyy hh-mm") + ".olm";
                                 oOutputPath = strSourcePath + "\\" + filename;
 
-                                // A failure for one subfolder is swallowed, so the loop goes on
-                                // with the next one.
+                                // A failure for one subfolder ends the run before its working
+                                // folder is deleted, and is shown by the outer handler.
                                 CreateOLMFile(strSourcePath, oOutputPath);
                             }
-                            catch { }
+                            catch { throw; }
 
                             try
                             {
@@ -93,7 +93,7 @@ namespace QuadeRio
 
                             CreateOLMFile(txtPath.Text.ToString(), strOutputPath);
                         }
-                        catch { }
+                        catch { throw; }
 
                         try
                         {
@@ -119,7 +119,8 @@ namespace QuadeRio
                     }
 
                 }
-                catch { }
+                // A failed listing or archive is shown by the outer handler, not as success.
+                catch { throw; }
                 string strConvertTo;
                 // blStop is read before ResetAll, so the message reflects this run.
                 if (blStop == true)
@@ -379,7 +380,7 @@ namespace QuadeRio
 
                     if (bTargetSuccess != true)
                     {
-                        return true;
+                        return false;
                     }
                     //  Authenticate by sending the IMAP LOGIN command.
                     bTargetSuccess = clientImapTargetCK.Login(strMailUserNameTarget, strMailPasswordTarget);

@@ -32,6 +32,7 @@ namespace QuadeRio
         {
             try
             {
+                Exception exConvert = null;
                 try
                 {
                     // The Office 365 admin option is checked first, so it wins over the batch mode
@@ -58,8 +59,10 @@ namespace QuadeRio
                         ReadFolderStructure(0, null, null, "", "", "", null, null, null); //read function in batch mode
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    // Kept until the storage is disposed, then shown by the outer handler.
+                    exConvert = ex;
                 }
 
                 // Disposal comes before any logging or message. The PST data is only complete on
@@ -74,9 +77,10 @@ namespace QuadeRio
                 catch
                 {
                 }
+                if (exConvert != null) throw exConvert;
 
-                // Exceptions from ReadFolderStructure are swallowed above. The text chosen here
-                // therefore depends only on blStop, not on whether reading succeeded.
+                // A failed conversion is thrown above, so the text chosen here depends only on
+                // blStop.
                 string strStatusMsg;
                 if (blStop) strStatusMsg = "Conversion aborted."; //if user aborted process
                 else strStatusMsg = "Conversion completed successfully."; // if process ended without default
@@ -84,7 +88,7 @@ namespace QuadeRio
                 string strResPath = txtPath.Text.Trim();
                 //save in the case of multiple PST, by default the folder path is directory not a file 
                 //so only folder name is displayed
-                if (!(checkBoxBatchMode.Checked) && blOffice365Admin && checkBoxPST.Checked) //conditions for selecting filepath
+                if (!(checkBoxBatchMode.Checked) && !(blOffice365Admin && checkBoxPST.Checked)) //conditions for selecting filepath
                 {
                     // Cuts the path back to its containing folder and keeps the trailing
                     // backslash. For example, "C:\Out\mail.pst" gives index 6, and Remove(7)
@@ -209,7 +213,7 @@ namespace QuadeRio
             }
             else if (iLanguageComboSelected == 3) //German special folders
             {
-                strDeletedItems = "Gelöschte Element";
+                strDeletedItems = "Gelöschte Elemente";
                 strInbox = "Posteingang";
                 strOutbox = "Postausgang";
                 strDrafts = "Entwürfe";
@@ -487,14 +491,14 @@ namespace QuadeRio
                 // columns do not shift.
                 try
                 {
-                    // Values are wrapped in double quotes so that commas inside a value do not
-                    // split the field. A null property is concatenated as an empty string, giving
-                    // "".
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.DisplayNamePrefix + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.GivenName + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.MiddleName + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.Surname + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.Generation + chValueEnclose + chValueSeperator;
+                    // Values are wrapped in double quotes, with each quote inside doubled, so that
+                    // commas, quotes and line breaks inside a value do not split the field. A null
+                    // property is concatenated as an empty string, giving "".
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.DisplayNamePrefix?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.GivenName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.MiddleName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.Surname?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.Generation?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -508,9 +512,9 @@ namespace QuadeRio
                 // This group covers the company, department and job title columns.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.CompanyName + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.DepartmentName + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.Title + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.CompanyName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.DepartmentName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.Title?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -523,7 +527,7 @@ namespace QuadeRio
                 // columns before the city.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.Street + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.Street?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -536,10 +540,10 @@ namespace QuadeRio
                 // Business city, state, postal code and country, in this fixed order.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.City + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.StateOrProvince + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.PostalCode + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.Country + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.City?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.StateOrProvince?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.PostalCode?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.Country?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -552,7 +556,7 @@ namespace QuadeRio
                 // Home street, followed by two empty address-line columns.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.Street + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.Street?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -565,10 +569,10 @@ namespace QuadeRio
                 // Home city, state, postal code and country.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.City + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.StateOrProvince + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.PostalCode + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.Country + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.City?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.StateOrProvince?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.PostalCode?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.Country?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -593,8 +597,8 @@ namespace QuadeRio
                 // empty.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ElectronicAddresses.BusinessFax.FaxNumber + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.BusinessTelephoneNumber + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ElectronicAddresses.BusinessFax.FaxNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.BusinessTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -611,7 +615,7 @@ namespace QuadeRio
 
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.HomeTelephoneNumber + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.HomeTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -624,7 +628,7 @@ namespace QuadeRio
 
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.MobileTelephoneNumber + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.MobileTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -657,7 +661,7 @@ namespace QuadeRio
                 {
                     // The primary email address. It is always followed by the fixed type "SMTP"
                     // and an empty quoted display field.
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ElectronicAddresses.Email1.EmailAddress + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ElectronicAddresses.Email1.EmailAddress?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -698,7 +702,7 @@ namespace QuadeRio
                 try
                 {
                     // Notes is the last column, and it also ends with a separator.
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PersonalInfo.Notes + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PersonalInfo.Notes?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -725,7 +729,7 @@ namespace QuadeRio
                 char chrCSVSeperator = ',';
                 try
                 {
-                    strCSVString = strCSVString + chrCSVEscape + mapiMessageItem.Subject + chrCSVEscape + chrCSVSeperator;
+                    strCSVString = strCSVString + chrCSVEscape + mapiMessageItem.Subject?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
                 {
@@ -775,7 +779,7 @@ namespace QuadeRio
                 try
                 {
                     string strReminderTime = mapiMessageItem.ReminderFileParameter;
-                    strCSVString = strCSVString + chrCSVEscape + strReminderTime + chrCSVEscape + chrCSVSeperator;
+                    strCSVString = strCSVString + chrCSVEscape + strReminderTime?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
                 {
@@ -787,7 +791,7 @@ namespace QuadeRio
                 try
                 {
                     string strBilling = mapiMessageItem.Billing;
-                    strCSVString = strCSVString + chrCSVEscape + strBilling + chrCSVEscape + chrCSVSeperator;
+                    strCSVString = strCSVString + chrCSVEscape + strBilling?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
                 {
@@ -798,7 +802,7 @@ namespace QuadeRio
                     string[] strCategory = mapiMessageItem.Categories;
                     // Only the first category is exported. A null or empty Categories array throws
                     // here, and the catch writes an empty field.
-                    strCSVString = strCSVString + chrCSVEscape + strCategory[0] + chrCSVEscape + chrCSVSeperator;
+                    strCSVString = strCSVString + chrCSVEscape + strCategory[0]?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
                 {
@@ -807,7 +811,7 @@ namespace QuadeRio
                 try
                 {
                     string strLocation = mapiMessageItem.Location;
-                    strCSVString = strCSVString + chrCSVEscape + strLocation + chrCSVEscape + chrCSVSeperator;
+                    strCSVString = strCSVString + chrCSVEscape + strLocation?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
                 {
@@ -817,7 +821,7 @@ namespace QuadeRio
                 {
                     string strMileage = mapiMessageItem.Mileage;
                     // Mileage is the last column and is followed by a trailing separator.
-                    strCSVString = strCSVString + chrCSVEscape + strMileage + chrCSVEscape + chrCSVSeperator;
+                    strCSVString = strCSVString + chrCSVEscape + strMileage?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
                 {
