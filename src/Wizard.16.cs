@@ -183,11 +183,8 @@ namespace QuadeRio
             {
                 if (buttonConvert.Text == "Stop")
                 {
-                    // The worker thread is paused while the confirmation dialog is open, so
-                    // nothing is deleted while the user is deciding whether to stop.
-                    if (thread != null)
-                        thread.Suspend();
-
+                    // The worker thread is not suspended while the confirmation dialog is open:
+                    // it reads blStop before each item, so it ends its own loop at a safe point.
                     string strSent = "Are you sure you want to stop ?";
                     MessageBoxButtons btnButtons = MessageBoxButtons.YesNo;
                     DialogResult dlgResult = MessageBox.Show(strSent, strMessageBoxCaption, btnButtons, MessageBoxIcon.Question);
@@ -203,11 +200,7 @@ namespace QuadeRio
                         blStop = false;
                     }
 
-                    // Resume runs whichever answer was chosen. The worker sees blStop on its next
-                    // check, and a "No" lets it carry on from where it was paused.
-                    if (thread != null)
-                        thread.Resume();
-
+                    // The worker sees blStop on its next check, and a "No" lets it carry on.
                 }
                 else
                 {
