@@ -1030,9 +1030,8 @@ namespace QuadeRio
             // The list items are assumed to share their index with attachmentList, so the selected
             // row picks the attachment at the same position.
             MapiAttachment file = attachmentList[listViewAttachments.Items.IndexOf(listViewAttachments.SelectedItems[0])];
-            // The filter label comes from the extension of FileName, while the pattern comes from
-            // the extension of DisplayName.
-            saveFileDialog.Filter = Path.GetExtension(file.FileName) + "|*" + Path.GetExtension(file.DisplayName);
+            // The filter label and its pattern both come from the extension of FileName.
+            saveFileDialog.Filter = Path.GetExtension(file.FileName) + "|*" + Path.GetExtension(file.FileName);
             saveFileDialog.FileName = Path.GetFileName(file.FileName);
 
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
@@ -1109,10 +1108,8 @@ namespace QuadeRio
                     {
                         if (thread.IsAlive == true)
                         {
-                            // Suspending the worker keeps it from touching the form while the
-                            // modal warning is shown; Resume must run right after the box closes,
-                            // or the job stays frozen for good.
-                            thread.Suspend();
+                            // The worker is not suspended while the warning is shown; it goes on
+                            // with its job, and closing is cancelled below.
                             blStatus = true;
 
                             string strCaption = "Conversion is in progress. Click on Stop button first if you want to close the software";
@@ -1120,7 +1117,6 @@ namespace QuadeRio
                             DialogResult resultT;
 
                             resultT = MessageBox.Show(strCaption, strMessageBoxCaption, buttonsT, MessageBoxIcon.Exclamation);
-                            thread.Resume();
                             // Closing is always cancelled while the worker is alive, so the form
                             // can only close after the job ends or Stop is used.
                             e.Cancel = true;
