@@ -45,8 +45,8 @@ namespace QuadeRio
 								treeViewMail.Invoke(new Add(Add1), new object[] { treeNodeAccount, strAccountsSelected[i], 25, 25 });
 								TreeNode treeNodeAccountMail = treeNodeInserted;
 								treeNodeAccountMail.Tag = strAccountsSelected[i];
-								// A failed impersonation is ignored on purpose. GetMailboxInfo
-								// still runs for the account, and if it throws, the per-account
+								// A failed impersonation is passed on, so the client never reads
+								// the previous account's mailbox for this one: the per-account
 								// catch below reports it and moves on to the next account.
 								try
 								{
@@ -54,6 +54,7 @@ namespace QuadeRio
 								}
 								catch (Exception exex)
 								{
+									throw;
 								}
 								ExchangeMailboxInfo mailboxInfo = client.GetMailboxInfo(strAccountsSelected[i]);
 								// The calendar, contacts and task lists are stored in shared
@@ -336,6 +337,7 @@ namespace QuadeRio
 								}
 								catch (Exception exex)
 								{
+									throw;
 								}
 								ExchangeMailboxInfo mailboxInfo = client.GetMailboxInfo(strAccountsSelected[i]);
 								try
@@ -820,6 +822,7 @@ namespace QuadeRio
 									break;
 
 								int position = 0;
+								folderInfo = null;
 
 								try
 								{
@@ -860,6 +863,7 @@ namespace QuadeRio
 									break;
 
 								int position = 0;
+								folderInfo = null;
 								try
 								{
 									folderInfo = client.GetFolderInfo(folder.Name);
