@@ -136,25 +136,26 @@ namespace QuadeRio
                         strFolderPath = strFolderPath.Replace("=C3=BD", "ý");
                         strFolderPath = strFolderPath.Replace("=C3=BE", "þ");
                         strFolderPath = strFolderPath.Replace("=C3=BF", "ÿ");
-                        // This runs after decoding, so it removes the marker but leaves the
-                        // leading '=' of "=?". For example, "=?UTF-8?Q?Caf=C3=A9?=" becomes
-                        // "=?UTF-8?Q?Café?=" and then "=Café?=".
-                        strFolderPath = strFolderPath.Replace("?UTF-8?Q?", "");
+                        // This runs after decoding and removes the marker with its leading '='
+                        // and the "?=" terminator. For example, "=?UTF-8?Q?Caf=C3=A9?=" becomes
+                        // "=?UTF-8?Q?Café?=" and then "Café".
+                        strFolderPath = strFolderPath.Replace("=?UTF-8?Q?", "");
+                        strFolderPath = strFolderPath.Replace("?=", "");
                         // This removes every remaining '?', including any that were part of the
-                        // folder name itself. In the example above, "=Café?=" becomes "=Café=".
+                        // folder name itself.
                         strFolderPath = strFolderPath.Replace("?", "");
                         // The underscore becomes a space in this format. Any underscore meant
                         // literally is also turned into a space.
                         strFolderPath = strFolderPath.Replace("_", " ");
                     }
                 }
-                else if (strFolderPath.IndexOf("&", 0) > 0)
+                else if (strFolderPath.IndexOf("&", 0) >= 0)
                 {
                     // Replacements run top to bottom and each works on the result of the one
-                    // before. A character produced early, such as the "&" from "&ACY-", can
-                    // combine with the text after it. A later group in this list can then match
-                    // that combination. Keep the order in mind when adding or moving entries.
-                    strFolderPath = strFolderPath.Replace("&ANA-", "?");
+                    // before. The "&" from "&ACY-" is produced last, so it cannot combine with the
+                    // text after it into a group that a later entry would match. Keep the order in
+                    // mind when adding or moving entries.
+                    strFolderPath = strFolderPath.Replace("&ANA-", "Ð");
                     strFolderPath = strFolderPath.Replace("&ANE-", "Ñ");
                     strFolderPath = strFolderPath.Replace("&ANI-", "Ò");
                     strFolderPath = strFolderPath.Replace("&ANM-", "Ó");
@@ -186,7 +187,7 @@ namespace QuadeRio
                     strFolderPath = strFolderPath.Replace("&AO0-", "í");
                     strFolderPath = strFolderPath.Replace("&AO4-", "î");
                     strFolderPath = strFolderPath.Replace("&AO8-", "ï");
-                    strFolderPath = strFolderPath.Replace("&APA-", "?");
+                    strFolderPath = strFolderPath.Replace("&APA-", "ð");
                     strFolderPath = strFolderPath.Replace("&APE-", "ñ");
                     strFolderPath = strFolderPath.Replace("&API-", "ò");
                     strFolderPath = strFolderPath.Replace("&APM-", "ó");
@@ -236,9 +237,6 @@ namespace QuadeRio
                     strFolderPath = strFolderPath.Replace("&ACM-", "#");
                     strFolderPath = strFolderPath.Replace("&ACQ-", "$");
                     strFolderPath = strFolderPath.Replace("&ACU-", "%");
-                    // This produces a literal '&'. Entries after this point can still match the
-                    // new '&' together with the text that follows it.
-                    strFolderPath = strFolderPath.Replace("&ACY-", "&");
                     strFolderPath = strFolderPath.Replace("&ACo-", "*");
                     strFolderPath = strFolderPath.Replace("&ADs-", ";");
                     strFolderPath = strFolderPath.Replace("&ADw-", "<");
@@ -248,14 +246,16 @@ namespace QuadeRio
                     strFolderPath = strFolderPath.Replace("&AHw-", "|");
                     strFolderPath = strFolderPath.Replace("&AH0-", "}");
                     strFolderPath = strFolderPath.Replace("&AH4-", "");
+                    // This produces a literal '&', after every other group has been replaced.
+                    strFolderPath = strFolderPath.Replace("&ACY-", "&");
                 }
             }
             catch { }
         }
         /// <summary>
         /// Throws away the current client and builds a new one for the source Office 365 mailbox.
-        /// Any failure is swallowed. If the failure happens before the new client is assigned, the
-        /// caller keeps the reference to the client that was just disposed.
+        /// Any failure is passed on to the caller, whose reference may then still be the client
+        /// that was just disposed.
         /// </summary>
         private void RefreshOffice365SourceOnlyClient(ref IEWSClient objImapClient)
         {
@@ -272,7 +272,7 @@ namespace QuadeRio
                     scopes[0] = "https://outlook.office.com/EWS.AccessAsUser.All";
                     // This blocks on the async call through .Result. FirstOrDefault gives null
                     // when the app holds no cached account. In that case the silent acquire is
-                    // expected to fail, and the outer catch hides the failure.
+                    // expected to fail, and the outer catch passes the failure on.
                     IEnumerable<Microsoft.Identity.Client.IAccount> accounts = publicClientAppBkpSource.GetAccountsAsync().Result;
                     // WithForceRefresh skips any cached access token and always asks for a new
                     // one. This guards against a token that expired during a long run.
@@ -288,12 +288,12 @@ namespace QuadeRio
                 else
                     objImapClient = EWSClient.GetEWSClient(strOffice365URIName, strMailUserName, strMailPassword);
             }
-            catch { }
+            catch { throw; }
         }
         /// <summary>
         /// Does the same reconnect as RefreshOffice365SourceOnlyClient, then optionally switches
-        /// the client to act for strUserEmailAdd. The same swallowed-failure rules apply. When that
-        /// happens the caller may be left with the disposed client.
+        /// the client to act for strUserEmailAdd. Failures are passed on in the same way, the
+        /// failed impersonation included.
         /// </summary>
         private void RefreshOffice365SourceToken(ref IEWSClient objImapClient, string strUserEmailAdd)
         {
@@ -306,7 +306,7 @@ namespace QuadeRio
                     string[] scopes = new string[1];
                     scopes[0] = "https://outlook.office.com/EWS.AccessAsUser.All";
                     // Blocking async call. A missing cached account leads to an exception, and the
-                    // outer catch swallows it.
+                    // outer catch passes it on.
                     IEnumerable<Microsoft.Identity.Client.IAccount> accounts = publicClientAppBkpSource.GetAccountsAsync().Result;
                     // A forced refresh always asks for a new token instead of returning a cached
                     // one.
@@ -326,15 +326,14 @@ namespace QuadeRio
                 if (this.checkBoxOffice365Impersonation.Checked)
                 {
                     // The target mailbox is identified by its SMTP address. If impersonation
-                    // fails, the error is ignored and the client stays connected as the signed-in
-                    // user. Later calls would then reach that user's mailbox instead of
-                    // strUserEmailAdd.
+                    // fails, the error is passed on, so the caller is not left believing that the
+                    // client, still acting for the signed-in user, now acts for strUserEmailAdd.
                     try { objImapClient.ImpersonateUser(ItemChoice.SmtpAddress, strUserEmailAdd); }
                     catch (System.Exception)
-                    { }
+                    { throw; }
                 }
             }
-            catch { }
+            catch { throw; }
         }
     }
 }
