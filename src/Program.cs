@@ -400,7 +400,7 @@ namespace QuadeRio
 
             if (objImapTaskInfo != null)
             {
-				if (checkBoxSubject.Checked == false && checkBoxDate.Checked == false)
+				if (checkBoxSubject.Checked == false && checkBoxDate.Checked == false && checkBoxEmailMonths.Checked == false)
 					return true;
 
 				string strMsgSubject = objImapTaskInfo.Subject;
@@ -460,7 +460,7 @@ namespace QuadeRio
                         {
                             System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
                             compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateTo);
-                            if (compareDateFrom < 0)
+                            if (compareDateFrom <= 0)
                                 iResultProperties++;
                         }
                     }
@@ -498,7 +498,7 @@ namespace QuadeRio
             }
             else if (objImapAppointmentInfo != null)
             {
-                if (checkBoxSubject.Checked == false && checkBoxDate.Checked == false)
+                if (checkBoxSubject.Checked == false && checkBoxDate.Checked == false && checkBoxEmailMonths.Checked == false)
                     return true;
 
                 string strMsgSubject = objImapAppointmentInfo.Summary;
@@ -558,7 +558,7 @@ namespace QuadeRio
                         {
                             System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
                             compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateTo);
-                            if (compareDateFrom < 0)
+                            if (compareDateFrom <= 0)
                                 iResultProperties++;
                         }
                     }
@@ -749,7 +749,7 @@ namespace QuadeRio
 						{
 							System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
 							compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateTo);
-							if(compareDateFrom < 0)
+							if(compareDateFrom <= 0)
                                 iResultProperties++;
 						}
 					}
@@ -986,7 +986,7 @@ namespace QuadeRio
 					{
 						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
 						compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateTo);
-						if(compareDateFrom < 0)
+						if(compareDateFrom <= 0)
                             iResultProperties++;
 					}
 				}
@@ -1087,7 +1087,7 @@ namespace QuadeRio
 					{
 						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
 						compareDate = System.DateTime.Compare(fromDate, toDateTo);
-						if(compareDate < 0)
+						if(compareDate <= 0)
                             iResultProperties++;
 					}
 				}
@@ -1111,7 +1111,7 @@ namespace QuadeRio
 					{
 						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
 						compareDate = System.DateTime.Compare(fromDate, toDateTo);
-						if(compareDate < 0)
+						if(compareDate <= 0)
                             iResultProperties++;
 					}
 				}
@@ -1153,7 +1153,7 @@ namespace QuadeRio
 					{
 						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
 						compareDate = System.DateTime.Compare(fromDate, toDateTo);
-						if(compareDate < 0)
+						if(compareDate <= 0)
                             iResultProperties++;
 					}
 				}
@@ -1177,7 +1177,7 @@ namespace QuadeRio
 					{
 						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
 						compareDate = System.DateTime.Compare(fromDate, toDateTo);
-						if(compareDate < 0)
+						if(compareDate <= 0)
                             iResultProperties++;
 					}
 				}
