@@ -183,8 +183,8 @@ namespace QuadeRio
             {
                 if (buttonConvert.Text == "Stop")
                 {
-                    // The worker thread is not suspended while the confirmation dialog is open:
-                    // it reads blStop before each item, so it ends its own loop at a safe point.
+                    // The worker thread is not suspended while the confirmation dialog is open: it
+                    // goes on, reading blStop before each item, and ends its own loop there on Yes.
                     string strSent = "Are you sure you want to stop ?";
                     MessageBoxButtons btnButtons = MessageBoxButtons.YesNo;
                     DialogResult dlgResult = MessageBox.Show(strSent, strMessageBoxCaption, btnButtons, MessageBoxIcon.Question);
