@@ -155,6 +155,9 @@ namespace QuadeRio
                         }
                         else tree = treeNodes.Nodes[intIndex];
                     }
+                    // Callers hang a folder's subfolders under treeNodeInserted, so it names the node
+                    // this segment ended on, whether found or added.
+                    treeNodeInserted = tree;
                     
                     if (blTryAgain)
                     {
@@ -217,10 +220,9 @@ namespace QuadeRio
                             InsertTreeFiles(strFolderNameExchange, ref treeNodesRoot, ref iCount, exchangeFolderInfo.Uri, "");
                             
                             ExchangeFolderInfoCollection exchangeFolderInfoCollection2 = clientImapExchange.ListSubFolders(exchangeFolderInfo);
-                            // Subfolders hang under the node just inserted. This relies on
-                            // treeNodeInserted still pointing at it, but when the folder matched
-                            // an existing node, no node is inserted and the field keeps an older
-                            // value.
+                            // Subfolders hang under the folder's node, which InsertTreeFiles
+                            // leaves in treeNodeInserted whether it added the node or found an
+                            // existing one.
                             CheckSubFolder(string.Empty, treeNodeInserted, clientImap, clientImapExchange, exchangeFolderInfoCollection2);
                         }
                         catch

@@ -576,6 +576,8 @@ namespace QuadeRio
 
                     objImap.Disconnect();
                 }
+                else
+                    blError = true;
             }
 
             catch (Exception exImap)
@@ -661,6 +663,8 @@ namespace QuadeRio
 
                         objImap.Disconnect();
                     }
+                    else
+                        blError = true;
                 }
 
                 catch
@@ -723,6 +727,8 @@ namespace QuadeRio
 
                         objImap.Disconnect();
                     }
+                    else
+                        blError = true;
                 }
 
                 catch

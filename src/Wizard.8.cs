@@ -78,7 +78,7 @@ namespace QuadeRio
                         {
                             imap.Proxy.Name = strProxyAddress;
                             // The proxy port text is parsed here. A non-numeric port throws before
-                            // any connect, and the outer catch ends the method with no message.
+                            // any connect, and the outer catch ends the method as aborted.
                             imap.Proxy.Port = Convert.ToInt32(strProxyPortNo);
                             imap.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Socks5;
                         }
@@ -102,6 +102,7 @@ namespace QuadeRio
 
                         if (blErrorOccured == true)
                         {
+                            blStop = true;
                             string strMessageDesc = "Problem in deletion. Please try again or Contact Support.";
                             TopMostMessageBox.Show(strMessageDesc, strMessageBoxCaption);
                             return;
@@ -124,6 +125,7 @@ namespace QuadeRio
                         }
                         catch
                         {
+                            blStop = true;
                             string strMessageDesc = "Problem in deletion. Please try again or Contact Support.";
                             TopMostMessageBox.Show(strMessageDesc, strMessageBoxCaption);
                             return;
@@ -516,7 +518,7 @@ namespace QuadeRio
                                     // mbox layout: an empty file named after the account, beside a
                                     // .sbd directory of the same name that holds its subfolders.
                                     strSavingDateTime = txtPath.Text.Trim() + "\\" + strMailUserName;
-                                    File.Create(strSavingDateTime);
+                                    File.Create(strSavingDateTime).Close();
 
                                     strSavingDateTime = txtPath.Text.Trim() + "\\" + strMailUserName + ".sbd";
                                     if (!System.IO.Directory.Exists(strSavingDateTime))
@@ -570,6 +572,7 @@ namespace QuadeRio
 
                                     if (blErrorOccured == true)
                                     {
+                                        blStop = true;
                                         string strMessageDesc = "Problem in deletion. Please try again or Contact Support.";
                                         TopMostMessageBox.Show(strMessageDesc, strMessageBoxCaption);
                                         return;
@@ -598,6 +601,7 @@ namespace QuadeRio
                                     }
                                     catch
                                     {
+                                        blStop = true;
                                         string strMessageDesc = "Problem in deletion. Please try again or Contact Support.";
                                         TopMostMessageBox.Show(strMessageDesc, strMessageBoxCaption);
                                         return;
@@ -2614,8 +2618,13 @@ namespace QuadeRio
                                                         break;
                                                     }
 
+                                                    // collNums keeps the numbers the search gave. Each
+                                                    // removal so far (iPrevCount2, stepped back with
+                                                    // iEmail and iTotal) lay below the entries still to
+                                                    // come, so the next entry is iEmail + iPrevCount2 and
+                                                    // its message now sits iPrevCount2 lower.
                                                     if (bl_Date)
-                                                        iEmailx = collNums[iEmail];
+                                                        iEmailx = collNums[iEmail + iPrevCount2] - iPrevCount2;
                                                     else
                                                         iEmailx = iEmail;
                                                     MailBee.Mime.MailMessage msg = null;
@@ -2845,14 +2854,15 @@ namespace QuadeRio
                                                                         else
                                                                         {
                                                                             // Without a trash folder the message is flagged
-                                                                            // deleted directly. The stripped copy is uploaded
-                                                                            // only if that succeeded.
+                                                                            // deleted directly and expunged. The stripped copy
+                                                                            // is uploaded only if that succeeded.
                                                                             if (imap.DeleteMessages(iEmailx.ToString(), false))
                                                                             {
+                                                                                imap.Expunge();
                                                                                 if (imap.UploadMessage(msg, folderPathLong, strArchived, msg.Date))
                                                                                 {
                                                                                     iPrevCount2++;
-                                                                                    // The delete removes this sequence number and the
+                                                                                    // The expunge removes this sequence number and the
                                                                                     // upload appends a copy at the end. Stepping back
                                                                                     // revisits the number the next message now holds.
                                                                                     // Lowering the bound keeps the appended copy from
@@ -2909,6 +2919,9 @@ namespace QuadeRio
                                                                         {
                                                                             if (imap.DeleteMessages(iEmailx.ToString(), false))
                                                                             {
+                                                                                // The delete only flags the message; the expunge
+                                                                                // removes it.
+                                                                                imap.Expunge();
                                                                                 iPrevCount2++;
 
                                                                                 // Same renumbering rule as the move branch: after a
@@ -3055,18 +3068,18 @@ namespace QuadeRio
                                                 int iCountercx = 0;
                                                 if (iMsgListDel.Count > 0)
                                                 {
-                                                    // blStop is reset so a stop raised during the main
-                                                    // pass does not prevent the retry of failed
-                                                    // messages.
-                                                    blStop = false;
+                                                    // A stop raised during the main pass also skips the
+                                                    // retry of failed messages.
                                                     string strMessageDesc = "Checking again for Messages not deleted : " + iMsgListDel.Count.ToString();
                                                     MessageStatusConvertedException(strMessageDesc);
 
                                                     // Retry pass over the numbers that failed before.
-                                                    // These numbers were taken before later deletions
-                                                    // renumbered the folder, so they may now point at
-                                                    // other messages. Each message is checked through
-                                                    // the same filters again.
+                                                    // The main pass took them in rising order and removed
+                                                    // only messages above them, so each still names its
+                                                    // message. A removal here moves the later numbers
+                                                    // down by one, which iRemovedRetry takes off. Each
+                                                    // message is checked through the same filters again.
+                                                    int iRemovedRetry = 0;
                                                     for (int iEmailExc = 0; iEmailExc < iMsgListDel.Count; iEmailExc++)
                                                     {
                                                         if (blStop == true)
@@ -3074,7 +3087,7 @@ namespace QuadeRio
                                                             break;
                                                         }
 
-                                                        int iDelMsg = iMsgListDel[iEmailExc];
+                                                        int iDelMsg = iMsgListDel[iEmailExc] - iRemovedRetry;
 
                                                         MailBee.Mime.MailMessage msg = null;
                                                         try
@@ -3183,10 +3196,10 @@ namespace QuadeRio
                                                                                         if (imap.UploadMessage(msg, folderPathLong, strArchived, msg.Date))
                                                                                         {
                                                                                             iPrevCount2++;
-                                                                                            // A successful retry shifts the list position back
+                                                                                            // A successful retry moves the later numbers down
                                                                                             // by one, the same renumbering rule as in the main
                                                                                             // loop.
-                                                                                            iEmailExc--;
+                                                                                            iRemovedRetry++;
 
                                                                                             strMsgSubject.Add(msg.Subject);
                                                                                             if (strMsgSubject.Count > 50)
@@ -3221,10 +3234,11 @@ namespace QuadeRio
                                                                                 {
                                                                                     if (imap.DeleteMessages(iDelMsg.ToString(), false))
                                                                                     {
+                                                                                        imap.Expunge();
                                                                                         if (imap.UploadMessage(msg, folderPathLong, strArchived, msg.Date))
                                                                                         {
                                                                                             iPrevCount2++;
-                                                                                            iEmailExc--;
+                                                                                            iRemovedRetry++;
                                                                                         }
                                                                                     }
 
@@ -3237,7 +3251,7 @@ namespace QuadeRio
                                                                                     if (imap.MoveMessages(iDelMsg.ToString(), false, strDelTrash))
                                                                                     {
                                                                                         iPrevCount2++;
-                                                                                        iEmailExc--;
+                                                                                        iRemovedRetry++;
 
                                                                                         strMsgSubject.Add(msg.Subject);
                                                                                         if (strMsgSubject.Count > 50)
@@ -3271,8 +3285,9 @@ namespace QuadeRio
                                                                                 {
                                                                                     if (imap.DeleteMessages(iDelMsg.ToString(), false))
                                                                                     {
+                                                                                        imap.Expunge();
                                                                                         iPrevCount2++;
-                                                                                        iEmailExc--;
+                                                                                        iRemovedRetry++;
                                                                                     }
 
                                                                                 }
@@ -3508,6 +3523,7 @@ namespace QuadeRio
                                                 break;
                                             }
 
+                                            int iDeletedBeforePage = iDeleted;
                                             foreach (ImapMessageInfo msgInfo in messageInfoCol)
                                             {
                                                 string strMsgDetails = string.Empty;
@@ -3800,15 +3816,17 @@ namespace QuadeRio
                                                     int iSkippedPages = 0;
                                                     // Resume point: the folder is listed one message per
                                                     // page, and as many pages are skipped as messages
-                                                    // have matched so far. The page reached there
-                                                    // supplies the next items. If NextPage runs out
-                                                    // first, bl_errorOccure stays true and the walk
-                                                    // resumes from the previous items.
+                                                    // have matched so far. The page reached there,
+                                                    // the last one too, supplies the next items. A
+                                                    // listing that ends first leaves no items, and the
+                                                    // folder ends.
                                                     pageInfo = clientImap.ListMessagesByPage(1, pageSettings);
                                                     while (true)
                                                     {
-                                                        if (pageInfo.NextPage == null)
+                                                        if (pageInfo.NextPage == null && iSkippedPages < iMatched)
                                                         {
+                                                            bl_errorOccure = false;
+                                                            messageInfoCol = new ImapMessageInfoCollection();
                                                             break;
                                                         }
 
@@ -3838,6 +3856,10 @@ namespace QuadeRio
                                                 break;
                                             }
 
+                                            // Each message removed from this page moved the later
+                                            // ones one place forward, so the next page starts that
+                                            // many places earlier.
+                                            pageInfo.NextPage.PageOffset = pageInfo.NextPage.PageOffset - (iDeleted - iDeletedBeforePage);
                                             pageInfo = clientImap.ListMessagesByPage(pageInfo.NextPage, pageSettings);
                                             messageInfoCol = pageInfo.Items;
                                         }
@@ -3909,7 +3931,10 @@ namespace QuadeRio
                 catch { }
             }
             catch (Exception)
-            { }
+            {
+                // A failure in setup ends the run; blStop makes the caller report it as aborted.
+                blStop = true;
+            }
         }
         #endregion
     }
