@@ -183,8 +183,11 @@ namespace QuadeRio
             {
                 if (buttonConvert.Text == "Stop")
                 {
-                    // The worker thread is not suspended while the confirmation dialog is open: it
-                    // goes on, reading blStop before each item, and ends its own loop there on Yes.
+                    // The worker waits at its next progress report while the confirmation dialog
+                    // is open, so nothing more is deleted while the user is deciding whether to
+                    // stop. It waits there, not at an arbitrary point, so it holds no lock.
+                    blPauseWorker = true;
+
                     string strSent = "Are you sure you want to stop ?";
                     MessageBoxButtons btnButtons = MessageBoxButtons.YesNo;
                     DialogResult dlgResult = MessageBox.Show(strSent, strMessageBoxCaption, btnButtons, MessageBoxIcon.Question);
@@ -200,7 +203,10 @@ namespace QuadeRio
                         blStop = false;
                     }
 
-                    // The worker sees blStop on its next check, and a "No" lets it carry on.
+                    // The wait ends whichever answer was chosen. The worker sees blStop on its
+                    // next check, and a "No" lets it carry on from where it waited.
+                    blPauseWorker = false;
+
                 }
                 else
                 {

@@ -560,6 +560,9 @@ namespace QuadeRio
 		/// </summary>
 		private void MessageStatus(int Total)
 		{
+			// A worker waits here while the Stop question is open (blPauseWorker).
+			while (blPauseWorker && treeViewMail.InvokeRequired)
+				System.Threading.Thread.Sleep(100);
 
 			try
 			{

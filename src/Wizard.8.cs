@@ -2805,11 +2805,12 @@ namespace QuadeRio
                                                                                     iEmail--;
                                                                                     iTotal--;
 
-                                                                                    // Subjects of moved messages are queued so their
-                                                                                    // trash copies can be purged later. The purge runs
+                                                                                    // Message-IDs of moved messages are queued so their
+                                                                                    // trash copies can be purged later; a message with
+                                                                                    // none is left in the trash. The purge runs
                                                                                     // in batches once more than 50 are queued, and once
                                                                                     // more after the folder.
-                                                                                    strMsgSubject.Add(msg.Subject);
+                                                                                    if (!string.IsNullOrEmpty(msg.MessageID)) strMsgSubject.Add(msg.MessageID);
                                                                                     if (strMsgSubject.Count > 50)
                                                                                     {
                                                                                         // Purging needs the trash folder selected. The
@@ -2822,10 +2823,9 @@ namespace QuadeRio
                                                                                             {
                                                                                                 try
                                                                                                 {
-                                                                                                    // The trash search matches by subject, so every
-                                                                                                    // trash message with the same subject is flagged and
-                                                                                                    // expunged, not only the one moved in this run.
-                                                                                                    var msgCol = imap.Search(true, @"SUBJECT " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
+                                                                                                    // The trash search matches by Message-ID, so only the
+                                                                                                    // copy moved in this run is flagged and expunged.
+                                                                                                    var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
                                                                                                     foreach (long x in msgCol)
                                                                                                     {
                                                                                                         // Deletion in IMAP is two steps: the \Deleted flag
@@ -2879,7 +2879,7 @@ namespace QuadeRio
                                                                         if ((iListViewSelectedIndex == 0 || iListViewSelectedIndex == 1 || iListViewSelectedIndex == 34 || iListViewSelectedIndex == 50 || iListViewSelectedIndex == 80) && folderPathLong.ToLower().IndexOf(strDelDefaultFolder, 0) == -1)
                                                                         {
                                                                             // A plain move counts as one deleted item. The trash
-                                                                            // copy is purged later through the subject queue.
+                                                                            // copy is purged later through the Message-ID queue.
                                                                             if (imap.MoveMessages(iEmailx.ToString(), false, strDelTrash))
                                                                             {
                                                                                 iPrevCount2++;
@@ -2887,7 +2887,7 @@ namespace QuadeRio
                                                                                 iEmail--;
                                                                                 iTotal--;
 
-                                                                                strMsgSubject.Add(msg.Subject);
+                                                                                if (!string.IsNullOrEmpty(msg.MessageID)) strMsgSubject.Add(msg.MessageID);
                                                                                 if (strMsgSubject.Count > 50)
                                                                                 {
                                                                                     if (imap.SelectFolder(strDelTrash))
@@ -2896,7 +2896,7 @@ namespace QuadeRio
                                                                                         {
                                                                                             try
                                                                                             {
-                                                                                                var msgCol = imap.Search(true, @"SUBJECT " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
+                                                                                                var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
                                                                                                 foreach (long x in msgCol)
                                                                                                 {
                                                                                                     imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
@@ -3046,7 +3046,7 @@ namespace QuadeRio
                                                         {
                                                             try
                                                             {
-                                                                var msgCol = imap.Search(true, @"SUBJECT " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
+                                                                var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
                                                                 foreach (long x in msgCol)
                                                                 {
                                                                     imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
@@ -3201,7 +3201,7 @@ namespace QuadeRio
                                                                                             // loop.
                                                                                             iRemovedRetry++;
 
-                                                                                            strMsgSubject.Add(msg.Subject);
+                                                                                            if (!string.IsNullOrEmpty(msg.MessageID)) strMsgSubject.Add(msg.MessageID);
                                                                                             if (strMsgSubject.Count > 50)
                                                                                             {
                                                                                                 if (imap.SelectFolder(strDelTrash))
@@ -3210,7 +3210,7 @@ namespace QuadeRio
                                                                                                     {
                                                                                                         try
                                                                                                         {
-                                                                                                            var msgCol = imap.Search(true, @"SUBJECT " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
+                                                                                                            var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
                                                                                                             foreach (long x in msgCol)
                                                                                                             {
                                                                                                                 imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
@@ -3253,7 +3253,7 @@ namespace QuadeRio
                                                                                         iPrevCount2++;
                                                                                         iRemovedRetry++;
 
-                                                                                        strMsgSubject.Add(msg.Subject);
+                                                                                        if (!string.IsNullOrEmpty(msg.MessageID)) strMsgSubject.Add(msg.MessageID);
                                                                                         if (strMsgSubject.Count > 50)
                                                                                         {
                                                                                             if (imap.SelectFolder(strDelTrash))
@@ -3262,7 +3262,7 @@ namespace QuadeRio
                                                                                                 {
                                                                                                     try
                                                                                                     {
-                                                                                                        var msgCol = imap.Search(true, @"SUBJECT " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
+                                                                                                        var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
                                                                                                         foreach (long x in msgCol)
                                                                                                         {
                                                                                                             imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
@@ -3396,7 +3396,7 @@ namespace QuadeRio
                                                         {
                                                             try
                                                             {
-                                                                var msgCol = imap.Search(true, @"SUBJECT " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
+                                                                var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
                                                                 foreach (long x in msgCol)
                                                                 {
                                                                     imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);

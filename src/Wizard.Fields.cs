@@ -26,6 +26,7 @@ namespace QuadeRio
         private bool blActivateClicked = false;
         private bool blStop = false;
         private bool blStopButton = false;
+        private volatile bool blPauseWorker = false;
         private bool blSuccess = false;
         private bool blSuccessAuth = false;
         private bool blOffice365Admin = false;

@@ -117,6 +117,7 @@ namespace MailBee.Mime
     {
         public MailMessage() { }
         public string Subject { get; set; }
+        public string MessageID { get; set; }
         public EmailAddress From { get; set; }
         public EmailAddressCollection To { get; set; }
         public DateTime Date { get; set; }
