@@ -421,6 +421,8 @@ namespace QuadeRio
                                     int endIndex = tok.IndexOf(')', startIndex);
                                     if (endIndex != -1)
                                         tok = tok.Remove(startIndex, endIndex - startIndex + 1);
+                                    else
+                                        break;
                                 }
                             }
                             catch
@@ -2262,8 +2264,8 @@ namespace QuadeRio
                                 }
 
 
-                                // Task folders are processed for the first page only, then the
-                                // page loop is left.
+                                // Task folders are processed page by page; the page loop is left
+                                // after the last page.
                                 if (blTasks)
                                 {
 
@@ -2332,8 +2334,8 @@ namespace QuadeRio
                                                     }
                                                     else if (checkBoxAttachmentsSize.Checked || checkBoxAttachments.Checked)
                                                     {
-                                                        // With the attachment filters on, a null attachment
-                                                        // list excludes the item. An empty list does not.
+                                                        // With the attachment filters on, an item goes on only
+                                                        // when its attachment list can be read and is not empty.
                                                         try
                                                         {
                                                             if (mapiTask.Attachments == null)
@@ -2341,10 +2343,12 @@ namespace QuadeRio
                                                         }
                                                         catch
                                                         {
+                                                            bProceedthis = false;
                                                         }
                                                         try
                                                         {
-                                                            int iAttach = mapiTask.Attachments.Count;
+                                                            if (mapiTask.Attachments.Count == 0)
+                                                                bProceedthis = false;
                                                         }
                                                         catch
                                                         {
@@ -2373,7 +2377,11 @@ namespace QuadeRio
                                         {
                                         }
                                     }
-                                    break;
+                                    if (messagesPage.NextPage == null)
+                                        break;
+                                    messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
+                                    exchMessages = messagesPage.Items;
+                                    continue;
                                 }
                                 else
                                     if (blCalendar)
@@ -2478,10 +2486,12 @@ namespace QuadeRio
                                                             }
                                                             catch
                                                             {
+                                                                bProceedthis = false;
                                                             }
                                                             try
                                                             {
-                                                                int iAttach = calendar.Attachments.Count;
+                                                                if (calendar.Attachments.Count == 0)
+                                                                    bProceedthis = false;
                                                             }
                                                             catch
                                                             {
@@ -2577,20 +2587,25 @@ namespace QuadeRio
                                             try
                                             {
                                                 // The listing is reopened one item per page, and one
-                                                // next-page call is made per item already matched.
-                                                // For example, with iCounterBackup at 7 there are 7
-                                                // calls, and the items of the 8th page become the
-                                                // current batch. If the folder runs out first,
-                                                // blInnerBreak stays true.
+                                                // next-page call is made per item already handled and
+                                                // still listed (handled minus deleted). For example,
+                                                // with 7 handled and 5 deleted there are 2 calls, and
+                                                // the item of the 3rd page becomes the current batch.
+                                                // If the folder runs out first, the batch is empty.
                                                 int iStartSkip = 1;
                                                 int iCountSkipAlready = 0;
                                                 messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, iStartSkip);
                                                 while (true)
                                                 {
                                                     if (messagesPage.NextPage == null)
+                                                    {
+                                                        // The last item listed is where to go on, unless it was handled already.
+                                                        blInnerBreak = false;
+                                                        exchMessages = iCountSkipAlready >= iDeletedMsgs - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
                                                         break;
+                                                    }
                                                     else
-                                                    if (iCountSkipAlready >= iCounterBackup)
+                                                    if (iCountSkipAlready >= iDeletedMsgs - iDeletedItems)
                                                     {
                                                         blInnerBreak = false;
                                                         exchMessages = messagesPage.Items;
@@ -2719,7 +2734,8 @@ namespace QuadeRio
                                                         }
                                                         try
                                                         {
-                                                            int iAttach = contactInfo.Attachments.Count;
+                                                            if (contactInfo.Attachments.Count == 0)
+                                                                bProceedthis = false;
                                                         }
                                                         catch
                                                         {
@@ -2818,9 +2834,14 @@ namespace QuadeRio
                                             while (true)
                                             {
                                                 if (messagesPage.NextPage == null)
+                                                {
+                                                    // The last item listed is where to go on, unless it was handled already.
+                                                    blInnerBreak = false;
+                                                    exchMessages = iCountSkipAlready >= iDeletedMsgs - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
                                                     break;
+                                                }
                                                 else
-                                                if (iCountSkipAlready >= iCounterBackup)
+                                                if (iCountSkipAlready >= iDeletedMsgs - iDeletedItems)
                                                 {
                                                     blInnerBreak = false;
                                                     exchMessages = messagesPage.Items;
@@ -3006,11 +3027,12 @@ namespace QuadeRio
                                                     iMaxValue = iMaxValue * 1024 * 1024;
                                                     try
                                                     {
-                                                        // Every attachment is collected and removed, and
-                                                        // removing any sets blExceedFlag. iMaxValue is not
-                                                        // compared against attachment sizes here.
+                                                        // Every attachment larger than iMaxValue is collected
+                                                        // and removed, and removing any sets blExceedFlag.
                                                         foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment1 in mapiMessageNew.Attachments)
                                                         {
+                                                            if (mapiAttachment1.BinaryData.Length <= iMaxValue)
+                                                                continue;
                                                             lstAttachments.Add(mapiAttachment1.LongFileName);
                                                             lstAttachmentsMapiRemove.Add(mapiAttachment1);
                                                             bProceedthis = true;
@@ -3065,17 +3087,16 @@ namespace QuadeRio
                                             if (iSavingType == 27)
                                             {
 
-                                                // To strip attachments, the original is permanently
-                                                // deleted. Then the copy without attachments is
-                                                // appended to the same folder and given the original
-                                                // read state. If the append fails after the delete,
-                                                // only the attachment-free copy is lost, and the
-                                                // item is not counted.
+                                                // To strip attachments, the copy without attachments
+                                                // is appended to the same folder first. Then the
+                                                // original is permanently deleted and the copy is
+                                                // given the original read state. If the append fails,
+                                                // the original stays, and the item is not counted.
                                                 if (blExceedFlag)
                                                 {
-                                                    clientSource.DeleteItem(itemInfo.UniqueUri, DeletionOptions.DeletePermanently);
                                                     Aspose.Email.MailMessage mailMessageNew = mapiMessageNew.ToMailMessage(new Aspose.Email.Mapi.MailConversionOptions() { ConvertAsTnef = false });
                                                     string strAppended = clientSource.AppendMessage(strSourceFolderUri, mailMessageNew);
+                                                    clientSource.DeleteItem(itemInfo.UniqueUri, DeletionOptions.DeletePermanently);
                                                     try
                                                     {
                                                         clientSource.SetReadFlag(strAppended, blUread);
@@ -3199,9 +3220,9 @@ namespace QuadeRio
                                         }
                                     }
 
-                                    // The resume works as for appointments: one page per matched
-                                    // item, one item per page. Items deleted from the folder are
-                                    // no longer listed, so each skip passes over a remaining item.
+                                    // The resume works as for appointments: one item per page,
+                                    // skipping the items already handled that are still listed.
+                                    // Items deleted from the folder are no longer listed.
                                     try
                                     {
                                         int iStartSkip = 1;
@@ -3210,9 +3231,14 @@ namespace QuadeRio
                                         while (true)
                                         {
                                             if (messagesPage.NextPage == null)
+                                            {
+                                                // The last item listed is where to go on, unless it was handled already.
+                                                blInnerBreak = false;
+                                                exchMessages = iCountSkipAlready >= iDeletedMsgs - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
                                                 break;
+                                            }
                                             else
-                                            if (iCountSkipAlready >= iCounterBackup)
+                                            if (iCountSkipAlready >= iDeletedMsgs - iDeletedItems)
                                             {
                                                 blInnerBreak = false;
                                                 exchMessages = messagesPage.Items;

@@ -242,5 +242,173 @@ namespace QuadeRio.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// Writes one .ics item (a VEVENT appointment or a VTODO task) dated on the given day. The mailbox gets
+        /// the Calendar, Contacts and Tasks folders that every Exchange mailbox has.
+        /// </summary>
+        private static string AddCalendarItem(TestStore store, string folder, string name, string component, string day)
+        {
+            foreach (string standard in new[] { "Calendar", "Contacts", "Tasks" })
+                Directory.CreateDirectory(store.Folder(Alice, standard));
+            string directory = store.Folder(Alice, folder);
+            Directory.CreateDirectory(directory);
+            string path = Path.Combine(directory, name + ".ics");
+            File.WriteAllText(path, "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nBEGIN:" + component + "\r\nUID:" + name + "@contoso.test\r\nSUMMARY:" + name +
+                "\r\nDTSTART:" + day + "T090000\r\n" + (component == "VTODO" ? "DUE:" : "DTEND:") + day + "T100000\r\nEND:" + component + "\r\nEND:VCALENDAR\r\n");
+            return path;
+        }
+
+        /// <summary>Writes one message with an attachment of the given size.</summary>
+        private static string AddMessageWithAttachment(TestStore store, string folder, string name, int size)
+        {
+            string directory = store.Folder(Alice, folder);
+            Directory.CreateDirectory(directory);
+            string path = Path.Combine(directory, name + ".eml");
+            File.WriteAllText(path, "From: Bob <bob@fabrikam.test>\r\nTo: " + Alice + "\r\nSubject: " + name + "\r\nDate: Mon, 01 Jan 2024 10:00:00 +0000\r\n" +
+                "MIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"b\"\r\n\r\n--b\r\nContent-Type: text/plain\r\n\r\nBody of " + name +
+                "\r\n--b\r\nContent-Type: application/octet-stream; name=\"" + name + ".bin\"\r\nContent-Disposition: attachment; filename=\"" + name +
+                ".bin\"\r\nContent-Transfer-Encoding: base64\r\n\r\n" + Convert.ToBase64String(new byte[size], Base64FormattingOptions.InsertLineBreaks) + "\r\n--b--\r\n");
+            return path;
+        }
+
+        [Fact]
+        public void AnAppointmentRemovedElsewhereAtTheEndOfAFolderDoesNotKeepTheRunGoing()
+        {
+            using (TestStore store = TestStore.Alice())
+            {
+                string[] appointments = Enumerable.Range(1, 5).Select(i => AddCalendarItem(store, "Trash", "Meeting " + i, "VEVENT", "20240601")).ToArray();
+                using (WizardHarness harness = WizardHarness.Start())
+                {
+                    TreeView tree = harness.SignInAndLoadFolders(Alice);
+                    List<string> progress = new List<string>();
+                    // The last appointment goes (deleted by another client) just before the run deletes it.
+                    harness.Ui(() => harness.Get<Label>("labelMessagesConverted").TextChanged += (sender, e) =>
+                    {
+                        progress.Add(((Label)sender).Text);
+                        if (((Label)sender).Text == "Messages Deleted : 5")
+                            File.Delete(appointments[4]);
+                    });
+                    harness.Ui(() => Folder(harness, tree, "Trash").Checked = true);
+                    long logStart = LogLength(harness);
+
+                    DeleteAndWait(harness);
+
+                    Assert.Empty(Directory.GetFiles(store.Folder(Alice, "Trash")));
+                    Assert.DoesNotContain("Messages Deleted : 6", progress);
+                    AssertInOrder(LogSince(harness, logStart), "Folder Path : Office365\\Trash", "Items deleted : 4",
+                        "Status : Deleting Email Messages erasing completed successfully");
+                }
+            }
+        }
+
+        [Fact]
+        public void TheAttachmentSizeFilterStripsOnlyAttachmentsLargerThanTheLimit()
+        {
+            using (TestStore store = TestStore.Alice())
+            {
+                string small = AddMessageWithAttachment(store, "Spam", "small", 6);
+                string large = AddMessageWithAttachment(store, "Spam", "large", 2 * 1024 * 1024);
+                string smallText = File.ReadAllText(small);
+                using (WizardHarness harness = WizardHarness.Start())
+                {
+                    TreeView tree = harness.SignInAndLoadFolders(Alice);
+                    harness.Ui(() => Folder(harness, tree, "Spam").Checked = true);
+                    Tick(harness, "checkBoxBackup");
+                    Tick(harness, "checkBoxAttachmentsSize");
+                    harness.Ui(() => harness.Get<TextBox>("textBoxAttachmentSize").Text = "1");
+
+                    DeleteAndWait(harness);
+
+                    Assert.Equal(smallText, File.ReadAllText(small));
+                    Assert.False(File.Exists(large));
+                    string stripped = File.ReadAllText(Assert.Single(store.Messages(Alice, "Spam"), file => file != small));
+                    Assert.Contains("Subject: large", stripped);
+                    Assert.Contains("Body of large", stripped);
+                    Assert.DoesNotContain("large.bin", stripped);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheAttachmentFilterWithoutAdvancedSettingsKeepsTasksAndAppointments()
+        {
+            using (TestStore store = TestStore.Alice())
+            {
+                for (int i = 1; i <= 3; i++)
+                {
+                    AddCalendarItem(store, "Trash", "Meeting " + i, "VEVENT", "20240601");
+                    AddCalendarItem(store, "Spam", "Task " + i, "VTODO", "20240601");
+                }
+                using (WizardHarness harness = WizardHarness.Start())
+                {
+                    TreeView tree = harness.SignInAndLoadFolders(Alice);
+                    harness.Ui(() => Folder(harness, tree, "Trash").Checked = true);
+                    harness.Ui(() => Folder(harness, tree, "Spam").Checked = true);
+                    // Ticked under the advanced settings, which are then closed again: the filter stays on.
+                    Tick(harness, "checkBoxBackup");
+                    Tick(harness, "checkBoxAttachments");
+                    harness.Ui(() => harness.Get<CheckBox>("checkBoxBackup").Checked = false);
+
+                    DeleteAndWait(harness);
+
+                    Assert.Equal(3, Directory.GetFiles(store.Folder(Alice, "Trash"), "*.ics").Length);
+                    Assert.Equal(3, Directory.GetFiles(store.Folder(Alice, "Spam"), "*.ics").Length);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheAttachmentFilterKeepsTasksAppointmentsAndContactsWithoutAttachments()
+        {
+            using (TestStore store = TestStore.Alice())
+            {
+                AddCalendarItem(store, "Trash", "Meeting", "VEVENT", "20240601");
+                AddCalendarItem(store, "Spam", "Task", "VTODO", "20240601");
+                Directory.CreateDirectory(store.Folder(Alice, "Bulk Mail"));
+                File.WriteAllText(Path.Combine(store.Folder(Alice, "Bulk Mail"), "carol.vcf"), "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Carol\r\nEMAIL:carol@fabrikam.test\r\nEND:VCARD\r\n");
+                using (WizardHarness harness = WizardHarness.Start())
+                {
+                    TreeView tree = harness.SignInAndLoadFolders(Alice);
+                    foreach (string folder in new[] { "Trash", "Spam", "Bulk Mail" })
+                        harness.Ui(() => Folder(harness, tree, folder).Checked = true);
+                    Tick(harness, "checkBoxBackup");
+                    Tick(harness, "checkBoxAttachments");
+
+                    DeleteAndWait(harness);
+
+                    Assert.Single(Directory.GetFiles(store.Folder(Alice, "Trash")));
+                    Assert.Single(Directory.GetFiles(store.Folder(Alice, "Spam")));
+                    Assert.Single(Directory.GetFiles(store.Folder(Alice, "Bulk Mail")));
+                }
+            }
+        }
+
+        [Fact]
+        public void AFilteredRunOnATaskFolderGoesOnPastItsFirstPage()
+        {
+            using (TestStore store = TestStore.Alice())
+            {
+                for (int i = 1; i <= 35; i++)
+                    AddCalendarItem(store, "Trash", "Task " + i.ToString("D2"), "VTODO", i <= 30 ? "20200601" : "20240601");
+                using (WizardHarness harness = WizardHarness.Start())
+                {
+                    TreeView tree = harness.SignInAndLoadFolders(Alice);
+                    harness.Ui(() => Folder(harness, tree, "Trash").Checked = true);
+                    Tick(harness, "checkBoxBackup");
+                    Tick(harness, "checkBoxDate");
+                    harness.Ui(() =>
+                    {
+                        harness.Get<DateTimePicker>("dateTimePickerFrom").Value = new DateTime(2024, 1, 1);
+                        harness.Get<DateTimePicker>("dateTimePickerTo").Value = new DateTime(2024, 12, 31);
+                    });
+
+                    DeleteAndWait(harness);
+
+                    string[] left = Directory.GetFiles(store.Folder(Alice, "Trash")).Select(Path.GetFileName).OrderBy(name => name).ToArray();
+                    Assert.Equal(Enumerable.Range(1, 30).Select(i => "Task " + i.ToString("D2") + ".ics"), left);
+                }
+            }
+        }
     }
 }
