@@ -1108,8 +1108,10 @@ namespace QuadeRio
                     {
                         if (thread.IsAlive == true)
                         {
-                            // The worker is not suspended while the warning is shown; it goes on
-                            // with its job, and closing is cancelled below.
+                            // The worker waits at its next progress report while the modal
+                            // warning is shown (not at an arbitrary point, so it holds no lock),
+                            // and goes on when the box closes.
+                            blPauseWorker = true;
                             blStatus = true;
 
                             string strCaption = "Conversion is in progress. Click on Stop button first if you want to close the software";
@@ -1117,6 +1119,7 @@ namespace QuadeRio
                             DialogResult resultT;
 
                             resultT = MessageBox.Show(strCaption, strMessageBoxCaption, buttonsT, MessageBoxIcon.Exclamation);
+                            blPauseWorker = false;
                             // Closing is always cancelled while the worker is alive, so the form
                             // can only close after the job ends or Stop is used.
                             e.Cancel = true;
