@@ -3030,7 +3030,6 @@ namespace QuadeRio
                                                     try
                                                     {
                                                         DateTime createdTme = message.Date;
-                                                        string strTempDates = createdTme.Date.ToString();
                                                         if (createdTme != DateTime.MinValue)
                                                             System.IO.File.SetLastWriteTime(strMailFile, createdTme);
                                                         else
