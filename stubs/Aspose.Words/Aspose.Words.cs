@@ -1,7 +1,7 @@
 // Stand-in for Aspose.Words (paid, not to use here): only what src/ calls, written from the callers. No job of this
 // program's configuration (Office 365 source, delete job) reaches it, so every member is compile-only: methods throw
 // NotSupportedException naming the member, constructors are empty. License.SetLicense is named at start-up
-// (Wizard.2.cs ReadEncodedLicenceRead) but never reached: the placeholder key there is not base64, so
+// (Wizard.MessageStatus.cs ReadEncodedLicenceRead) but never reached: the placeholder key there is not base64, so
 // Convert.FromBase64String throws first, and the caller catches either way.
 using System;
 using System.IO;

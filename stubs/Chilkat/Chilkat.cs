@@ -2,7 +2,7 @@
 // from the callers. In this program's configuration (Office 365 source, delete job) no job reaches Chilkat, so every
 // member is compile-only: methods throw NotSupportedException naming the member, properties are plain
 // auto-properties. Crypt2, JsonObject, Global, AuthAzureAD, HttpRequest, JsonArray and FileAccess are empty: they
-// exist only for the unused `using` aliases of Wizard.12.cs.
+// exist only for the unused `using` aliases of Wizard.ImapOption.cs.
 using System;
 
 namespace Chilkat

@@ -1,7 +1,7 @@
 // Stand-in for MailBee.NET Objects (AfterLogic), not served here: only the types and members that src/ calls, written
 // from the callers. In this program's configuration (Office 365 source, delete job) no job reaches MailBee, so every
 // member is compile-only: methods throw NotSupportedException naming the member, properties are plain auto-properties.
-// The one member set at start-up, Global.LicenseKey (Wizard.2.cs ReadEncodedLicenceRead), only stores the value.
+// The one member set at start-up, Global.LicenseKey (Wizard.MessageStatus.cs ReadEncodedLicenceRead), only stores the value.
 using System;
 using System.Collections;
 
@@ -170,7 +170,7 @@ namespace MailBee.Pop3Mail
 
 namespace MailBee.SmtpMail
 {
-    // Program.cs imports this namespace and uses nothing from it; a namespace exists in an assembly only through a
-    // type, so this internal placeholder is all it holds.
+    // Wizard.LicenceAndMessageFilters.cs imports this namespace and uses nothing from it; a namespace exists in an
+    // assembly only through a type, so this internal placeholder is all it holds.
     internal static class NamespacePlaceholder { }
 }
