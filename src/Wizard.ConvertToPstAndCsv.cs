@@ -47,7 +47,7 @@ namespace QuadeRio
                         // txtPath is trimmed here, so leading or trailing spaces typed by the user
                         // never reach the file name.
                         objPersStorage = PersonalStorage.Create(txtPath.Text.Trim(), FileFormatVersion.Unicode); //create single PST
-                        objPersStorage.Store.ChangeDisplayName(saveFileDialog1.FileName); //changed the display name of PST
+                        objPersStorage.Store.ChangeDisplayName(saveFileDialogDestination.FileName); //changed the display name of PST
                         // The new store's RootFolder is passed as the target, so the read routine
                         // adds items directly into this single file.
                         ReadFolderStructure(0, null, objPersStorage.RootFolder, "", "", "", null, null, null); //call read function to add items

@@ -177,7 +177,7 @@ namespace QuadeRio
         #endregion
 
         #region Button Start Convert
-        private void button4_Click(object sender, EventArgs e)
+        private void buttonConvert_Click(object sender, EventArgs e)
         {
             try
             {
@@ -358,7 +358,7 @@ namespace QuadeRio
                         // While a run is active the button reads "Stop". The top of this handler
                         // uses that text to tell a stop request from a start request.
                         buttonConvert.Text = "Stop";
-                        button3.Enabled = false;
+                        buttonBrowse.Enabled = false;
                         comboBoxFileNaming.Enabled = false;
                         labelFileNaming.Enabled = false;
                         comboBoxSavingType.Enabled = false;
@@ -522,19 +522,19 @@ namespace QuadeRio
 
         #region Browse Button
 
-        private void button3_Click(object sender, EventArgs e)
+        private void buttonBrowse_Click(object sender, EventArgs e)
         {
             // Saving types 0 and 13 produce a single file, or a batch folder. Every other type
             // saves into a new folder named with a time stamp under the folder the user picks.
             if (iCurrentComboBoxSavingTypeIndex != 0 && iCurrentComboBoxSavingTypeIndex != 13)
             {
-                if (folderBrowserDialog1.ShowDialog() != DialogResult.OK)
+                if (folderBrowserDialogDestination.ShowDialog() != DialogResult.OK)
                 {
                     return;
                 }
 
                 string strMailDateTime = DateTime.Now.ToString("dd-MM-yyyy hh-mm");
-                string strFolderSavePath = folderBrowserDialog1.SelectedPath;
+                string strFolderSavePath = folderBrowserDialogDestination.SelectedPath;
 
                 if (blIMAPProduct)
                     strFolderSavePath = strFolderSavePath + "\\" + strProductDest + "_" + strMailDateTime;
@@ -554,7 +554,7 @@ namespace QuadeRio
                 }
                 else
                 {
-                    strFolderSavePath = folderBrowserDialog1.SelectedPath;
+                    strFolderSavePath = folderBrowserDialogDestination.SelectedPath;
                     txtPath.Text = strFolderSavePath;
                     strThunderbirdMailFolder = strFolderSavePath;
                 }
@@ -568,13 +568,13 @@ namespace QuadeRio
                     // even for the single-file types.
                     if (checkBoxBatchMode.Checked)
                     {
-                        if (folderBrowserDialog1.ShowDialog() != DialogResult.OK)
+                        if (folderBrowserDialogDestination.ShowDialog() != DialogResult.OK)
                         {
                             return;
                         }
 
                         string strMailDateTime = DateTime.Now.ToString("dd-MM-yyyy hh-mm");
-                        string strFolderSavePath = folderBrowserDialog1.SelectedPath;
+                        string strFolderSavePath = folderBrowserDialogDestination.SelectedPath;
 
                         if (blIMAPProduct)
                             strFolderSavePath = strFolderSavePath + "\\" + strProductDest + "_" + strMailDateTime;
@@ -592,17 +592,17 @@ namespace QuadeRio
                         {
                             string strMailDateTime = DateTime.Now.ToString("dd-MM-yyyy hh-mm");
                             string strFileName = strMailDateTime;
-                            saveFileDialog1.FileName = strFileName;
+                            saveFileDialogDestination.FileName = strFileName;
 
-                            if (saveFileDialog1.ShowDialog() != DialogResult.OK)
+                            if (saveFileDialogDestination.ShowDialog() != DialogResult.OK)
                             {
                                 return;
                             }
-                            txtPath.Text = saveFileDialog1.FileName;
+                            txtPath.Text = saveFileDialogDestination.FileName;
                             // After the dialog closes, FileName goes back to the suggested stamp,
                             // so the next Browse offers a fresh default and not the last path
                             // chosen.
-                            saveFileDialog1.FileName = strFileName;
+                            saveFileDialogDestination.FileName = strFileName;
                             TypePST = "Single";
                         }
                         else
@@ -615,14 +615,14 @@ namespace QuadeRio
                             else
                                 strFileName = "EmailRaserWizard_" + strMailDateTime;
 
-                            saveFileDialog1.FileName = strFileName;
+                            saveFileDialogDestination.FileName = strFileName;
 
-                            if (saveFileDialog1.ShowDialog() != DialogResult.OK)
+                            if (saveFileDialogDestination.ShowDialog() != DialogResult.OK)
                             {
                                 return;
                             }
-                            txtPath.Text = saveFileDialog1.FileName;
-                            saveFileDialog1.FileName = strFileName;
+                            txtPath.Text = saveFileDialogDestination.FileName;
+                            saveFileDialogDestination.FileName = strFileName;
                             TypePST = "Single";
                         }
                         
@@ -633,13 +633,13 @@ namespace QuadeRio
                 {
                     if (checkBoxBatchMode.Checked)
                     {
-                        if (folderBrowserDialog1.ShowDialog() != DialogResult.OK)
+                        if (folderBrowserDialogDestination.ShowDialog() != DialogResult.OK)
                         {
                             return;
                         }
 
                         string strMailDateTime = DateTime.Now.ToString("dd-MM-yyyy hh-mm");
-                        string strFolderSavePath = folderBrowserDialog1.SelectedPath;
+                        string strFolderSavePath = folderBrowserDialogDestination.SelectedPath;
 
                         if (blIMAPProduct)
                             strFolderSavePath = strFolderSavePath + "\\" + strProductDest + "_" + strMailDateTime;
@@ -662,16 +662,16 @@ namespace QuadeRio
                         else
                             strFileName = "EmailRaserWizard_" + strMailDateTime;
 
-                        saveFileDialog1.FileName = strFileName;
+                        saveFileDialogDestination.FileName = strFileName;
                         // The filter limits the save dialog to one file extension for this saving
                         // type.
-                        saveFileDialog1.Filter = "*.nsf  |  *.nsf";
+                        saveFileDialogDestination.Filter = "*.nsf  |  *.nsf";
 
                         // Cancelling here leaves txtPath and TypePST as they were, without
                         // returning early.
-                        if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+                        if (saveFileDialogDestination.ShowDialog() == DialogResult.OK)
                         {
-                            txtPath.Text = saveFileDialog1.FileName;
+                            txtPath.Text = saveFileDialogDestination.FileName;
                             TypePST = "Single";
                         }
 
@@ -869,7 +869,7 @@ namespace QuadeRio
             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://mailhelp.example/help/imap.html"));
         }
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void mItemSource_Click(object sender, EventArgs e)
         {
             if (blIMAPProduct)
             {
@@ -1094,7 +1094,7 @@ namespace QuadeRio
                 checkBoxExcludeEmailBody.Enabled = false;
             }
             txtPath.Visible = false;
-            button3.Visible = false;
+            buttonBrowse.Visible = false;
 
 
 

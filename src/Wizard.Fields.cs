@@ -80,7 +80,7 @@ namespace QuadeRio
         delegate void _AfterOffice365Option();
         delegate void _AfterExchangeServerOption();
         delegate void _AfterIMAPOption();
-        delegate void Add(TreeNode treeNodes, string strSource, int iImage, int yImage);
-        delegate void RenameTreeNode(TreeNode treeNodes, string strNodeText, string strFullPath);
+        delegate void _AddTreeNode(TreeNode treeNodes, string strSource, int iImage, int yImage);
+        delegate void _RenameTreeNode(TreeNode treeNodes, string strNodeText, string strFullPath);
     }
 }

@@ -17,7 +17,7 @@ namespace QuadeRio
     {
 		/// <summary>
 		/// Builds the folder tree for the selected source, each node showing a folder name and its
-		/// message count. Tree nodes are added through treeViewMail.Invoke(Add1), and the new node
+		/// message count. Tree nodes are added through treeViewMail.Invoke(AddTreeNode), and the new node
 		/// is read back from treeNodeInserted. That field must be read right after each Add call,
 		/// before the next one overwrites it.
 		/// </summary>
@@ -34,15 +34,15 @@ namespace QuadeRio
 					{
 						IEWSClient client = null;
 						client = EWSClient.GetEWSClient(strExchangeURIName, strMailUserName, strMailPassword, strExchangeDomainName);
-						// Add1 with a null parent adds a root node; the two numbers are passed as
+						// AddTreeNode with a null parent adds a root node; the two numbers are passed as
 						// the image arguments.
-						treeViewMail.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+						treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
 						TreeNode treeNodeAccount = treeNodeInserted;
 						for (int i = 0; i < strAccountsSelected.Count; i++)
 						{
 							try
 							{
-								treeViewMail.Invoke(new Add(Add1), new object[] { treeNodeAccount, strAccountsSelected[i], 25, 25 });
+								treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { treeNodeAccount, strAccountsSelected[i], 25, 25 });
 								TreeNode treeNodeAccountMail = treeNodeInserted;
 								treeNodeAccountMail.Tag = strAccountsSelected[i];
 								// A failed impersonation is passed on, so the client never reads
@@ -133,7 +133,7 @@ namespace QuadeRio
 								{
 									ExchangeFolderInfo folderInfo = client.GetFolderInfo(uri);
 									ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo);
-									treeViewMail.Invoke(new Add(Add1), new object[] { treeNodeAccountMail, "Personal Archive", 6, 6 });
+									treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { treeNodeAccountMail, "Personal Archive", 6, 6 });
 									// From here the account variable points at the archive node,
 									// so archive folders nest under "Personal Archive" and not
 									// beside the mailbox folders.
@@ -195,7 +195,7 @@ namespace QuadeRio
 					ExchangeMailboxInfo mailboxInfo1 = client1.GetMailboxInfo();
 					try
 					{
-						treeViewMail.Invoke(new Add(Add1), new object[] { null, "ExchangeServer", 0, 0 });
+						treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, "ExchangeServer", 0, 0 });
 						TreeNode treeNodeExchangeServer = treeNodeInserted;
 						treeNodeExchangeServer.Tag = "ExchangeServer";
 						try
@@ -256,7 +256,7 @@ namespace QuadeRio
 							ExchangeFolderInfo folderInfo = client1.GetFolderInfo(uri);
 							ExchangeFolderInfoCollection subFolders = client1.ListSubFolders(folderInfo);
 
-							treeViewMail.Invoke(new Add(Add1), new object[] { treeNodeExchangeServer, "Personal Archive", 6, 6 });
+							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { treeNodeExchangeServer, "Personal Archive", 6, 6 });
 							// Same re-pointing as in the admin path: archive folders go under the
 							// archive node.
 							treeNodeExchangeServer = treeNodeInserted;
@@ -322,13 +322,13 @@ namespace QuadeRio
 
 						client = EWSClient.GetEWSClient(strOffice365URIName, credentialsSource);
 
-						treeViewMail.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+						treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
 						TreeNode treeNodeAccount = treeNodeInserted;
 						for (int i = 0; i < strAccountsSelected.Count; i++)
 						{
 							try
 							{
-								treeViewMail.Invoke(new Add(Add1), new object[] { treeNodeAccount, strAccountsSelected[i], 25, 25 });
+								treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { treeNodeAccount, strAccountsSelected[i], 25, 25 });
 								TreeNode treeNodeAccountMail = treeNodeInserted;
 								treeNodeAccountMail.Tag = strAccountsSelected[i];
 								try
@@ -396,7 +396,7 @@ namespace QuadeRio
 								{
 									ExchangeFolderInfo folderInfo = client.GetFolderInfo(uri);
 									ExchangeFolderInfoCollection subFolders = client.ListSubFolders(folderInfo);
-									treeViewMail.Invoke(new Add(Add1), new object[] { treeNodeAccountMail, "Personal Archive", 6, 6 });
+									treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { treeNodeAccountMail, "Personal Archive", 6, 6 });
 									treeNodeAccountMail = treeNodeInserted;
 									treeNodeAccountMail.Tag = "Personal Archive";
 
@@ -460,14 +460,14 @@ namespace QuadeRio
 						// labels it "Office365". The enumeration itself is the same.
 						if (iListViewSelectedIndex == 74)
 						{
-							treeViewMail.Invoke(new Add(Add1), new object[] { null, "Hotmail", 0, 0 });
+							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, "Hotmail", 0, 0 });
 							treeNodeofOffice365 = treeNodeInserted;
 							treeNodeofOffice365.Tag = "Hotmail";
 
 						}
 						else
 						{
-							treeViewMail.Invoke(new Add(Add1), new object[] { null, "Office365", 0, 0 });
+							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, "Office365", 0, 0 });
 							treeNodeofOffice365 = treeNodeInserted;
 							treeNodeofOffice365.Tag = "Office365";
 						}
@@ -530,7 +530,7 @@ namespace QuadeRio
 							ExchangeFolderInfo folderInfo = client0.GetFolderInfo(uri);
 							ExchangeFolderInfoCollection subFolders = client0.ListSubFolders(folderInfo);
 
-							treeViewMail.Invoke(new Add(Add1), new object[] { treeNodeofOffice365, "Personal Archive", 6, 6 });
+							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { treeNodeofOffice365, "Personal Archive", 6, 6 });
 							treeNodeofOffice365 = treeNodeInserted;
 							treeNodeofOffice365.Tag = "Personal Archive";
 
@@ -625,13 +625,13 @@ namespace QuadeRio
 						// under one machine node.
 						if (treeViewMail.Nodes.ContainsKey(System.Environment.MachineName) == false)
 						{
-							treeViewMail.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
 							InfoNode = treeNodeInserted;
 						}
 						else
 							InfoNode = treeViewMail.Nodes[System.Environment.MachineName];
 
-						treeViewMail.Invoke(new Add(Add1), new object[] { InfoNode, strParentFolder, 0, 0 });
+						treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { InfoNode, strParentFolder, 0, 0 });
 						InfoNode = treeNodeInserted;
 						InfoNode.Tag = strParentFolder;
 
@@ -720,13 +720,13 @@ namespace QuadeRio
 						TreeNode InfoNode = null;
 						if (treeViewMail.Nodes.ContainsKey(System.Environment.MachineName) == false)
 						{
-							treeViewMail.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
 							InfoNode = treeNodeInserted;
 						}
 						else
 							InfoNode = treeViewMail.Nodes[System.Environment.MachineName];
 
-						treeViewMail.Invoke(new Add(Add1), new object[] { InfoNode, strParentFolder, 0, 0 });
+						treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { InfoNode, strParentFolder, 0, 0 });
 						InfoNode = treeNodeInserted;
 						InfoNode.Tag = strParentFolder;
 						string strFolder = "[" + strParentFolder + "]";
@@ -798,13 +798,13 @@ namespace QuadeRio
 						TreeNode InfoNode = null;
 						if (treeViewMail.Nodes.ContainsKey(System.Environment.MachineName) == false)
 						{
-							treeViewMail.Invoke(new Add(Add1), new object[] { null, System.Environment.MachineName, 24, 24 });
+							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, System.Environment.MachineName, 24, 24 });
 							InfoNode = treeNodeInserted;
 						}
 						else
 							InfoNode = treeViewMail.Nodes[System.Environment.MachineName];
 
-						treeViewMail.Invoke(new Add(Add1), new object[] { InfoNode, strParentFolder, 0, 0 });
+						treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { InfoNode, strParentFolder, 0, 0 });
 						InfoNode = treeNodeInserted;
 						InfoNode.Tag = strParentFolder;
 

@@ -130,7 +130,7 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        treeViewMail.Invoke(new RenameTreeNode(this.RenameTreeNode1), treeNodes.Nodes[intIndex], strFolder, strFullPath);
+                                        treeViewMail.Invoke(new _RenameTreeNode(this.RenameTreeNode), treeNodes.Nodes[intIndex], strFolder, strFullPath);
                                     }
                                     catch (Exception)
                                     {
@@ -144,9 +144,9 @@ namespace QuadeRio
                         if (!blRename)
                         {
                             // The node is added on the UI thread, and the new node is read back
-                            // from treeNodeInserted. That field must be set by Add1 before Invoke
+                            // from treeNodeInserted. That field must be set by AddTreeNode before Invoke
                             // returns.
-                            treeViewMail.Invoke(new Add(Add1), treeNodes, strFolder, iImageIndex, iImageIndex);
+                            treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), treeNodes, strFolder, iImageIndex, iImageIndex);
                             tree = treeNodeInserted;
                             // Only the last segment gets the full path as its Tag. Intermediate
                             // nodes created along the way stay untagged.
@@ -309,7 +309,7 @@ namespace QuadeRio
                                 // runs add each account under one root.
                                 if (!treeViewMail.Nodes.ContainsKey(Environment.MachineName))
                                 {
-                                    treeViewMail.Invoke(new Add(Add1), null, Environment.MachineName, 24, 24);
+                                    treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), null, Environment.MachineName, 24, 24);
                                     targetFolderNode = treeNodeInserted;
                                 }
                                 else
@@ -318,7 +318,7 @@ namespace QuadeRio
                                 // A parent-folder node is added on every run with no duplicate
                                 // check, so repeated runs create sibling nodes with the same
                                 // label.
-                                treeViewMail.Invoke(new Add(Add1), targetFolderNode, strParentFolder, 0, 0);
+                                treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), targetFolderNode, strParentFolder, 0, 0);
                                 targetFolderNode = treeNodeInserted;
                                 targetFolderNode.Tag = strParentFolder;
 
@@ -385,13 +385,13 @@ namespace QuadeRio
                                 TreeNode targetFolderNode = null;
                                 if (!treeViewMail.Nodes.ContainsKey(Environment.MachineName))
                                 {
-                                    treeViewMail.Invoke(new Add(Add1), null, Environment.MachineName, 24, 24);
+                                    treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), null, Environment.MachineName, 24, 24);
                                     targetFolderNode = treeNodeInserted;
                                 }
                                 else
                                     targetFolderNode = treeViewMail.Nodes[Environment.MachineName];
 
-                                treeViewMail.Invoke(new Add(Add1), targetFolderNode, strParentFolder, 0, 0);
+                                treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), targetFolderNode, strParentFolder, 0, 0);
                                 targetFolderNode = treeNodeInserted;
                                 targetFolderNode.Tag = strParentFolder;
 

@@ -341,7 +341,7 @@ namespace QuadeRio
                         // The convert button turns into a stop control while the upload runs. The
                         // inputs stay disabled until ResetAll restores them.
                         buttonConvert.Text = "Stop";
-                        button3.Enabled = false;
+                        buttonBrowse.Enabled = false;
                         textBoxOffice365Email.Enabled = false;
                         textBoxOffice365Pwd.Enabled = false;
                         textBoxIMAP.Enabled = false;

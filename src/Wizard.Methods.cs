@@ -63,7 +63,7 @@ namespace QuadeRio
         /// shown for it. The Office 365, Outlook.com and Hotmail entries (5, 6, 74) sign in to
         /// fixed service addresses, so only they need no host and port.
         /// </summary>
-        private void objectListView1_Click(object sender, EventArgs e)
+        private void objectListViewSource_Click(object sender, EventArgs e)
         {
             if (objectListViewSource.SelectedIndex < 0)
                 return;

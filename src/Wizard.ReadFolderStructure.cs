@@ -209,7 +209,7 @@ namespace QuadeRio
                                         // the chosen directory. Its display name adds the account
                                         // to the save-dialog name.
                                         string strFolderPath = txtPath.Text.Trim() + "\\" + strMailUserName + ".pst";
-                                        string strNewDisplayName = saveFileDialog1.FileName + "_" + strMailUserName;
+                                        string strNewDisplayName = saveFileDialogDestination.FileName + "_" + strMailUserName;
                                         objPersStorage = PersonalStorage.Create(strFolderPath, FileFormatVersion.Unicode);
                                         objPersStorage.Store.ChangeDisplayName(strNewDisplayName);
 

@@ -753,7 +753,7 @@ namespace QuadeRio
         /// Returns everything before the last backslash; a path without one is returned unchanged.
         /// Example: C:\a\b.eml gives C:\a.
         /// </summary>
-        string returnFolderPath(string path)
+        string ReturnFolderPath(string path)
         {
             int pos1 = path.LastIndexOf(@"\");
             return (pos1 != -1) ? path.Substring(0, pos1) : path;
@@ -1047,19 +1047,19 @@ namespace QuadeRio
             if (e.Node.Nodes.Count != 0)
             {
                 if (e.Node.Checked)
-                    CheckAllChildNodes1(e.Node);
+                    CheckAllChildNodes(e.Node);
                 else
-                    UncheckChildNodes1(e.Node);
+                    UncheckChildNodes(e.Node);
             }
         }
-        void CheckAllChildNodes1(TreeNode treeNodeAdv)
+        void CheckAllChildNodes(TreeNode treeNodeAdv)
         {
             foreach (TreeNode tn in treeNodeAdv.Nodes)
             {
                 tn.Checked = treeNodeAdv.Checked;
             }
         }
-        void UncheckChildNodes1(TreeNode treeNodeAdv)
+        void UncheckChildNodes(TreeNode treeNodeAdv)
         {
             foreach (TreeNode tn in treeNodeAdv.Nodes)
             {
@@ -1165,7 +1165,7 @@ namespace QuadeRio
         /// Errors are swallowed, so a node that was already removed or disposed leaves the tree
         /// unchanged.
         /// </summary>
-        public void RenameTreeNode1(System.Windows.Forms.TreeNode treeNodes, string strNodeText, string strFullPath)
+        public void RenameTreeNode(System.Windows.Forms.TreeNode treeNodes, string strNodeText, string strFullPath)
         {
             try
             {
@@ -1184,7 +1184,7 @@ namespace QuadeRio
         /// treeNodes, and the tree is then expanded fully, or only at the root for impersonation or
         /// batch mode so that large trees stay collapsed.
         /// </summary>
-        public void Add1(System.Windows.Forms.TreeNode treeNodes, string strSource, int iImage, int yImage)
+        public void AddTreeNode(System.Windows.Forms.TreeNode treeNodes, string strSource, int iImage, int yImage)
         {
             labelTree.Text = strSource + " Added. Please wait...";
             if (this.treeViewMail.Nodes.Count == 0)

@@ -37,7 +37,7 @@ namespace QuadeRio
             // The default output location is the user's desktop. The dialog opens there too, and
             // the file name is added to txtPath below.
             txtPath.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-            saveFileDialog1.InitialDirectory = txtPath.Text;
+            saveFileDialogDestination.InitialDirectory = txtPath.Text;
             TypePST = "Single";
             // Batch mode names a target without the .pst extension, while the other two branches
             // append .pst to the path.
@@ -53,7 +53,7 @@ namespace QuadeRio
                     strFileName = strProductDest+"_"+ strDateTime;
                 else
                     strFileName = "EmailRaserWizard" + "_" + strDateTime;
-                saveFileDialog1.FileName = strFileName;
+                saveFileDialogDestination.FileName = strFileName;
                 txtPath.Text = txtPath.Text + @"\" + strFileName;
             }
             else if(blOffice365Admin)
@@ -62,7 +62,7 @@ namespace QuadeRio
                 // product prefix.
                 string strDateTime2 = System.DateTime.Now.ToString("dd-MM-yyyy hh-mm");
                 string strFileName2 = strDateTime2;
-                saveFileDialog1.FileName = strFileName2;
+                saveFileDialogDestination.FileName = strFileName2;
                 txtPath.Text = txtPath.Text + @"\" + strFileName2 + ".pst";
             }
             else
@@ -73,7 +73,7 @@ namespace QuadeRio
                     strFileName = strProductDest + "_" + strDateTime;
                 else
                     strFileName = "EmailRaserWizard" + "_" + strDateTime;
-                saveFileDialog1.FileName = strFileName;
+                saveFileDialogDestination.FileName = strFileName;
                 txtPath.Text = txtPath.Text + @"\" + strFileName + ".pst";
             }
             if(blIMAPProduct && ProductRegistryValue == "EmailAddExtWizard")
@@ -82,7 +82,7 @@ namespace QuadeRio
                 // option, since later code reads the index rather than the list.
                 objectListViewSavingOptions.SelectedIndex = 22;
                 iCurrentComboBoxSavingTypeIndex = 22;
-                label1.Visible = false;
+                labelSavingOption.Visible = false;
                 comboBoxSavingType.Visible = false;
                 System.EventArgs args = new EventArgs();
                 // The click handler is called directly so the forced option applies its own side
@@ -96,7 +96,7 @@ namespace QuadeRio
                 // Here both values must be 23.
                 objectListViewSavingOptions.SelectedIndex = 23;
                 iCurrentComboBoxSavingTypeIndex = 23;
-                label1.Visible = false;
+                labelSavingOption.Visible = false;
                 comboBoxSavingType.Visible = false;
                 System.EventArgs args = new EventArgs();
                 objectListViewSavingOptions_Click(this.objectListViewSavingOptions, args);
@@ -247,7 +247,7 @@ namespace QuadeRio
         /// use their configured link. Process.Start on a URL hands it to the shell, which opens the
         /// default browser.
         /// </summary>
-        private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void linkLabelAboutWebsite_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             if (blIMAPProduct)
             {
@@ -277,9 +277,9 @@ namespace QuadeRio
         }
 
         /// <summary>
-        /// This link opens the same purchase pages, in the same order, as linkLabel1.
+        /// This link opens the same purchase pages, in the same order, as linkLabelAboutWebsite.
         /// </summary>
-        private void linkLabel3_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void linkLabelBuy_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             if (blIMAPProduct)
             {
@@ -312,7 +312,7 @@ namespace QuadeRio
         /// This link opens the default mail client addressed to the support mailbox for the active
         /// product flag. With no flag set, it uses the last address.
         /// </summary>
-        private void linkLabel2_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void linkLabelSupport_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             if (blCalromexProduct)
             {

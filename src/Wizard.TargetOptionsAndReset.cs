@@ -373,7 +373,7 @@ namespace QuadeRio
                     if (thread != null)
                     {
                         buttonConvert.Text = "Stop";
-                        button3.Enabled = false;
+                        buttonBrowse.Enabled = false;
                         textBoxOffice365Email.Enabled = false;
                         textBoxOffice365Pwd.Enabled = false;
                         textBoxIMAP.Enabled = false;
@@ -442,7 +442,7 @@ namespace QuadeRio
         {
         }
         
-        private void groupBox1_Enter(object sender, EventArgs e)
+        private void groupBoxAttachments_Enter(object sender, EventArgs e)
         {
         }
 
@@ -562,7 +562,7 @@ namespace QuadeRio
                         comboBoxFileNaming.Enabled = false;
                         labelFileNaming.Enabled = false;
                         txtPath.Visible = false;
-                        button3.Visible = false;
+                        buttonBrowse.Visible = false;
 
                         labelEmailOffice365.Visible = true;
                         textBoxOffice365Email.Visible = true;
@@ -623,7 +623,7 @@ namespace QuadeRio
                     }
                     
                     txtPath.Enabled = true;
-                    button3.Enabled = true;
+                    buttonBrowse.Enabled = true;
                     txtPath.Text = String.Empty;
                     checkBoxBackup.Enabled = true;
                     checkBoxQuickMode.Enabled = true;
@@ -715,7 +715,7 @@ namespace QuadeRio
         }
 
         #region Office365 Offering
-        private void backgroundWorker3_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
+        private void backgroundOffice365Worker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             try
             {
@@ -845,7 +845,7 @@ namespace QuadeRio
                     if (thread != null)
                     {
                         buttonConvert.Text = "Stop";
-                        button3.Enabled = false;
+                        buttonBrowse.Enabled = false;
                         textBoxOffice365Email.Enabled = false;
                         textBoxOffice365Pwd.Enabled = false;
                     }
@@ -965,7 +965,7 @@ namespace QuadeRio
                     if (thread != null)
                     {
                         buttonConvert.Text = "Stop";
-                        button3.Enabled = false;
+                        buttonBrowse.Enabled = false;
                         textBoxOffice365Email.Enabled = false;
                         textBoxOffice365Pwd.Enabled = false;
                         textBoxIMAP.Enabled = false;

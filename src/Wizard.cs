@@ -336,49 +336,49 @@ namespace QuadeRio
                 labelCopyright.Text = "Copyright (C) 2014 - 2023,  LanvoTro Software";
 
             if (blCalromexProduct)
-                linkLabel1.Text = "http://www.adviksoft.example/";
+                linkLabelAboutWebsite.Text = "http://www.adviksoft.example/";
             else if (blBelrotiaProduct)
-                linkLabel1.Text = "http://www.zooksoftware.example/";
+                linkLabelAboutWebsite.Text = "http://www.zooksoftware.example/";
             else if (blRTProduct)
-                linkLabel1.Text = "http://www.syrira.example/";
+                linkLabelAboutWebsite.Text = "http://www.syrira.example/";
             else if (blDalvoVelProduct)
-                linkLabel1.Text = "http://www.dalvovelsoft.example/";
+                linkLabelAboutWebsite.Text = "http://www.dalvovelsoft.example/";
             else if (blObmeRixProduct)
-                linkLabel1.Text = "https://www.obmerix.example/";
+                linkLabelAboutWebsite.Text = "https://www.obmerix.example/";
             else if (blLanvoTroProduct)
-                linkLabel1.Text = "https://www.lanvotro.example/";
+                linkLabelAboutWebsite.Text = "https://www.lanvotro.example/";
             else
-                linkLabel1.Text = "https://www.lanvotro.example/delete-all-email-messages/";
+                linkLabelAboutWebsite.Text = "https://www.lanvotro.example/delete-all-email-messages/";
 
             if (blCalromexProduct)
-                linkLabel2.Text = "support@adviksoft.example";
+                linkLabelSupport.Text = "support@adviksoft.example";
             else if (blBelrotiaProduct)
-                linkLabel2.Text = "support@zooksoftware.example";
+                linkLabelSupport.Text = "support@zooksoftware.example";
             else if (blRTProduct)
-                linkLabel2.Text = "support@syrira.example";
+                linkLabelSupport.Text = "support@syrira.example";
             else if (blDalvoVelProduct)
-                linkLabel2.Text = "support@dalvovelsoft.example";
+                linkLabelSupport.Text = "support@dalvovelsoft.example";
             else if (blObmeRixProduct)
-                linkLabel2.Text = "support@obmerix.example";
+                linkLabelSupport.Text = "support@obmerix.example";
             else if (blLanvoTroProduct)
-                linkLabel2.Text = "support@lanvotro.example";
+                linkLabelSupport.Text = "support@lanvotro.example";
             else
-                linkLabel2.Text = "support@lanvotro.example";
+                linkLabelSupport.Text = "support@lanvotro.example";
 
             if (blCalromexProduct)
-                linkLabel3.Text = "http://www.adviksoft.example/";
+                linkLabelBuy.Text = "http://www.adviksoft.example/";
             else if (blBelrotiaProduct)
-                linkLabel3.Text = "http://www.zooksoftware.example/";
+                linkLabelBuy.Text = "http://www.zooksoftware.example/";
             else if (blRTProduct)
-                linkLabel3.Text = "http://www.syrira.example/";
+                linkLabelBuy.Text = "http://www.syrira.example/";
             else if (blDalvoVelProduct)
-                linkLabel3.Text = "http://www.dalvovelsoft.example/";
+                linkLabelBuy.Text = "http://www.dalvovelsoft.example/";
             else if (blObmeRixProduct)
-                linkLabel3.Text = "https://www.obmerix.example/";
+                linkLabelBuy.Text = "https://www.obmerix.example/";
             else if (blLanvoTroProduct)
-                linkLabel3.Text = "https://www.lanvotro.example/";
+                linkLabelBuy.Text = "https://www.lanvotro.example/";
             else
-                linkLabel3.Text = "https://www.lanvotro.example/delete-all-email-messages/";
+                linkLabelBuy.Text = "https://www.lanvotro.example/delete-all-email-messages/";
 
             // Every source gets the same group text, so BuildGroups on column 1 puts all providers
             // under a single heading.
@@ -462,7 +462,7 @@ namespace QuadeRio
                 pictureBoxIMAP.Visible = true;
                 objectListViewSource.SelectedIndex = iProductSourceNo;
                 ColumnClickEventArgs columnClickArgs = new ColumnClickEventArgs(iProductSourceNo);
-                objectListView1_Click(objectListViewSource, columnClickArgs);
+                objectListViewSource_Click(objectListViewSource, columnClickArgs);
             }
 
             List<Source> lstSavingOptions = new List<Source>();
