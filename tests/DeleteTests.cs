@@ -9,7 +9,7 @@ using Xunit;
 namespace QuadeRio.Tests
 {
     /// <summary>
-    /// The Start ("Delete") button on the mailbox of the folder-tree test. A logging xdg-open comes
+    /// The Start ("Delete") button on the mailbox of TestStore.Alice. A logging xdg-open comes
     /// first on PATH, so the Explorer stand-in hands it the path and nothing is opened.
     /// </summary>
     public sealed class DeleteTests : IDisposable
@@ -17,20 +17,20 @@ namespace QuadeRio.Tests
         private const string Alice = "alice@contoso.test";
         private const string Trial = "Trial version of LanvoTro EmailRaser Wizard will delete only first 25 Email Messages";
         private readonly string fakeBin = Path.Combine(Path.GetTempPath(), "xdg-" + Guid.NewGuid().ToString("N"));
-        private readonly string path = Environment.GetEnvironmentVariable("PATH");
+        private readonly string originalPath = Environment.GetEnvironmentVariable("PATH");
 
         public DeleteTests()
         {
             Directory.CreateDirectory(fakeBin);
             File.WriteAllText(Path.Combine(fakeBin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> \"" + Path.Combine(fakeBin, "opened") + "\"\n");
             System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(fakeBin, "xdg-open") + "\"").WaitForExit();
-            Environment.SetEnvironmentVariable("PATH", fakeBin + ":" + path);
+            Environment.SetEnvironmentVariable("PATH", fakeBin + ":" + originalPath);
             Environment.SetEnvironmentVariable("BROWSER", "true");
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("PATH", path);
+            Environment.SetEnvironmentVariable("PATH", originalPath);
             Directory.Delete(fakeBin, true);
         }
 

@@ -20,7 +20,7 @@ namespace QuadeRio.Tests
         }
 
         /// <summary>
-        /// The store of the folder-tree issue: alice's Inbox (3), Inbox/Projects (2), Deleted
+        /// A store with alice's Inbox (3), Inbox/Projects (2), Deleted
         /// Items (30, every third with an attachment), Junk Email (4), Sent Items (1) and an
         /// archive folder (1).
         /// </summary>

@@ -1,4 +1,4 @@
-// Stand-in for Aspose.Email, part 6 of 6: the parts no job of this configuration reaches — IMAP and POP3 clients
+// Stand-in for Aspose.Email: the parts no job of this configuration reaches — IMAP and POP3 clients
 // (Aspose.Email.Clients.Imap / .Pop3, Proxy, SocksProxy, SecurityOptions), PST writing (Aspose.Email.Storage.Pst),
 // MBOX writing (Aspose.Email.Storage.Mbox), XPS printing (Aspose.Email.Printing), and the namespaces the code only
 // names in `using` lines.

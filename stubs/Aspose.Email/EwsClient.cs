@@ -1,4 +1,4 @@
-// Stand-in for Aspose.Email, part 3 of 6: the Exchange Web Services client (EWSClient / IEWSClient /
+// Stand-in for Aspose.Email: the Exchange Web Services client (EWSClient / IEWSClient /
 // ItemChoice), working on the mailbox store of MailStore.cs instead of an Exchange server. Any EWS URL is accepted
 // and otherwise ignored; the store root is read from EWS_STANDIN_ROOT when a client is made.
 // Sign-in: an OAuthNetworkCredential whose token is the address of a mailbox; or user name (the address, or with a

@@ -1,4 +1,4 @@
-// Stand-in for Aspose.Email, part 2 of 6: the Exchange data types (Aspose.Email.Clients.Exchange), PageInfo and
+// Stand-in for Aspose.Email: the Exchange data types (Aspose.Email.Clients.Exchange), PageInfo and
 // OAuthNetworkCredential, as the EWS client stand-in (EwsClient.cs) fills them from the mailbox store.
 // All members work (they are values read from the store). Enum values not named by the code are placeholders.
 // Compile-only: none (ExchangeFolderType / WellKnownFolderType are only passed to compile-only members).

@@ -1,4 +1,4 @@
-// Stand-in for Aspose.Email, part 4 of 6: the MIME message model (Aspose.Email: MailMessage, MailAddress(Collection),
+// Stand-in for Aspose.Email: the MIME message model (Aspose.Email: MailMessage, MailAddress(Collection),
 // Attachment(Collection), AlternateView, LinkedResource(Collection), Mime.ContentType, SaveOptions & co, License),
 // a small model over a MimeKit MimeMessage.
 // Working: new MailMessage(), AddAlternateView, BodyEncoding/SubjectEncoding (held values), Subject, From, To, CC,

@@ -1,4 +1,4 @@
-// Stand-in for Aspose.Email, part 1 of 6: the mailbox store on this machine that the EWS client stand-in works on.
+// Stand-in for Aspose.Email: the mailbox store on this machine that the EWS client stand-in works on.
 // Nothing here is Aspose surface (all internal). Conventions (see also EwsClient.cs):
 //   <root>            = the folder named by the environment variable EWS_STANDIN_ROOT (read when a client is made)
 //   <root>/<address>/ = one mailbox (directory name contains '@', matched case-insensitively)

@@ -1,4 +1,4 @@
-// Stand-in for Aspose.Email, part 5 of 6: the MAPI model (Aspose.Email.Mapi) and the calendar types
+// Stand-in for Aspose.Email: the MAPI model (Aspose.Email.Mapi) and the calendar types
 // (Aspose.Email.Calendar.Appointment / Task), over MimeKit and the .ics reader of MailStore.cs.
 // Working: MapiMessage.FromMailMessage(message, options) (a copy of the message whose Attachments list its
 //   attachment parts), Attachments (Remove/Clear drop parts from the copy), Flags/SetMessageFlags (MSGFLAG_READ
@@ -148,7 +148,7 @@ namespace Aspose.Email.Mapi
                     continue;
                 CalendarItem item = CalendarItem.Parse(part.Text ?? string.Empty, "VEVENT", "VTODO");
                 if (item != null)
-                    return item.Component == "VEVENT" ? (IMapiMessageItem)new MapiCalendar(item) : new MapiTask(item);
+                    return item.Component == "VEVENT" ? new MapiCalendar(item) : new MapiTask(item);
             }
             throw new InvalidOperationException("The message holds no appointment or task.");
         }
