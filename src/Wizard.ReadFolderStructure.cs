@@ -143,15 +143,15 @@ namespace QuadeRio
 
                 // ListSelectedPath entries look like "account\folder\subfolder (n)". The part
                 // before the first backslash names the account in batch mode.
-                for (int iSeOnly = 0; iSeOnly < ListSelectedPath.Count; iSeOnly++)
+                for (int iSelected = 0; iSelected < ListSelectedPath.Count; iSelected++)
                 {
                     try
                     {
                         if (checkBoxBatchMode.Checked == true)
                         {
-                            bool bl_Found = false;
+                            bool blFound = false;
 
-                            string strBatchSelected = ListSelectedPath[iSeOnly];
+                            string strBatchSelected = ListSelectedPath[iSelected];
                             int iCmdLocIndex = strBatchSelected.IndexOf('\\');
                             if (iCmdLocIndex != -1)
                             {
@@ -162,7 +162,7 @@ namespace QuadeRio
                                     // account is not in the batch list is skipped.
                                     if (string.Compare(strBatchSelected, strBatchEmailID[iBatchAccount], true) == 0)
                                     {
-                                        bl_Found = true;
+                                        blFound = true;
                                         strMailUserName = strBatchSelected;
                                         strMailPassword = strBatchPasswords[iBatchAccount];
                                         break;
@@ -170,7 +170,7 @@ namespace QuadeRio
                                 }
                             }
 
-                            if (bl_Found == false)
+                            if (blFound == false)
                             {
                                 continue;
                             }
@@ -263,13 +263,13 @@ namespace QuadeRio
                                         // credentials are looked up, and the session is opened.
                                         if (checkBoxBatchModeTarget.Checked == true && checkBoxBatchModeTarget.Visible == true)
                                         {
-                                            string strSourceRead2 = string.Empty;
+                                            string strSourceAccount = string.Empty;
                                             try
                                             {
                                                 if (checkBoxBatchMode.Checked)
-                                                    strSourceRead2 = strMailUserName;
+                                                    strSourceAccount = strMailUserName;
                                                 else if (strAccountsSelected.Count == 1)
-                                                    strSourceRead2 = strAccountsSelected[0];
+                                                    strSourceAccount = strAccountsSelected[0];
 
                                             }
                                             catch (Exception) { }
@@ -281,7 +281,7 @@ namespace QuadeRio
                                                 {
                                                     try
                                                     {
-                                                        if (strSourceRead2.IndexOf(strAccountsSelected[iBatchTargetChange], 0, strSourceRead2.Length, StringComparison.OrdinalIgnoreCase) == 0)
+                                                        if (strSourceAccount.IndexOf(strAccountsSelected[iBatchTargetChange], 0, strSourceAccount.Length, StringComparison.OrdinalIgnoreCase) == 0)
                                                         {
                                                             strTargetAccount = strTargetAccountsSelected[iBatchTargetChange];
                                                             break;
@@ -297,13 +297,13 @@ namespace QuadeRio
                                                     try
                                                     {
                                                         bool blTargetFound = false;
-                                                        for (int u = 0; u < strBatchEmailIDTargets.Count; u++)
+                                                        for (int iBatchTarget = 0; iBatchTarget < strBatchEmailIDTargets.Count; iBatchTarget++)
                                                         {
-                                                            if (strTargetAccount == strBatchEmailIDTargets[u])
+                                                            if (strTargetAccount == strBatchEmailIDTargets[iBatchTarget])
                                                             {
                                                                 blTargetFound = true;
-                                                                strMailUserNameTarget = strBatchEmailIDTargets[u];
-                                                                strMailPasswordTarget = strBatchPasswordsTargets[u];
+                                                                strMailUserNameTarget = strBatchEmailIDTargets[iBatchTarget];
+                                                                strMailPasswordTarget = strBatchPasswordsTargets[iBatchTarget];
                                                                 break;
                                                             }
                                                         }
@@ -319,8 +319,7 @@ namespace QuadeRio
                                                         {
                                                             try
                                                             {
-                                                                string strWriteLine = string.Empty;
-                                                                strWriteLine = "Some Error encountered while checking User name && Password " + strTargetAccount + " Email Account.";
+                                                                string strWriteLine = "Some Error encountered while checking User name && Password " + strTargetAccount + " Email Account.";
                                                                 WriteLog(strWriteLine);
                                                             }
                                                             catch { }
@@ -329,19 +328,18 @@ namespace QuadeRio
 
                                                         try
                                                         {
-                                                            string strWriteLine = string.Empty;
-                                                            strWriteLine = "Target Email Account" + " : " + strMailUserNameTarget;
+                                                            string strWriteLine = "Target Email Account" + " : " + strMailUserNameTarget;
                                                             WriteLog(strWriteLine);
                                                         }
                                                         catch { }
 
                                                         CreateIMAPFolders(clientImapTargetChilkat, clientImapTarget, clientImapTargetX);
                                                     }
-                                                    catch (Exception exPA)
+                                                    catch (Exception exTarget)
                                                     {
-                                                        MessageBoxButtons btArptMSg = MessageBoxButtons.OK;
-                                                        string strArptMsg = "Some Error encountered while checking User name && Password " + strTargetAccount + " user." + "\r\n" + exPA.Message + ".";
-                                                        MessageBox.Show(strArptMsg, strMessageBoxCaption, btArptMSg, MessageBoxIcon.Exclamation);
+                                                        MessageBoxButtons btTargetMsg = MessageBoxButtons.OK;
+                                                        string strTargetMsg = "Some Error encountered while checking User name && Password " + strTargetAccount + " user." + "\r\n" + exTarget.Message + ".";
+                                                        MessageBox.Show(strTargetMsg, strMessageBoxCaption, btTargetMsg, MessageBoxIcon.Exclamation);
                                                         continue;
                                                     }
                                                 }
@@ -485,14 +483,14 @@ namespace QuadeRio
                                         strOffice365Path = strOffice365PathTemp;
 
                                         var client = Client;
-                                        string strRoot1 = string.Empty;
+                                        string strRootUri = string.Empty;
                                         {
                                             // Primary-mailbox mode writes under the mailbox root.
                                             // Otherwise it writes under the archive root.
                                             if (checkBoxPMailbox.Checked == true)
-                                                strRoot1 = mailboxInfo.RootUri;
+                                                strRootUri = mailboxInfo.RootUri;
                                             else
-                                                strRoot1 = "archivemsgfolderroot";
+                                                strRootUri = "archivemsgfolderroot";
                                         }
 
                                         // In PST-style batch mode the account folder is not
@@ -501,7 +499,7 @@ namespace QuadeRio
                                         if (checkBoxPST.Checked == false || checkBoxPST.Visible == false)
                                         {
                                             if (checkBoxCloudDefaultFoldersSave.Checked == false)
-                                                RootFolder = client.CreateFolder(strRoot1, strOffice365PathTemp);
+                                                RootFolder = client.CreateFolder(strRootUri, strOffice365PathTemp);
                                         }
                                     }
                                     catch
@@ -625,7 +623,7 @@ namespace QuadeRio
                         // For PST-style Exchange and Office 365 targets the paired mailbox is
                         // chosen per folder. Impersonation is tried first, and its failure is
                         // ignored.
-                        if (ListSelectedPath[iSeOnly].Length > 0)
+                        if (ListSelectedPath[iSelected].Length > 0)
                         {
                             if (checkBoxPST.Checked == true && checkBoxPST.Visible == true)
                                 if (iSavingType == 11 || iSavingType == 23)
@@ -668,11 +666,10 @@ namespace QuadeRio
                                                             Client.ImpersonateUser(ItemChoice.SmtpAddress, strTargetAccount);
                                                         }
                                                         catch (Exception) { }
-                                                        ExchangeMailboxInfo emi = Client.GetMailboxInfo(strTargetAccount);
 
                                                         // mailboxInfo now names the target mailbox, and the
                                                         // well-known folder URIs below resolve against it.
-                                                        mailboxInfo = emi;
+                                                        mailboxInfo = Client.GetMailboxInfo(strTargetAccount);
                                                         string strActualLogin = strTargetAccount;
                                                         // The source and target names are logged only when
                                                         // the target changes, not for every folder.
@@ -682,8 +679,7 @@ namespace QuadeRio
                                                             {
                                                                 try
                                                                 {
-                                                                    string strWriteLine = string.Empty;
-                                                                    strWriteLine = "Source User Name" + " : " + strSourceRead;
+                                                                    string strWriteLine = "Source User Name" + " : " + strSourceRead;
                                                                     WriteLog(strWriteLine);
 
 
@@ -717,7 +713,7 @@ namespace QuadeRio
 
                             try
                             {
-                                string strCurFolder = ListSelectedPath[iSeOnly];
+                                string strCurFolder = ListSelectedPath[iSelected];
                                 try
                                 {
                                     // The tree label's " (n)" suffix is cut at its last
@@ -737,35 +733,33 @@ namespace QuadeRio
                                 // with "sent items" or "sent" are processed.
                                 if (checkBoxSelectiveFolders.Checked == true && checkBoxExportSentFolder.Checked == true)
                                 {
-                                    string strFolderAdd = strCurFolder;
-                                    if (strFolderAdd.ToLower().EndsWith("sent items") || strFolderAdd.ToLower().EndsWith("sent"))
+                                    if (strCurFolder.ToLower().EndsWith("sent items") || strCurFolder.ToLower().EndsWith("sent"))
                                     { }
                                     else
                                         continue;
 
                                 }
 
-                                string folderPathLong222 = strCurFolder;
-                                int iPos2x;
+                                int iPosClose;
                                 folderInfo_Write = folderInfoTemp;
                                 folderPath = folderPathTemp;
-                                strCurrentFolder = folderPathLong222;
+                                strCurrentFolder = strCurFolder;
                                 string tempPath = strCurrentFolder;
                                 // Every " (...)" group is removed from the display name, wherever
                                 // it appears. An unmatched " (" ends the loop and leaves the rest
                                 // as it is.
                                 while (true)
                                 {
-                                    int iPos1 = tempPath.IndexOf(" (", 0);
-                                    if (iPos1 == -1)
+                                    int iPosOpen = tempPath.IndexOf(" (", 0);
+                                    if (iPosOpen == -1)
                                     {
                                         break;
                                     }
                                     else
                                     {
-                                        iPos2x = tempPath.IndexOf(')', iPos1);
-                                        if (iPos2x != -1)
-                                            tempPath = tempPath.Remove(iPos1, iPos2x - iPos1 + 1);
+                                        iPosClose = tempPath.IndexOf(')', iPosOpen);
+                                        if (iPosClose != -1)
+                                            tempPath = tempPath.Remove(iPosOpen, iPosClose - iPosOpen + 1);
                                         else
                                             break;
                                     }
@@ -781,10 +775,10 @@ namespace QuadeRio
 
                                 // Drops the account part before the first backslash. A path with
                                 // no backslash is the account node itself and is skipped.
-                                string folderRecx = strCurFolder;
-                                int iCommandLoc = folderRecx.IndexOf('\\');
+                                string folderSubPath = strCurFolder;
+                                int iCommandLoc = folderSubPath.IndexOf('\\');
                                 if (iCommandLoc != -1)
-                                    folderRecx = folderRecx.Remove(0, iCommandLoc + 1);
+                                    folderSubPath = folderSubPath.Remove(0, iCommandLoc + 1);
                                 else
                                     continue;
 
@@ -802,10 +796,10 @@ namespace QuadeRio
                                     // folderInfo_Write ends on the deepest folder.
                                     while (iCmdLocation != -1)
                                     {
-                                        iCmdLocation = folderRecx.IndexOf('\\');
+                                        iCmdLocation = folderSubPath.IndexOf('\\');
                                         if (iCmdLocation != -1)
                                         {
-                                            string strFolderAdd = folderRecx.Substring(0, iCmdLocation);
+                                            string strFolderAdd = folderSubPath.Substring(0, iCmdLocation);
 
                                             try
                                             {
@@ -932,7 +926,7 @@ namespace QuadeRio
                                             }
                                             else
                                                 folderInfo_Write = folderInfo_WriteTemp;
-                                            folderRecx = folderRecx.Remove(0, iCmdLocation + 1);
+                                            folderSubPath = folderSubPath.Remove(0, iCmdLocation + 1);
                                         }
                                         else
                                         {
@@ -940,29 +934,29 @@ namespace QuadeRio
                                             // to. Every branch ends the walk with break.
                                             try
                                             {
-                                                folderRecx = folderRecx.Substring(0, folderRecx.LastIndexOf(" ("));
+                                                folderSubPath = folderSubPath.Substring(0, folderSubPath.LastIndexOf(" ("));
                                             }
                                             catch
                                             { }
 
                                             string strLanguageCheck = string.Empty;
                                             if (checkBoxLanguage.Checked)
-                                                strLanguageCheck = ReturnLanguageText(ref folderRecx);
+                                                strLanguageCheck = ReturnLanguageText(ref folderSubPath);
 
-                                            string strNotChange = folderRecx;
+                                            string strNotChange = folderSubPath;
                                             if (strLanguageCheck.Length > 0)
-                                                folderRecx = strLanguageCheck;
-                                            FolderInfo folderInfo_WriteTemp = folderInfo_Write.GetSubFolder(folderRecx, true);
+                                                folderSubPath = strLanguageCheck;
+                                            FolderInfo folderInfo_WriteTemp = folderInfo_Write.GetSubFolder(folderSubPath, true);
                                             if (folderInfo_WriteTemp == null)
                                             {
                                                 if (strNotChange.ToLower().EndsWith("notes"))
                                                 {
-                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.StickyNote");
+                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.StickyNote");
                                                     break;
                                                 }
                                                 else if (strNotChange.ToLower().EndsWith("tasks"))
                                                 {
-                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Task");
+                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Task");
                                                     break;
                                                 }
                                                 else if (strNotChange.ToLower().EndsWith("inbox"))
@@ -971,15 +965,15 @@ namespace QuadeRio
                                                     {
                                                         try
                                                         {
-                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderRecx, StandardIpmFolder.Inbox);
+                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderSubPath, StandardIpmFolder.Inbox);
                                                         }
                                                         catch
                                                         {
-                                                            folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                            folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
                                                         }
                                                     }
                                                     else
-                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
 
                                                     break;
                                                 }
@@ -989,7 +983,7 @@ namespace QuadeRio
                                                     {
                                                         try
                                                         {
-                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderRecx, StandardIpmFolder.DeletedItems);
+                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderSubPath, StandardIpmFolder.DeletedItems);
                                                         }
                                                         catch
                                                         {
@@ -997,7 +991,7 @@ namespace QuadeRio
                                                         }
                                                     }
                                                     else
-                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
                                                     break;
                                                 }
                                                 else if (strNotChange.ToLower().EndsWith("drafts"))
@@ -1006,15 +1000,15 @@ namespace QuadeRio
                                                     {
                                                         try
                                                         {
-                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderRecx, StandardIpmFolder.Drafts);
+                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderSubPath, StandardIpmFolder.Drafts);
                                                         }
                                                         catch
                                                         {
-                                                            folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                            folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
                                                         }
                                                     }
                                                     else
-                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
                                                     break;
                                                 }
                                                 else if (strNotChange.ToLower().EndsWith("sent items") || strNotChange.ToLower().EndsWith("sent"))
@@ -1023,15 +1017,15 @@ namespace QuadeRio
                                                     {
                                                         try
                                                         {
-                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderRecx, StandardIpmFolder.SentItems);
+                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderSubPath, StandardIpmFolder.SentItems);
                                                         }
                                                         catch
                                                         {
-                                                            folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                            folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
                                                         }
                                                     }
                                                     else
-                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
                                                     break;
                                                 }
                                                 else if (strNotChange.ToLower().EndsWith("outbox"))
@@ -1040,29 +1034,29 @@ namespace QuadeRio
                                                     {
                                                         try
                                                         {
-                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderRecx, StandardIpmFolder.Outbox);
+                                                            folderInfo_Write = objPersStorage.CreatePredefinedFolder(folderSubPath, StandardIpmFolder.Outbox);
                                                         }
                                                         catch
                                                         {
-                                                            folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                            folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
                                                         }
                                                     }
                                                     else
-                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Inbox");
+                                                        folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Inbox");
                                                     break;
                                                 }
                                                 else if (strNotChange.ToLower().EndsWith("calendar"))
                                                 {
-                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Appointment");
+                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Appointment");
                                                     break;
                                                 }
                                                 else if (strNotChange.ToLower().EndsWith("contacts"))
                                                 {
-                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx, "IPF.Contact");
+                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath, "IPF.Contact");
                                                     break;
                                                 }
                                                 else
-                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderRecx);
+                                                    folderInfo_Write = folderInfo_Write.AddSubFolder(folderSubPath);
                                                 break;
                                             }
                                             else
@@ -1075,48 +1069,48 @@ namespace QuadeRio
                                 {
                                     // Combo index 21 flattens the whole path into one folder named
                                     // after the last segment.
-                                    if (iCurrentComboBoxSavingTypeIndex == 21)
+                                    if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                                     {
                                         try
                                         {
                                             while (iCmdLocation != -1)
                                             {
-                                                iCmdLocation = folderRecx.IndexOf('\\');
+                                                iCmdLocation = folderSubPath.IndexOf('\\');
                                                 if (iCmdLocation == -1)
                                                 {
                                                     break;
                                                 }
                                                 else
                                                 {
-                                                    folderRecx = folderRecx.Remove(0, iCmdLocation + 1);
+                                                    folderSubPath = folderSubPath.Remove(0, iCmdLocation + 1);
                                                 }
                                             }
                                             try
                                             {
-                                                folderRecx = folderRecx.Substring(0, folderRecx.LastIndexOf(" ("));
+                                                folderSubPath = folderSubPath.Substring(0, folderSubPath.LastIndexOf(" ("));
                                             }
                                             catch
                                             { }
 
-                                            folderRecx = folderRecx.Trim();
+                                            folderSubPath = folderSubPath.Trim();
                                             if (blFlatFolderHierarchy == true)
-                                                folderRecx = folderRecx.Replace('.', '_');
+                                                folderSubPath = folderSubPath.Replace('.', '_');
 
                                             string strLanguageCheck = string.Empty;
                                             if (checkBoxLanguage.Checked)
-                                                strLanguageCheck = ReturnLanguageText(ref folderRecx);
+                                                strLanguageCheck = ReturnLanguageText(ref folderSubPath);
 
                                             if (strLanguageCheck.Length > 0)
-                                                folderRecx = strLanguageCheck;
+                                                folderSubPath = strLanguageCheck;
 
                                             // The name is joined to the base with "_". Characters
                                             // listed below become "_", and the result is cut to 20
                                             // characters. Example: "Backup_Sent Items" becomes
                                             // "Backup_Sent_Items".
                                             if (folderPath.Length == 0)
-                                                folderPath = folderRecx;
+                                                folderPath = folderSubPath;
                                             else
-                                                folderPath = folderPath + "_" + folderRecx;
+                                                folderPath = folderPath + "_" + folderSubPath;
 
                                             folderPath = folderPath.Replace("/", "_");
                                             folderPath = folderPath.Replace("-", "_");
@@ -1156,66 +1150,66 @@ namespace QuadeRio
                                         {
                                             while (iCmdLocation != -1)
                                             {
-                                                iCmdLocation = folderRecx.IndexOf('\\');
+                                                iCmdLocation = folderSubPath.IndexOf('\\');
                                                 if (iCmdLocation != -1)
                                                 {
-                                                    string folderRecxNew = folderRecx.Substring(0, iCmdLocation);
+                                                    string folderSegment = folderSubPath.Substring(0, iCmdLocation);
 
                                                     // Anything from "!" onward in a segment is dropped.
-                                                    int iPosImap = folderRecxNew.IndexOf('!', 0);
+                                                    int iPosImap = folderSegment.IndexOf('!', 0);
                                                     if (iPosImap != -1)
-                                                        folderRecxNew = folderRecxNew.Remove(iPosImap, folderRecxNew.Length - iPosImap);
+                                                        folderSegment = folderSegment.Remove(iPosImap, folderSegment.Length - iPosImap);
 
                                                     try
                                                     {
-                                                        folderRecxNew = folderRecxNew.Substring(0, folderRecxNew.LastIndexOf(" ("));
+                                                        folderSegment = folderSegment.Substring(0, folderSegment.LastIndexOf(" ("));
                                                     }
                                                     catch
                                                     { }
 
-                                                    folderRecxNew = folderRecxNew.Trim();
+                                                    folderSegment = folderSegment.Trim();
                                                     // For combo indexes 18 and 27 with default folders,
                                                     // sent folders map onto the Gmail system Sent Mail
                                                     // folder. Only the first matching form is replaced.
                                                     if (checkBoxCloudDefaultFoldersSave.Checked == true)
-                                                        if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
-                                                            if (folderRecxNew.IndexOf("Sent Mail", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent Mail", "[Gmail]/Sent Mail");
-                                                            else if (folderRecxNew.IndexOf("Sent Items", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent Items", "[Gmail]/Sent Mail");
-                                                            else if (folderRecxNew.IndexOf("Sent", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent", "[Gmail]/Sent Mail");
+                                                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
+                                                            if (folderSegment.IndexOf("Sent Mail", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent Mail", "[Gmail]/Sent Mail");
+                                                            else if (folderSegment.IndexOf("Sent Items", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent Items", "[Gmail]/Sent Mail");
+                                                            else if (folderSegment.IndexOf("Sent", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent", "[Gmail]/Sent Mail");
 
                                                     if (blFlatFolderHierarchy == true)
-                                                        folderRecxNew = folderRecxNew.Replace('.', '_');
+                                                        folderSegment = folderSegment.Replace('.', '_');
 
                                                     string strReadLanguage = string.Empty;
                                                     if (checkBoxLanguage.Checked == true)
-                                                        strReadLanguage = ReturnLanguageText(ref folderRecxNew);
+                                                        strReadLanguage = ReturnLanguageText(ref folderSegment);
 
                                                     if (strReadLanguage.Length > 0)
-                                                        folderRecxNew = strReadLanguage;
+                                                        folderSegment = strReadLanguage;
 
-                                                    string folderRecxNew2 = string.Empty;
+                                                    string folderSegmentWithSep = string.Empty;
                                                     if (folderPath.Length == 0)
-                                                        folderRecxNew2 = folderRecxNew;
+                                                        folderSegmentWithSep = folderSegment;
                                                     else
                                                     {
                                                         // Separator choice: a dot in flat mode, a backslash
                                                         // for combo index 28, a slash otherwise. The first
                                                         // segment gets no separator.
                                                         if (blFlatFolderHierarchy == true)
-                                                            folderRecxNew2 = "." + folderRecxNew;
-                                                        else if (iCurrentComboBoxSavingTypeIndex == 28)
-                                                            folderRecxNew2 = "\\" + folderRecxNew;
+                                                            folderSegmentWithSep = "." + folderSegment;
+                                                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                                                            folderSegmentWithSep = "\\" + folderSegment;
                                                         else
-                                                            folderRecxNew2 = "/" + folderRecxNew;
+                                                            folderSegmentWithSep = "/" + folderSegment;
                                                     }
 
                                                     try
                                                     {
-                                                        Chilkat.Mailboxes mailBoxesTemp = clientImapTargetChilkat.ListMailboxes(folderPath + folderRecxNew2, "*");
-                                                        bool bl_found = false;
+                                                        Chilkat.Mailboxes mailBoxesTemp = clientImapTargetChilkat.ListMailboxes(folderPath + folderSegmentWithSep, "*");
+                                                        bool blFound = false;
                                                         if (mailBoxesTemp.Count > 0)
                                                         {
                                                             try
@@ -1225,20 +1219,20 @@ namespace QuadeRio
                                                                 // in the same form as the built path, ignoring case.
                                                                 char[] splitWith = clientImapTargetChilkat.SeparatorChar.ToCharArray();
 
-                                                                for (int iDel = 0; iDel < mailBoxesTemp.Count; iDel++)
+                                                                for (int iBox = 0; iBox < mailBoxesTemp.Count; iBox++)
                                                                 {
                                                                     try
                                                                     {
-                                                                        string[] strDelFolders = mailBoxesTemp.GetName(iDel).Split(splitWith);
-                                                                        string strSrcFolder = strDelFolders[0];
-                                                                        for (int iDelx = 1; iDelx < strDelFolders.Length; iDelx++)
+                                                                        string[] strNameParts = mailBoxesTemp.GetName(iBox).Split(splitWith);
+                                                                        string strListedFolder = strNameParts[0];
+                                                                        for (int iPart = 1; iPart < strNameParts.Length; iPart++)
                                                                             if (blFlatFolderHierarchy == true)
-                                                                                strSrcFolder = strSrcFolder + "." + strDelFolders[iDelx];
+                                                                                strListedFolder = strListedFolder + "." + strNameParts[iPart];
                                                                             else
-                                                                                strSrcFolder = strSrcFolder + "/" + strDelFolders[iDelx];
-                                                                        if (string.Compare(strSrcFolder, folderPath + folderRecxNew2, true) == 0)
+                                                                                strListedFolder = strListedFolder + "/" + strNameParts[iPart];
+                                                                        if (string.Compare(strListedFolder, folderPath + folderSegmentWithSep, true) == 0)
                                                                         {
-                                                                            bl_found = true;
+                                                                            blFound = true;
                                                                             break;
                                                                         }
                                                                     }
@@ -1248,10 +1242,10 @@ namespace QuadeRio
                                                             catch { }
                                                         }
 
-                                                        if (bl_found == false)
+                                                        if (blFound == false)
                                                         {
                                                             string folderPathPrev = folderPath;
-                                                            folderPath = folderPath + folderRecxNew2;
+                                                            folderPath = folderPath + folderSegmentWithSep;
 
                                                             try
                                                             {
@@ -1265,33 +1259,33 @@ namespace QuadeRio
                                                                     {
                                                                         folderPath = folderPathPrev;
                                                                         if (blFlatFolderHierarchy)
-                                                                            folderPath = folderPath + "INBOX." + folderRecxNew;
+                                                                            folderPath = folderPath + "INBOX." + folderSegment;
                                                                         else
-                                                                            folderPath = folderPath + '_' + folderRecxNew;
+                                                                            folderPath = folderPath + '_' + folderSegment;
                                                                         folderPath = folderPath.Trim();
 
                                                                         mailBoxesTemp = clientImapTargetChilkat.ListMailboxes(folderPath, "*");
-                                                                        bl_found = false;
+                                                                        blFound = false;
                                                                         if (mailBoxesTemp.Count > 0)
                                                                         {
                                                                             try
                                                                             {
                                                                                 char[] splitWith = clientImapTargetChilkat.SeparatorChar.ToCharArray();
 
-                                                                                for (int iDel = 0; iDel < mailBoxesTemp.Count; iDel++)
+                                                                                for (int iBox = 0; iBox < mailBoxesTemp.Count; iBox++)
                                                                                 {
                                                                                     try
                                                                                     {
-                                                                                        string[] strDelFolders = mailBoxesTemp.GetName(iDel).Split(splitWith);
-                                                                                        string strSrcFolder = strDelFolders[0];
-                                                                                        for (int iDelx = 1; iDelx < strDelFolders.Length; iDelx++)
+                                                                                        string[] strNameParts = mailBoxesTemp.GetName(iBox).Split(splitWith);
+                                                                                        string strListedFolder = strNameParts[0];
+                                                                                        for (int iPart = 1; iPart < strNameParts.Length; iPart++)
                                                                                             if (blFlatFolderHierarchy == true)
-                                                                                                strSrcFolder = strSrcFolder + "." + strDelFolders[iDelx];
+                                                                                                strListedFolder = strListedFolder + "." + strNameParts[iPart];
                                                                                             else
-                                                                                                strSrcFolder = strSrcFolder + "/" + strDelFolders[iDelx];
-                                                                                        if (string.Compare(strSrcFolder, folderPath, true) == 0)
+                                                                                                strListedFolder = strListedFolder + "/" + strNameParts[iPart];
+                                                                                        if (string.Compare(strListedFolder, folderPath, true) == 0)
                                                                                         {
-                                                                                            bl_found = true;
+                                                                                            blFound = true;
                                                                                             break;
                                                                                         }
                                                                                     }
@@ -1301,7 +1295,7 @@ namespace QuadeRio
                                                                             catch { }
                                                                         }
 
-                                                                        if (bl_found == false)
+                                                                        if (blFound == false)
                                                                             clientImapTargetChilkat.CreateMailbox(folderPath);
                                                                     }
                                                                     catch (Exception)
@@ -1314,62 +1308,62 @@ namespace QuadeRio
                                                             }
                                                         }
                                                         else
-                                                            folderPath = folderPath + folderRecxNew2;
+                                                            folderPath = folderPath + folderSegmentWithSep;
                                                     }
                                                     catch
                                                     {
-                                                        folderPath = folderPath + folderRecxNew2;
+                                                        folderPath = folderPath + folderSegmentWithSep;
                                                     }
 
-                                                    folderRecx = folderRecx.Remove(0, iCmdLocation + 1);
+                                                    folderSubPath = folderSubPath.Remove(0, iCmdLocation + 1);
                                                 }
                                                 else
                                                 {
-                                                    int iPosImap = folderRecx.IndexOf('!', 0);
+                                                    int iPosImap = folderSubPath.IndexOf('!', 0);
                                                     if (iPosImap != -1)
-                                                        folderRecx = folderRecx.Remove(iPosImap, folderRecx.Length - iPosImap);
+                                                        folderSubPath = folderSubPath.Remove(iPosImap, folderSubPath.Length - iPosImap);
 
-                                                    string folderRecxNew = folderRecx;
+                                                    string folderSegment = folderSubPath;
 
                                                     try
                                                     {
-                                                        folderRecxNew = folderRecxNew.Substring(0, folderRecxNew.LastIndexOf(" ("));
+                                                        folderSegment = folderSegment.Substring(0, folderSegment.LastIndexOf(" ("));
                                                     }
                                                     catch
                                                     { }
-                                                    folderRecxNew = folderRecxNew.Trim();
+                                                    folderSegment = folderSegment.Trim();
                                                     if (checkBoxCloudDefaultFoldersSave.Checked == true)
-                                                        if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
-                                                            if (folderRecxNew.IndexOf("Sent Mail", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent Mail", "[Gmail]/Sent Mail");
-                                                            else if (folderRecxNew.IndexOf("Sent Items", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent Items", "[Gmail]/Sent Mail");
-                                                            else if (folderRecxNew.IndexOf("Sent", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent", "[Gmail]/Sent Mail");
+                                                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
+                                                            if (folderSegment.IndexOf("Sent Mail", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent Mail", "[Gmail]/Sent Mail");
+                                                            else if (folderSegment.IndexOf("Sent Items", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent Items", "[Gmail]/Sent Mail");
+                                                            else if (folderSegment.IndexOf("Sent", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent", "[Gmail]/Sent Mail");
 
                                                     if (blFlatFolderHierarchy == true)
-                                                        folderRecxNew = folderRecxNew.Replace('.', '_');
+                                                        folderSegment = folderSegment.Replace('.', '_');
 
 
 
                                                     string strReadLanguage = string.Empty;
                                                     if (checkBoxLanguage.Checked == true)
-                                                        strReadLanguage = ReturnLanguageText(ref folderRecxNew);
+                                                        strReadLanguage = ReturnLanguageText(ref folderSegment);
 
                                                     if (strReadLanguage.Length > 0)
-                                                        folderRecxNew = strReadLanguage;
+                                                        folderSegment = strReadLanguage;
 
-                                                    string folderRecxNew2 = string.Empty;
+                                                    string folderSegmentWithSep = string.Empty;
                                                     if (folderPath.Length == 0)
-                                                        folderRecxNew2 = folderRecxNew;
+                                                        folderSegmentWithSep = folderSegment;
                                                     else
                                                     {
                                                         if (blFlatFolderHierarchy == true)
-                                                            folderRecxNew2 = "." + folderRecxNew;
-                                                        else if (iCurrentComboBoxSavingTypeIndex == 28)
-                                                            folderRecxNew2 = "\\" + folderRecxNew;
+                                                            folderSegmentWithSep = "." + folderSegment;
+                                                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                                                            folderSegmentWithSep = "\\" + folderSegment;
                                                         else
-                                                            folderRecxNew2 = "/" + folderRecxNew;
+                                                            folderSegmentWithSep = "/" + folderSegment;
                                                     }
 
                                                     try
@@ -1382,14 +1376,14 @@ namespace QuadeRio
                                                                 // that exists under "[Gmail]/" is used in place of a
                                                                 // new one.
                                                                 if (folderPath.Length == 0)
-                                                                    if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                                                    if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                                                     {
-                                                                        string folderRecxNew3 = "[Gmail]/" + folderRecxNew2;
+                                                                        string folderSegmentGmail = "[Gmail]/" + folderSegmentWithSep;
                                                                         try
                                                                         {
-                                                                            Chilkat.Mailboxes mailBoxesTempx = clientImapTargetChilkat.ListMailboxes(folderPath + folderRecxNew3, "*");
-                                                                            if (mailBoxesTempx.Count > 0)
-                                                                                folderRecxNew2 = folderRecxNew3;
+                                                                            Chilkat.Mailboxes mailBoxesGmail = clientImapTargetChilkat.ListMailboxes(folderPath + folderSegmentGmail, "*");
+                                                                            if (mailBoxesGmail.Count > 0)
+                                                                                folderSegmentWithSep = folderSegmentGmail;
                                                                         }
                                                                         catch { }
 
@@ -1398,28 +1392,28 @@ namespace QuadeRio
                                                             catch { }
                                                         }
 
-                                                        Chilkat.Mailboxes mailBoxesTemp = clientImapTargetChilkat.ListMailboxes(folderPath + folderRecxNew2, "*");
-                                                        bool bl_found = false;
+                                                        Chilkat.Mailboxes mailBoxesTemp = clientImapTargetChilkat.ListMailboxes(folderPath + folderSegmentWithSep, "*");
+                                                        bool blFound = false;
                                                         if (mailBoxesTemp.Count > 0)
                                                         {
                                                             try
                                                             {
                                                                 char[] splitWith = clientImapTargetChilkat.SeparatorChar.ToCharArray();
 
-                                                                for (int iDel = 0; iDel < mailBoxesTemp.Count; iDel++)
+                                                                for (int iBox = 0; iBox < mailBoxesTemp.Count; iBox++)
                                                                 {
                                                                     try
                                                                     {
-                                                                        string[] strDelFolders = mailBoxesTemp.GetName(iDel).Split(splitWith);
-                                                                        string strSrcFolder = strDelFolders[0];
-                                                                        for (int iDelx = 1; iDelx < strDelFolders.Length; iDelx++)
+                                                                        string[] strNameParts = mailBoxesTemp.GetName(iBox).Split(splitWith);
+                                                                        string strListedFolder = strNameParts[0];
+                                                                        for (int iPart = 1; iPart < strNameParts.Length; iPart++)
                                                                             if (blFlatFolderHierarchy == true)
-                                                                                strSrcFolder = strSrcFolder + "." + strDelFolders[iDelx];
+                                                                                strListedFolder = strListedFolder + "." + strNameParts[iPart];
                                                                             else
-                                                                                strSrcFolder = strSrcFolder + "/" + strDelFolders[iDelx];
-                                                                        if (string.Compare(strSrcFolder, folderPath + folderRecxNew2, true) == 0)
+                                                                                strListedFolder = strListedFolder + "/" + strNameParts[iPart];
+                                                                        if (string.Compare(strListedFolder, folderPath + folderSegmentWithSep, true) == 0)
                                                                         {
-                                                                            bl_found = true;
+                                                                            blFound = true;
                                                                             break;
                                                                         }
                                                                     }
@@ -1429,10 +1423,10 @@ namespace QuadeRio
                                                             catch { }
                                                         }
 
-                                                        if (bl_found == false)
+                                                        if (blFound == false)
                                                         {
                                                             string folderPathPrev = folderPath;
-                                                            folderPath = folderPath + folderRecxNew2;
+                                                            folderPath = folderPath + folderSegmentWithSep;
                                                             try
                                                             {
                                                                 folderPath = folderPath.Trim();
@@ -1442,14 +1436,14 @@ namespace QuadeRio
                                                                     {
                                                                         folderPath = folderPathPrev;
                                                                         if (blFlatFolderHierarchy)
-                                                                            folderPath = folderPath + "INBOX." + folderRecxNew;
+                                                                            folderPath = folderPath + "INBOX." + folderSegment;
                                                                         else
-                                                                            folderPath = folderPath + '_' + folderRecxNew;
+                                                                            folderPath = folderPath + '_' + folderSegment;
 
                                                                         folderPath = folderPath.Trim();
 
                                                                         mailBoxesTemp = clientImapTargetChilkat.ListMailboxes(folderPath, "*");
-                                                                        bl_found = false;
+                                                                        blFound = false;
                                                                         if (mailBoxesTemp != null)
                                                                             if (mailBoxesTemp.Count > 0)
                                                                             {
@@ -1457,20 +1451,20 @@ namespace QuadeRio
                                                                                 {
                                                                                     char[] splitWith = clientImapTargetChilkat.SeparatorChar.ToCharArray();
 
-                                                                                    for (int iDel = 0; iDel < mailBoxesTemp.Count; iDel++)
+                                                                                    for (int iBox = 0; iBox < mailBoxesTemp.Count; iBox++)
                                                                                     {
                                                                                         try
                                                                                         {
-                                                                                            string[] strDelFolders = mailBoxesTemp.GetName(iDel).Split(splitWith);
-                                                                                            string strSrcFolder = strDelFolders[0];
-                                                                                            for (int iDelx = 1; iDelx < strDelFolders.Length; iDelx++)
+                                                                                            string[] strNameParts = mailBoxesTemp.GetName(iBox).Split(splitWith);
+                                                                                            string strListedFolder = strNameParts[0];
+                                                                                            for (int iPart = 1; iPart < strNameParts.Length; iPart++)
                                                                                                 if (blFlatFolderHierarchy == true)
-                                                                                                    strSrcFolder = strSrcFolder + "." + strDelFolders[iDelx];
+                                                                                                    strListedFolder = strListedFolder + "." + strNameParts[iPart];
                                                                                                 else
-                                                                                                    strSrcFolder = strSrcFolder + "/" + strDelFolders[iDelx];
-                                                                                            if (string.Compare(strSrcFolder, folderPath, true) == 0)
+                                                                                                    strListedFolder = strListedFolder + "/" + strNameParts[iPart];
+                                                                                            if (string.Compare(strListedFolder, folderPath, true) == 0)
                                                                                             {
-                                                                                                bl_found = true;
+                                                                                                blFound = true;
                                                                                                 break;
 
                                                                                             }
@@ -1488,7 +1482,7 @@ namespace QuadeRio
                                                                         // base. Example: base "B" and path "B/x/y" give
                                                                         // "B/_x_y" after the slashes are replaced, then
                                                                         // "B/x_y".
-                                                                        if (bl_found == false)
+                                                                        if (blFound == false)
                                                                             if (clientImapTargetChilkat.CreateMailbox(folderPath) == false)
                                                                             {
                                                                                 try
@@ -1521,11 +1515,11 @@ namespace QuadeRio
                                                             }
                                                         }
                                                         else
-                                                            folderPath = folderPath + folderRecxNew2;
+                                                            folderPath = folderPath + folderSegmentWithSep;
                                                     }
                                                     catch
                                                     {
-                                                        folderPath = folderPath + folderRecxNew2;
+                                                        folderPath = folderPath + folderSegmentWithSep;
                                                     }
                                                     break;
                                                 }
@@ -1556,53 +1550,53 @@ namespace QuadeRio
 
                                             while (iCmdLocation != -1)
                                             {
-                                                iCmdLocation = folderRecx.IndexOf('\\');
+                                                iCmdLocation = folderSubPath.IndexOf('\\');
                                                 if (iCmdLocation != -1)
                                                 {
-                                                    string folderRecxNew = folderRecx.Substring(0, iCmdLocation);
+                                                    string folderSegment = folderSubPath.Substring(0, iCmdLocation);
 
-                                                    int iPosImap = folderRecxNew.IndexOf('!', 0);
+                                                    int iPosImap = folderSegment.IndexOf('!', 0);
                                                     if (iPosImap != -1)
-                                                        folderRecxNew = folderRecxNew.Remove(iPosImap, folderRecxNew.Length - iPosImap);
+                                                        folderSegment = folderSegment.Remove(iPosImap, folderSegment.Length - iPosImap);
 
                                                     try
                                                     {
-                                                        folderRecxNew = folderRecxNew.Substring(0, folderRecxNew.LastIndexOf(" ("));
+                                                        folderSegment = folderSegment.Substring(0, folderSegment.LastIndexOf(" ("));
                                                     }
                                                     catch
                                                     { }
 
-                                                    folderRecxNew = folderRecxNew.Trim();
+                                                    folderSegment = folderSegment.Trim();
                                                     if (checkBoxCloudDefaultFoldersSave.Checked == true)
-                                                        if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
-                                                            if (folderRecxNew.IndexOf("Sent Mail", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent Mail", "[Gmail]/Sent Mail");
-                                                            else if (folderRecxNew.IndexOf("Sent Items", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent Items", "[Gmail]/Sent Mail");
-                                                            else if (folderRecxNew.IndexOf("Sent", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent", "[Gmail]/Sent Mail");
+                                                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
+                                                            if (folderSegment.IndexOf("Sent Mail", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent Mail", "[Gmail]/Sent Mail");
+                                                            else if (folderSegment.IndexOf("Sent Items", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent Items", "[Gmail]/Sent Mail");
+                                                            else if (folderSegment.IndexOf("Sent", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent", "[Gmail]/Sent Mail");
 
                                                     if (blFlatFolderHierarchy == true)
-                                                        folderRecxNew = folderRecxNew.Replace('.', '_');
+                                                        folderSegment = folderSegment.Replace('.', '_');
 
                                                     string strReadLanguage = string.Empty;
                                                     if (checkBoxLanguage.Checked == true)
-                                                        strReadLanguage = ReturnLanguageText(ref folderRecxNew);
+                                                        strReadLanguage = ReturnLanguageText(ref folderSegment);
 
                                                     if (strReadLanguage.Length > 0)
-                                                        folderRecxNew = strReadLanguage;
+                                                        folderSegment = strReadLanguage;
 
-                                                    string folderRecxNew2 = string.Empty;
+                                                    string folderSegmentWithSep = string.Empty;
                                                     if (folderPath.Length == 0)
-                                                        folderRecxNew2 = folderRecxNew;
+                                                        folderSegmentWithSep = folderSegment;
                                                     else
                                                     {
                                                         if (blFlatFolderHierarchy == true)
-                                                            folderRecxNew2 = "." + folderRecxNew;
-                                                        else if (iCurrentComboBoxSavingTypeIndex == 28)
-                                                            folderRecxNew2 = "\\" + folderRecxNew;
+                                                            folderSegmentWithSep = "." + folderSegment;
+                                                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                                                            folderSegmentWithSep = "\\" + folderSegment;
                                                         else
-                                                            folderRecxNew2 = "/" + folderRecxNew;
+                                                            folderSegmentWithSep = "/" + folderSegment;
                                                     }
 
                                                     try
@@ -1610,15 +1604,15 @@ namespace QuadeRio
                                                         if (iWritingMethod == 0)
                                                         {
 
-                                                            if (!clientImapTarget.ExistFolder(folderPath + folderRecxNew2))
+                                                            if (!clientImapTarget.ExistFolder(folderPath + folderSegmentWithSep))
                                                             {
-                                                                folderPath = folderPath + folderRecxNew2;
+                                                                folderPath = folderPath + folderSegmentWithSep;
                                                                 try
                                                                 {
                                                                     folderPath = folderPath.Trim();
                                                                     clientImapTarget.CreateFolder(folderPath);
                                                                 }
-                                                                catch (Exception exx)
+                                                                catch (Exception exCreate)
                                                                 {
                                                                     if (checkBoxCloudDefaultFoldersSave.Checked == true)
                                                                     {
@@ -1626,7 +1620,7 @@ namespace QuadeRio
                                                                         // sit under INBOX. Flat mode is switched on for the
                                                                         // rest of the run, and the folder is created again
                                                                         // with that prefix.
-                                                                        if (exx.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1)
+                                                                        if (exCreate.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1)
                                                                         {
                                                                             blFlatFolderHierarchy = true;
                                                                             folderPath = "INBOX." + folderPath;
@@ -1639,24 +1633,24 @@ namespace QuadeRio
                                                                 }
                                                             }
                                                             else
-                                                                folderPath = folderPath + folderRecxNew2;
+                                                                folderPath = folderPath + folderSegmentWithSep;
                                                         }
                                                         else
                                                         {
-                                                            MailBee.ImapMail.FolderCollection folders = clientImapTargetX.DownloadFolders(false, null, folderPath + folderRecxNew2);
+                                                            MailBee.ImapMail.FolderCollection folders = clientImapTargetX.DownloadFolders(false, null, folderPath + folderSegmentWithSep);
                                                             if (folders.Count == 0)
                                                             {
-                                                                folderPath = folderPath + folderRecxNew2;
+                                                                folderPath = folderPath + folderSegmentWithSep;
                                                                 try
                                                                 {
                                                                     folderPath = folderPath.Trim();
                                                                     clientImapTargetX.CreateFolder(folderPath);
                                                                 }
-                                                                catch (Exception exx)
+                                                                catch (Exception exCreate)
                                                                 {
                                                                     if (checkBoxCloudDefaultFoldersSave.Checked == true)
                                                                     {
-                                                                        if (exx.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1)
+                                                                        if (exCreate.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1)
                                                                         {
                                                                             blFlatFolderHierarchy = true;
                                                                             folderPath = "INBOX." + folderPath;
@@ -1669,7 +1663,7 @@ namespace QuadeRio
 
                                                                     // The parent cannot hold subfolders, so the path is
                                                                     // flattened with "_" and created again.
-                                                                    if (exx.Message.IndexOf("allow no subfolder", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                                    if (exCreate.Message.IndexOf("allow no subfolder", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                                     {
                                                                         folderPath = folderPath.Replace("/", "_");
                                                                         try
@@ -1682,7 +1676,7 @@ namespace QuadeRio
 
                                                                     // "+" is rejected by this server, so it is replaced
                                                                     // with "_" and creation is tried again.
-                                                                    if (exx.Message.IndexOf("Folder name contained invalid characters or is only spaces", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                                    if (exCreate.Message.IndexOf("Folder name contained invalid characters or is only spaces", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                                     {
                                                                         folderPath = folderPath.Replace("+", "_");
                                                                         try
@@ -1695,62 +1689,62 @@ namespace QuadeRio
                                                                 }
                                                             }
                                                             else
-                                                                folderPath = folderPath + folderRecxNew2;
+                                                                folderPath = folderPath + folderSegmentWithSep;
                                                         }
                                                     }
                                                     catch
                                                     {
-                                                        folderPath = folderPath + folderRecxNew2;
+                                                        folderPath = folderPath + folderSegmentWithSep;
                                                     }
 
-                                                    folderRecx = folderRecx.Remove(0, iCmdLocation + 1);
+                                                    folderSubPath = folderSubPath.Remove(0, iCmdLocation + 1);
                                                 }
                                                 else
                                                 {
-                                                    int iPosImap = folderRecx.IndexOf('!', 0);
+                                                    int iPosImap = folderSubPath.IndexOf('!', 0);
                                                     if (iPosImap != -1)
-                                                        folderRecx = folderRecx.Remove(iPosImap, folderRecx.Length - iPosImap);
+                                                        folderSubPath = folderSubPath.Remove(iPosImap, folderSubPath.Length - iPosImap);
 
-                                                    string folderRecxNew = folderRecx;
+                                                    string folderSegment = folderSubPath;
 
                                                     try
                                                     {
-                                                        folderRecxNew = folderRecxNew.Substring(0, folderRecxNew.LastIndexOf(" ("));
+                                                        folderSegment = folderSegment.Substring(0, folderSegment.LastIndexOf(" ("));
                                                     }
                                                     catch
                                                     { }
 
-                                                    folderRecxNew = folderRecxNew.Trim();
+                                                    folderSegment = folderSegment.Trim();
                                                     if (checkBoxCloudDefaultFoldersSave.Checked == true)
-                                                        if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
-                                                            if (folderRecxNew.IndexOf("Sent Mail", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent Mail", "[Gmail]/Sent Mail");
-                                                            else if (folderRecxNew.IndexOf("Sent Items", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent Items", "[Gmail]/Sent Mail");
-                                                            else if (folderRecxNew.IndexOf("Sent", 0) != -1)
-                                                                folderRecxNew = folderRecxNew.Replace("Sent", "[Gmail]/Sent Mail");
+                                                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
+                                                            if (folderSegment.IndexOf("Sent Mail", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent Mail", "[Gmail]/Sent Mail");
+                                                            else if (folderSegment.IndexOf("Sent Items", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent Items", "[Gmail]/Sent Mail");
+                                                            else if (folderSegment.IndexOf("Sent", 0) != -1)
+                                                                folderSegment = folderSegment.Replace("Sent", "[Gmail]/Sent Mail");
 
                                                     if (blFlatFolderHierarchy == true)
-                                                        folderRecxNew = folderRecxNew.Replace('.', '_');
+                                                        folderSegment = folderSegment.Replace('.', '_');
 
                                                     string strReadLanguage = string.Empty;
                                                     if (checkBoxLanguage.Checked == true)
-                                                        strReadLanguage = ReturnLanguageText(ref folderRecxNew);
+                                                        strReadLanguage = ReturnLanguageText(ref folderSegment);
 
                                                     if (strReadLanguage.Length > 0)
-                                                        folderRecxNew = strReadLanguage;
+                                                        folderSegment = strReadLanguage;
 
-                                                    string folderRecxNew2 = string.Empty;
+                                                    string folderSegmentWithSep = string.Empty;
                                                     if (folderPath.Length == 0)
-                                                        folderRecxNew2 = folderRecxNew;
+                                                        folderSegmentWithSep = folderSegment;
                                                     else
                                                     {
                                                         if (blFlatFolderHierarchy == true)
-                                                            folderRecxNew2 = "." + folderRecxNew;
-                                                        else if (iCurrentComboBoxSavingTypeIndex == 28)
-                                                            folderRecxNew2 = "\\" + folderRecxNew;
+                                                            folderSegmentWithSep = "." + folderSegment;
+                                                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                                                            folderSegmentWithSep = "\\" + folderSegment;
                                                         else
-                                                            folderRecxNew2 = "/" + folderRecxNew;
+                                                            folderSegmentWithSep = "/" + folderSegment;
                                                     }
 
                                                     try
@@ -1762,29 +1756,29 @@ namespace QuadeRio
                                                                 try
                                                                 {
                                                                     if (folderPath.Length == 0)
-                                                                        if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                                                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                                                         {
-                                                                            string folderRecxNew3 = "[Gmail]/" + folderRecxNew2;
-                                                                            if (clientImapTarget.ExistFolder(folderPath + folderRecxNew3))
-                                                                                folderRecxNew2 = folderRecxNew3;
+                                                                            string folderSegmentGmail = "[Gmail]/" + folderSegmentWithSep;
+                                                                            if (clientImapTarget.ExistFolder(folderPath + folderSegmentGmail))
+                                                                                folderSegmentWithSep = folderSegmentGmail;
                                                                         }
                                                                 }
                                                                 catch { }
                                                             }
 
-                                                            if (!clientImapTarget.ExistFolder(folderPath + folderRecxNew2))
+                                                            if (!clientImapTarget.ExistFolder(folderPath + folderSegmentWithSep))
                                                             {
-                                                                folderPath = folderPath + folderRecxNew2;
+                                                                folderPath = folderPath + folderSegmentWithSep;
                                                                 try
                                                                 {
                                                                     folderPath = folderPath.Trim();
                                                                     clientImapTarget.CreateFolder(folderPath);
                                                                 }
-                                                                catch (Exception exx)
+                                                                catch (Exception exCreate)
                                                                 {
                                                                     if (checkBoxCloudDefaultFoldersSave.Checked == true)
                                                                     {
-                                                                        if (exx.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1)
+                                                                        if (exCreate.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1)
                                                                         {
                                                                             blFlatFolderHierarchy = true;
                                                                             folderPath = "INBOX." + folderPath;
@@ -1797,7 +1791,7 @@ namespace QuadeRio
                                                                 }
                                                             }
                                                             else
-                                                                folderPath = folderPath + folderRecxNew2;
+                                                                folderPath = folderPath + folderSegmentWithSep;
                                                         }
                                                         else
                                                         {
@@ -1806,35 +1800,35 @@ namespace QuadeRio
                                                                 try
                                                                 {
                                                                     if (folderPath.Length == 0)
-                                                                        if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                                                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                                                         {
-                                                                            MailBee.ImapMail.FolderCollection foldersx = clientImapTargetX.DownloadFolders(false, null, folderPath + folderRecxNew2);
-                                                                            if (foldersx.Count == 0)
+                                                                            MailBee.ImapMail.FolderCollection foldersGmail = clientImapTargetX.DownloadFolders(false, null, folderPath + folderSegmentWithSep);
+                                                                            if (foldersGmail.Count == 0)
                                                                             {
-                                                                                string folderRecxNew3 = "[Gmail]/" + folderRecxNew2;
-                                                                                foldersx = clientImapTargetX.DownloadFolders(false, null, folderPath + folderRecxNew3);
-                                                                                if (foldersx.Count > 0)
-                                                                                    folderRecxNew2 = folderRecxNew3;
+                                                                                string folderSegmentGmail = "[Gmail]/" + folderSegmentWithSep;
+                                                                                foldersGmail = clientImapTargetX.DownloadFolders(false, null, folderPath + folderSegmentGmail);
+                                                                                if (foldersGmail.Count > 0)
+                                                                                    folderSegmentWithSep = folderSegmentGmail;
                                                                             }
                                                                         }
                                                                 }
                                                                 catch { }
                                                             }
 
-                                                            MailBee.ImapMail.FolderCollection folders = clientImapTargetX.DownloadFolders(false, null, folderPath + folderRecxNew2);
+                                                            MailBee.ImapMail.FolderCollection folders = clientImapTargetX.DownloadFolders(false, null, folderPath + folderSegmentWithSep);
                                                             if (folders.Count == 0)
                                                             {
-                                                                folderPath = folderPath + folderRecxNew2;
+                                                                folderPath = folderPath + folderSegmentWithSep;
                                                                 try
                                                                 {
                                                                     folderPath = folderPath.Trim();
                                                                     clientImapTargetX.CreateFolder(folderPath);
                                                                 }
-                                                                catch (Exception exx)
+                                                                catch (Exception exCreate)
                                                                 {
                                                                     if (checkBoxCloudDefaultFoldersSave.Checked == true)
                                                                     {
-                                                                        if (exx.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1)
+                                                                        if (exCreate.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1)
                                                                         {
                                                                             blFlatFolderHierarchy = true;
                                                                             folderPath = "INBOX." + folderPath;
@@ -1846,7 +1840,7 @@ namespace QuadeRio
                                                                         }
                                                                     }
 
-                                                                    if (exx.Message.IndexOf("allow no subfolder", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                                    if (exCreate.Message.IndexOf("allow no subfolder", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                                     {
                                                                         folderPath = folderPath.Replace("/", "_");
                                                                         try
@@ -1857,7 +1851,7 @@ namespace QuadeRio
                                                                         catch { }
                                                                     }
 
-                                                                    if (exx.Message.IndexOf("Folder name contained invalid characters or is only spaces", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                                    if (exCreate.Message.IndexOf("Folder name contained invalid characters or is only spaces", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                                     {
                                                                         folderPath = folderPath.Replace("+", "_");
                                                                         try
@@ -1890,13 +1884,13 @@ namespace QuadeRio
                                                                 catch { }
                                                             }
                                                             else
-                                                                folderPath = folderPath + folderRecxNew2;
+                                                                folderPath = folderPath + folderSegmentWithSep;
 
                                                         }
                                                     }
                                                     catch
                                                     {
-                                                        folderPath = folderPath + folderRecxNew2;
+                                                        folderPath = folderPath + folderSegmentWithSep;
                                                     }
                                                     break;
                                                 }
@@ -1914,9 +1908,9 @@ namespace QuadeRio
                                         // The part after "IPM_SUBTREE" and its separator is kept.
                                         // The 12 skips the 11 characters of the name plus one
                                         // backslash.
-                                        int iPosARC1 = strCurrentFolder.LastIndexOf("IPM_SUBTREE");
-                                        if (iPosARC1 != -1)
-                                            folderRecPath = strCurrentFolder.Substring(iPosARC1 + 12);
+                                        int iPosSubtree = strCurrentFolder.LastIndexOf("IPM_SUBTREE");
+                                        if (iPosSubtree != -1)
+                                            folderRecPath = strCurrentFolder.Substring(iPosSubtree + 12);
                                         else
                                             folderRecPath = strCurrentFolder;
 
@@ -1924,17 +1918,17 @@ namespace QuadeRio
                                         {
                                             while (true)
                                             {
-                                                int iPos1 = folderRecPath.IndexOf(" (", 0);
-                                                if (iPos1 == -1)
+                                                int iPosOpen = folderRecPath.IndexOf(" (", 0);
+                                                if (iPosOpen == -1)
                                                 {
                                                     break;
                                                 }
                                                 else
                                                 {
-                                                    int iPos2 = folderRecPath.IndexOf(')', iPos1);
-                                                    if (iPos2 != -1)
+                                                    int iPosEnd = folderRecPath.IndexOf(')', iPosOpen);
+                                                    if (iPosEnd != -1)
                                                     {
-                                                        folderRecPath = folderRecPath.Remove(iPos1, iPos2 - iPos1 + 1);
+                                                        folderRecPath = folderRecPath.Remove(iPosOpen, iPosEnd - iPosOpen + 1);
                                                         folderRecPath = folderRecPath.Trim();
                                                     }
                                                     else
@@ -1949,52 +1943,52 @@ namespace QuadeRio
                                         // with backslashes.
                                         if (checkBoxLanguage.Checked == true)
                                         {
-                                            string strSourceRead123 = folderRecPath;
-                                            string strTargetRead123 = string.Empty;
-                                            int iCmdLocSrc123 = 1;
-                                            while (iCmdLocSrc123 != -1)
+                                            string strSourceRest = folderRecPath;
+                                            string strTargetPath = string.Empty;
+                                            int iCmdLocSrc = 1;
+                                            while (iCmdLocSrc != -1)
                                             {
-                                                iCmdLocSrc123 = strSourceRead123.IndexOf('\\');
-                                                if (iCmdLocSrc123 != -1)
+                                                iCmdLocSrc = strSourceRest.IndexOf('\\');
+                                                if (iCmdLocSrc != -1)
                                                 {
-                                                    string strFolderAdd123 = strSourceRead123.Substring(0, iCmdLocSrc123);
+                                                    string strFolderAdd = strSourceRest.Substring(0, iCmdLocSrc);
 
                                                     string strLanguageCheck = string.Empty;
                                                     if (checkBoxLanguage.Checked)
-                                                        strLanguageCheck = ReturnLanguageText(ref strFolderAdd123);
+                                                        strLanguageCheck = ReturnLanguageText(ref strFolderAdd);
 
                                                     if (strLanguageCheck.Length > 0)
-                                                        strFolderAdd123 = strLanguageCheck;
+                                                        strFolderAdd = strLanguageCheck;
 
 
-                                                    if (strTargetRead123.Length == 0)
-                                                        strTargetRead123 = strTargetRead123 + strFolderAdd123;
+                                                    if (strTargetPath.Length == 0)
+                                                        strTargetPath = strTargetPath + strFolderAdd;
                                                     else
-                                                        strTargetRead123 = strTargetRead123 + '\\' + strFolderAdd123;
+                                                        strTargetPath = strTargetPath + '\\' + strFolderAdd;
 
-                                                    strSourceRead123 = strSourceRead123.Remove(0, iCmdLocSrc123 + 1);
+                                                    strSourceRest = strSourceRest.Remove(0, iCmdLocSrc + 1);
                                                 }
                                                 else
                                                 {
-                                                    string strFolderAdd123 = strSourceRead123;
+                                                    string strFolderAdd = strSourceRest;
 
                                                     string strLanguageCheck = string.Empty;
                                                     if (checkBoxLanguage.Checked)
-                                                        strLanguageCheck = ReturnLanguageText(ref strFolderAdd123);
+                                                        strLanguageCheck = ReturnLanguageText(ref strFolderAdd);
 
                                                     if (strLanguageCheck.Length > 0)
-                                                        strFolderAdd123 = strLanguageCheck;
+                                                        strFolderAdd = strLanguageCheck;
 
-                                                    if (strTargetRead123.Length == 0)
-                                                        strTargetRead123 = strTargetRead123 + strFolderAdd123;
+                                                    if (strTargetPath.Length == 0)
+                                                        strTargetPath = strTargetPath + strFolderAdd;
                                                     else
-                                                        strTargetRead123 = strTargetRead123 + '\\' + strFolderAdd123;
+                                                        strTargetPath = strTargetPath + '\\' + strFolderAdd;
 
                                                 }
                                             }
 
-                                            if (strTargetRead123.Length > 0)
-                                                folderRecPath = strTargetRead123;
+                                            if (strTargetPath.Length > 0)
+                                                folderRecPath = strTargetPath;
                                         }
 
                                         string strFolderRecPathW = folderRecPath.Replace("\\", "/");
@@ -2015,36 +2009,35 @@ namespace QuadeRio
                                                 strFolderWPath = folderRecPath.Replace("/", "\\");
                                                 folderRecPath = strFolderWPath;
 
-                                                string strTempFldr1 = "deleted items";
-                                                string strTempFldr2 = "inbox";
-                                                string strTempFldr3 = "outbox";
-                                                string strTempFldr4 = "drafts";
-                                                string strTempFldr5 = "sent items";
-                                                string strInbx = strFolderWPath;
-                                                string strTempFldr6 = "calendar";
-                                                string strTempFldr7 = "contacts";
+                                                string strDeletedItemsName = "deleted items";
+                                                string strInboxName = "inbox";
+                                                string strOutboxName = "outbox";
+                                                string strDraftsName = "drafts";
+                                                string strSentItemsName = "sent items";
+                                                string strCalendarName = "calendar";
+                                                string strContactsName = "contacts";
                                                 if (checkBoxLanguage.Checked == true)
-                                                    ReturnLanguageSpecificFolders(ref strTempFldr1, ref strTempFldr2, ref strTempFldr3, ref strTempFldr4, ref strTempFldr5, ref strTempFldr6, ref strTempFldr7);
+                                                    ReturnLanguageSpecificFolders(ref strDeletedItemsName, ref strInboxName, ref strOutboxName, ref strDraftsName, ref strSentItemsName, ref strCalendarName, ref strContactsName);
 
                                                 try
                                                 {
-                                                    string strInboxTest = strInbx;
+                                                    string strFolderTest = strFolderWPath;
 
-                                                    if (strInboxTest.ToLower().EndsWith("notes"))
+                                                    if (strFolderTest.ToLower().EndsWith("notes"))
                                                         folderInfoWriteExchange = Client.GetFolderInfo(mailboxInfo.NotesUri);
-                                                    else if (strInboxTest.ToLower().EndsWith("tasks"))
+                                                    else if (strFolderTest.ToLower().EndsWith("tasks"))
                                                         folderInfoWriteExchange = Client.GetFolderInfo(mailboxInfo.TasksUri);
-                                                    else if (strInboxTest.ToLower().EndsWith("inbox"))
+                                                    else if (strFolderTest.ToLower().EndsWith("inbox"))
                                                         folderInfoWriteExchange = Client.GetFolderInfo(mailboxInfo.InboxUri);
-                                                    else if (strInboxTest.ToLower().EndsWith("deleted items") || strInboxTest.ToLower().EndsWith("trash"))
+                                                    else if (strFolderTest.ToLower().EndsWith("deleted items") || strFolderTest.ToLower().EndsWith("trash"))
                                                         folderInfoWriteExchange = Client.GetFolderInfo(mailboxInfo.DeletedItemsUri);
-                                                    else if (strInboxTest.ToLower().EndsWith("drafts"))
+                                                    else if (strFolderTest.ToLower().EndsWith("drafts"))
                                                         folderInfoWriteExchange = Client.GetFolderInfo(mailboxInfo.DraftsUri);
-                                                    else if (strInboxTest.ToLower().EndsWith("sent items") || strInboxTest.ToLower().EndsWith("sent"))
+                                                    else if (strFolderTest.ToLower().EndsWith("sent items") || strFolderTest.ToLower().EndsWith("sent"))
                                                         folderInfoWriteExchange = Client.GetFolderInfo(mailboxInfo.SentItemsUri);
-                                                    else if (strInboxTest.ToLower().EndsWith("outbox"))
+                                                    else if (strFolderTest.ToLower().EndsWith("outbox"))
                                                         folderInfoWriteExchange = Client.GetFolderInfo(mailboxInfo.OutboxUri);
-                                                    else if (strInboxTest.ToLower().EndsWith("journal"))
+                                                    else if (strFolderTest.ToLower().EndsWith("journal"))
                                                         folderInfoWriteExchange = Client.GetFolderInfo(mailboxInfo.JournalUri);
                                                     else if (folderRecPath.IndexOf(@"notes\", StringComparison.OrdinalIgnoreCase) != -1)
                                                     {
@@ -2065,40 +2058,40 @@ namespace QuadeRio
                                                         if (folderInfoWriteExchange == null)
                                                             folderInfoWriteExchange = Client.CreateFolder(mailboxInfo.TasksUri, strFolderWPath);
                                                     }
-                                                    else if (folderRecPath.IndexOf(@"inbox\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(strTempFldr2 + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                    else if (folderRecPath.IndexOf(@"inbox\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(strInboxName + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                                     {
-                                                        if (folderRecPath.IndexOf(strTempFldr2 + @"\", StringComparison.OrdinalIgnoreCase) != -1)
-                                                            folderRecPath = folderRecPath.Replace(strTempFldr2 + @"\", "");
+                                                        if (folderRecPath.IndexOf(strInboxName + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                            folderRecPath = folderRecPath.Replace(strInboxName + @"\", "");
                                                         folderRecPath = folderRecPath.Replace(@"Inbox\", "");
                                                         strFolderWPath = folderRecPath.Replace("\\", "/");
                                                         Client.FolderExists(mailboxInfo.InboxUri, strFolderWPath, out folderInfoWriteExchange);
                                                         if (folderInfoWriteExchange == null)
                                                             folderInfoWriteExchange = Client.CreateFolder(mailboxInfo.InboxUri, strFolderWPath);
                                                     }
-                                                    else if (folderRecPath.IndexOf(@"deleted items\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(strTempFldr1 + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                    else if (folderRecPath.IndexOf(@"deleted items\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(strDeletedItemsName + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                                     {
-                                                        if (folderRecPath.IndexOf(strTempFldr1 + @"\", StringComparison.OrdinalIgnoreCase) != -1)
-                                                            folderRecPath = folderRecPath.Replace(strTempFldr1 + @"\", "");
+                                                        if (folderRecPath.IndexOf(strDeletedItemsName + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                            folderRecPath = folderRecPath.Replace(strDeletedItemsName + @"\", "");
                                                         folderRecPath = folderRecPath.Replace(@"Deleted Items\", "");
                                                         strFolderWPath = folderRecPath.Replace("\\", "/");
                                                         Client.FolderExists(mailboxInfo.DeletedItemsUri, strFolderWPath, out folderInfoWriteExchange);
                                                         if (folderInfoWriteExchange == null)
                                                             folderInfoWriteExchange = Client.CreateFolder(mailboxInfo.DeletedItemsUri, strFolderWPath);
                                                     }
-                                                    else if (folderRecPath.IndexOf(@"drafts\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(strTempFldr4 + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                    else if (folderRecPath.IndexOf(@"drafts\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(strDraftsName + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                                     {
-                                                        if (folderRecPath.IndexOf(strTempFldr4 + @"\", StringComparison.OrdinalIgnoreCase) != -1)
-                                                            folderRecPath = folderRecPath.Replace(strTempFldr4 + @"\", "");
+                                                        if (folderRecPath.IndexOf(strDraftsName + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                            folderRecPath = folderRecPath.Replace(strDraftsName + @"\", "");
                                                         folderRecPath = folderRecPath.Replace(@"Drafts\", "");
                                                         strFolderWPath = folderRecPath.Replace("\\", "/");
                                                         Client.FolderExists(mailboxInfo.DraftsUri, strFolderWPath, out folderInfoWriteExchange);
                                                         if (folderInfoWriteExchange == null)
                                                             folderInfoWriteExchange = Client.CreateFolder(mailboxInfo.DraftsUri, strFolderWPath);
                                                     }
-                                                    else if (folderRecPath.IndexOf(@"sent items\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(@"sent\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(strTempFldr5 + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                    else if (folderRecPath.IndexOf(@"sent items\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(@"sent\", StringComparison.OrdinalIgnoreCase) != -1 || folderRecPath.IndexOf(strSentItemsName + @"\", StringComparison.OrdinalIgnoreCase) != -1)
                                                     {
-                                                        if (folderRecPath.IndexOf(strTempFldr5 + @"\", StringComparison.OrdinalIgnoreCase) != -1)
-                                                            folderRecPath = folderRecPath.Replace(strTempFldr5 + @"\", "");
+                                                        if (folderRecPath.IndexOf(strSentItemsName + @"\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                            folderRecPath = folderRecPath.Replace(strSentItemsName + @"\", "");
                                                         folderRecPath = folderRecPath.Replace(@"Sent Items\", "");
                                                         strFolderWPath = folderRecPath.Replace("\\", "/");
                                                         Client.FolderExists(mailboxInfo.SentItemsUri, strFolderWPath, out folderInfoWriteExchange);
@@ -2136,9 +2129,9 @@ namespace QuadeRio
                                                             // If the relative path fails, the full source path,
                                                             // with its account and suffix, is tried under the
                                                             // root instead.
-                                                            Client.FolderExists(mailboxInfo.RootUri, folderPathLong222, out folderInfoWriteExchange);
+                                                            Client.FolderExists(mailboxInfo.RootUri, strCurFolder, out folderInfoWriteExchange);
                                                             if (folderInfoWriteExchange == null)
-                                                                folderInfoWriteExchange = Client.CreateFolder(mailboxInfo.RootUri, folderPathLong222);
+                                                                folderInfoWriteExchange = Client.CreateFolder(mailboxInfo.RootUri, strCurFolder);
                                                         }
                                                     }
 
@@ -2205,10 +2198,10 @@ namespace QuadeRio
                                     string strSrcFldr = string.Empty;
                                     while (iCmdLocation != -1)
                                     {
-                                        iCmdLocation = folderRecx.IndexOf('\\');
+                                        iCmdLocation = folderSubPath.IndexOf('\\');
                                         if (iCmdLocation != -1)
                                         {
-                                            strSrcFldr = folderRecx.Substring(0, iCmdLocation);
+                                            strSrcFldr = folderSubPath.Substring(0, iCmdLocation);
 
                                             try
                                             {
@@ -2239,11 +2232,11 @@ namespace QuadeRio
                                             else
                                                 folderPath = folderPath + '\\' + strSrcFldr;
 
-                                            folderRecx = folderRecx.Remove(0, iCmdLocation + 1);
+                                            folderSubPath = folderSubPath.Remove(0, iCmdLocation + 1);
                                         }
                                         else
                                         {
-                                            strSrcFldr = folderRecx;
+                                            strSrcFldr = folderSubPath;
                                             try
                                             {
                                                 strSrcFldr = strSrcFldr.Substring(0, strSrcFldr.LastIndexOf(" ("));
@@ -2298,45 +2291,45 @@ namespace QuadeRio
                                     // each segment's " (" suffix and trimming it.
                                     while (iCmdLocation != -1)
                                     {
-                                        iCmdLocation = folderRecx.IndexOf('\\');
+                                        iCmdLocation = folderSubPath.IndexOf('\\');
                                         if (iCmdLocation != -1)
                                         {
-                                            string folderRecx1234 = folderRecx.Substring(0, iCmdLocation);
+                                            string folderSegment = folderSubPath.Substring(0, iCmdLocation);
 
 
                                             try
                                             {
-                                                folderRecx1234 = folderRecx1234.Substring(0, folderRecx1234.LastIndexOf(" ("));
+                                                folderSegment = folderSegment.Substring(0, folderSegment.LastIndexOf(" ("));
                                             }
                                             catch { }
-                                            folderRecx1234 = folderRecx1234.Trim();
-                                            if (!System.IO.Directory.Exists(folderPath + '\\' + folderRecx1234))
+                                            folderSegment = folderSegment.Trim();
+                                            if (!System.IO.Directory.Exists(folderPath + '\\' + folderSegment))
                                             {
-                                                folderPath = folderPath + '\\' + folderRecx1234;
+                                                folderPath = folderPath + '\\' + folderSegment;
                                                 System.IO.Directory.CreateDirectory(folderPath);
                                             }
                                             else
-                                                folderPath = folderPath + '\\' + folderRecx1234;
-                                            folderRecx = folderRecx.Remove(0, iCmdLocation + 1);
+                                                folderPath = folderPath + '\\' + folderSegment;
+                                            folderSubPath = folderSubPath.Remove(0, iCmdLocation + 1);
                                         }
                                         else
                                         {
 
-                                            string folderRecx12345 = folderRecx;
+                                            string folderSegment = folderSubPath;
                                             try
                                             {
-                                                folderRecx12345 = folderRecx12345.Substring(0, folderRecx12345.LastIndexOf(" ("));
+                                                folderSegment = folderSegment.Substring(0, folderSegment.LastIndexOf(" ("));
                                             }
                                             catch { }
-                                            folderRecx12345 = folderRecx12345.Trim();
+                                            folderSegment = folderSegment.Trim();
 
-                                            if (!System.IO.Directory.Exists(folderPath + '\\' + folderRecx12345))
+                                            if (!System.IO.Directory.Exists(folderPath + '\\' + folderSegment))
                                             {
-                                                folderPath = folderPath + '\\' + folderRecx12345;
+                                                folderPath = folderPath + '\\' + folderSegment;
                                                 System.IO.Directory.CreateDirectory(folderPath);
                                             }
                                             else
-                                                folderPath = folderPath + '\\' + folderRecx12345;
+                                                folderPath = folderPath + '\\' + folderSegment;
                                             break;
                                         }
                                     }
@@ -2347,12 +2340,12 @@ namespace QuadeRio
                             // directory. Example: "...\Inbox" gives "...\Inbox\Inbox.mbox".
                             if (iSavingType == 4)
                             {
-                                string strNameChange = string.Empty;
-                                int iCmdLocation1 = folderPath.LastIndexOf('\\');
-                                if (iCmdLocation1 != -1)
-                                    strNameChange = folderPath.Substring(iCmdLocation1 + 1);
+                                string strLastFolderName = string.Empty;
+                                int iCmdLocation = folderPath.LastIndexOf('\\');
+                                if (iCmdLocation != -1)
+                                    strLastFolderName = folderPath.Substring(iCmdLocation + 1);
 
-                                string strFilePath = folderPath + "\\" + strNameChange + ".mbox";
+                                string strFilePath = folderPath + "\\" + strLastFolderName + ".mbox";
 
                                 if (!File.Exists(strFilePath))
                                 {
@@ -2369,12 +2362,12 @@ namespace QuadeRio
                             List<int> iMsgListDel = new List<int>();
                             try
                             {
-                                bool bl_errorOccure = false;
+                                bool blMessageError = false;
                                 // ListSelectedTags runs in parallel with ListSelectedPath and
                                 // holds the server folder path followed by a " (" suffix. A tag
                                 // without " (" throws here and skips the whole folder.
-                                string folderPathLongx = ListSelectedTags[iSeOnly];
-                                string folderPathLong = folderPathLongx.Substring(0, folderPathLongx.LastIndexOf(" ("));
+                                string strFolderTag = ListSelectedTags[iSelected];
+                                string folderPathLong = strFolderTag.Substring(0, strFolderTag.LastIndexOf(" ("));
                                 // An empty server path means a tree node with no folder behind it,
                                 // so nothing is read.
                                 if (folderPathLong.Length > 0)
@@ -2501,10 +2494,10 @@ namespace QuadeRio
                                                             {
                                                                 try
                                                                 {
-                                                                    MailBee.ImapMail.FolderCollection folders2 = imap.DownloadFolders();
-                                                                    if (folders2 != null)
+                                                                    MailBee.ImapMail.FolderCollection folders = imap.DownloadFolders();
+                                                                    if (folders != null)
                                                                     {
-                                                                        MailBee.ImapMail.Folder specialFolderTrash = imap.GetSpecialFolder(folders2, FolderFlags.Trash);
+                                                                        MailBee.ImapMail.Folder specialFolderTrash = imap.GetSpecialFolder(folders, FolderFlags.Trash);
                                                                         if (specialFolderTrash != null)
                                                                         {
                                                                             imap.SelectFolder(specialFolderTrash.Name);
@@ -2528,13 +2521,13 @@ namespace QuadeRio
                                             // nothing logged for it.
                                             if (imap.SelectFolder(folderPathLong))
                                             {
-                                                string strDateTime = string.Empty;
+                                                string strStatusLine = string.Empty;
 
-                                                bool bl_Date = false;
+                                                bool blDateSearch = false;
                                                 MessageNumberCollection collNums = null;
                                                 try
                                                 {
-                                                    // If the search throws, bl_Date stays false and the
+                                                    // If the search throws, blDateSearch stays false and the
                                                     // whole folder is processed without the date filter.
                                                     if (checkBoxBackup.Checked == true)
                                                         if (checkBoxDate.Checked == true)
@@ -2547,7 +2540,7 @@ namespace QuadeRio
                                                             // and the date filters are on; otherwise every
                                                             // message in the folder is walked.
                                                             collNums = (MessageNumberCollection)imap.Search(false, @"SINCE """ + ImapUtils.GetImapDateString(dateTimeMinimum) + @""" BEFORE """ + ImapUtils.GetImapDateString(dateTimeMaximum) + @"""", null);
-                                                            bl_Date = true;
+                                                            blDateSearch = true;
                                                         }
                                                 }
                                                 catch (Exception)
@@ -2555,12 +2548,12 @@ namespace QuadeRio
 
                                                 int iPrevIndex = 0;
                                                 int iPrevCount1 = 0;
-                                                int iPrevCount2 = 0;
+                                                int iDeletedCount = 0;
                                                 int iTotal = 0;
                                                 int iInit = 0;
                                                 try
                                                 {
-                                                    if (bl_Date)
+                                                    if (blDateSearch)
                                                     {
                                                         // A date search returns a zero-based collection of
                                                         // message numbers, so here the loop indexes into
@@ -2583,7 +2576,7 @@ namespace QuadeRio
                                                 }
                                                 catch
                                                 { }
-                                                List<string> strMsgSubject = new List<string>();
+                                                List<string> strTrashMessageIDs = new List<string>();
                                                 int iDownLoads = 0;
                                                 // Each pass handles one message. Messages are
                                                 // addressed by IMAP sequence number, and a
@@ -2596,7 +2589,7 @@ namespace QuadeRio
                                                 for (int iEmail = iInit; iEmail < iTotal; iEmail++)
                                                 {
                                                     iDownLoads++;
-                                                    int iEmailx = 0;
+                                                    int iMsgNumber = 0;
                                                     if (blStop == true)
                                                     {
                                                         break;
@@ -2619,14 +2612,14 @@ namespace QuadeRio
                                                     }
 
                                                     // collNums keeps the numbers the search gave. Each
-                                                    // removal so far (iPrevCount2, stepped back with
+                                                    // removal so far (iDeletedCount, stepped back with
                                                     // iEmail and iTotal) lay below the entries still to
-                                                    // come, so the next entry is iEmail + iPrevCount2 and
-                                                    // its message now sits iPrevCount2 lower.
-                                                    if (bl_Date)
-                                                        iEmailx = collNums[iEmail + iPrevCount2] - iPrevCount2;
+                                                    // come, so the next entry is iEmail + iDeletedCount and
+                                                    // its message now sits iDeletedCount lower.
+                                                    if (blDateSearch)
+                                                        iMsgNumber = collNums[iEmail + iDeletedCount] - iDeletedCount;
                                                     else
-                                                        iEmailx = iEmail;
+                                                        iMsgNumber = iEmail;
                                                     MailBee.Mime.MailMessage msg = null;
                                                     try
                                                     {
@@ -2634,28 +2627,28 @@ namespace QuadeRio
                                                         // filters need it or when a copy will be moved to
                                                         // trash. In other cases msg stays null.
                                                         if (checkBoxBackup.Checked == true)
-                                                            msg = imap.DownloadEntireMessage(iEmailx, false);
+                                                            msg = imap.DownloadEntireMessage(iMsgNumber, false);
                                                         else if (iListViewSelectedIndex == 0 || iListViewSelectedIndex == 1 || iListViewSelectedIndex == 34 || iListViewSelectedIndex == 50 || iListViewSelectedIndex == 80)
                                                             if (folderPathLong.ToLower().IndexOf(strDelDefaultFolder, 0) == -1)
-                                                                msg = imap.DownloadEntireMessage(iEmailx, false);
+                                                                msg = imap.DownloadEntireMessage(iMsgNumber, false);
                                                     }
                                                     catch (Exception)
                                                     { }
 
-                                                    // blMsgUnRead starts true and is set false only when
+                                                    // blMsgSeen starts true and is set false only when
                                                     // the envelope flags lack \Seen. So it is true for
                                                     // messages already seen, and also when the envelope
                                                     // download fails.
-                                                    bool blMsgUnRead = true;
+                                                    bool blMsgSeen = true;
                                                     try
                                                     {
-                                                        var envelopeCol = imap.DownloadEnvelopes(iEmailx.ToString(), false);
-                                                        var messageCol = envelopeCol[0];
-                                                        var flags = messageCol.Flags;
+                                                        var envelopeCol = imap.DownloadEnvelopes(iMsgNumber.ToString(), false);
+                                                        var envelope = envelopeCol[0];
+                                                        var flags = envelope.Flags;
                                                         // The flags are matched as text, so any flag string
                                                         // containing \Seen counts as seen.
                                                         if (flags.ToString().IndexOf(@"\Seen", 0) == -1)
-                                                            blMsgUnRead = false;
+                                                            blMsgSeen = false;
                                                     }
                                                     catch (Exception)
                                                     { }
@@ -2691,9 +2684,9 @@ namespace QuadeRio
                                                                 if (checkBoxUnreadMails.Checked == true)
                                                                 {
                                                                     // With the unread filter on, messages whose flags
-                                                                    // hold \Seen (blMsgUnRead true) are excluded and
+                                                                    // hold \Seen (blMsgSeen true) are excluded and
                                                                     // only those without \Seen go on to be removed.
-                                                                    if (blMsgUnRead == true)
+                                                                    if (blMsgSeen == true)
                                                                         blExtract = false;
                                                                 }
                                                                 else if (checkBoxAttachmentsSize.Checked == true)
@@ -2775,9 +2768,9 @@ namespace QuadeRio
                                                                         // Re-uploaded messages keep their read state: the
                                                                         // \Seen flag is passed when the original had it, and
                                                                         // an empty flag string otherwise.
-                                                                        string strArchived = MessageFlagSet.SystemFlagsToString(SystemMessageFlags.Seen);
-                                                                        if (blMsgUnRead == false)
-                                                                            strArchived = "";
+                                                                        string strUploadFlags = MessageFlagSet.SystemFlagsToString(SystemMessageFlags.Seen);
+                                                                        if (blMsgSeen == false)
+                                                                            strUploadFlags = "";
 
 
                                                                         // For these source kinds the message goes to the
@@ -2789,14 +2782,14 @@ namespace QuadeRio
                                                                             // The upload runs only after a successful move, so a
                                                                             // failed move never leaves a second copy in the
                                                                             // source folder.
-                                                                            if (imap.MoveMessages(iEmailx.ToString(), false, strDelTrash))
+                                                                            if (imap.MoveMessages(iMsgNumber.ToString(), false, strDelTrash))
                                                                             {
                                                                                 // msg.Date is passed so the re-uploaded copy keeps
                                                                                 // its original internal date rather than the upload
                                                                                 // time.
-                                                                                if (imap.UploadMessage(msg, folderPathLong, strArchived, msg.Date))
+                                                                                if (imap.UploadMessage(msg, folderPathLong, strUploadFlags, msg.Date))
                                                                                 {
-                                                                                    iPrevCount2++;
+                                                                                    iDeletedCount++;
                                                                                     // The moved message leaves the source folder, so the
                                                                                     // next message now has this sequence number.
                                                                                     // Stepping the index back keeps it from being
@@ -2810,8 +2803,8 @@ namespace QuadeRio
                                                                                     // none is left in the trash. The purge runs
                                                                                     // in batches once more than 50 are queued, and once
                                                                                     // more after the folder.
-                                                                                    if (!string.IsNullOrEmpty(msg.MessageID)) strMsgSubject.Add(msg.MessageID);
-                                                                                    if (strMsgSubject.Count > 50)
+                                                                                    if (!string.IsNullOrEmpty(msg.MessageID)) strTrashMessageIDs.Add(msg.MessageID);
+                                                                                    if (strTrashMessageIDs.Count > 50)
                                                                                     {
                                                                                         // Purging needs the trash folder selected. The
                                                                                         // source folder is selected again afterwards because
@@ -2819,19 +2812,19 @@ namespace QuadeRio
                                                                                         // folder.
                                                                                         if (imap.SelectFolder(strDelTrash))
                                                                                         {
-                                                                                            for (int j = 0; j < strMsgSubject.Count; j++)
+                                                                                            for (int j = 0; j < strTrashMessageIDs.Count; j++)
                                                                                             {
                                                                                                 try
                                                                                                 {
                                                                                                     // The trash search matches by Message-ID, so only the
                                                                                                     // copy moved in this run is flagged and expunged.
-                                                                                                    var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
-                                                                                                    foreach (long x in msgCol)
+                                                                                                    var uidCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strTrashMessageIDs[j]), null) as UidCollection;
+                                                                                                    foreach (long uid in uidCol)
                                                                                                     {
                                                                                                         // Deletion in IMAP is two steps: the \Deleted flag
                                                                                                         // marks the message and Expunge removes it. Both are
                                                                                                         // sent per UID.
-                                                                                                        imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
+                                                                                                        imap.SetMessageFlags(uid.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
                                                                                                         imap.Expunge();
                                                                                                     }
                                                                                                 }
@@ -2842,7 +2835,7 @@ namespace QuadeRio
                                                                                                 // The queue is cleared only when the trash folder
                                                                                                 // could be selected. Otherwise the subjects stay
                                                                                                 // queued for the next batch or the final purge.
-                                                                                                strMsgSubject.Clear();
+                                                                                                strTrashMessageIDs.Clear();
                                                                                                 imap.SelectFolder(folderPathLong);
                                                                                             }
                                                                                             catch { }
@@ -2856,12 +2849,12 @@ namespace QuadeRio
                                                                             // Without a trash folder the message is flagged
                                                                             // deleted directly and expunged. The stripped copy
                                                                             // is uploaded only if that succeeded.
-                                                                            if (imap.DeleteMessages(iEmailx.ToString(), false))
+                                                                            if (imap.DeleteMessages(iMsgNumber.ToString(), false))
                                                                             {
                                                                                 imap.Expunge();
-                                                                                if (imap.UploadMessage(msg, folderPathLong, strArchived, msg.Date))
+                                                                                if (imap.UploadMessage(msg, folderPathLong, strUploadFlags, msg.Date))
                                                                                 {
-                                                                                    iPrevCount2++;
+                                                                                    iDeletedCount++;
                                                                                     // The expunge removes this sequence number and the
                                                                                     // upload appends a copy at the end. Stepping back
                                                                                     // revisits the number the next message now holds.
@@ -2880,26 +2873,26 @@ namespace QuadeRio
                                                                         {
                                                                             // A plain move counts as one deleted item. The trash
                                                                             // copy is purged later through the Message-ID queue.
-                                                                            if (imap.MoveMessages(iEmailx.ToString(), false, strDelTrash))
+                                                                            if (imap.MoveMessages(iMsgNumber.ToString(), false, strDelTrash))
                                                                             {
-                                                                                iPrevCount2++;
+                                                                                iDeletedCount++;
 
                                                                                 iEmail--;
                                                                                 iTotal--;
 
-                                                                                if (!string.IsNullOrEmpty(msg.MessageID)) strMsgSubject.Add(msg.MessageID);
-                                                                                if (strMsgSubject.Count > 50)
+                                                                                if (!string.IsNullOrEmpty(msg.MessageID)) strTrashMessageIDs.Add(msg.MessageID);
+                                                                                if (strTrashMessageIDs.Count > 50)
                                                                                 {
                                                                                     if (imap.SelectFolder(strDelTrash))
                                                                                     {
-                                                                                        for (int j = 0; j < strMsgSubject.Count; j++)
+                                                                                        for (int j = 0; j < strTrashMessageIDs.Count; j++)
                                                                                         {
                                                                                             try
                                                                                             {
-                                                                                                var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
-                                                                                                foreach (long x in msgCol)
+                                                                                                var uidCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strTrashMessageIDs[j]), null) as UidCollection;
+                                                                                                foreach (long uid in uidCol)
                                                                                                 {
-                                                                                                    imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
+                                                                                                    imap.SetMessageFlags(uid.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
                                                                                                     imap.Expunge();
                                                                                                 }
                                                                                             }
@@ -2907,7 +2900,7 @@ namespace QuadeRio
                                                                                         }
                                                                                         try
                                                                                         {
-                                                                                            strMsgSubject.Clear();
+                                                                                            strTrashMessageIDs.Clear();
                                                                                             imap.SelectFolder(folderPathLong);
                                                                                         }
                                                                                         catch { }
@@ -2917,12 +2910,12 @@ namespace QuadeRio
                                                                         }
                                                                         else
                                                                         {
-                                                                            if (imap.DeleteMessages(iEmailx.ToString(), false))
+                                                                            if (imap.DeleteMessages(iMsgNumber.ToString(), false))
                                                                             {
                                                                                 // The delete only flags the message; the expunge
                                                                                 // removes it.
                                                                                 imap.Expunge();
-                                                                                iPrevCount2++;
+                                                                                iDeletedCount++;
 
                                                                                 // Same renumbering rule as the move branch: after a
                                                                                 // delete the following message takes this number, so
@@ -2940,8 +2933,8 @@ namespace QuadeRio
                                                                 // Numbers that threw are kept for the second attempt
                                                                 // after the folder pass. The reconnect below runs
                                                                 // before the next message.
-                                                                iMsgListDel.Add(iEmailx);
-                                                                bl_errorOccure = true;
+                                                                iMsgListDel.Add(iMsgNumber);
+                                                                blMessageError = true;
                                                             }
                                                         }
                                                     }
@@ -2953,10 +2946,10 @@ namespace QuadeRio
                                                     // After any failure the code waits five seconds,
                                                     // then reconnects and logs in again, because the
                                                     // session may have dropped.
-                                                    if (bl_errorOccure == true)
+                                                    if (blMessageError == true)
                                                     {
                                                         System.Threading.Thread.Sleep(5000);
-                                                        bl_errorOccure = false;
+                                                        blMessageError = false;
 
                                                         bool blErrorOccured = true;
                                                         try
@@ -2982,13 +2975,13 @@ namespace QuadeRio
 
                                                         if (blErrorOccured == true)
                                                         {
-                                                            MessageBoxButtons buttonz = MessageBoxButtons.YesNo;
-                                                            string strMessageDescz = "Problem encountered while deletion, Connection lost. Resume backup ?";
+                                                            MessageBoxButtons buttons = MessageBoxButtons.YesNo;
+                                                            string strReconnectMsg = "Problem encountered while deletion, Connection lost. Resume backup ?";
                                                             // Only a failed automatic reconnect asks the user.
                                                             // Answering No sets blStop, which also ends the
                                                             // outer account loop.
-                                                            DialogResult drz = MessageBox.Show(strMessageDescz, strMessageBoxCaption, buttonz, MessageBoxIcon.Question);
-                                                            if (drz == DialogResult.No)
+                                                            DialogResult result = MessageBox.Show(strReconnectMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Question);
+                                                            if (result == DialogResult.No)
                                                             {
                                                                 blStop = true;
                                                                 break;
@@ -3018,8 +3011,8 @@ namespace QuadeRio
 
                                                             if (blErrorOccured == true)
                                                             {
-                                                                strMessageDescz = "Problem in deletion. Please try again or Contact Support.";
-                                                                TopMostMessageBox.Show(strMessageDescz, strMessageBoxCaption);
+                                                                strReconnectMsg = "Problem in deletion. Please try again or Contact Support.";
+                                                                TopMostMessageBox.Show(strReconnectMsg, strMessageBoxCaption);
                                                                 blStop = true;
                                                                 break;
                                                             }
@@ -3038,18 +3031,18 @@ namespace QuadeRio
                                                 // This purges trash copies still queued when the
                                                 // folder loop ends, so fewer than 51 moved messages
                                                 // are also cleaned out.
-                                                if (strMsgSubject.Count > 0)
+                                                if (strTrashMessageIDs.Count > 0)
                                                 {
                                                     if (imap.SelectFolder(strDelTrash))
                                                     {
-                                                        for (int j = 0; j < strMsgSubject.Count; j++)
+                                                        for (int j = 0; j < strTrashMessageIDs.Count; j++)
                                                         {
                                                             try
                                                             {
-                                                                var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
-                                                                foreach (long x in msgCol)
+                                                                var uidCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strTrashMessageIDs[j]), null) as UidCollection;
+                                                                foreach (long uid in uidCol)
                                                                 {
-                                                                    imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
+                                                                    imap.SetMessageFlags(uid.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
                                                                     imap.Expunge();
                                                                 }
                                                             }
@@ -3058,14 +3051,14 @@ namespace QuadeRio
 
                                                         try
                                                         {
-                                                            strMsgSubject.Clear();
+                                                            strTrashMessageIDs.Clear();
                                                             imap.SelectFolder(folderPathLong);
                                                         }
                                                         catch { }
                                                     }
                                                 }
 
-                                                int iCountercx = 0;
+                                                int iRetriedCount = 0;
                                                 if (iMsgListDel.Count > 0)
                                                 {
                                                     // A stop raised during the main pass also skips the
@@ -3080,14 +3073,14 @@ namespace QuadeRio
                                                     // down by one, which iRemovedRetry takes off. Each
                                                     // message is checked through the same filters again.
                                                     int iRemovedRetry = 0;
-                                                    for (int iEmailExc = 0; iEmailExc < iMsgListDel.Count; iEmailExc++)
+                                                    for (int iFailedIndex = 0; iFailedIndex < iMsgListDel.Count; iFailedIndex++)
                                                     {
                                                         if (blStop == true)
                                                         {
                                                             break;
                                                         }
 
-                                                        int iDelMsg = iMsgListDel[iEmailExc] - iRemovedRetry;
+                                                        int iDelMsg = iMsgListDel[iFailedIndex] - iRemovedRetry;
 
                                                         MailBee.Mime.MailMessage msg = null;
                                                         try
@@ -3101,14 +3094,14 @@ namespace QuadeRio
                                                         catch (Exception)
                                                         { }
 
-                                                        bool blMsgUnRead = true;
+                                                        bool blMsgSeen = true;
                                                         try
                                                         {
                                                             var envelopeCol = imap.DownloadEnvelopes(iDelMsg.ToString(), false);
-                                                            var messageCol = envelopeCol[0];
-                                                            var flags = messageCol.Flags;
+                                                            var envelope = envelopeCol[0];
+                                                            var flags = envelope.Flags;
                                                             if (flags.ToString().IndexOf(@"\Seen", 0) == -1)
-                                                                blMsgUnRead = false;
+                                                                blMsgSeen = false;
                                                         }
                                                         catch
                                                         { }
@@ -3125,7 +3118,7 @@ namespace QuadeRio
                                                                 List<string> strRemovedAttachments = new List<string>();
                                                                 if (checkBoxUnreadMails.Checked == true)
                                                                 {
-                                                                    if (blMsgUnRead == true)
+                                                                    if (blMsgSeen == true)
                                                                         blExtract = false;
                                                                 }
                                                                 else if (checkBoxAttachmentsSize.Checked == true)
@@ -3176,44 +3169,44 @@ namespace QuadeRio
 
 
                                                                     iPrevCount1++;
-                                                                    iCountercx++;
+                                                                    iRetriedCount++;
 
-                                                                    strDateTime = "Messages deleted (Next attempt) : " + iCountercx.ToString() + "/" + iMsgListDel.Count.ToString();
-                                                                    MessageStatusConvertedException(strDateTime);
+                                                                    strStatusLine = "Messages deleted (Next attempt) : " + iRetriedCount.ToString() + "/" + iMsgListDel.Count.ToString();
+                                                                    MessageStatusConvertedException(strStatusLine);
                                                                     try
                                                                     {
                                                                         if (iSavingType == 27)
                                                                             if (blRemoveAttachment == true)
                                                                             {
-                                                                                string strArchived = MessageFlagSet.SystemFlagsToString(SystemMessageFlags.Seen);
-                                                                                if (blMsgUnRead == false)
-                                                                                    strArchived = "";
+                                                                                string strUploadFlags = MessageFlagSet.SystemFlagsToString(SystemMessageFlags.Seen);
+                                                                                if (blMsgSeen == false)
+                                                                                    strUploadFlags = "";
 
                                                                                 if ((iListViewSelectedIndex == 0 || iListViewSelectedIndex == 1 || iListViewSelectedIndex == 34 || iListViewSelectedIndex == 50 || iListViewSelectedIndex == 80) && folderPathLong.ToLower().IndexOf(strDelDefaultFolder, 0) == -1)
                                                                                 {
                                                                                     if (imap.MoveMessages(iDelMsg.ToString(), false, strDelTrash))
                                                                                     {
-                                                                                        if (imap.UploadMessage(msg, folderPathLong, strArchived, msg.Date))
+                                                                                        if (imap.UploadMessage(msg, folderPathLong, strUploadFlags, msg.Date))
                                                                                         {
-                                                                                            iPrevCount2++;
+                                                                                            iDeletedCount++;
                                                                                             // A successful retry moves the later numbers down
                                                                                             // by one, the same renumbering rule as in the main
                                                                                             // loop.
                                                                                             iRemovedRetry++;
 
-                                                                                            if (!string.IsNullOrEmpty(msg.MessageID)) strMsgSubject.Add(msg.MessageID);
-                                                                                            if (strMsgSubject.Count > 50)
+                                                                                            if (!string.IsNullOrEmpty(msg.MessageID)) strTrashMessageIDs.Add(msg.MessageID);
+                                                                                            if (strTrashMessageIDs.Count > 50)
                                                                                             {
                                                                                                 if (imap.SelectFolder(strDelTrash))
                                                                                                 {
-                                                                                                    for (int j = 0; j < strMsgSubject.Count; j++)
+                                                                                                    for (int j = 0; j < strTrashMessageIDs.Count; j++)
                                                                                                     {
                                                                                                         try
                                                                                                         {
-                                                                                                            var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
-                                                                                                            foreach (long x in msgCol)
+                                                                                                            var uidCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strTrashMessageIDs[j]), null) as UidCollection;
+                                                                                                            foreach (long uid in uidCol)
                                                                                                             {
-                                                                                                                imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
+                                                                                                                imap.SetMessageFlags(uid.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
                                                                                                                 imap.Expunge();
                                                                                                             }
                                                                                                         }
@@ -3221,7 +3214,7 @@ namespace QuadeRio
                                                                                                     }
                                                                                                     try
                                                                                                     {
-                                                                                                        strMsgSubject.Clear();
+                                                                                                        strTrashMessageIDs.Clear();
                                                                                                         imap.SelectFolder(folderPathLong);
                                                                                                     }
                                                                                                     catch { }
@@ -3235,9 +3228,9 @@ namespace QuadeRio
                                                                                     if (imap.DeleteMessages(iDelMsg.ToString(), false))
                                                                                     {
                                                                                         imap.Expunge();
-                                                                                        if (imap.UploadMessage(msg, folderPathLong, strArchived, msg.Date))
+                                                                                        if (imap.UploadMessage(msg, folderPathLong, strUploadFlags, msg.Date))
                                                                                         {
-                                                                                            iPrevCount2++;
+                                                                                            iDeletedCount++;
                                                                                             iRemovedRetry++;
                                                                                         }
                                                                                     }
@@ -3250,22 +3243,22 @@ namespace QuadeRio
                                                                                 {
                                                                                     if (imap.MoveMessages(iDelMsg.ToString(), false, strDelTrash))
                                                                                     {
-                                                                                        iPrevCount2++;
+                                                                                        iDeletedCount++;
                                                                                         iRemovedRetry++;
 
-                                                                                        if (!string.IsNullOrEmpty(msg.MessageID)) strMsgSubject.Add(msg.MessageID);
-                                                                                        if (strMsgSubject.Count > 50)
+                                                                                        if (!string.IsNullOrEmpty(msg.MessageID)) strTrashMessageIDs.Add(msg.MessageID);
+                                                                                        if (strTrashMessageIDs.Count > 50)
                                                                                         {
                                                                                             if (imap.SelectFolder(strDelTrash))
                                                                                             {
-                                                                                                for (int j = 0; j < strMsgSubject.Count; j++)
+                                                                                                for (int j = 0; j < strTrashMessageIDs.Count; j++)
                                                                                                 {
                                                                                                     try
                                                                                                     {
-                                                                                                        var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
-                                                                                                        foreach (long x in msgCol)
+                                                                                                        var uidCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strTrashMessageIDs[j]), null) as UidCollection;
+                                                                                                        foreach (long uid in uidCol)
                                                                                                         {
-                                                                                                            imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
+                                                                                                            imap.SetMessageFlags(uid.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
                                                                                                             imap.Expunge();
                                                                                                         }
                                                                                                     }
@@ -3273,7 +3266,7 @@ namespace QuadeRio
                                                                                                 }
                                                                                                 try
                                                                                                 {
-                                                                                                    strMsgSubject.Clear();
+                                                                                                    strTrashMessageIDs.Clear();
                                                                                                     imap.SelectFolder(folderPathLong);
                                                                                                 }
                                                                                                 catch { }
@@ -3286,7 +3279,7 @@ namespace QuadeRio
                                                                                     if (imap.DeleteMessages(iDelMsg.ToString(), false))
                                                                                     {
                                                                                         imap.Expunge();
-                                                                                        iPrevCount2++;
+                                                                                        iDeletedCount++;
                                                                                         iRemovedRetry++;
                                                                                     }
 
@@ -3298,23 +3291,23 @@ namespace QuadeRio
                                                                     {
                                                                         try
                                                                         {
-                                                                            string strMessageDesc1 = "Mail not deleted number : " + iDelMsg.ToString();
-                                                                            WriteLog(strMessageDesc1);
+                                                                            string strLogLine = "Mail not deleted number : " + iDelMsg.ToString();
+                                                                            WriteLog(strLogLine);
 
                                                                         }
                                                                         catch { }
 
-                                                                        bl_errorOccure = true;
+                                                                        blMessageError = true;
                                                                     }
                                                                 }
                                                             }
                                                         }
                                                         catch { }
 
-                                                        if (bl_errorOccure == true)
+                                                        if (blMessageError == true)
                                                         {
                                                             System.Threading.Thread.Sleep(5000);
-                                                            bl_errorOccure = false;
+                                                            blMessageError = false;
 
                                                             bool blErrorOccured = true;
                                                             try
@@ -3337,10 +3330,10 @@ namespace QuadeRio
 
                                                             if (blErrorOccured == true)
                                                             {
-                                                                MessageBoxButtons buttonz = MessageBoxButtons.YesNo;
-                                                                string strMessageDescz = "Problem encountered while deletion, Connection lost. Resume backup ?";
-                                                                DialogResult drz = MessageBox.Show(strMessageDescz, strMessageBoxCaption, buttonz, MessageBoxIcon.Question);
-                                                                if (drz == DialogResult.No)
+                                                                MessageBoxButtons buttons = MessageBoxButtons.YesNo;
+                                                                string strReconnectMsg = "Problem encountered while deletion, Connection lost. Resume backup ?";
+                                                                DialogResult result = MessageBox.Show(strReconnectMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Question);
+                                                                if (result == DialogResult.No)
                                                                 {
                                                                     blStop = true;
                                                                     break;
@@ -3367,8 +3360,8 @@ namespace QuadeRio
 
                                                                 if (blErrorOccured == true)
                                                                 {
-                                                                    strMessageDescz = "Problem in deletion. Please try again or Contact Support.";
-                                                                    TopMostMessageBox.Show(strMessageDescz, strMessageBoxCaption);
+                                                                    strReconnectMsg = "Problem in deletion. Please try again or Contact Support.";
+                                                                    TopMostMessageBox.Show(strReconnectMsg, strMessageBoxCaption);
                                                                     blStop = true;
                                                                     break;
                                                                 }
@@ -3388,18 +3381,18 @@ namespace QuadeRio
                                                     strMsgListDel.Clear();
                                                 }
 
-                                                if (strMsgSubject.Count > 0)
+                                                if (strTrashMessageIDs.Count > 0)
                                                 {
                                                     if (imap.SelectFolder(strDelTrash))
                                                     {
-                                                        for (int j = 0; j < strMsgSubject.Count; j++)
+                                                        for (int j = 0; j < strTrashMessageIDs.Count; j++)
                                                         {
                                                             try
                                                             {
-                                                                var msgCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strMsgSubject[j]), null) as UidCollection;
-                                                                foreach (long x in msgCol)
+                                                                var uidCol = imap.Search(true, @"HEADER Message-ID " + ImapUtils.ToQuotedString(strTrashMessageIDs[j]), null) as UidCollection;
+                                                                foreach (long uid in uidCol)
                                                                 {
-                                                                    imap.SetMessageFlags(x.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
+                                                                    imap.SetMessageFlags(uid.ToString(), true, SystemMessageFlags.Deleted, MessageFlagAction.Add);
                                                                     imap.Expunge();
                                                                 }
                                                             }
@@ -3408,7 +3401,7 @@ namespace QuadeRio
 
                                                         try
                                                         {
-                                                            strMsgSubject.Clear();
+                                                            strTrashMessageIDs.Clear();
                                                             imap.SelectFolder(folderPathLong);
                                                         }
                                                         catch { }
@@ -3421,20 +3414,20 @@ namespace QuadeRio
                                                     // Removes the extra one added for the inclusive
                                                     // 1-based loop bound. It does not affect the count
                                                     // logged below.
-                                                    if (!bl_Date && iTotal > 0)
+                                                    if (!blDateSearch && iTotal > 0)
                                                         iTotal--;
                                                     if (iSavingType == 25)
                                                     {
-                                                        strDateTime = "Attachments Extracted" + " : " + iPrevIndex;
-                                                        WriteLog(strDateTime);
+                                                        strStatusLine = "Attachments Extracted" + " : " + iPrevIndex;
+                                                        WriteLog(strStatusLine);
                                                     }
                                                     else
                                                     {
-                                                        // iPrevCount2 counts only messages whose move, or
+                                                        // iDeletedCount counts only messages whose move, or
                                                         // delete plus upload, succeeded. iPrevCount1 also
                                                         // counts matches that failed.
-                                                        strDateTime = "Items Deleted" + " : " + iPrevCount2.ToString();
-                                                        WriteLog(strDateTime);
+                                                        strStatusLine = "Items Deleted" + " : " + iDeletedCount.ToString();
+                                                        WriteLog(strStatusLine);
                                                     }
                                                 }
                                                 catch
@@ -3444,7 +3437,7 @@ namespace QuadeRio
                                     }
                                     else if (blFolderDeleted == true)
                                     {
-                                        string strDelTrashx = string.Empty;
+                                        string strDelTrash = string.Empty;
                                         string strDelDefaultFolder = string.Empty;
                                         // The Aspose path treats only these three source kinds as
                                         // having trash.
@@ -3456,13 +3449,13 @@ namespace QuadeRio
                                                     try
                                                     {
                                                         clientImap.SelectFolder("Trash");
-                                                        strDelTrashx = "Trash";
+                                                        strDelTrash = "Trash";
                                                         strDelDefaultFolder = "trash";
                                                     }
                                                     catch
                                                     {
                                                         clientImap.SelectFolder("INBOX.Trash");
-                                                        strDelTrashx = "INBOX.Trash";
+                                                        strDelTrash = "INBOX.Trash";
                                                         strDelDefaultFolder = "inbox.trash";
                                                     }
                                                 }
@@ -3471,7 +3464,7 @@ namespace QuadeRio
                                                     try
                                                     {
                                                         clientImap.SelectFolder("[Gmail]/Trash");
-                                                        strDelTrashx = "[Gmail]/Trash";
+                                                        strDelTrash = "[Gmail]/Trash";
                                                         strDelDefaultFolder = "trash";
 
                                                     }
@@ -3480,7 +3473,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             clientImap.SelectFolder("[Gmail]/Bin");
-                                                            strDelTrashx = "[Gmail]/Bin";
+                                                            strDelTrash = "[Gmail]/Bin";
                                                             strDelDefaultFolder = "bin";
                                                         }
                                                         catch
@@ -3669,7 +3662,7 @@ namespace QuadeRio
                                                                     // The move returns the message's UID in the trash
                                                                     // folder, or null. CommitDeletes expunges the
                                                                     // original from the source.
-                                                                    string strMovedUid = clientImap.MoveMessage(msgInfo.UniqueId, strDelTrashx);
+                                                                    string strMovedUid = clientImap.MoveMessage(msgInfo.UniqueId, strDelTrash);
                                                                     clientImap.CommitDeletes();
                                                                     // ConvertAsTnef = false sends the stripped copy back
                                                                     // as a normal MIME message.
@@ -3682,7 +3675,7 @@ namespace QuadeRio
                                                                     // for the rest of the listing.
                                                                     if (strMovedUid != null)
                                                                     {
-                                                                        clientImap.SelectFolder(strDelTrashx);
+                                                                        clientImap.SelectFolder(strDelTrash);
                                                                         clientImap.DeleteMessage(strMovedUid);
                                                                         clientImap.CommitDeletes();
                                                                         clientImap.SelectFolder(folderPathLong);
@@ -3704,12 +3697,12 @@ namespace QuadeRio
                                                             {
                                                                 if ((iListViewSelectedIndex == 0 || iListViewSelectedIndex == 1 || iListViewSelectedIndex == 34) && folderPathLong.ToLower().IndexOf(strDelDefaultFolder, 0) == -1)
                                                                 {
-                                                                    string strMovedUid = clientImap.MoveMessage(msgInfo.UniqueId, strDelTrashx);
+                                                                    string strMovedUid = clientImap.MoveMessage(msgInfo.UniqueId, strDelTrash);
                                                                     clientImap.CommitDeletes();
                                                                     iDeleted++;
                                                                     if (strMovedUid != null)
                                                                     {
-                                                                        clientImap.SelectFolder(strDelTrashx);
+                                                                        clientImap.SelectFolder(strDelTrash);
                                                                         clientImap.DeleteMessage(strMovedUid);
                                                                         clientImap.CommitDeletes();
                                                                         clientImap.SelectFolder(folderPathLong);
@@ -3728,24 +3721,24 @@ namespace QuadeRio
                                                 {
                                                     try
                                                     {
-                                                        string strMessageDesc1 = "Mail not deleted number : " + iProcessed.ToString();
-                                                        WriteLog(strMessageDesc1);
+                                                        string strLogLine = "Mail not deleted number : " + iProcessed.ToString();
+                                                        WriteLog(strLogLine);
                                                         if (strMsgDetails.Length > 0)
                                                         {
-                                                            strMessageDesc1 = "Previous Mail deleted number(Mail Subject_From_Date): " + strMsgNumber + "(" + strMsgDetails + ")";
-                                                            WriteLog(strMessageDesc1);
+                                                            strLogLine = "Previous Mail deleted number(Mail Subject_From_Date): " + strMsgNumber + "(" + strMsgDetails + ")";
+                                                            WriteLog(strLogLine);
                                                         }
                                                     }
                                                     catch { }
 
-                                                    bl_errorOccure = true;
+                                                    blMessageError = true;
                                                     // One failure ends the current page. The recovery
                                                     // below reconnects and works out where to resume.
                                                     break;
                                                 }
                                             }
 
-                                            if (bl_errorOccure == true)
+                                            if (blMessageError == true)
                                             {
                                                 System.Threading.Thread.Sleep(5000);
                                                 try
@@ -3775,10 +3768,10 @@ namespace QuadeRio
 
                                                 if (blErrorOccured == true)
                                                 {
-                                                    MessageBoxButtons buttonz = MessageBoxButtons.YesNo;
-                                                    string strMessageDescz = "Problem encountered while deletion, Connection lost. Resume backup ?";
-                                                    DialogResult drz = MessageBox.Show(strMessageDescz, strMessageBoxCaption, buttonz, MessageBoxIcon.Question);
-                                                    if (drz == DialogResult.No)
+                                                    MessageBoxButtons buttons = MessageBoxButtons.YesNo;
+                                                    string strReconnectMsg = "Problem encountered while deletion, Connection lost. Resume backup ?";
+                                                    DialogResult result = MessageBox.Show(strReconnectMsg, strMessageBoxCaption, buttons, MessageBoxIcon.Question);
+                                                    if (result == DialogResult.No)
                                                     {
                                                         blStop = true;
                                                         break;
@@ -3803,8 +3796,8 @@ namespace QuadeRio
 
                                                     if (blErrorOccured == true)
                                                     {
-                                                        strMessageDescz = "Problem in deletion. Please try again or Contact Support.";
-                                                        TopMostMessageBox.Show(strMessageDescz, strMessageBoxCaption);
+                                                        strReconnectMsg = "Problem in deletion. Please try again or Contact Support.";
+                                                        TopMostMessageBox.Show(strReconnectMsg, strMessageBoxCaption);
                                                         blStop = true;
                                                         break;
                                                     }
@@ -3825,14 +3818,14 @@ namespace QuadeRio
                                                     {
                                                         if (pageInfo.NextPage == null && iSkippedPages < iMatched)
                                                         {
-                                                            bl_errorOccure = false;
+                                                            blMessageError = false;
                                                             messageInfoCol = new ImapMessageInfoCollection();
                                                             break;
                                                         }
 
                                                         if (iSkippedPages >= iMatched)
                                                         {
-                                                            bl_errorOccure = false;
+                                                            blMessageError = false;
                                                             messageInfoCol = pageInfo.Items;
                                                             break;
                                                         }

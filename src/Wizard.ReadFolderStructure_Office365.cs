@@ -83,9 +83,9 @@ namespace QuadeRio
                 // The root PST folder and the base target path are kept so that each selected
                 // folder starts again from the root, not from wherever the previous folder ended
                 // up.
-                Aspose.Email.Storage.Pst.FolderInfo folderInfo_Write_Inbox = folderInfo_Write;
-                string folderPath_Inbox = folderPath;
-                string strUsernameActualpd = string.Empty;
+                Aspose.Email.Storage.Pst.FolderInfo folderInfo_Root = folderInfo_Write;
+                string folderPath_Base = folderPath;
+                string strLastTargetUserName = string.Empty;
 
                 // ListSelectedPath and ListSelectedTags are read at the same index, so the two
                 // lists must stay the same length and in the same order.
@@ -100,8 +100,8 @@ namespace QuadeRio
                             continue;
                         if (strUserNameOnly.IndexOf('\\') != -1)
                         {
-                            int iBackpos = strUserNameOnly.IndexOf('\\');
-                            strUserNameOnly = strUserNameOnly.Substring(0, iBackpos);
+                            int iBackslashPos = strUserNameOnly.IndexOf('\\');
+                            strUserNameOnly = strUserNameOnly.Substring(0, iBackslashPos);
                         }
                         // A new PST is created only when the mailbox changes from the last one
                         // handled. Consecutive folders of the same mailbox therefore share one
@@ -120,16 +120,16 @@ namespace QuadeRio
                                 catch
                                 {
                                 }
-                                string strTestPath = txtPath.Text.Substring(0, txtPath.Text.Length - 4);
-                                int iLastPos = strTestPath.LastIndexOf('\\');
-                                string strTestPath1 = strTestPath.Substring(0, iLastPos);
-                                string strTestPath2 = strTestPath.Substring(iLastPos + 1);
-                                strTestPath = strTestPath1 + "\\" + strUserNameOnly + "-" + strTestPath2 + ".pst";
-                                objPersStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(strTestPath.Trim(), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
-                                string strOrgnName = strUserNameOnly + "-" + strTestPath2;
-                                objPersStorage.Store.ChangeDisplayName(strOrgnName);
+                                string strPstPath = txtPath.Text.Substring(0, txtPath.Text.Length - 4);
+                                int iLastPos = strPstPath.LastIndexOf('\\');
+                                string strPstFolder = strPstPath.Substring(0, iLastPos);
+                                string strPstName = strPstPath.Substring(iLastPos + 1);
+                                strPstPath = strPstFolder + "\\" + strUserNameOnly + "-" + strPstName + ".pst";
+                                objPersStorage = Aspose.Email.Storage.Pst.PersonalStorage.Create(strPstPath.Trim(), Aspose.Email.Storage.Pst.FileFormatVersion.Unicode);
+                                string strDisplayName = strUserNameOnly + "-" + strPstName;
+                                objPersStorage.Store.ChangeDisplayName(strDisplayName);
                                 folderInfo_Write = objPersStorage.RootFolder;
-                                folderInfo_Write_Inbox = folderInfo_Write;
+                                folderInfo_Root = folderInfo_Write;
                                 strTargetMailAccounts = strUserNameOnly;
                             }
                             catch
@@ -197,7 +197,7 @@ namespace QuadeRio
                                 }
                                 else
                                     strOffice365UserName = strAccountsSelected[0];
-                                string strOffice365excUserName = string.Empty;
+                                string strTargetUserName = string.Empty;
                                 if (checkBoxPST.Checked && checkBoxPST.Visible && (iSavingType == 11 || iSavingType == 23))
                                 {
                                     try
@@ -206,13 +206,13 @@ namespace QuadeRio
                                         // case-insensitive prefix test. The target account then
                                         // comes from strTargetAccountsSelected at the same index,
                                         // so both lists must line up.
-                                        for (int ipos = 0; ipos < strAccountsSelected.Count; ipos++)
+                                        for (int iAccount = 0; iAccount < strAccountsSelected.Count; iAccount++)
                                         {
                                             try
                                             {
-                                                if (strOffice365UserName.IndexOf(strAccountsSelected[ipos], 0, strOffice365UserName.Length, StringComparison.OrdinalIgnoreCase) == 0)
+                                                if (strOffice365UserName.IndexOf(strAccountsSelected[iAccount], 0, strOffice365UserName.Length, StringComparison.OrdinalIgnoreCase) == 0)
                                                 {
-                                                    strOffice365excUserName = strTargetAccountsSelected[ipos];
+                                                    strTargetUserName = strTargetAccountsSelected[iAccount];
                                                     break;
                                                 }
                                             }
@@ -222,7 +222,7 @@ namespace QuadeRio
                                         }
                                         // A mapped target of "..." means the source account has no
                                         // target, so the folder is skipped.
-                                        if (strOffice365excUserName != "...")
+                                        if (strTargetUserName != "...")
                                         {
                                             try
                                             {
@@ -231,13 +231,13 @@ namespace QuadeRio
                                                     // A failed target impersonation is ignored here.
                                                     // Only the mailbox lookup on the next line decides
                                                     // whether the folder is skipped.
-                                                    Client.ImpersonateUser(ItemChoice.PrimarySmtpAddress, strOffice365excUserName);
+                                                    Client.ImpersonateUser(ItemChoice.PrimarySmtpAddress, strTargetUserName);
                                                 }
-                                                catch (Exception E)
+                                                catch (Exception)
                                                 {
                                                 }
                                                 ExchangeMailboxInfo mailboxInfoNew;
-                                                mailboxInfoNew = Client.GetMailboxInfo(strOffice365excUserName);
+                                                mailboxInfoNew = Client.GetMailboxInfo(strTargetUserName);
                                                 // mailboxInfo is shared state. Later folder-URI
                                                 // lookups (Inbox, Notes, Root and so on) resolve
                                                 // against whichever target mailbox was set last.
@@ -245,32 +245,31 @@ namespace QuadeRio
 
                                                 // The source and target names are logged only when
                                                 // the target account changes, not once per folder.
-                                                if (strOffice365excUserName != strUsernameActualpd)
+                                                if (strTargetUserName != strLastTargetUserName)
                                                 {
-                                                    if (strOffice365excUserName.Length > 0)
+                                                    if (strTargetUserName.Length > 0)
                                                     {
                                                         try
                                                         {
-                                                            string strLogInfo = string.Empty;
-                                                            strLogInfo = "Source User Name" + " : " + strOffice365UserName;
+                                                            string strLogInfo = "Source User Name" + " : " + strOffice365UserName;
                                                             WriteLog(strLogInfo);
                                                             // Type 11 is logged as an Office 365 target. Every
                                                             // other type that reaches this point, which is only
                                                             // 23, is logged as Exchange.
                                                             if (iSavingType == 11)
-                                                                strLogInfo = "Office 365 User Name" + " : " + strOffice365excUserName;
+                                                                strLogInfo = "Office 365 User Name" + " : " + strTargetUserName;
                                                             else
-                                                                strLogInfo = "Exchange User Name" + " : " + strOffice365excUserName;
+                                                                strLogInfo = "Exchange User Name" + " : " + strTargetUserName;
                                                             WriteLog(strLogInfo);
                                                         }
                                                         catch
                                                         {
                                                         }
                                                     }
-                                                    strUsernameActualpd = strOffice365excUserName;
+                                                    strLastTargetUserName = strTargetUserName;
                                                 }
                                             }
-                                            catch (Exception E)
+                                            catch (Exception)
                                             {
                                                 continue;
                                             }
@@ -286,13 +285,13 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        for (int ipos = 0; ipos < strAccountsSelected.Count; ipos++)
+                                        for (int iAccount = 0; iAccount < strAccountsSelected.Count; iAccount++)
                                         {
                                             try
                                             {
-                                                if (strOffice365UserName.IndexOf(strAccountsSelected[ipos], 0, strOffice365UserName.Length, StringComparison.OrdinalIgnoreCase) == 0)
+                                                if (strOffice365UserName.IndexOf(strAccountsSelected[iAccount], 0, strOffice365UserName.Length, StringComparison.OrdinalIgnoreCase) == 0)
                                                 {
-                                                    strOffice365excUserName = strTargetAccountsSelected[ipos];
+                                                    strTargetUserName = strTargetAccountsSelected[iAccount];
                                                     break;
                                                 }
                                             }
@@ -300,18 +299,17 @@ namespace QuadeRio
                                             {
                                             }
                                         }
-                                        if (strOffice365excUserName != "...")
+                                        if (strTargetUserName != "...")
                                         {
                                             try
                                             {
-                                                if (strOffice365excUserName != strUsernameActualpd)
+                                                if (strTargetUserName != strLastTargetUserName)
                                                 {
-                                                    if (strOffice365excUserName.Length > 0)
+                                                    if (strTargetUserName.Length > 0)
                                                     {
                                                         try
                                                         {
-                                                            string strLogInfo = string.Empty;
-                                                            strLogInfo = "Source User Name" + " : " + strOffice365UserName;
+                                                            string strLogInfo = "Source User Name" + " : " + strOffice365UserName;
                                                             WriteLog(strLogInfo);
                                                         }
                                                         catch
@@ -326,7 +324,7 @@ namespace QuadeRio
                                                             for (int i = 0; i < strBatchEmailIDTargets.Count; i++)
                                                             {
 
-                                                                if (strOffice365excUserName == strBatchEmailIDTargets[i])
+                                                                if (strTargetUserName == strBatchEmailIDTargets[i])
                                                                 {
                                                                     blFoundTargetCredentials = true;
                                                                     strMailUserNameTarget = strBatchEmailIDTargets[i];
@@ -346,8 +344,8 @@ namespace QuadeRio
                                                             {
                                                                 try
                                                                 {
-                                                                    string strLogIncomeplete = "Some Error encountered while checking User name && Password " + strOffice365excUserName + " Email Account.";
-                                                                    WriteLog(strLogIncomeplete);
+                                                                    string strLogIncomplete = "Some Error encountered while checking User name && Password " + strTargetUserName + " Email Account.";
+                                                                    WriteLog(strLogIncomplete);
                                                                 }
                                                                 catch
                                                                 {
@@ -356,8 +354,7 @@ namespace QuadeRio
                                                             }
                                                             try
                                                             {
-                                                                string strLogInfo = string.Empty;
-                                                                strLogInfo = "Target Email Account" + " : " + strMailUserNameTarget;
+                                                                string strLogInfo = "Target Email Account" + " : " + strMailUserNameTarget;
                                                                 WriteLog(strLogInfo);
                                                             }
                                                             catch
@@ -372,21 +369,21 @@ namespace QuadeRio
                                                         catch (Exception E)
                                                         {
                                                             MessageBoxButtons button = MessageBoxButtons.OK;
-                                                            string str = "Some Error encountered while checking User name && Password " + strOffice365excUserName + " user." + "\r\n" + E.Message + ".";
-                                                            MessageBox.Show(str, strMessageBoxCaption, button, MessageBoxIcon.Warning);
+                                                            string strError = "Some Error encountered while checking User name && Password " + strTargetUserName + " user." + "\r\n" + E.Message + ".";
+                                                            MessageBox.Show(strError, strMessageBoxCaption, button, MessageBoxIcon.Warning);
                                                             // This message box is modal, so a batch run waits
                                                             // for the user on every account whose folder setup
                                                             // throws.
                                                             continue;
                                                         }
                                                     }
-                                                    // strUsernameActualpd is updated only after setup
+                                                    // strLastTargetUserName is updated only after setup
                                                     // succeeds. If setup fails, the next folder of the
                                                     // same account tries the connection again.
-                                                    strUsernameActualpd = strOffice365excUserName;
+                                                    strLastTargetUserName = strTargetUserName;
                                                 }
                                             }
-                                            catch (Exception E)
+                                            catch (Exception)
                                             {
                                                 continue;
                                             }
@@ -402,12 +399,11 @@ namespace QuadeRio
                             // The selected path keeps its display decorations, such as " (12)"
                             // counts and "!" suffixes. Each target branch below strips these in
                             // its own way.
-                            string strTempDestinationFolderSettring = ListSelectedPath[iPosition];
-                            string strSourceFolderPath = strTempDestinationFolderSettring;
-                            folderInfo_Write = folderInfo_Write_Inbox;
-                            folderPath = folderPath_Inbox;
+                            string strSourceFolderPath = ListSelectedPath[iPosition];
+                            folderInfo_Write = folderInfo_Root;
+                            folderPath = folderPath_Base;
                             strCurrentFolder = strSourceFolderPath;
-                            string tok = strCurrentFolder;
+                            string strFolderDisplayName = strCurrentFolder;
                             try
                             {
                                 // Every " (...)" group is removed so the progress label shows only
@@ -415,12 +411,12 @@ namespace QuadeRio
                                 // "Inbox\Work".
                                 while (true)
                                 {
-                                    int startIndex = tok.IndexOf(" (", 0);
+                                    int startIndex = strFolderDisplayName.IndexOf(" (", 0);
                                     if (startIndex == -1)
                                         break;
-                                    int endIndex = tok.IndexOf(')', startIndex);
+                                    int endIndex = strFolderDisplayName.IndexOf(')', startIndex);
                                     if (endIndex != -1)
-                                        tok = tok.Remove(startIndex, endIndex - startIndex + 1);
+                                        strFolderDisplayName = strFolderDisplayName.Remove(startIndex, endIndex - startIndex + 1);
                                     else
                                         break;
                                 }
@@ -431,12 +427,12 @@ namespace QuadeRio
                             // Names longer than 40 characters keep their last 40 characters and
                             // gain a "..." prefix. A 50-character path therefore shows as "..."
                             // plus its final 40 characters.
-                            if (tok.Length > 40)
+                            if (strFolderDisplayName.Length > 40)
                             {
-                                tok = tok.Remove(0, tok.Length - 40);
-                                tok = "..." + tok;
+                                strFolderDisplayName = strFolderDisplayName.Remove(0, strFolderDisplayName.Length - 40);
+                                strFolderDisplayName = "..." + strFolderDisplayName;
                             }
-                            CurrentFolderName = tok;
+                            CurrentFolderName = strFolderDisplayName;
                             MessageStatus(-3);
 
                             // With "sent folder only" selected, any folder whose name, minus its
@@ -444,23 +440,22 @@ namespace QuadeRio
                             // skipped. The test ignores case.
                             if (checkBoxSelectiveFolders.Checked && checkBoxExportSentFolder.Checked)
                             {
-                                string strSourceFolderEmailee = string.Empty;
+                                string strSourceFolderName = string.Empty;
                                 try
                                 {
                                     // When there is no " (" in the name, LastIndexOf returns -1
                                     // and Substring throws. The catch then keeps the full name.
-                                    strSourceFolderEmailee = strTempDestinationFolderSettring.Substring(0, strTempDestinationFolderSettring.LastIndexOf(" ("));
+                                    strSourceFolderName = strSourceFolderPath.Substring(0, strSourceFolderPath.LastIndexOf(" ("));
                                 }
                                 catch
                                 {
-                                    strSourceFolderEmailee = strTempDestinationFolderSettring;
+                                    strSourceFolderName = strSourceFolderPath;
                                 }
-                                if (!strSourceFolderEmailee.ToLower().EndsWith("sent items") && !strSourceFolderEmailee.ToLower().EndsWith("sent"))
+                                if (!strSourceFolderName.ToLower().EndsWith("sent items") && !strSourceFolderName.ToLower().EndsWith("sent"))
                                     continue;
                             }
 
-                            string strSourceFolderTag = ListSelectedTags[iPosition];
-                            strSourceFolderUri = strSourceFolderTag;
+                            strSourceFolderUri = ListSelectedTags[iPosition];
                             // Quick mode deletes the whole folder in one call instead of handling
                             // items one by one. Nothing below runs for that folder afterwards.
                             if (checkBoxQuickMode.Checked)
@@ -502,7 +497,7 @@ namespace QuadeRio
                                     WriteLog(strLogInfo);
                                     continue;
                                 }
-                                catch (Exception E)
+                                catch (Exception)
                                 {
                                     // If deleting the folder fails, a one-item page checks whether
                                     // the folder is empty. An empty folder is skipped. A non-empty
@@ -527,8 +522,8 @@ namespace QuadeRio
                                 // URI is in a known calendar, contact or task list, or if its item
                                 // type says so. An empty folder throws on exchMessages[0], so all
                                 // three flags stay false and the folder is treated as mail.
-                                int iCLister = Array.IndexOf(uriCalendarList, exchMessages[0].UniqueUri);
-                                if (iCLister > -1)
+                                int iCalendarPos = Array.IndexOf(uriCalendarList, exchMessages[0].UniqueUri);
+                                if (iCalendarPos > -1)
                                     blCalendar = true;
                                 if (exchMessages[0].MessageInfoType == MessageInfoType.Appointment)
                                     blCalendar = true;
@@ -539,8 +534,8 @@ namespace QuadeRio
 
                             try
                             {
-                                int iCLister = Array.IndexOf(uriContactsList, exchMessages[0].UniqueUri);
-                                if (iCLister > -1)
+                                int iContactPos = Array.IndexOf(uriContactsList, exchMessages[0].UniqueUri);
+                                if (iContactPos > -1)
                                     blContacts = true;
 
                                 if (exchMessages[0].MessageInfoType == MessageInfoType.Contact)
@@ -552,8 +547,8 @@ namespace QuadeRio
 
                             try
                             {
-                                int iCLister = Array.IndexOf(uriTaskList, exchMessages[0].UniqueUri);
-                                if (iCLister > -1)
+                                int iTaskPos = Array.IndexOf(uriTaskList, exchMessages[0].UniqueUri);
+                                if (iTaskPos > -1)
                                     blTasks = true;
 
                                 if (exchMessages[0].MessageInfoType == MessageInfoType.Task)
@@ -563,10 +558,9 @@ namespace QuadeRio
                             {
                             }
 
-                            string[] strRootName = { strCurrentFolder };
-                            string strRootName1 = string.Concat(strRootName);
-                            string strOffice365FolderPath = string.Empty;
-                            strOffice365FolderPath = strTempDestinationFolderSettring;
+                            string[] strFolderParts = { strCurrentFolder };
+                            string strFolderName = string.Concat(strFolderParts);
+                            string strOffice365FolderPath = strSourceFolderPath;
 
                             // In these modes the first path segment is the mailbox name and is
                             // dropped. A path with no '\' has no folder part, so it is skipped.
@@ -608,15 +602,15 @@ namespace QuadeRio
                                         catch
                                         {
                                         }
-                                        string strOrgName = string.Empty;
+                                        string strLocalizedName = string.Empty;
                                         // With language mapping on, the localized name is used to
                                         // create the folder, while the untranslated name still
                                         // decides its container class.
                                         if (checkBoxLanguage.Checked)
-                                            strOrgName = ReturnLanguageText(ref str);
+                                            strLocalizedName = ReturnLanguageText(ref str);
                                         string strActualName = str;
-                                        if (strOrgName.Length > 0)
-                                            str = strOrgName;
+                                        if (strLocalizedName.Length > 0)
+                                            str = strLocalizedName;
                                         Aspose.Email.Storage.Pst.FolderInfo folderInfo_Check = folderInfo_Write.GetSubFolder(str, true);
                                         if (folderInfo_Check == null)
                                         {
@@ -739,12 +733,12 @@ namespace QuadeRio
                                         catch
                                         {
                                         }
-                                        string strOrgName = string.Empty;
+                                        string strLocalizedName = string.Empty;
                                         if (checkBoxLanguage.Checked)
-                                            strOrgName = ReturnLanguageText(ref strOffice365FolderPath);
+                                            strLocalizedName = ReturnLanguageText(ref strOffice365FolderPath);
                                         string strActualName = strOffice365FolderPath;
-                                        if (strOrgName.Length > 0)
-                                            strOffice365FolderPath = strOrgName;
+                                        if (strLocalizedName.Length > 0)
+                                            strOffice365FolderPath = strLocalizedName;
                                         Aspose.Email.Storage.Pst.FolderInfo folderInfo_Check = folderInfo_Write.GetSubFolder(strOffice365FolderPath, true);
                                         if (folderInfo_Check == null)
                                         {
@@ -869,7 +863,7 @@ namespace QuadeRio
                                 // folderPath with '_'. Separators and other symbols become '_',
                                 // and the result is cut to 20 characters. For example, base
                                 // "Backup" and leaf "My Mail.2020" become "Backup_My_Mail_2020".
-                                if (iCurrentComboBoxSavingTypeIndex == 21)
+                                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                                 {
                                     try
                                     {
@@ -892,12 +886,12 @@ namespace QuadeRio
                                         strOffice365FolderPath = strOffice365FolderPath.Trim();
                                         if (blFlatFolderHierarchy)
                                             strOffice365FolderPath = strOffice365FolderPath.Replace('.', '_');
-                                        string strOrgName = string.Empty;
+                                        string strLocalizedName = string.Empty;
                                         if (checkBoxLanguage.Checked)
-                                            strOrgName = ReturnLanguageText(ref strOffice365FolderPath);
-                                        if (strOrgName.Length > 0)
-                                            strOffice365FolderPath = strOrgName;
-                                        string strTempFolderPath = string.Empty;
+                                            strLocalizedName = ReturnLanguageText(ref strOffice365FolderPath);
+                                        if (strLocalizedName.Length > 0)
+                                            strOffice365FolderPath = strLocalizedName;
+                                        string strNextLevel = string.Empty;
                                         if (folderPath.Length == 0)
                                             folderPath = strOffice365FolderPath;
                                         else folderPath = folderPath + '_' + strOffice365FolderPath;
@@ -946,9 +940,9 @@ namespace QuadeRio
                                             string str = strOffice365FolderPath.Substring(0, iIndex);
                                             // Everything from a '!' to the end of a segment is
                                             // dropped along with the count suffix.
-                                            int impPos = str.IndexOf('!', 0);
-                                            if (impPos != -1)
-                                                str = str.Remove(impPos, str.Length - impPos);
+                                            int iExclamationPos = str.IndexOf('!', 0);
+                                            if (iExclamationPos != -1)
+                                                str = str.Remove(iExclamationPos, str.Length - iExclamationPos);
                                             try
                                             {
                                                 str = str.Substring(0, str.LastIndexOf(" ("));
@@ -963,7 +957,7 @@ namespace QuadeRio
                                             // Mail" is tested before "Sent" so that it is not
                                             // rewritten twice.
                                             if (checkBoxCloudDefaultFoldersSave.Checked)
-                                                if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                                     if (str.IndexOf("Sent Mail", 0) != -1)
                                                         str = str.Replace("Sent Mail", "[Gmail]/Sent Mail");
                                                     else if (str.IndexOf("Sent Items", 0) != -1)
@@ -974,29 +968,29 @@ namespace QuadeRio
                                             // name would start a new level, so it becomes '_'.
                                             if (blFlatFolderHierarchy)
                                                 str = str.Replace('.', '_');
-                                            string strOrgName = string.Empty;
+                                            string strLocalizedName = string.Empty;
                                             if (checkBoxLanguage.Checked)
-                                                strOrgName = ReturnLanguageText(ref str);
-                                            if (strOrgName.Length > 0)
-                                                str = strOrgName;
+                                                strLocalizedName = ReturnLanguageText(ref str);
+                                            if (strLocalizedName.Length > 0)
+                                                str = strLocalizedName;
 
-                                            string strTempFolderPath = string.Empty;
+                                            string strNextLevel = string.Empty;
 
                                             // The first segment has no separator in front of it.
                                             // Type index 28 uses '\' and all others use '/'.
                                             if (folderPath.Length == 0)
-                                                strTempFolderPath = str;
+                                                strNextLevel = str;
                                             else
                                             if (blFlatFolderHierarchy)
-                                                strTempFolderPath = "." + str;
-                                            else if (iCurrentComboBoxSavingTypeIndex == 28)
-                                                strTempFolderPath = "\\" + str;
+                                                strNextLevel = "." + str;
+                                            else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                                                strNextLevel = "\\" + str;
                                             else
-                                                strTempFolderPath = "/" + str;
+                                                strNextLevel = "/" + str;
                                             try
                                             {
-                                                Chilkat.Mailboxes folderColl = clientImapTargetChilkat.ListMailboxes(folderPath + strTempFolderPath, "*");
-                                                bool blTempFlagFolders = false;
+                                                Chilkat.Mailboxes folderColl = clientImapTargetChilkat.ListMailboxes(folderPath + strNextLevel, "*");
+                                                bool blFolderExists = false;
                                                 if (folderColl.Count > 0)
                                                 {
                                                     try
@@ -1004,21 +998,21 @@ namespace QuadeRio
                                                         // Each listed mailbox is rebuilt with this run's
                                                         // separator so it can be compared with the planned
                                                         // path. The comparison ignores case.
-                                                        char[] tokChartem = clientImapTargetChilkat.SeparatorChar.ToCharArray();
-                                                        for (int iLoopTemp = 0; iLoopTemp < folderColl.Count; iLoopTemp++)
+                                                        char[] chSeparators = clientImapTargetChilkat.SeparatorChar.ToCharArray();
+                                                        for (int iMailbox = 0; iMailbox < folderColl.Count; iMailbox++)
                                                         {
                                                             try
                                                             {
-                                                                string[] strRootName12 = folderColl.GetName(iLoopTemp).Split(tokChartem);
-                                                                string strPathRetValue = strRootName12[0];
-                                                                for (int iLoopTempPa = 1; iLoopTempPa < strRootName12.Length; iLoopTempPa++)
+                                                                string[] strMailboxParts = folderColl.GetName(iMailbox).Split(chSeparators);
+                                                                string strMailboxPath = strMailboxParts[0];
+                                                                for (int iPart = 1; iPart < strMailboxParts.Length; iPart++)
                                                                     if (blFlatFolderHierarchy)
-                                                                        strPathRetValue = strPathRetValue + "." + strRootName12[iLoopTempPa];
+                                                                        strMailboxPath = strMailboxPath + "." + strMailboxParts[iPart];
                                                                     else
-                                                                        strPathRetValue = strPathRetValue + "/" + strRootName12[iLoopTempPa];
-                                                                if (string.Compare(strPathRetValue, folderPath + "/" + str, true) == 0)
+                                                                        strMailboxPath = strMailboxPath + "/" + strMailboxParts[iPart];
+                                                                if (string.Compare(strMailboxPath, folderPath + "/" + str, true) == 0)
                                                                 {
-                                                                    blTempFlagFolders = true;
+                                                                    blFolderExists = true;
                                                                     break;
                                                                 }
                                                             }
@@ -1032,13 +1026,13 @@ namespace QuadeRio
 
                                                     }
                                                 }
-                                                if (!blTempFlagFolders)
+                                                if (!blFolderExists)
                                                 {
-                                                    string strTempFolderSubPath = folderPath;
+                                                    string strParentPath = folderPath;
                                                     // folderPath moves down to the new level before the
                                                     // create is tried. If the create fails, it is reset
                                                     // to the parent just below.
-                                                    folderPath = folderPath + strTempFolderPath;
+                                                    folderPath = folderPath + strNextLevel;
                                                     try
                                                     {
                                                         folderPath = folderPath.Trim();
@@ -1046,7 +1040,7 @@ namespace QuadeRio
                                                         {
                                                             try
                                                             {
-                                                                folderPath = strTempFolderSubPath;
+                                                                folderPath = strParentPath;
                                                                 // If the nested create fails, an alternative is
                                                                 // tried: "INBOX.name" under a flat hierarchy, or the
                                                                 // parent and the name joined with '_' otherwise.
@@ -1056,26 +1050,26 @@ namespace QuadeRio
                                                                     folderPath = folderPath + '_' + str;
                                                                 folderPath = folderPath.Trim();
                                                                 folderColl = clientImapTargetChilkat.ListMailboxes(folderPath, "*");
-                                                                blTempFlagFolders = false;
+                                                                blFolderExists = false;
                                                                 if (folderColl.Count > 0)
                                                                 {
                                                                     try
                                                                     {
-                                                                        char[] tokChartem = clientImapTargetChilkat.SeparatorChar.ToCharArray();
-                                                                        for (int iLoopTemp = 0; iLoopTemp < folderColl.Count; iLoopTemp++)
+                                                                        char[] chSeparators = clientImapTargetChilkat.SeparatorChar.ToCharArray();
+                                                                        for (int iMailbox = 0; iMailbox < folderColl.Count; iMailbox++)
                                                                         {
                                                                             try
                                                                             {
-                                                                                string[] strRootName12 = folderColl.GetName(iLoopTemp).Split(tokChartem);
-                                                                                string strPathRetValue = strRootName12[0];
-                                                                                for (int iLoopTempPa = 1; iLoopTempPa < strRootName12.Length; iLoopTempPa++)
+                                                                                string[] strMailboxParts = folderColl.GetName(iMailbox).Split(chSeparators);
+                                                                                string strMailboxPath = strMailboxParts[0];
+                                                                                for (int iPart = 1; iPart < strMailboxParts.Length; iPart++)
                                                                                     if (blFlatFolderHierarchy)
-                                                                                        strPathRetValue = strPathRetValue + "." + strRootName12[iLoopTempPa];
+                                                                                        strMailboxPath = strMailboxPath + "." + strMailboxParts[iPart];
                                                                                     else
-                                                                                        strPathRetValue = strPathRetValue + "/" + strRootName12[iLoopTempPa];
-                                                                                if (string.Compare(strPathRetValue, folderPath, true) == 0)
+                                                                                        strMailboxPath = strMailboxPath + "/" + strMailboxParts[iPart];
+                                                                                if (string.Compare(strMailboxPath, folderPath, true) == 0)
                                                                                 {
-                                                                                    blTempFlagFolders = true;
+                                                                                    blFolderExists = true;
                                                                                     break;
                                                                                 }
                                                                             }
@@ -1089,10 +1083,10 @@ namespace QuadeRio
 
                                                                     }
                                                                 }
-                                                                if (!blTempFlagFolders)
+                                                                if (!blFolderExists)
                                                                     clientImapTargetChilkat.CreateMailbox(folderPath);
                                                             }
-                                                            catch (Exception E)
+                                                            catch (Exception)
                                                             {
 
                                                             }
@@ -1104,19 +1098,19 @@ namespace QuadeRio
                                                     }
                                                 }
                                                 else
-                                                    folderPath = folderPath + strTempFolderPath;
+                                                    folderPath = folderPath + strNextLevel;
                                             }
                                             catch
                                             {
-                                                folderPath = folderPath + strTempFolderPath;
+                                                folderPath = folderPath + strNextLevel;
                                             }
                                             strOffice365FolderPath = strOffice365FolderPath.Remove(0, iIndex + 1);
                                         }
                                         else
                                         {
-                                            int impPos = strOffice365FolderPath.IndexOf('!', 0);
-                                            if (impPos != -1)
-                                                strOffice365FolderPath = strOffice365FolderPath.Remove(impPos, strOffice365FolderPath.Length - impPos);
+                                            int iExclamationPos = strOffice365FolderPath.IndexOf('!', 0);
+                                            if (iExclamationPos != -1)
+                                                strOffice365FolderPath = strOffice365FolderPath.Remove(iExclamationPos, strOffice365FolderPath.Length - iExclamationPos);
                                             string str = strOffice365FolderPath;
                                             try
                                             {
@@ -1127,7 +1121,7 @@ namespace QuadeRio
                                             }
                                             str = str.Trim();
                                             if (checkBoxCloudDefaultFoldersSave.Checked)
-                                                if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                                     if (str.IndexOf("Sent Mail", 0) != -1)
                                                         str = str.Replace("Sent Mail", "[Gmail]/Sent Mail");
                                                     else if (str.IndexOf("Sent Items", 0) != -1)
@@ -1136,50 +1130,50 @@ namespace QuadeRio
                                                         str = str.Replace("Sent", "[Gmail]/Sent Mail");
                                             if (blFlatFolderHierarchy)
                                                 str = str.Replace('.', '_');
-                                            string strOrgName = string.Empty;
+                                            string strLocalizedName = string.Empty;
                                             if (checkBoxLanguage.Checked)
-                                                strOrgName = ReturnLanguageText(ref str);
-                                            if (strOrgName.Length > 0)
-                                                str = strOrgName;
+                                                strLocalizedName = ReturnLanguageText(ref str);
+                                            if (strLocalizedName.Length > 0)
+                                                str = strLocalizedName;
 
-                                            string strTempFolderPath = string.Empty;
+                                            string strNextLevel = string.Empty;
 
                                             if (folderPath.Length == 0)
-                                                strTempFolderPath = str;
+                                                strNextLevel = str;
                                             else
                                             if (blFlatFolderHierarchy)
-                                                strTempFolderPath = "." + str;
-                                            else if (iCurrentComboBoxSavingTypeIndex == 28)
-                                                strTempFolderPath = "\\" + str;
+                                                strNextLevel = "." + str;
+                                            else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                                                strNextLevel = "\\" + str;
                                             else
-                                                strTempFolderPath = "/" + str;
+                                                strNextLevel = "/" + str;
                                             try
                                             {
-                                                Chilkat.Mailboxes folderColl = clientImapTargetChilkat.ListMailboxes(folderPath + strTempFolderPath, "*");
-                                                bool blTempFlagFolders = false;
+                                                Chilkat.Mailboxes folderColl = clientImapTargetChilkat.ListMailboxes(folderPath + strNextLevel, "*");
+                                                bool blFolderExists = false;
                                                 if (folderColl.Count > 0)
                                                 {
                                                     try
                                                     {
-                                                        char[] tokChartem = clientImapTargetChilkat.SeparatorChar.ToCharArray();
-                                                        for (int iLoopTemp = 0; iLoopTemp < folderColl.Count; iLoopTemp++)
+                                                        char[] chSeparators = clientImapTargetChilkat.SeparatorChar.ToCharArray();
+                                                        for (int iMailbox = 0; iMailbox < folderColl.Count; iMailbox++)
                                                         {
                                                             try
                                                             {
-                                                                string[] strRootName12 = folderColl.GetName(iLoopTemp).Split(tokChartem);
-                                                                string strPathRetValue = strRootName12[0];
-                                                                for (int iLoopTempPa = 1; iLoopTempPa < strRootName12.Length; iLoopTempPa++)
+                                                                string[] strMailboxParts = folderColl.GetName(iMailbox).Split(chSeparators);
+                                                                string strMailboxPath = strMailboxParts[0];
+                                                                for (int iPart = 1; iPart < strMailboxParts.Length; iPart++)
                                                                     if (blFlatFolderHierarchy)
-                                                                        strPathRetValue = strPathRetValue + "." + strRootName12[iLoopTempPa];
+                                                                        strMailboxPath = strMailboxPath + "." + strMailboxParts[iPart];
                                                                     else
-                                                                        strPathRetValue = strPathRetValue + "/" + strRootName12[iLoopTempPa];
+                                                                        strMailboxPath = strMailboxPath + "/" + strMailboxParts[iPart];
                                                                 // The last segment is compared against the full
                                                                 // planned path, the same way as the first-segment
                                                                 // check above.
-                                                                string[] strTempVarJobsTemp = { folderPath + strTempFolderPath };
-                                                                if (string.Compare(strPathRetValue, string.Concat(strTempVarJobsTemp), true) == 0)
+                                                                string[] strPlannedPathParts = { folderPath + strNextLevel };
+                                                                if (string.Compare(strMailboxPath, string.Concat(strPlannedPathParts), true) == 0)
                                                                 {
-                                                                    blTempFlagFolders = true;
+                                                                    blFolderExists = true;
                                                                     break;
                                                                 }
                                                             }
@@ -1193,10 +1187,10 @@ namespace QuadeRio
 
                                                     }
                                                 }
-                                                if (!blTempFlagFolders)
+                                                if (!blFolderExists)
                                                 {
-                                                    string strTempFolderSubPath = folderPath;
-                                                    folderPath = folderPath + strTempFolderPath;
+                                                    string strParentPath = folderPath;
+                                                    folderPath = folderPath + strNextLevel;
                                                     try
                                                     {
                                                         folderPath = folderPath.Trim();
@@ -1204,33 +1198,33 @@ namespace QuadeRio
                                                         {
                                                             try
                                                             {
-                                                                folderPath = strTempFolderSubPath;
+                                                                folderPath = strParentPath;
                                                                 if (blFlatFolderHierarchy)
                                                                     folderPath = folderPath + "INBOX." + str;
                                                                 else
                                                                     folderPath = folderPath + '_' + str;
                                                                 folderPath = folderPath.Trim();
                                                                 folderColl = clientImapTargetChilkat.ListMailboxes(folderPath, "*");
-                                                                blTempFlagFolders = false;
+                                                                blFolderExists = false;
                                                                 if (folderColl.Count > 0)
                                                                 {
                                                                     try
                                                                     {
-                                                                        char[] tokChartem = clientImapTargetChilkat.SeparatorChar.ToCharArray();
-                                                                        for (int iLoopTemp = 0; iLoopTemp < folderColl.Count; iLoopTemp++)
+                                                                        char[] chSeparators = clientImapTargetChilkat.SeparatorChar.ToCharArray();
+                                                                        for (int iMailbox = 0; iMailbox < folderColl.Count; iMailbox++)
                                                                         {
                                                                             try
                                                                             {
-                                                                                string[] strRootName12 = folderColl.GetName(iLoopTemp).Split(tokChartem);
-                                                                                string strPathRetValue = strRootName12[0];
-                                                                                for (int iLoopTempPa = 1; iLoopTempPa < strRootName12.Length; iLoopTempPa++)
+                                                                                string[] strMailboxParts = folderColl.GetName(iMailbox).Split(chSeparators);
+                                                                                string strMailboxPath = strMailboxParts[0];
+                                                                                for (int iPart = 1; iPart < strMailboxParts.Length; iPart++)
                                                                                     if (blFlatFolderHierarchy)
-                                                                                        strPathRetValue = strPathRetValue + "." + strRootName12[iLoopTempPa];
+                                                                                        strMailboxPath = strMailboxPath + "." + strMailboxParts[iPart];
                                                                                     else
-                                                                                        strPathRetValue = strPathRetValue + "/" + strRootName12[iLoopTempPa];
-                                                                                if (string.Compare(strPathRetValue, folderPath, true) == 0)
+                                                                                        strMailboxPath = strMailboxPath + "/" + strMailboxParts[iPart];
+                                                                                if (string.Compare(strMailboxPath, folderPath, true) == 0)
                                                                                 {
-                                                                                    blTempFlagFolders = true;
+                                                                                    blFolderExists = true;
                                                                                     break;
                                                                                 }
                                                                             }
@@ -1249,7 +1243,7 @@ namespace QuadeRio
                                                                 // the base folder prefix and one separator character
                                                                 // are removed, and the result is put back under the
                                                                 // base as a single level.
-                                                                if (!blTempFlagFolders)
+                                                                if (!blFolderExists)
                                                                     if (!clientImapTargetChilkat.CreateMailbox(folderPath))
                                                                     {
                                                                         try
@@ -1270,13 +1264,13 @@ namespace QuadeRio
                                                                         }
 
                                                                         folderPath = folderPath.Replace("/", "_");
-                                                                        folderPath = folderPath.Replace(folderPath_Inbox, "");
+                                                                        folderPath = folderPath.Replace(folderPath_Base, "");
                                                                         folderPath = folderPath.Remove(0, 1);
-                                                                        folderPath = folderPath_Inbox + "/" + folderPath;
-                                                                        bool blTempCreateResult = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                                                        folderPath = folderPath_Base + "/" + folderPath;
+                                                                        bool blCreated = clientImapTargetChilkat.CreateMailbox(folderPath);
                                                                     }
                                                             }
-                                                            catch (Exception E)
+                                                            catch (Exception)
                                                             {
 
                                                             }
@@ -1288,11 +1282,11 @@ namespace QuadeRio
                                                     }
                                                 }
                                                 else
-                                                    folderPath = folderPath + strTempFolderPath;
+                                                    folderPath = folderPath + strNextLevel;
                                             }
                                             catch
                                             {
-                                                folderPath = folderPath + strTempFolderPath;
+                                                folderPath = folderPath + strNextLevel;
                                             }
                                             // The final segment has been handled, so the walk
                                             // ends.
@@ -1328,9 +1322,9 @@ namespace QuadeRio
                                         if (iIndex != -1)
                                         {
                                             string str = strOffice365FolderPath.Substring(0, iIndex);
-                                            int impPos = str.IndexOf('!', 0);
-                                            if (impPos != -1)
-                                                str = str.Remove(impPos, str.Length - impPos);
+                                            int iExclamationPos = str.IndexOf('!', 0);
+                                            if (iExclamationPos != -1)
+                                                str = str.Remove(iExclamationPos, str.Length - iExclamationPos);
                                             try
                                             {
                                                 str = str.Substring(0, str.LastIndexOf(" ("));
@@ -1340,7 +1334,7 @@ namespace QuadeRio
                                             }
                                             str = str.Trim();
                                             if (checkBoxCloudDefaultFoldersSave.Checked)
-                                                if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                                     if (str.IndexOf("Sent Mail", 0) != -1)
                                                         str = str.Replace("Sent Mail", "[Gmail]/Sent Mail");
                                                     else if (str.IndexOf("Sent Items", 0) != -1)
@@ -1349,23 +1343,23 @@ namespace QuadeRio
                                                         str = str.Replace("Sent", "[Gmail]/Sent Mail");
                                             if (blFlatFolderHierarchy)
                                                 str = str.Replace('.', '_');
-                                            string strOrgName = string.Empty;
+                                            string strLocalizedName = string.Empty;
                                             if (checkBoxLanguage.Checked)
-                                                strOrgName = ReturnLanguageText(ref str);
-                                            if (strOrgName.Length > 0)
-                                                str = strOrgName;
+                                                strLocalizedName = ReturnLanguageText(ref str);
+                                            if (strLocalizedName.Length > 0)
+                                                str = strLocalizedName;
 
-                                            string strTempFolderPath = string.Empty;
+                                            string strNextLevel = string.Empty;
 
                                             if (folderPath.Length == 0)
-                                                strTempFolderPath = str;
+                                                strNextLevel = str;
                                             else
                                             if (blFlatFolderHierarchy)
-                                                strTempFolderPath = "." + str;
-                                            else if (iCurrentComboBoxSavingTypeIndex == 28)
-                                                strTempFolderPath = "\\" + str;
+                                                strNextLevel = "." + str;
+                                            else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                                                strNextLevel = "\\" + str;
                                             else
-                                                strTempFolderPath = "/" + str;
+                                                strNextLevel = "/" + str;
                                             try
                                             {
                                                 if (iWritingMethod == 0)
@@ -1373,9 +1367,9 @@ namespace QuadeRio
                                                     // The Aspose IMAP path checks that the folder exists
                                                     // before creating it. The MailBee path below does
                                                     // the same check by listing.
-                                                    if (!clientImapTarget.ExistFolder(folderPath + strTempFolderPath))
+                                                    if (!clientImapTarget.ExistFolder(folderPath + strNextLevel))
                                                     {
-                                                        folderPath = folderPath + strTempFolderPath;
+                                                        folderPath = folderPath + strNextLevel;
                                                         try
                                                         {
                                                             folderPath = folderPath.Trim();
@@ -1396,15 +1390,15 @@ namespace QuadeRio
                                                         }
                                                     }
                                                     else
-                                                        folderPath = folderPath + strTempFolderPath;
+                                                        folderPath = folderPath + strNextLevel;
                                                 }
                                                 else
                                                 {
 
-                                                    MailBee.ImapMail.FolderCollection folderColl = clientImapTargetX.DownloadFolders(false, null, folderPath + strTempFolderPath);
+                                                    MailBee.ImapMail.FolderCollection folderColl = clientImapTargetX.DownloadFolders(false, null, folderPath + strNextLevel);
                                                     if (folderColl.Count == 0)
                                                     {
-                                                        folderPath = folderPath + strTempFolderPath;
+                                                        folderPath = folderPath + strNextLevel;
                                                         try
                                                         {
                                                             folderPath = folderPath.Trim();
@@ -1451,20 +1445,20 @@ namespace QuadeRio
                                                         }
                                                     }
                                                     else
-                                                        folderPath = folderPath + strTempFolderPath;
+                                                        folderPath = folderPath + strNextLevel;
                                                 }
                                             }
                                             catch
                                             {
-                                                folderPath = folderPath + strTempFolderPath;
+                                                folderPath = folderPath + strNextLevel;
                                             }
                                             strOffice365FolderPath = strOffice365FolderPath.Remove(0, iIndex + 1);
                                         }
                                         else
                                         {
-                                            int impPos = strOffice365FolderPath.IndexOf('!', 0);
-                                            if (impPos != -1)
-                                                strOffice365FolderPath = strOffice365FolderPath.Remove(impPos, strOffice365FolderPath.Length - impPos);
+                                            int iExclamationPos = strOffice365FolderPath.IndexOf('!', 0);
+                                            if (iExclamationPos != -1)
+                                                strOffice365FolderPath = strOffice365FolderPath.Remove(iExclamationPos, strOffice365FolderPath.Length - iExclamationPos);
                                             string str = strOffice365FolderPath;
                                             try
                                             {
@@ -1475,7 +1469,7 @@ namespace QuadeRio
                                             }
                                             str = str.Trim();
                                             if (checkBoxCloudDefaultFoldersSave.Checked)
-                                                if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                                     if (str.IndexOf("Sent Mail", 0) != -1)
                                                         str = str.Replace("Sent Mail", "[Gmail]/Sent Mail");
                                                     else if (str.IndexOf("Sent Items", 0) != -1)
@@ -1484,30 +1478,30 @@ namespace QuadeRio
                                                         str = str.Replace("Sent", "[Gmail]/Sent Mail");
                                             if (blFlatFolderHierarchy)
                                                 str = str.Replace('.', '_');
-                                            string strOrgName = string.Empty;
+                                            string strLocalizedName = string.Empty;
                                             if (checkBoxLanguage.Checked)
-                                                strOrgName = ReturnLanguageText(ref str);
-                                            if (strOrgName.Length > 0)
-                                                str = strOrgName;
+                                                strLocalizedName = ReturnLanguageText(ref str);
+                                            if (strLocalizedName.Length > 0)
+                                                str = strLocalizedName;
 
-                                            string strTempFolderPath = string.Empty;
+                                            string strNextLevel = string.Empty;
 
                                             if (folderPath.Length == 0)
-                                                strTempFolderPath = str;
+                                                strNextLevel = str;
                                             else
                                             if (blFlatFolderHierarchy)
-                                                strTempFolderPath = "." + str;
-                                            else if (iCurrentComboBoxSavingTypeIndex == 28)
-                                                strTempFolderPath = "\\" + str;
+                                                strNextLevel = "." + str;
+                                            else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                                                strNextLevel = "\\" + str;
                                             else
-                                                strTempFolderPath = "/" + str;
+                                                strNextLevel = "/" + str;
                                             try
                                             {
                                                 if (iWritingMethod == 0)
                                                 {
-                                                    if (!clientImapTarget.ExistFolder(folderPath + strTempFolderPath))
+                                                    if (!clientImapTarget.ExistFolder(folderPath + strNextLevel))
                                                     {
-                                                        folderPath = folderPath + strTempFolderPath;
+                                                        folderPath = folderPath + strNextLevel;
                                                         try
                                                         {
                                                             folderPath = folderPath.Trim();
@@ -1526,15 +1520,15 @@ namespace QuadeRio
                                                         }
                                                     }
                                                     else
-                                                        folderPath = folderPath + strTempFolderPath;
+                                                        folderPath = folderPath + strNextLevel;
                                                 }
                                                 else
                                                 {
 
-                                                    MailBee.ImapMail.FolderCollection folderColl = clientImapTargetX.DownloadFolders(false, null, folderPath + strTempFolderPath);
+                                                    MailBee.ImapMail.FolderCollection folderColl = clientImapTargetX.DownloadFolders(false, null, folderPath + strNextLevel);
                                                     if (folderColl.Count == 0)
                                                     {
-                                                        folderPath = folderPath + strTempFolderPath;
+                                                        folderPath = folderPath + strNextLevel;
                                                         try
                                                         {
                                                             folderPath = folderPath.Trim();
@@ -1577,7 +1571,7 @@ namespace QuadeRio
                                                         }
                                                     }
                                                     else
-                                                        folderPath = folderPath + strTempFolderPath;
+                                                        folderPath = folderPath + strNextLevel;
                                                 }
                                                 // The last segment has been processed. Continuing
                                                 // re-reads the same path, which finds no '\' and
@@ -1587,7 +1581,7 @@ namespace QuadeRio
                                             }
                                             catch
                                             {
-                                                folderPath = folderPath + strTempFolderPath;
+                                                folderPath = folderPath + strNextLevel;
                                                 continue;
                                             }
                                         }
@@ -1604,26 +1598,26 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        string strTempFolderPath = string.Empty;
-                                        int j = strCurrentFolder.LastIndexOf("IPM_SUBTREE");
-                                        if (j != -1)
-                                            strTempFolderPath = strCurrentFolder.Substring(j + 12);
+                                        string strTargetFolderPath = string.Empty;
+                                        int iSubtreePos = strCurrentFolder.LastIndexOf("IPM_SUBTREE");
+                                        if (iSubtreePos != -1)
+                                            strTargetFolderPath = strCurrentFolder.Substring(iSubtreePos + 12);
                                         else
-                                            strTempFolderPath = strCurrentFolder;
-                                        string strTempFolderPath1 = strTempFolderPath;
-                                        string strTempFolder = string.Empty;
+                                            strTargetFolderPath = strCurrentFolder;
+                                        string strRemainingPath = strTargetFolderPath;
+                                        string strCleanedPath = string.Empty;
                                         iIndex = 1;
                                         while (iIndex != -1)
                                         {
                                             try
                                             {
-                                                iIndex = strTempFolderPath1.IndexOf('\\');
+                                                iIndex = strRemainingPath.IndexOf('\\');
                                                 if (iIndex != -1)
                                                 {
-                                                    string str = strTempFolderPath1.Substring(0, iIndex);
-                                                    int impPos = str.IndexOf('!', 0);
-                                                    if (impPos != -1)
-                                                        str = str.Remove(impPos, str.Length - impPos);
+                                                    string str = strRemainingPath.Substring(0, iIndex);
+                                                    int iExclamationPos = str.IndexOf('!', 0);
+                                                    if (iExclamationPos != -1)
+                                                        str = str.Remove(iExclamationPos, str.Length - iExclamationPos);
                                                     try
                                                     {
                                                         str = str.Substring(0, str.LastIndexOf(" ("));
@@ -1631,17 +1625,17 @@ namespace QuadeRio
                                                     catch
                                                     {
                                                     }
-                                                    if (strTempFolder.Length > 0)
-                                                        strTempFolder = strTempFolder + "\\";
-                                                    strTempFolder = strTempFolder + str;
-                                                    strTempFolderPath1 = strTempFolderPath1.Remove(0, iIndex + 1);
+                                                    if (strCleanedPath.Length > 0)
+                                                        strCleanedPath = strCleanedPath + "\\";
+                                                    strCleanedPath = strCleanedPath + str;
+                                                    strRemainingPath = strRemainingPath.Remove(0, iIndex + 1);
                                                 }
                                                 else
                                                 {
-                                                    int impPos = strTempFolderPath1.IndexOf('!', 0);
-                                                    if (impPos != -1)
-                                                        strTempFolderPath1 = strTempFolderPath1.Remove(impPos, strTempFolderPath1.Length - impPos);
-                                                    string str = strTempFolderPath1;
+                                                    int iExclamationPos = strRemainingPath.IndexOf('!', 0);
+                                                    if (iExclamationPos != -1)
+                                                        strRemainingPath = strRemainingPath.Remove(iExclamationPos, strRemainingPath.Length - iExclamationPos);
+                                                    string str = strRemainingPath;
                                                     try
                                                     {
                                                         str = str.Substring(0, str.LastIndexOf(" ("));
@@ -1649,70 +1643,70 @@ namespace QuadeRio
                                                     catch
                                                     {
                                                     }
-                                                    if (strTempFolder.Length > 0)
-                                                        strTempFolder = strTempFolder + "\\";
-                                                    strTempFolder = strTempFolder + str;
+                                                    if (strCleanedPath.Length > 0)
+                                                        strCleanedPath = strCleanedPath + "\\";
+                                                    strCleanedPath = strCleanedPath + str;
                                                 }
                                             }
                                             catch
                                             {
                                                 // If cleaning a segment fails, the uncleaned path is
                                                 // used whole.
-                                                strTempFolder = strTempFolderPath;
+                                                strCleanedPath = strTargetFolderPath;
                                                 break;
                                             }
                                         }
-                                        strTempFolderPath = strTempFolder;
+                                        strTargetFolderPath = strCleanedPath;
 
                                         // With language mapping on, each segment is replaced by
                                         // its localized name where one exists. Segments stay
                                         // joined with '\'.
                                         if (checkBoxLanguage.Checked)
                                         {
-                                            string strTempValue = strTempFolderPath;
-                                            string strCopyTemp = string.Empty;
+                                            string strUntranslatedPath = strTargetFolderPath;
+                                            string strTranslatedPath = string.Empty;
                                             iIndex = 1;
                                             while (iIndex != -1)
                                             {
-                                                iIndex = strTempValue.IndexOf('\\');
+                                                iIndex = strUntranslatedPath.IndexOf('\\');
                                                 if (iIndex != -1)
                                                 {
-                                                    string str = strTempValue.Substring(0, iIndex);
-                                                    string strOrgname = string.Empty;
+                                                    string str = strUntranslatedPath.Substring(0, iIndex);
+                                                    string strLocalizedName = string.Empty;
                                                     if (checkBoxLanguage.Checked)
-                                                        strOrgname = ReturnLanguageText(ref str);
-                                                    if (strOrgname.Length > 0)
-                                                        str = strOrgname;
-                                                    if (strCopyTemp.Length == 0)
-                                                        strCopyTemp = strCopyTemp + str;
-                                                    else strCopyTemp = strCopyTemp + '\\' + str;
-                                                    strTempValue = strTempValue.Remove(0, iIndex + 1);
+                                                        strLocalizedName = ReturnLanguageText(ref str);
+                                                    if (strLocalizedName.Length > 0)
+                                                        str = strLocalizedName;
+                                                    if (strTranslatedPath.Length == 0)
+                                                        strTranslatedPath = strTranslatedPath + str;
+                                                    else strTranslatedPath = strTranslatedPath + '\\' + str;
+                                                    strUntranslatedPath = strUntranslatedPath.Remove(0, iIndex + 1);
                                                 }
                                                 else
                                                 {
-                                                    string str = strTempValue;
-                                                    string strOrgname = string.Empty;
+                                                    string str = strUntranslatedPath;
+                                                    string strLocalizedName = string.Empty;
                                                     if (checkBoxLanguage.Checked)
-                                                        strOrgname = ReturnLanguageText(ref str);
-                                                    if (strOrgname.Length > 0)
-                                                        str = strOrgname;
-                                                    if (strCopyTemp.Length == 0)
-                                                        strCopyTemp = strCopyTemp + str;
-                                                    else strCopyTemp = strCopyTemp + '\\' + str;
+                                                        strLocalizedName = ReturnLanguageText(ref str);
+                                                    if (strLocalizedName.Length > 0)
+                                                        str = strLocalizedName;
+                                                    if (strTranslatedPath.Length == 0)
+                                                        strTranslatedPath = strTranslatedPath + str;
+                                                    else strTranslatedPath = strTranslatedPath + '\\' + str;
                                                 }
                                             }
-                                            if (strCopyTemp.Length > 0)
-                                                strTempFolderPath = strCopyTemp;
+                                            if (strTranslatedPath.Length > 0)
+                                                strTargetFolderPath = strTranslatedPath;
                                         }
 
-                                        string strToken = strTempFolderPath.Replace("\\", "/");
+                                        string strRelativePath = strTargetFolderPath.Replace("\\", "/");
                                         string strOffice365PathUser = string.Empty;
                                         // The target path sits under strOffice365Path when one is
                                         // set, otherwise at the top of the mailbox.
                                         if (strOffice365Path.Length > 0)
-                                            strOffice365PathUser = strOffice365Path + "/" + strToken;
+                                            strOffice365PathUser = strOffice365Path + "/" + strRelativePath;
                                         else
-                                            strOffice365PathUser = strToken;
+                                            strOffice365PathUser = strRelativePath;
 
                                         strOffice365PathUser = strOffice365PathUser.Trim();
                                         // With default-folder mapping on, a path that ends in a
@@ -1726,21 +1720,21 @@ namespace QuadeRio
                                             {
                                                 try
                                                 {
-                                                    strOffice365PathUser = strTempFolderPath.Replace("/", "\\");
-                                                    strTempFolderPath = strOffice365PathUser;
-                                                    string strDeletedItemsC = "deleted items";
-                                                    string strInboxC = "inbox";
-                                                    string stroutboxC = "outbox";
-                                                    string strDrafts = "drafts";
-                                                    string strNovaSentItems = "sent items";
-                                                    string strtempPathVariableOriginal = strOffice365PathUser;
-                                                    string strcalendarC = "calendar";
-                                                    string strcontactsC = "contacts";
+                                                    strOffice365PathUser = strTargetFolderPath.Replace("/", "\\");
+                                                    strTargetFolderPath = strOffice365PathUser;
+                                                    string strDeletedItemsName = "deleted items";
+                                                    string strInboxName = "inbox";
+                                                    string strOutboxName = "outbox";
+                                                    string strDraftsName = "drafts";
+                                                    string strSentItemsName = "sent items";
+                                                    string strOriginalPath = strOffice365PathUser;
+                                                    string strCalendarName = "calendar";
+                                                    string strContactsName = "contacts";
                                                     // The localized names for the well-known folders are
                                                     // fetched as well, so that paths from localized
                                                     // mailboxes match too.
                                                     if (checkBoxLanguage.Checked)
-                                                        ReturnLanguageSpecificFolders(ref strDeletedItemsC, ref strInboxC, ref stroutboxC, ref strDrafts, ref strNovaSentItems, ref strcalendarC, ref strcontactsC);
+                                                        ReturnLanguageSpecificFolders(ref strDeletedItemsName, ref strInboxName, ref strOutboxName, ref strDraftsName, ref strSentItemsName, ref strCalendarName, ref strContactsName);
                                                     try
                                                     {
 
@@ -1748,21 +1742,21 @@ namespace QuadeRio
                                                         // before the ones that look for "name\". A path such
                                                         // as "Inbox" therefore maps to the Inbox itself
                                                         // rather than creating a child.
-                                                        if (strtempPathVariableOriginal.ToLower().EndsWith("notes"))
+                                                        if (strOriginalPath.ToLower().EndsWith("notes"))
                                                             folderInfo_EWS = Client.GetFolderInfo(mailboxInfo.NotesUri);
-                                                        else if (strtempPathVariableOriginal.ToLower().EndsWith("tasks"))
+                                                        else if (strOriginalPath.ToLower().EndsWith("tasks"))
                                                             folderInfo_EWS = Client.GetFolderInfo(mailboxInfo.TasksUri);
-                                                        else if (strtempPathVariableOriginal.ToLower().EndsWith("inbox"))
+                                                        else if (strOriginalPath.ToLower().EndsWith("inbox"))
                                                             folderInfo_EWS = Client.GetFolderInfo(mailboxInfo.InboxUri);
-                                                        else if (strtempPathVariableOriginal.ToLower().EndsWith("deleted items"))
+                                                        else if (strOriginalPath.ToLower().EndsWith("deleted items"))
                                                             folderInfo_EWS = Client.GetFolderInfo(mailboxInfo.DeletedItemsUri);
-                                                        else if (strtempPathVariableOriginal.ToLower().EndsWith("drafts"))
+                                                        else if (strOriginalPath.ToLower().EndsWith("drafts"))
                                                             folderInfo_EWS = Client.GetFolderInfo(mailboxInfo.DraftsUri);
-                                                        else if (strtempPathVariableOriginal.ToLower().EndsWith("sent items") || strtempPathVariableOriginal.ToLower().EndsWith("sent"))
+                                                        else if (strOriginalPath.ToLower().EndsWith("sent items") || strOriginalPath.ToLower().EndsWith("sent"))
                                                             folderInfo_EWS = Client.GetFolderInfo(mailboxInfo.SentItemsUri);
-                                                        else if (strtempPathVariableOriginal.ToLower().EndsWith("outbox"))
+                                                        else if (strOriginalPath.ToLower().EndsWith("outbox"))
                                                             folderInfo_EWS = Client.GetFolderInfo(mailboxInfo.OutboxUri);
-                                                        else if (strtempPathVariableOriginal.ToLower().EndsWith("journal"))
+                                                        else if (strOriginalPath.ToLower().EndsWith("journal"))
                                                             folderInfo_EWS = Client.GetFolderInfo(mailboxInfo.JournalUri);
                                                         else if (strOffice365PathUser.IndexOf("notes\\", StringComparison.OrdinalIgnoreCase) != -1)
                                                         {
@@ -1783,40 +1777,40 @@ namespace QuadeRio
                                                             if (folderInfo_EWS == null)
                                                                 folderInfo_EWS = Client.CreateFolder(mailboxInfo.TasksUri, strOffice365PathUser);
                                                         }
-                                                        else if (strOffice365PathUser.IndexOf("inbox\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf(strInboxC + "\\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                        else if (strOffice365PathUser.IndexOf("inbox\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf(strInboxName + "\\", StringComparison.OrdinalIgnoreCase) != -1)
                                                         {
-                                                            if (strOffice365PathUser.IndexOf(strInboxC + "\\", StringComparison.OrdinalIgnoreCase) != -1)
-                                                                strOffice365PathUser = strOffice365PathUser.Replace(strInboxC + "\\", "");
+                                                            if (strOffice365PathUser.IndexOf(strInboxName + "\\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                                strOffice365PathUser = strOffice365PathUser.Replace(strInboxName + "\\", "");
                                                             strOffice365PathUser = strOffice365PathUser.Replace("Inbox\\", "");
                                                             strOffice365PathUser = strOffice365PathUser.Replace("\\", "/");
                                                             Client.FolderExists(mailboxInfo.InboxUri, strOffice365PathUser, out folderInfo_EWS);
                                                             if (folderInfo_EWS == null)
                                                                 folderInfo_EWS = Client.CreateFolder(mailboxInfo.InboxUri, strOffice365PathUser);
                                                         }
-                                                        else if (strOffice365PathUser.IndexOf("deleted items\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf(strDeletedItemsC + "\\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                        else if (strOffice365PathUser.IndexOf("deleted items\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf(strDeletedItemsName + "\\", StringComparison.OrdinalIgnoreCase) != -1)
                                                         {
-                                                            if (strOffice365PathUser.IndexOf(strDeletedItemsC + "\\", StringComparison.OrdinalIgnoreCase) != -1)
-                                                                strOffice365PathUser = strOffice365PathUser.Replace(strDeletedItemsC + "\\", "");
+                                                            if (strOffice365PathUser.IndexOf(strDeletedItemsName + "\\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                                strOffice365PathUser = strOffice365PathUser.Replace(strDeletedItemsName + "\\", "");
                                                             strOffice365PathUser = strOffice365PathUser.Replace("Deleted Items\\", "");
                                                             strOffice365PathUser = strOffice365PathUser.Replace("\\", "/");
                                                             Client.FolderExists(mailboxInfo.DeletedItemsUri, strOffice365PathUser, out folderInfo_EWS);
                                                             if (folderInfo_EWS == null)
                                                                 folderInfo_EWS = Client.CreateFolder(mailboxInfo.DeletedItemsUri, strOffice365PathUser);
                                                         }
-                                                        else if (strOffice365PathUser.IndexOf("drafts\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf(strDrafts + "\\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                        else if (strOffice365PathUser.IndexOf("drafts\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf(strDraftsName + "\\", StringComparison.OrdinalIgnoreCase) != -1)
                                                         {
-                                                            if (strOffice365PathUser.IndexOf(strDrafts + "\\", StringComparison.OrdinalIgnoreCase) != -1)
-                                                                strOffice365PathUser = strOffice365PathUser.Replace(strDrafts + "\\", "");
+                                                            if (strOffice365PathUser.IndexOf(strDraftsName + "\\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                                strOffice365PathUser = strOffice365PathUser.Replace(strDraftsName + "\\", "");
                                                             strOffice365PathUser = strOffice365PathUser.Replace("Drafts\\", "");
                                                             strOffice365PathUser = strOffice365PathUser.Replace("\\", "/");
                                                             Client.FolderExists(mailboxInfo.DraftsUri, strOffice365PathUser, out folderInfo_EWS);
                                                             if (folderInfo_EWS == null)
                                                                 folderInfo_EWS = Client.CreateFolder(mailboxInfo.DraftsUri, strOffice365PathUser);
                                                         }
-                                                        else if (strOffice365PathUser.IndexOf("sent items\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf("sent\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf(strNovaSentItems + "\\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                        else if (strOffice365PathUser.IndexOf("sent items\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf("sent\\", StringComparison.OrdinalIgnoreCase) != -1 || strOffice365PathUser.IndexOf(strSentItemsName + "\\", StringComparison.OrdinalIgnoreCase) != -1)
                                                         {
-                                                            if (strOffice365PathUser.IndexOf(strNovaSentItems + "\\", StringComparison.OrdinalIgnoreCase) != -1)
-                                                                strOffice365PathUser = strOffice365PathUser.Replace(strNovaSentItems + "\\", "");
+                                                            if (strOffice365PathUser.IndexOf(strSentItemsName + "\\", StringComparison.OrdinalIgnoreCase) != -1)
+                                                                strOffice365PathUser = strOffice365PathUser.Replace(strSentItemsName + "\\", "");
                                                             strOffice365PathUser = strOffice365PathUser.Replace("Sent Items\\", "");
                                                             strOffice365PathUser = strOffice365PathUser.Replace("\\", "/");
                                                             Client.FolderExists(mailboxInfo.SentItemsUri, strOffice365PathUser, out folderInfo_EWS);
@@ -1848,7 +1842,7 @@ namespace QuadeRio
                                                                 if (folderInfo_EWS == null)
                                                                     folderInfo_EWS = Client.CreateFolder(mailboxInfo.RootUri, strOffice365PathUser);
                                                             }
-                                                            catch (Exception E)
+                                                            catch (Exception)
                                                             {
                                                                 // If the cleaned path cannot be created under the
                                                                 // root, the raw selected path is tried instead.
@@ -1870,8 +1864,8 @@ namespace QuadeRio
                                         else
                                         if (blContacts)
                                         {
-                                            strToken = strTempFolderPath.Replace("\\", "/");
-                                            strOffice365PathUser = strOffice365Path + "/" + strToken;
+                                            strRelativePath = strTargetFolderPath.Replace("\\", "/");
+                                            strOffice365PathUser = strOffice365Path + "/" + strRelativePath;
                                             // Contact and calendar folders are created with '/'
                                             // turned off as a separator, then it is turned back on
                                             // for every other call.
@@ -1881,8 +1875,8 @@ namespace QuadeRio
                                         }
                                         else if (blCalendar)
                                         {
-                                            strToken = strTempFolderPath.Replace("\\", "/");
-                                            strOffice365PathUser = strOffice365Path + "/" + strToken;
+                                            strRelativePath = strTargetFolderPath.Replace("\\", "/");
+                                            strOffice365PathUser = strOffice365Path + "/" + strRelativePath;
                                             Client.UseSlashAsFolderSeparator = false;
                                             folderInfo_EWS = Client.CreateFolder(mailboxInfo.CalendarUri, strOffice365PathUser, ExchangeFolderType.Appointment);
                                             Client.UseSlashAsFolderSeparator = true;
@@ -1898,21 +1892,21 @@ namespace QuadeRio
                                             {
                                             }
 
-                                            string selectedFolderURI = string.Empty;
+                                            string strParentFolderUri = string.Empty;
                                             // Unless the primary mailbox is chosen, new folders go
                                             // under the archive mailbox root.
                                             if (checkBoxPMailbox.Checked)
-                                                selectedFolderURI = mailboxInfo.RootUri;
+                                                strParentFolderUri = mailboxInfo.RootUri;
                                             else
-                                                selectedFolderURI = "archivemsgfolderroot";
+                                                strParentFolderUri = "archivemsgfolderroot";
 
                                             if (folderInfo_Check == null)
-                                                folderInfo_EWS = Client.CreateFolder(selectedFolderURI, strOffice365PathUser);
+                                                folderInfo_EWS = Client.CreateFolder(strParentFolderUri, strOffice365PathUser);
                                             else
                                                 folderInfo_EWS = folderInfo_Check;
                                         }
                                     }
-                                    catch (Exception E)
+                                    catch (Exception)
                                     {
                                     }
                                 }
@@ -2026,7 +2020,7 @@ namespace QuadeRio
                                         // For type 26 the message store sits under
                                         // "Local\com.microsoft.__Messages". Outside admin mode
                                         // that is directly under the base. In admin mode it is
-                                        // under the first, per-mailbox level (iCount == 1).
+                                        // under the first, per-mailbox level (iLevel == 1).
                                         folderPath = folderPath + '\\' + "Local\\com.microsoft.__Messages";
                                         if (!Directory.Exists(folderPath))
                                             Directory.CreateDirectory(folderPath);
@@ -2044,13 +2038,13 @@ namespace QuadeRio
                                     catch
                                     {
                                     }
-                                    int iCount = 0;
+                                    int iLevel = 0;
                                     while (iIndex != -1)
                                     {
                                         iIndex = strOffice365FolderPath.IndexOf('\\');
                                         if (iIndex != -1)
                                         {
-                                            iCount = iCount + 1;
+                                            iLevel = iLevel + 1;
                                             string str = strOffice365FolderPath.Substring(0, iIndex);
                                             try
                                             {
@@ -2068,7 +2062,7 @@ namespace QuadeRio
                                             else
                                                 folderPath = folderPath + '\\' + str;
                                             strOffice365FolderPath = strOffice365FolderPath.Remove(0, iIndex + 1);
-                                            if (iSavingType == 26 && blOffice365Admin && iCount == 1)
+                                            if (iSavingType == 26 && blOffice365Admin && iLevel == 1)
                                             {
                                                 folderPath = folderPath + '\\' + "Local\\com.microsoft.__Messages";
                                                 if (!Directory.Exists(folderPath))
@@ -2077,7 +2071,7 @@ namespace QuadeRio
                                         }
                                         else
                                         {
-                                            iCount = iCount + 1;
+                                            iLevel = iLevel + 1;
                                             string str = strOffice365FolderPath;
                                             try
                                             {
@@ -2112,9 +2106,9 @@ namespace QuadeRio
                         if (iSavingType == 4)
                         {
                             string strMboxShortFileName = string.Empty;
-                            int iPtr = folderPath.LastIndexOf('\\');
-                            if (iPtr != -1)
-                                strMboxShortFileName = folderPath.Substring(iPtr + 1);
+                            int iLastSlashPos = folderPath.LastIndexOf('\\');
+                            if (iLastSlashPos != -1)
+                                strMboxShortFileName = folderPath.Substring(iLastSlashPos + 1);
                             string strMboxFile = folderPath + '\\' + strMboxShortFileName + ".mbox";
                             if (!File.Exists(strMboxFile))
                             {
@@ -2164,21 +2158,21 @@ namespace QuadeRio
                             else
                             {
                                 string strSelectedPath = ListSelectedPath[iPosition];
-                                string strMakeSelectPath = strSelectedPath;
-                                string strCheck = string.Empty;
+                                string strRemainingPath = strSelectedPath;
+                                string strCleanedPath = string.Empty;
                                 int iIndex = 1;
                                 // Other sources are also logged without '!' suffixes.
                                 while (iIndex != -1)
                                 {
                                     try
                                     {
-                                        iIndex = strMakeSelectPath.IndexOf('\\');
+                                        iIndex = strRemainingPath.IndexOf('\\');
                                         if (iIndex != -1)
                                         {
-                                            string str = strMakeSelectPath.Substring(0, iIndex);
-                                            int impPos = str.IndexOf('!', 0);
-                                            if (impPos != -1)
-                                                str = str.Remove(impPos, str.Length - impPos);
+                                            string str = strRemainingPath.Substring(0, iIndex);
+                                            int iExclamationPos = str.IndexOf('!', 0);
+                                            if (iExclamationPos != -1)
+                                                str = str.Remove(iExclamationPos, str.Length - iExclamationPos);
                                             try
                                             {
                                                 str = str.Substring(0, str.LastIndexOf(" ("));
@@ -2186,17 +2180,17 @@ namespace QuadeRio
                                             catch
                                             {
                                             }
-                                            if (strCheck.Length > 0)
-                                                strCheck = strCheck + "\\";
-                                            strCheck = strCheck + str;
-                                            strMakeSelectPath = strMakeSelectPath.Remove(0, iIndex + 1);
+                                            if (strCleanedPath.Length > 0)
+                                                strCleanedPath = strCleanedPath + "\\";
+                                            strCleanedPath = strCleanedPath + str;
+                                            strRemainingPath = strRemainingPath.Remove(0, iIndex + 1);
                                         }
                                         else
                                         {
-                                            int impPos = strMakeSelectPath.IndexOf('!', 0);
-                                            if (impPos != -1)
-                                                strMakeSelectPath = strMakeSelectPath.Remove(impPos, strMakeSelectPath.Length - impPos);
-                                            string str = strMakeSelectPath;
+                                            int iExclamationPos = strRemainingPath.IndexOf('!', 0);
+                                            if (iExclamationPos != -1)
+                                                strRemainingPath = strRemainingPath.Remove(iExclamationPos, strRemainingPath.Length - iExclamationPos);
+                                            string str = strRemainingPath;
                                             try
                                             {
                                                 str = str.Substring(0, str.LastIndexOf(" ("));
@@ -2204,18 +2198,18 @@ namespace QuadeRio
                                             catch
                                             {
                                             }
-                                            if (strCheck.Length > 0)
-                                                strCheck = strCheck + "\\";
-                                            strCheck = strCheck + str;
+                                            if (strCleanedPath.Length > 0)
+                                                strCleanedPath = strCleanedPath + "\\";
+                                            strCleanedPath = strCleanedPath + str;
                                         }
                                     }
                                     catch
                                     {
-                                        strCheck = strSelectedPath;
+                                        strCleanedPath = strSelectedPath;
                                         break;
                                     }
                                 }
-                                strSelectedPath = strCheck;
+                                strSelectedPath = strCleanedPath;
                                 string strLogInfo = "Folder Path : " + strSelectedPath;
                                 WriteLog(strLogInfo);
                             }
@@ -2229,20 +2223,20 @@ namespace QuadeRio
                             bool blInnerBreak = false;
 
                             // iFoundMails is the counter used for the attachment log and demo
-                            // limit (type 25). iDeletedMsgs counts items scanned, iCounterBackup
+                            // limit (type 25). iScannedItems counts items scanned, iCounterBackup
                             // counts items that passed the filters, and iDeletedItems counts
                             // permanent deletions.
                             int iFoundMails = 0;
                             int iDeletedItems = 0;
 
-                            int iDeletedMsgs = 0;
+                            int iScannedItems = 0;
                             int iCounterBackup = 0;
                             // Each pass handles one page. The loop ends when there is no next
                             // page, on a stop, or when a demo limit is reached.
                             while (true)
                             {
-                                string strSubject = string.Empty;
-                                string strFrom = string.Empty;
+                                string strLastItemNumber = string.Empty;
+                                string strLastItemDetails = string.Empty;
 
                                 // Saving types 24 and 25 deal only with mail, so task, calendar
                                 // and contact folders are left alone.
@@ -2285,10 +2279,10 @@ namespace QuadeRio
                                                 break;
                                             }
 
-                                            iDeletedMsgs = iDeletedMsgs + 1;
-                                            MessageStatus(iDeletedMsgs);
+                                            iScannedItems = iScannedItems + 1;
+                                            MessageStatus(iScannedItems);
 
-                                            bool bProceedthis = true;
+                                            bool blProceed = true;
                                             // With the backup filter on, the full task is fetched
                                             // and CheckTaskSave decides whether it counts. A task
                                             // that cannot be fetched is skipped.
@@ -2296,8 +2290,8 @@ namespace QuadeRio
                                             {
                                                 try
                                                 {
-                                                    string[] strTmpVar2 = { msgInfo.UniqueUri };
-                                                    IEnumerable<string> ids = strTmpVar2;
+                                                    string[] strTaskUris = { msgInfo.UniqueUri };
+                                                    IEnumerable<string> ids = strTaskUris;
                                                     IList<Aspose.Email.Mapi.MapiTask> mapiTasks = clientSource.FetchMapiTasks(ids);
                                                     mapiTask = mapiTasks[0];
                                                     if (mapiTask == null)
@@ -2309,10 +2303,10 @@ namespace QuadeRio
                                                 {
                                                     continue;
                                                 }
-                                                bProceedthis = CheckTaskSave(mapiTask);
+                                                blProceed = CheckTaskSave(mapiTask);
 
                                             }
-                                            if (bProceedthis)
+                                            if (blProceed)
                                             {
                                                 try
                                                 {
@@ -2321,16 +2315,16 @@ namespace QuadeRio
                                                     // read and dropped.
                                                     if (checkBoxUnreadMails.Checked)
                                                     {
-                                                        bool blUread = true;
+                                                        bool blRead = true;
                                                         try
                                                         {
-                                                            blUread = msgInfo.IsRead;
+                                                            blRead = msgInfo.IsRead;
                                                         }
                                                         catch
                                                         {
                                                         }
-                                                        if (blUread)
-                                                            bProceedthis = false;
+                                                        if (blRead)
+                                                            blProceed = false;
                                                     }
                                                     else if (checkBoxAttachmentsSize.Checked || checkBoxAttachments.Checked)
                                                     {
@@ -2339,16 +2333,16 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (mapiTask.Attachments == null)
-                                                                bProceedthis = false;
+                                                                blProceed = false;
                                                         }
                                                         catch
                                                         {
-                                                            bProceedthis = false;
+                                                            blProceed = false;
                                                         }
                                                         try
                                                         {
                                                             if (mapiTask.Attachments.Count == 0)
-                                                                bProceedthis = false;
+                                                                blProceed = false;
                                                         }
                                                         catch
                                                         {
@@ -2359,7 +2353,7 @@ namespace QuadeRio
                                                 {
                                                 }
                                             }
-                                            if (bProceedthis)
+                                            if (blProceed)
                                             {
                                                 iCounterBackup = iCounterBackup + 1;
                                                 MessageStatusConverted(iCounterBackup);
@@ -2413,7 +2407,7 @@ namespace QuadeRio
                                         {
                                             try
                                             {
-                                                Appointment calendar = null;
+                                                Appointment appointment = null;
 
                                                 if (blStop)
                                                 {
@@ -2425,16 +2419,16 @@ namespace QuadeRio
                                                     break;
                                                 }
 
-                                                iDeletedMsgs = iDeletedMsgs + 1;
-                                                MessageStatus(iDeletedMsgs);
+                                                iScannedItems = iScannedItems + 1;
+                                                MessageStatus(iScannedItems);
 
-                                                bool bProceedthis = true;
+                                                bool blProceed = true;
                                                 if (checkBoxBackup.Checked)
                                                 {
                                                     try
                                                     {
-                                                        calendar = clientSource.FetchAppointment(itemInfo.UniqueUri);
-                                                        if (calendar == null)
+                                                        appointment = clientSource.FetchAppointment(itemInfo.UniqueUri);
+                                                        if (appointment == null)
                                                         {
                                                             continue;
                                                         }
@@ -2447,7 +2441,7 @@ namespace QuadeRio
                                                     // only so that CheckCalendarSave can apply the
                                                     // backup rules to it.
                                                     Aspose.Email.MailMessage message = new Aspose.Email.MailMessage();
-                                                    message.AddAlternateView(calendar.RequestApointment());
+                                                    message.AddAlternateView(appointment.RequestApointment());
                                                     try
                                                     {
                                                         message.BodyEncoding = System.Text.Encoding.UTF8;
@@ -2458,40 +2452,40 @@ namespace QuadeRio
                                                     }
                                                     Aspose.Email.Mapi.MapiMessage mapiCalendarMsg = Aspose.Email.Mapi.MapiMessage.FromMailMessage(message, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                                                     Aspose.Email.Mapi.MapiCalendar mapiCalendar = (Aspose.Email.Mapi.MapiCalendar)mapiCalendarMsg.ToMapiMessageItem();
-                                                    bProceedthis = CheckCalendarSave(mapiCalendar);
+                                                    blProceed = CheckCalendarSave(mapiCalendar);
                                                 }
-                                                if (bProceedthis)
+                                                if (blProceed)
                                                 {
                                                     try
                                                     {
                                                         if (checkBoxUnreadMails.Checked)
                                                         {
-                                                            bool blUread = true;
+                                                            bool blRead = true;
                                                             try
                                                             {
-                                                                blUread = itemInfo.IsRead;
+                                                                blRead = itemInfo.IsRead;
                                                             }
                                                             catch
                                                             {
                                                             }
-                                                            if (blUread)
-                                                                bProceedthis = false;
+                                                            if (blRead)
+                                                                blProceed = false;
                                                         }
                                                         else if (checkBoxAttachmentsSize.Checked || checkBoxAttachments.Checked)
                                                         {
                                                             try
                                                             {
-                                                                if (calendar.Attachments == null)
-                                                                    bProceedthis = false;
+                                                                if (appointment.Attachments == null)
+                                                                    blProceed = false;
                                                             }
                                                             catch
                                                             {
-                                                                bProceedthis = false;
+                                                                blProceed = false;
                                                             }
                                                             try
                                                             {
-                                                                if (calendar.Attachments.Count == 0)
-                                                                    bProceedthis = false;
+                                                                if (appointment.Attachments.Count == 0)
+                                                                    blProceed = false;
                                                             }
                                                             catch
                                                             {
@@ -2502,7 +2496,7 @@ namespace QuadeRio
                                                     {
                                                     }
                                                 }
-                                                if (bProceedthis)
+                                                if (blProceed)
                                                 {
                                                     iCounterBackup = iCounterBackup + 1;
                                                     MessageStatusConverted(iCounterBackup);
@@ -2550,10 +2544,10 @@ namespace QuadeRio
                                             }
                                             if (blEWSRetry)
                                             {
-                                                string strAddMessage = "Problem encountered or connection lost during deletion. Try Again ?";
-                                                MessageBoxButtons buttonDSStub = MessageBoxButtons.YesNo;
-                                                DialogResult resultDSStub = MessageBox.Show(strAddMessage, strMessageBoxCaption, buttonDSStub, MessageBoxIcon.Question);
-                                                if (resultDSStub == System.Windows.Forms.DialogResult.No)
+                                                string strMessage = "Problem encountered or connection lost during deletion. Try Again ?";
+                                                MessageBoxButtons buttons = MessageBoxButtons.YesNo;
+                                                DialogResult result = MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Question);
+                                                if (result == System.Windows.Forms.DialogResult.No)
                                                 {
                                                     blStop = true;
                                                     break;
@@ -2576,8 +2570,8 @@ namespace QuadeRio
                                                     }
                                                     if (blEWSRetry)
                                                     {
-                                                        strAddMessage = "Problem in deletion. Please try again or Contact Support.";
-                                                        Wizard.TopMostMessageBox.Show(strAddMessage, strMessageBoxCaption);
+                                                        strMessage = "Problem in deletion. Please try again or Contact Support.";
+                                                        Wizard.TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
                                                         blStop = true;
                                                         break;
                                                     }
@@ -2592,20 +2586,20 @@ namespace QuadeRio
                                                 // with 7 handled and 5 deleted there are 2 calls, and
                                                 // the item of the 3rd page becomes the current batch.
                                                 // If the folder runs out first, the batch is empty.
-                                                int iStartSkip = 1;
-                                                int iCountSkipAlready = 0;
-                                                messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, iStartSkip);
+                                                int iResumePageSize = 1;
+                                                int iSkippedPages = 0;
+                                                messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, iResumePageSize);
                                                 while (true)
                                                 {
                                                     if (messagesPage.NextPage == null)
                                                     {
                                                         // The last item listed is where to go on, unless it was handled already.
                                                         blInnerBreak = false;
-                                                        exchMessages = iCountSkipAlready >= iDeletedMsgs - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
+                                                        exchMessages = iSkippedPages >= iScannedItems - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
                                                         break;
                                                     }
                                                     else
-                                                    if (iCountSkipAlready >= iDeletedMsgs - iDeletedItems)
+                                                    if (iSkippedPages >= iScannedItems - iDeletedItems)
                                                     {
                                                         blInnerBreak = false;
                                                         exchMessages = messagesPage.Items;
@@ -2613,7 +2607,7 @@ namespace QuadeRio
                                                     }
                                                     else
                                                     {
-                                                        iCountSkipAlready = iCountSkipAlready + 1;
+                                                        iSkippedPages = iSkippedPages + 1;
                                                         messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
                                                     }
                                                 }
@@ -2628,7 +2622,7 @@ namespace QuadeRio
                                             {
                                                 // The offset is kept so that a 401 can repeat the
                                                 // same page once the token is refreshed.
-                                                int iPageStart = messagesPage.NextPage.PageOffset;
+                                                int iPageOffset = messagesPage.NextPage.PageOffset;
                                                 try
                                                 {
                                                     messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
@@ -2643,7 +2637,7 @@ namespace QuadeRio
                                                     if (E.Message.IndexOf("The request failed with HTTP status 401", 0) != -1 || E.Message.IndexOf("401", 0) != -1)
                                                     {
                                                         RefreshOffice365SourceToken(ref clientSource, strOffice365UserName);
-                                                        messagesPage.NextPage.PageOffset = iPageStart;
+                                                        messagesPage.NextPage.PageOffset = iPageOffset;
                                                         messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
                                                         exchMessages = messagesPage.Items;
                                                     }
@@ -2667,8 +2661,8 @@ namespace QuadeRio
                                             {
                                                 try
                                                 {
-                                                    string strCalendarFileClose = lstCalendarFiles[iPosCalendar];
-                                                    File.AppendAllText(strCalendarFileClose, "END:VCALENDAR");
+                                                    string strCalendarFile = lstCalendarFiles[iPosCalendar];
+                                                    File.AppendAllText(strCalendarFile, "END:VCALENDAR");
                                                 }
                                                 catch
                                                 {
@@ -2698,36 +2692,36 @@ namespace QuadeRio
                                             {
                                                 break;
                                             }
-                                            iDeletedMsgs = iDeletedMsgs + 1;
-                                            MessageStatus(iDeletedMsgs);
+                                            iScannedItems = iScannedItems + 1;
+                                            MessageStatus(iScannedItems);
 
                                             // Contacts have no backup check. Only the unread and
                                             // attachment filters apply to them.
-                                            bool bProceedthis = true;
+                                            bool blProceed = true;
 
-                                            if (bProceedthis)
+                                            if (blProceed)
                                             {
                                                 try
                                                 {
                                                     if (checkBoxUnreadMails.Checked)
                                                     {
-                                                        bool blUread = true;
+                                                        bool blRead = true;
                                                         try
                                                         {
-                                                            blUread = contactInfo.IsRead;
+                                                            blRead = contactInfo.IsRead;
                                                         }
                                                         catch
                                                         {
                                                         }
-                                                        if (blUread)
-                                                            bProceedthis = false;
+                                                        if (blRead)
+                                                            blProceed = false;
                                                     }
                                                     else if (checkBoxAttachmentsSize.Checked || checkBoxAttachments.Checked)
                                                     {
                                                         try
                                                         {
                                                             if (contactInfo.Attachments == null)
-                                                                bProceedthis = false;
+                                                                blProceed = false;
                                                         }
                                                         catch
                                                         {
@@ -2735,7 +2729,7 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             if (contactInfo.Attachments.Count == 0)
-                                                                bProceedthis = false;
+                                                                blProceed = false;
                                                         }
                                                         catch
                                                         {
@@ -2747,7 +2741,7 @@ namespace QuadeRio
                                                 }
                                             }
 
-                                            if (bProceedthis)
+                                            if (blProceed)
                                             {
                                                 iCounterBackup = iCounterBackup + 1;
                                                 MessageStatusConverted(iCounterBackup);
@@ -2792,10 +2786,10 @@ namespace QuadeRio
                                         }
                                         if (blEWSRetry)
                                         {
-                                            string strAddMessage = "Problem encountered or connection lost during deletion. Try Again ?";
-                                            MessageBoxButtons buttonDSStub = MessageBoxButtons.YesNo;
-                                            DialogResult resultDSStub = MessageBox.Show(strAddMessage, strMessageBoxCaption, buttonDSStub, MessageBoxIcon.Question);
-                                            if (resultDSStub == System.Windows.Forms.DialogResult.No)
+                                            string strMessage = "Problem encountered or connection lost during deletion. Try Again ?";
+                                            MessageBoxButtons buttons = MessageBoxButtons.YesNo;
+                                            DialogResult result = MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Question);
+                                            if (result == System.Windows.Forms.DialogResult.No)
                                             {
                                                 blStop = true;
                                                 break;
@@ -2818,8 +2812,8 @@ namespace QuadeRio
                                                 }
                                                 if (blEWSRetry)
                                                 {
-                                                    strAddMessage = "Problem in deletion. Please try again or Contact Support.";
-                                                    Wizard.TopMostMessageBox.Show(strAddMessage, strMessageBoxCaption);
+                                                    strMessage = "Problem in deletion. Please try again or Contact Support.";
+                                                    Wizard.TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
                                                     blStop = true;
                                                     break;
                                                 }
@@ -2828,20 +2822,20 @@ namespace QuadeRio
 
                                         try
                                         {
-                                            int iStartSkip = 1;
-                                            int iCountSkipAlready = 0;
-                                            messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, iStartSkip);
+                                            int iResumePageSize = 1;
+                                            int iSkippedPages = 0;
+                                            messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, iResumePageSize);
                                             while (true)
                                             {
                                                 if (messagesPage.NextPage == null)
                                                 {
                                                     // The last item listed is where to go on, unless it was handled already.
                                                     blInnerBreak = false;
-                                                    exchMessages = iCountSkipAlready >= iDeletedMsgs - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
+                                                    exchMessages = iSkippedPages >= iScannedItems - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
                                                     break;
                                                 }
                                                 else
-                                                if (iCountSkipAlready >= iDeletedMsgs - iDeletedItems)
+                                                if (iSkippedPages >= iScannedItems - iDeletedItems)
                                                 {
                                                     blInnerBreak = false;
                                                     exchMessages = messagesPage.Items;
@@ -2849,7 +2843,7 @@ namespace QuadeRio
                                                 }
                                                 else
                                                 {
-                                                    iCountSkipAlready = iCountSkipAlready + 1;
+                                                    iSkippedPages = iSkippedPages + 1;
                                                     messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
                                                 }
                                             }
@@ -2863,7 +2857,7 @@ namespace QuadeRio
                                     {
                                         if (messagesPage.NextPage != null)
                                         {
-                                            int iPageStart = messagesPage.NextPage.PageOffset;
+                                            int iPageOffset = messagesPage.NextPage.PageOffset;
                                             try
                                             {
                                                 messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
@@ -2874,7 +2868,7 @@ namespace QuadeRio
                                                 if (E.Message.IndexOf("The request failed with HTTP status 401", 0) != -1 || E.Message.IndexOf("401", 0) != -1)
                                                 {
                                                     RefreshOffice365SourceToken(ref clientSource, strOffice365UserName);
-                                                    messagesPage.NextPage.PageOffset = iPageStart;
+                                                    messagesPage.NextPage.PageOffset = iPageOffset;
                                                     messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
                                                     exchMessages = messagesPage.Items;
                                                 }
@@ -2912,53 +2906,53 @@ namespace QuadeRio
                                         {
                                             break;
                                         }
-                                        iDeletedMsgs = iDeletedMsgs + 1;
-                                        MessageStatus(iDeletedMsgs);
+                                        iScannedItems = iScannedItems + 1;
+                                        MessageStatus(iScannedItems);
                                         try
                                         {
                                             // Item details are kept so that a failure on the next
                                             // item can log which item was handled last.
-                                            strSubject = iDeletedMsgs.ToString();
-                                            strFrom = itemInfo.Subject + "_" + itemInfo.From + "_" + itemInfo.Date.ToString();
+                                            strLastItemNumber = iScannedItems.ToString();
+                                            strLastItemDetails = itemInfo.Subject + "_" + itemInfo.From + "_" + itemInfo.Date.ToString();
                                         }
                                         catch
                                         {
                                         }
                                         Aspose.Email.MailMessage item = null;
-                                        bool bProceedthis = true;
-                                        bool blExceedFlag = false;
+                                        bool blProceed = true;
+                                        bool blAttachmentsRemoved = false;
                                         try
                                         {
                                             // The attachment filters first require that the item
                                             // info reports at least one attachment.
                                             if (checkBoxAttachments.Checked || checkBoxAttachmentsSize.Checked)
                                                 if (itemInfo.Attachments != null && itemInfo.Attachments.Count > 0)
-                                                    bProceedthis = true;
+                                                    blProceed = true;
                                                 else
-                                                    bProceedthis = false;
+                                                    blProceed = false;
                                         }
                                         catch
                                         {
-                                            bProceedthis = false;
+                                            blProceed = false;
                                         }
 
                                         if (checkBoxBackup.Checked)
                                         {
                                             // CheckMessageSave is asked only about items that are
                                             // still candidates.
-                                            if (bProceedthis)
-                                                bProceedthis = CheckMessageSave(null, null, itemInfo);
+                                            if (blProceed)
+                                                blProceed = CheckMessageSave(null, null, itemInfo);
                                         }
 
-                                        bool blUread = true;
+                                        bool blRead = true;
                                         Aspose.Email.Mapi.MapiMessage mapiMessageNew = null;
                                         List<string> lstAttachments = new List<string>();
                                         List<Aspose.Email.Mapi.MapiAttachment> lstAttachmentsMapiRemove = new List<Aspose.Email.Mapi.MapiAttachment>();
-                                        if (bProceedthis)
+                                        if (blProceed)
                                         {
                                             try
                                             {
-                                                blUread = itemInfo.IsRead;
+                                                blRead = itemInfo.IsRead;
                                             }
                                             catch
                                             {
@@ -2992,7 +2986,7 @@ namespace QuadeRio
                                                 // The converted copy keeps the original's unread
                                                 // state, so a re-appended message does not come back
                                                 // marked read.
-                                                if (!blUread)
+                                                if (!blRead)
                                                     mapiMessageNew.SetMessageFlags(mapiMessageNew.Flags & ~(MapiMessageFlags.MSGFLAG_READ));
                                             }
                                             catch
@@ -3000,53 +2994,53 @@ namespace QuadeRio
                                             }
                                             if (checkBoxUnreadMails.Checked)
                                             {
-                                                if (blUread)
-                                                    bProceedthis = false;
+                                                if (blRead)
+                                                    blProceed = false;
                                             }
                                             else if (checkBoxAttachmentsSize.Checked)
                                             {
                                                 try
                                                 {
                                                     if (mapiMessageNew.Attachments != null && mapiMessageNew.Attachments.Count > 0)
-                                                        bProceedthis = true;
+                                                        blProceed = true;
                                                     else
-                                                        bProceedthis = false;
+                                                        blProceed = false;
                                                 }
                                                 catch
                                                 {
-                                                    bProceedthis = false;
+                                                    blProceed = false;
                                                 }
-                                                if (bProceedthis)
+                                                if (blProceed)
                                                 {
-                                                    bProceedthis = false;
+                                                    blProceed = false;
                                                     // The size box is in megabytes and is parsed as
                                                     // Int16. For example, 5 gives 5 × 1024 × 1024 =
                                                     // 5,242,880 bytes. A non-numeric entry throws into
                                                     // the item handler.
-                                                    int iMaxValue = Convert.ToInt16(textBoxAttachmentSize.Text);
-                                                    iMaxValue = iMaxValue * 1024 * 1024;
+                                                    int iMaxAttachmentSize = Convert.ToInt16(textBoxAttachmentSize.Text);
+                                                    iMaxAttachmentSize = iMaxAttachmentSize * 1024 * 1024;
                                                     try
                                                     {
-                                                        // Every attachment larger than iMaxValue is collected
-                                                        // and removed, and removing any sets blExceedFlag.
-                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment1 in mapiMessageNew.Attachments)
+                                                        // Every attachment larger than iMaxAttachmentSize is collected
+                                                        // and removed, and removing any sets blAttachmentsRemoved.
+                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessageNew.Attachments)
                                                         {
-                                                            if (mapiAttachment1.BinaryData.Length <= iMaxValue)
+                                                            if (mapiAttachment.BinaryData.Length <= iMaxAttachmentSize)
                                                                 continue;
-                                                            lstAttachments.Add(mapiAttachment1.LongFileName);
-                                                            lstAttachmentsMapiRemove.Add(mapiAttachment1);
-                                                            bProceedthis = true;
+                                                            lstAttachments.Add(mapiAttachment.LongFileName);
+                                                            lstAttachmentsMapiRemove.Add(mapiAttachment);
+                                                            blProceed = true;
                                                         }
                                                     }
-                                                    catch (Exception E)
+                                                    catch (Exception)
                                                     {
                                                     }
-                                                    for (int iLmtReached = 0; iLmtReached < lstAttachmentsMapiRemove.Count; iLmtReached++)
+                                                    for (int iAttachment = 0; iAttachment < lstAttachmentsMapiRemove.Count; iAttachment++)
                                                     {
-                                                        blExceedFlag = true;
+                                                        blAttachmentsRemoved = true;
                                                         try
                                                         {
-                                                            mapiMessageNew.Attachments.Remove(lstAttachmentsMapiRemove[iLmtReached]);
+                                                            mapiMessageNew.Attachments.Remove(lstAttachmentsMapiRemove[iAttachment]);
                                                         }
                                                         catch
                                                         {
@@ -3061,21 +3055,21 @@ namespace QuadeRio
                                                 {
                                                     if (mapiMessageNew.Attachments != null && mapiMessageNew.Attachments.Count > 0)
                                                     {
-                                                        blExceedFlag = true;
+                                                        blAttachmentsRemoved = true;
                                                         // "Attachments" mode removes every attachment from
                                                         // the copy.
                                                         mapiMessageNew.Attachments.Clear();
                                                     }
                                                     else
-                                                        bProceedthis = false;
+                                                        blProceed = false;
                                                 }
                                                 catch
                                                 {
-                                                    bProceedthis = false;
+                                                    blProceed = false;
                                                 }
                                             }
                                         }
-                                        if (bProceedthis)
+                                        if (blProceed)
                                         {
                                             iCounterBackup = iCounterBackup + 1;
                                             // Type 25 reports iFoundMails as progress. Everything
@@ -3092,14 +3086,14 @@ namespace QuadeRio
                                                 // original is permanently deleted and the copy is
                                                 // given the original read state. If the append fails,
                                                 // the original stays, and the item is not counted.
-                                                if (blExceedFlag)
+                                                if (blAttachmentsRemoved)
                                                 {
                                                     Aspose.Email.MailMessage mailMessageNew = mapiMessageNew.ToMailMessage(new Aspose.Email.Mapi.MailConversionOptions() { ConvertAsTnef = false });
-                                                    string strAppended = clientSource.AppendMessage(strSourceFolderUri, mailMessageNew);
+                                                    string strAppendedUri = clientSource.AppendMessage(strSourceFolderUri, mailMessageNew);
                                                     clientSource.DeleteItem(itemInfo.UniqueUri, DeletionOptions.DeletePermanently);
                                                     try
                                                     {
-                                                        clientSource.SetReadFlag(strAppended, blUread);
+                                                        clientSource.SetReadFlag(strAppendedUri, blRead);
                                                     }
                                                     catch
                                                     {
@@ -3117,12 +3111,12 @@ namespace QuadeRio
                                     {
                                         try
                                         {
-                                            string strLogInfoNext = "Mail not deleted number : " + iDeletedMsgs.ToString();
+                                            string strLogInfoNext = "Mail not deleted number : " + iScannedItems.ToString();
                                             WriteLog(strLogInfoNext);
-                                            if (strFrom.Length > 0)
+                                            if (strLastItemDetails.Length > 0)
                                             {
-                                                string[] strTmpVar = { "Previous Mail deleted number(Mail Subject_From_Date): ", strSubject.ToString(), "(", strFrom, ")" };
-                                                strLogInfoNext = string.Concat(strTmpVar);
+                                                string[] strLogParts = { "Previous Mail deleted number(Mail Subject_From_Date): ", strLastItemNumber.ToString(), "(", strLastItemDetails, ")" };
+                                                strLogInfoNext = string.Concat(strLogParts);
                                                 WriteLog(strLogInfoNext);
                                             }
                                         }
@@ -3186,10 +3180,10 @@ namespace QuadeRio
                                     }
                                     if (blEWSRetry)
                                     {
-                                        string strAddMessage = "Problem encountered or connection lost during backup. Try Again ?";
-                                        MessageBoxButtons buttonDSStub = MessageBoxButtons.YesNo;
-                                        DialogResult resultDSStub = MessageBox.Show(strAddMessage, strMessageBoxCaption, buttonDSStub, MessageBoxIcon.Question);
-                                        if (resultDSStub == System.Windows.Forms.DialogResult.No)
+                                        string strMessage = "Problem encountered or connection lost during backup. Try Again ?";
+                                        MessageBoxButtons buttons = MessageBoxButtons.YesNo;
+                                        DialogResult result = MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Question);
+                                        if (result == System.Windows.Forms.DialogResult.No)
                                         {
                                             blStop = true;
                                             break;
@@ -3212,8 +3206,8 @@ namespace QuadeRio
                                             }
                                             if (blEWSRetry)
                                             {
-                                                strAddMessage = "Problem in backup. Please try again or Contact Support.";
-                                                Wizard.TopMostMessageBox.Show(strAddMessage, strMessageBoxCaption);
+                                                strMessage = "Problem in backup. Please try again or Contact Support.";
+                                                Wizard.TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
                                                 blStop = true;
                                                 break;
                                             }
@@ -3225,20 +3219,20 @@ namespace QuadeRio
                                     // Items deleted from the folder are no longer listed.
                                     try
                                     {
-                                        int iStartSkip = 1;
-                                        int iCountSkipAlready = 0;
-                                        messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, iStartSkip);
+                                        int iResumePageSize = 1;
+                                        int iSkippedPages = 0;
+                                        messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, iResumePageSize);
                                         while (true)
                                         {
                                             if (messagesPage.NextPage == null)
                                             {
                                                 // The last item listed is where to go on, unless it was handled already.
                                                 blInnerBreak = false;
-                                                exchMessages = iCountSkipAlready >= iDeletedMsgs - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
+                                                exchMessages = iSkippedPages >= iScannedItems - iDeletedItems ? messagesPage.Items : new ExchangeMessageInfoCollection();
                                                 break;
                                             }
                                             else
-                                            if (iCountSkipAlready >= iDeletedMsgs - iDeletedItems)
+                                            if (iSkippedPages >= iScannedItems - iDeletedItems)
                                             {
                                                 blInnerBreak = false;
                                                 exchMessages = messagesPage.Items;
@@ -3246,7 +3240,7 @@ namespace QuadeRio
                                             }
                                             else
                                             {
-                                                iCountSkipAlready = iCountSkipAlready + 1;
+                                                iSkippedPages = iSkippedPages + 1;
                                                 messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
                                             }
                                         }
@@ -3262,7 +3256,7 @@ namespace QuadeRio
                                 {
                                     if (messagesPage.NextPage != null)
                                     {
-                                        int iPageStart = messagesPage.NextPage.PageOffset;
+                                        int iPageOffset = messagesPage.NextPage.PageOffset;
                                         try
                                         {
                                             messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
@@ -3273,7 +3267,7 @@ namespace QuadeRio
                                             if (e.Message.IndexOf("The request failed with HTTP status 401", 0) != -1 || e.Message.IndexOf("401", 0) != -1)
                                             {
                                                 RefreshOffice365SourceToken(ref clientSource, strOffice365UserName);
-                                                messagesPage.NextPage.PageOffset = iPageStart;
+                                                messagesPage.NextPage.PageOffset = iPageOffset;
                                                 messagesPage = clientSource.ListMessagesByPage(strSourceFolderUri, messagesPage.NextPage);
                                                 exchMessages = messagesPage.Items;
                                             }

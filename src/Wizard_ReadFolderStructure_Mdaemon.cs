@@ -52,8 +52,8 @@ namespace QuadeRio
                 }
                 catch
                 {
-                    MessageBoxButtons message = MessageBoxButtons.OK;
-                    MessageBox.Show("Error initializing. Please contact support.", strMessageBoxCaption, message, MessageBoxIcon.Error);
+                    MessageBoxButtons buttons = MessageBoxButtons.OK;
+                    MessageBox.Show("Error initializing. Please contact support.", strMessageBoxCaption, buttons, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -74,20 +74,20 @@ namespace QuadeRio
                     // checked.
                     clientChilkat.Ssl = true;
                     clientChilkat.Port = iPortNoSource;
-                    bool success = clientChilkat.Connect(strDomainName);
-                    // is_Success starts as true, so a failed Connect alone is enough to take the
+                    bool blConnected = clientChilkat.Connect(strDomainName);
+                    // blLoggedIn starts as true, so a failed Connect alone is enough to take the
                     // error branch without a login attempt.
-                    bool is_Success = true;
-                    if (success == true)
+                    bool blLoggedIn = true;
+                    if (blConnected == true)
                     {
-                        is_Success = clientChilkat.Login(strMailUserName, strMailPassword);
+                        blLoggedIn = clientChilkat.Login(strMailUserName, strMailPassword);
                     }
                     // Both a refused connection and a rejected login end the method here, after
                     // the connection is closed.
-                    if ((success != true) || (is_Success != true))
+                    if ((blConnected != true) || (blLoggedIn != true))
                     {
-                        MessageBoxButtons message = MessageBoxButtons.OK;
-                        MessageBox.Show("Unable to connect. Check your internet connection.", strMessageBoxCaption, message, MessageBoxIcon.Error);
+                        MessageBoxButtons buttons = MessageBoxButtons.OK;
+                        MessageBox.Show("Unable to connect. Check your internet connection.", strMessageBoxCaption, buttons, MessageBoxIcon.Error);
                         try
                         {
                             clientChilkat.Disconnect();
@@ -118,8 +118,8 @@ namespace QuadeRio
                 FileStream fsMBox = null;
                 // Snapshots of the target roots. Each pass of the folder loop copies them back so
                 // every folder starts its path from the root.
-                FolderInfo folderInfoTemp = folderInfo_Write;
-                string strTemporaryPathTemp = folderPath;
+                FolderInfo folderInfoRoot = folderInfo_Write;
+                string strRootFolderPath = folderPath;
                 // strUserNameConnection holds the target mailbox last impersonated. The login
                 // lines are written only when it changes, so a run over many folders of one
                 // mailbox logs the pair once.
@@ -205,8 +205,7 @@ namespace QuadeRio
                                             // The mailbox info is kept in the field because its
                                             // RootUri becomes the parent folder when
                                             // checkBoxPMailbox is checked.
-                                            ExchangeMailboxInfo mailboxInfo = Client.GetMailboxInfo(strClientName);
-                                            this.mailboxInfo = mailboxInfo;
+                                            this.mailboxInfo = Client.GetMailboxInfo(strClientName);
                                             string strNewUsernameConnection = strClientName;
                                             if (strNewUsernameConnection != strUserNameConnection)
                                             {
@@ -272,18 +271,16 @@ namespace QuadeRio
                             // in "sent items" or "sent" (ignoring case) is skipped.
                             if ((checkBoxSelectiveFolders.Checked == true) && (checkBoxExportSentFolder.Checked == true))
                             {
-                                string strTempCheckString = strFolder;
-                                if ((!(strTempCheckString.ToLower().EndsWith("sent items"))) && (!(strTempCheckString.ToLower().EndsWith("sent"))))
+                                if ((!(strFolder.ToLower().EndsWith("sent items"))) && (!(strFolder.ToLower().EndsWith("sent"))))
                                 {
                                     continue;
                                 }
                             }
-                            string strItemsValue = strFolder;
                             // Restore the target roots before building this folder's path. Without
                             // this, each folder would nest under the one handled before it.
-                            folderInfo_Write = folderInfoTemp;
-                            folderPath = strTemporaryPathTemp;
-                            strCurrentFolder = strItemsValue;
+                            folderInfo_Write = folderInfoRoot;
+                            folderPath = strRootFolderPath;
+                            strCurrentFolder = strFolder;
 
                             string strDisplayCurrentFolder = strCurrentFolder;
 
@@ -295,14 +292,14 @@ namespace QuadeRio
                                 // is kept as it is.
                                 while (true)
                                 {
-                                    int iIndex1 = strDisplayCurrentFolder.IndexOf(" (", 0);
-                                    if (iIndex1 == -1)
+                                    int iOpenIndex = strDisplayCurrentFolder.IndexOf(" (", 0);
+                                    if (iOpenIndex == -1)
                                     {
                                         break;
                                     }
-                                    int iIndex2 = strDisplayCurrentFolder.IndexOf(')', iIndex1);
-                                    if (iIndex2 != -1)
-                                        strDisplayCurrentFolder = strDisplayCurrentFolder.Remove(iIndex1, iIndex2 - iIndex1 + 1);
+                                    int iCloseIndex = strDisplayCurrentFolder.IndexOf(')', iOpenIndex);
+                                    if (iCloseIndex != -1)
+                                        strDisplayCurrentFolder = strDisplayCurrentFolder.Remove(iOpenIndex, iCloseIndex - iOpenIndex + 1);
                                     else
                                         break;
                                 }
@@ -632,7 +629,7 @@ namespace QuadeRio
                                 // This combo index builds a single flat target name. Only the last
                                 // segment of the source path is kept, and it is appended to
                                 // folderPath with "_".
-                                if (iCurrentComboBoxSavingTypeIndex == 21)
+                                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                                 {
                                     try
                                     {
@@ -746,7 +743,7 @@ namespace QuadeRio
                                             {
                                                 if (blFlatFolderHierarchy == true)
                                                     subFolderNameTemp = "." + strFolderTemp;
-                                                else if (iCurrentComboBoxSavingTypeIndex == 28)
+                                                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                                                     subFolderNameTemp = "\\" + strFolderTemp;
                                                 else
                                                     subFolderNameTemp = "/" + strFolderTemp;
@@ -773,15 +770,15 @@ namespace QuadeRio
 
                                                                 arrayFolders = mboxList.GetName(index).Split(chArray);
 
-                                                                string str;
-                                                                str = arrayFolders[0];
-                                                                for (int index2 = 1; index2 < arrayFolders.Length; index2++)
+                                                                string strListedName;
+                                                                strListedName = arrayFolders[0];
+                                                                for (int iSegment = 1; iSegment < arrayFolders.Length; iSegment++)
                                                                     if (blFlatFolderHierarchy == true)
-                                                                        str = str + "." + arrayFolders[index2];
+                                                                        strListedName = strListedName + "." + arrayFolders[iSegment];
                                                                     else
-                                                                        str = str + "/" + arrayFolders[index2];
+                                                                        strListedName = strListedName + "/" + arrayFolders[iSegment];
 
-                                                                if (String.Compare(str, folderPath + subFolderNameTemp, true) == 0)
+                                                                if (String.Compare(strListedName, folderPath + subFolderNameTemp, true) == 0)
                                                                 {
                                                                     blExists = true;
                                                                     break;
@@ -802,7 +799,7 @@ namespace QuadeRio
                                                 // exists, folderPath just moves down into it.
                                                 if (blExists == false)
                                                 {
-                                                    string strCheckPath = folderPath;
+                                                    string strParentPath = folderPath;
                                                     folderPath = folderPath + subFolderNameTemp;
                                                     try
                                                     {
@@ -817,7 +814,7 @@ namespace QuadeRio
                                                         {
                                                             try
                                                             {
-                                                                folderPath = strCheckPath;
+                                                                folderPath = strParentPath;
                                                                 if (blFlatFolderHierarchy == true)
                                                                     folderPath = folderPath + "INBOX." + strFolderTemp;
                                                                 else
@@ -839,15 +836,15 @@ namespace QuadeRio
 
                                                                                 arrayFolders = mboxList.GetName(index).Split(chArray);
 
-                                                                                string str;
-                                                                                str = arrayFolders[0];
-                                                                                for (int index2 = 1; index2 < arrayFolders.Length; index2++)
+                                                                                string strListedName;
+                                                                                strListedName = arrayFolders[0];
+                                                                                for (int iSegment = 1; iSegment < arrayFolders.Length; iSegment++)
                                                                                     if (blFlatFolderHierarchy == true)
-                                                                                        str = str + "." + arrayFolders[index2];
+                                                                                        strListedName = strListedName + "." + arrayFolders[iSegment];
                                                                                     else
-                                                                                        str = str + "/" + arrayFolders[index2];
+                                                                                        strListedName = strListedName + "/" + arrayFolders[iSegment];
 
-                                                                                if (String.Compare(str, folderPath, true) == 0)
+                                                                                if (String.Compare(strListedName, folderPath, true) == 0)
                                                                                 {
                                                                                     blExists = true;
                                                                                     break;
@@ -922,7 +919,7 @@ namespace QuadeRio
                                             {
                                                 if (blFlatFolderHierarchy == true)
                                                     subFolderNameTemp = "." + strPath;
-                                                else if (iCurrentComboBoxSavingTypeIndex == 28)
+                                                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                                                     subFolderNameTemp = "\\" + strPath;
                                                 else
                                                     subFolderNameTemp = "/" + strPath;
@@ -945,15 +942,15 @@ namespace QuadeRio
 
                                                                 arrayFolders = mboxList.GetName(index).Split(chArray);
 
-                                                                string str;
-                                                                str = arrayFolders[0];
-                                                                for (int index2 = 1; index2 < arrayFolders.Length; index2++)
+                                                                string strListedName;
+                                                                strListedName = arrayFolders[0];
+                                                                for (int iSegment = 1; iSegment < arrayFolders.Length; iSegment++)
                                                                     if (blFlatFolderHierarchy == true)
-                                                                        str = str + "." + arrayFolders[index2];
+                                                                        strListedName = strListedName + "." + arrayFolders[iSegment];
                                                                     else
-                                                                        str = str + "/" + arrayFolders[index2];
+                                                                        strListedName = strListedName + "/" + arrayFolders[iSegment];
 
-                                                                if (String.Compare(str, folderPath + subFolderNameTemp, true) == 0)
+                                                                if (String.Compare(strListedName, folderPath + subFolderNameTemp, true) == 0)
                                                                 {
                                                                     blExists = true;
                                                                     break;
@@ -972,7 +969,7 @@ namespace QuadeRio
 
                                                 if (blExists == false)
                                                 {
-                                                    string strCheckPath = folderPath;
+                                                    string strParentPath = folderPath;
                                                     folderPath = folderPath + subFolderNameTemp;
                                                     try
                                                     {
@@ -981,7 +978,7 @@ namespace QuadeRio
                                                         {
                                                             try
                                                             {
-                                                                folderPath = strCheckPath;
+                                                                folderPath = strParentPath;
                                                                 if (blFlatFolderHierarchy == true)
                                                                     folderPath = folderPath + "INBOX." + strPath;
                                                                 else
@@ -1003,15 +1000,15 @@ namespace QuadeRio
 
                                                                                 arrayFolders = mboxList.GetName(index).Split(chArray);
 
-                                                                                string str;
-                                                                                str = arrayFolders[0];
-                                                                                for (int index2 = 1; index2 < arrayFolders.Length; index2++)
+                                                                                string strListedName;
+                                                                                strListedName = arrayFolders[0];
+                                                                                for (int iSegment = 1; iSegment < arrayFolders.Length; iSegment++)
                                                                                     if (blFlatFolderHierarchy == true)
-                                                                                        str = str + "." + arrayFolders[index2];
+                                                                                        strListedName = strListedName + "." + arrayFolders[iSegment];
                                                                                     else
-                                                                                        str = str + "/" + arrayFolders[index2];
+                                                                                        strListedName = strListedName + "/" + arrayFolders[iSegment];
 
-                                                                                if (String.Compare(str, folderPath, true) == 0)
+                                                                                if (String.Compare(strListedName, folderPath, true) == 0)
                                                                                 {
                                                                                     blExists = true;
                                                                                     break;
@@ -1033,9 +1030,9 @@ namespace QuadeRio
                                                                     // If even the fallback name cannot be created, the
                                                                     // session is reopened and one more attempt is made.
                                                                     // Slashes are flattened to "_", and the name is
-                                                                    // placed directly under strTemporaryPathTemp.
-                                                                    bool blTempA = clientImapTargetChilkat.CreateMailbox(folderPath);
-                                                                    if (blTempA == false)
+                                                                    // placed directly under strRootFolderPath.
+                                                                    bool blCreated = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                                                    if (blCreated == false)
                                                                     {
                                                                         try
                                                                         {
@@ -1046,23 +1043,23 @@ namespace QuadeRio
                                                                         }
                                                                         try
                                                                         {
-                                                                            bool blTempB = clientImapTargetChilkat.Connect(strHostTarget);
-                                                                            if (blTempB == true)
+                                                                            bool blConnected = clientImapTargetChilkat.Connect(strHostTarget);
+                                                                            if (blConnected == true)
                                                                                 clientImapTargetChilkat.Login(strMailUserNameTarget, strMailPasswordTarget);
                                                                         }
                                                                         catch
                                                                         {
                                                                         }
                                                                         folderPath = folderPath.Replace("/", "_");
-                                                                        folderPath = folderPath.Replace(strTemporaryPathTemp, "");
+                                                                        folderPath = folderPath.Replace(strRootFolderPath, "");
                                                                         // Remove(0, 1) drops the single character left in
                                                                         // front of the name once the root prefix has been
                                                                         // removed, so the root is not joined twice. On an
                                                                         // empty string this throws, and the surrounding
                                                                         // catch swallows it.
                                                                         folderPath = folderPath.Remove(0, 1);
-                                                                        folderPath = strTemporaryPathTemp + "/" + folderPath;
-                                                                        blTempA = clientImapTargetChilkat.CreateMailbox(folderPath);
+                                                                        folderPath = strRootFolderPath + "/" + folderPath;
+                                                                        blCreated = clientImapTargetChilkat.CreateMailbox(folderPath);
                                                                     }
                                                                 }
                                                             }
@@ -1152,7 +1149,7 @@ namespace QuadeRio
                                             {
                                                 if (blFlatFolderHierarchy == true)
                                                     subFolderNameTemp = "." + strFolderTemp;
-                                                else if (iCurrentComboBoxSavingTypeIndex == 28)
+                                                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                                                     subFolderNameTemp = "\\" + strFolderTemp;
                                                 else
                                                     subFolderNameTemp = "/" + strFolderTemp;
@@ -1173,12 +1170,12 @@ namespace QuadeRio
                                                             folderPath = folderPath.Trim();
                                                             clientImapTarget.CreateFolder(folderPath);
                                                         }
-                                                        catch (Exception tempE)
+                                                        catch (Exception exCreateFolder)
                                                         {
                                                             // This matches the server's English error text
                                                             // exactly. A server that words the error differently
                                                             // falls through with the folder not created.
-                                                            if ((checkBoxCloudDefaultFoldersSave.Checked == true) && (tempE.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1))
+                                                            if ((checkBoxCloudDefaultFoldersSave.Checked == true) && (exCreateFolder.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1))
                                                             {
                                                                 // blFlatFolderHierarchy is a field, so this switch
                                                                 // stays on for every later folder of the run.
@@ -1204,9 +1201,9 @@ namespace QuadeRio
                                                             folderPath = folderPath.Trim();
                                                             clientImapTargetX.CreateFolder(folderPath);
                                                         }
-                                                        catch (Exception tempE)
+                                                        catch (Exception exCreateFolder)
                                                         {
-                                                            if ((checkBoxCloudDefaultFoldersSave.Checked == true) && (tempE.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1))
+                                                            if ((checkBoxCloudDefaultFoldersSave.Checked == true) && (exCreateFolder.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1))
                                                             {
                                                                 blFlatFolderHierarchy = true;
                                                                 folderPath = "INBOX." + folderPath;
@@ -1216,7 +1213,7 @@ namespace QuadeRio
                                                             }
                                                             // For servers that forbid subfolders, the path is
                                                             // flattened with "_" and the create is retried once.
-                                                            if (tempE.Message.IndexOf("allow no subfolder", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                            if (exCreateFolder.Message.IndexOf("allow no subfolder", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                             {
                                                                 folderPath = folderPath.Replace("/", "_");
                                                                 try
@@ -1230,7 +1227,7 @@ namespace QuadeRio
                                                             }
                                                             // For names the server rejects as invalid, "+"
                                                             // becomes "_" and the create is retried once.
-                                                            if (tempE.Message.IndexOf("Folder name contained invalid characters or is only spaces", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                            if (exCreateFolder.Message.IndexOf("Folder name contained invalid characters or is only spaces", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                             {
                                                                 folderPath = folderPath.Replace("+", "_");
                                                                 try
@@ -1293,7 +1290,7 @@ namespace QuadeRio
                                             {
                                                 if (blFlatFolderHierarchy == true)
                                                     subFolderNameTemp = "." + strPath;
-                                                else if (iCurrentComboBoxSavingTypeIndex == 28)
+                                                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                                                     subFolderNameTemp = "\\" + strPath;
                                                 else
                                                     subFolderNameTemp = "/" + strPath;
@@ -1310,9 +1307,9 @@ namespace QuadeRio
                                                             folderPath = folderPath.Trim();
                                                             clientImapTarget.CreateFolder(folderPath);
                                                         }
-                                                        catch (Exception tempE)
+                                                        catch (Exception exCreateFolder)
                                                         {
-                                                            if ((checkBoxCloudDefaultFoldersSave.Checked == true) && (tempE.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1))
+                                                            if ((checkBoxCloudDefaultFoldersSave.Checked == true) && (exCreateFolder.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1))
                                                             {
                                                                 blFlatFolderHierarchy = true;
                                                                 folderPath = "INBOX." + folderPath;
@@ -1336,9 +1333,9 @@ namespace QuadeRio
                                                             folderPath = folderPath.Trim();
                                                             clientImapTargetX.CreateFolder(folderPath);
                                                         }
-                                                        catch (Exception tempE)
+                                                        catch (Exception exCreateFolder)
                                                         {
-                                                            if ((checkBoxCloudDefaultFoldersSave.Checked == true) && (tempE.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1))
+                                                            if ((checkBoxCloudDefaultFoldersSave.Checked == true) && (exCreateFolder.Message.IndexOf("Mailbox name should probably be prefixed with: INBOX.", 0) != -1))
                                                             {
                                                                 blFlatFolderHierarchy = true;
                                                                 folderPath = "INBOX." + folderPath;
@@ -1346,7 +1343,7 @@ namespace QuadeRio
                                                                 if (folderCollection.Count == 0)
                                                                     clientImapTargetX.CreateFolder(folderPath);
                                                             }
-                                                            if (tempE.Message.IndexOf("allow no subfolder", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                            if (exCreateFolder.Message.IndexOf("allow no subfolder", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                             {
                                                                 folderPath = folderPath.Replace("/", "_");
                                                                 try
@@ -1358,7 +1355,7 @@ namespace QuadeRio
                                                                 {
                                                                 }
                                                             }
-                                                            if (tempE.Message.IndexOf("Folder name contained invalid characters or is only spaces", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                            if (exCreateFolder.Message.IndexOf("Folder name contained invalid characters or is only spaces", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                             {
                                                                 folderPath = folderPath.Replace("+", "_");
                                                                 try
@@ -1411,15 +1408,15 @@ namespace QuadeRio
                                         {
                                             while (true)
                                             {
-                                                int iIndex1 = strExchangePath.IndexOf(" (", 0);
-                                                if (iIndex1 == -1)
+                                                int iOpenIndex = strExchangePath.IndexOf(" (", 0);
+                                                if (iOpenIndex == -1)
                                                 {
                                                     break;
                                                 }
-                                                int iIndex2 = strExchangePath.IndexOf(')', iIndex1);
-                                                if (iIndex2 != -1)
+                                                int iCloseIndex = strExchangePath.IndexOf(')', iOpenIndex);
+                                                if (iCloseIndex != -1)
                                                 {
-                                                    strExchangePath = strExchangePath.Remove(iIndex1, iIndex2 - iIndex1 + 1);
+                                                    strExchangePath = strExchangePath.Remove(iOpenIndex, iCloseIndex - iOpenIndex + 1);
                                                     strExchangePath = strExchangePath.Trim();
                                                 }
                                             }
@@ -1434,60 +1431,60 @@ namespace QuadeRio
                                         // "Inbox".
                                         if (checkBoxLanguage.Checked == true)
                                         {
-                                            string strRespectiveFolders = strExchangePath;
-                                            string strFinalRespectiveFolders = string.Empty;
+                                            string strRemainingFolders = strExchangePath;
+                                            string strMappedPath = string.Empty;
                                             int iFolderStart = 1;
                                             while (iFolderStart != -1)
                                             {
-                                                iFolderStart = strRespectiveFolders.IndexOf('\\');
+                                                iFolderStart = strRemainingFolders.IndexOf('\\');
                                                 if (iFolderStart != -1)
                                                 {
-                                                    string strRespectiveList = strRespectiveFolders.Substring(0, iFolderStart);
+                                                    string strFolderSegment = strRemainingFolders.Substring(0, iFolderStart);
                                                     string strRenameFolderName = string.Empty;
                                                     if (checkBoxLanguage.Checked == true)
-                                                        strRenameFolderName = ReturnLanguageText(ref strRespectiveList);
+                                                        strRenameFolderName = ReturnLanguageText(ref strFolderSegment);
                                                     if (strRenameFolderName.Length > 0)
-                                                        strRespectiveList = strRenameFolderName;
-                                                    if (strFinalRespectiveFolders.Length == 0)
-                                                        strFinalRespectiveFolders += strRespectiveList;
+                                                        strFolderSegment = strRenameFolderName;
+                                                    if (strMappedPath.Length == 0)
+                                                        strMappedPath += strFolderSegment;
                                                     else
-                                                        strFinalRespectiveFolders += '\\' + strRespectiveList;
-                                                    strRespectiveFolders = strRespectiveFolders.Remove(0, iFolderStart + 1);
+                                                        strMappedPath += '\\' + strFolderSegment;
+                                                    strRemainingFolders = strRemainingFolders.Remove(0, iFolderStart + 1);
                                                 }
                                                 else
                                                 {
-                                                    string strRespectiveList = strRespectiveFolders;
+                                                    string strFolderSegment = strRemainingFolders;
                                                     string strRenameFolderName = string.Empty;
                                                     if (checkBoxLanguage.Checked == true)
-                                                        strRenameFolderName = ReturnLanguageText(ref strRespectiveList);
+                                                        strRenameFolderName = ReturnLanguageText(ref strFolderSegment);
                                                     if (strRenameFolderName.Length > 0)
-                                                        strRespectiveList = strRenameFolderName;
-                                                    if (strFinalRespectiveFolders.Length == 0)
-                                                        strFinalRespectiveFolders += strRespectiveList;
+                                                        strFolderSegment = strRenameFolderName;
+                                                    if (strMappedPath.Length == 0)
+                                                        strMappedPath += strFolderSegment;
                                                     else
-                                                        strFinalRespectiveFolders += '\\' + strRespectiveList;
+                                                        strMappedPath += '\\' + strFolderSegment;
                                                 }
                                             }
 
-                                            if (strFinalRespectiveFolders.Length > 0)
-                                                strExchangePath = strFinalRespectiveFolders;
+                                            if (strMappedPath.Length > 0)
+                                                strExchangePath = strMappedPath;
                                         }
                                         // Exchange paths use "/". A non-empty strOffice365Path is
                                         // prepended as a parent for everything exported.
-                                        string strPath2 = strExchangePath.Replace("\\", "/");
-                                        string strPath3 = string.Empty;
+                                        string strSlashPath = strExchangePath.Replace("\\", "/");
+                                        string strTargetFolderPath = string.Empty;
                                         if (strOffice365Path.Length > 0)
-                                            strPath3 = strOffice365Path + "/" + strPath2;
+                                            strTargetFolderPath = strOffice365Path + "/" + strSlashPath;
                                         else
-                                            strPath3 = strPath2;
+                                            strTargetFolderPath = strSlashPath;
 
-                                        strPath3 = strPath3.Trim();
+                                        strTargetFolderPath = strTargetFolderPath.Trim();
                                         ExchangeFolderInfo folderInfo = null;
                                         try
                                         {
                                             // A failed lookup leaves folderInfo null, and the
                                             // folder is then created under strParentFolder.
-                                            folderInfo = Client.GetFolderInfo(strPath3);
+                                            folderInfo = Client.GetFolderInfo(strTargetFolderPath);
                                         }
                                         catch
                                         {
@@ -1502,7 +1499,7 @@ namespace QuadeRio
                                             strParentFolder = "archivemsgfolderroot";
 
                                         if (folderInfo == null)
-                                            folderInfoTarget = Client.CreateFolder(strParentFolder, strPath3);
+                                            folderInfoTarget = Client.CreateFolder(strParentFolder, strTargetFolderPath);
                                         else
                                             folderInfoTarget = folderInfo;
 
@@ -1728,7 +1725,7 @@ namespace QuadeRio
 
                         try
                         {
-                            bool isErrorOccured = false;
+                            bool blErrorOccured = false;
                             // The source folder name comes from the tag list, with the " (...)"
                             // suffix removed. An entry with no suffix leaves strFolderName empty,
                             // and the folder is then not read at all.
@@ -1768,8 +1765,8 @@ namespace QuadeRio
                                 // source.
                                 clientChilkat.PeekMode = true;
                                 int iMailCount = 0;
-                                string strErrMailSubject = string.Empty;
-                                string strErrMailFrom = string.Empty;
+                                string strErrMailNumber = string.Empty;
+                                string strErrMailIdentity = string.Empty;
                                 // Messages are fetched by sequence number, 1 to NumMessages.
                                 // NumMessages is read again on every pass.
                                 for (int i = 1; i <= clientChilkat.NumMessages; i++)
@@ -1822,18 +1819,18 @@ namespace QuadeRio
                                             // Identity of the current message kept for the error
                                             // log, so a failure can be traced to a message number
                                             // and its subject, sender and date.
-                                            strErrMailSubject = iMailCount.ToString();
-                                            strErrMailFrom = eml.Subject + "_" + eml.From
+                                            strErrMailNumber = iMailCount.ToString();
+                                            strErrMailIdentity = eml.Subject + "_" + eml.From
                                                 + "_" + eml.EmailDate.ToString();
                                         }
                                         catch
                                         {
                                         }
-                                        bool blIsZip = true;
+                                        bool blExport = true;
                                         // With backup filtering on, CheckMessageSave decides
                                         // whether this message is exported at all.
                                         if (checkBoxBackup.Checked == true)
-                                            blIsZip = CheckMessageSave(eml);
+                                            blExport = CheckMessageSave(eml);
 
                                         string strInitialFileToSave = strTemporaryPath;
                                         // Temporary file named by the running count, so
@@ -1842,22 +1839,22 @@ namespace QuadeRio
                                         strInitialFileToSave = (strInitialFileToSave + iCount + ".eml");
                                         try
                                         {
-                                            if (blIsZip == true)
+                                            if (blExport == true)
                                             {
-                                                bool blTempRes = false;
-                                                blTempRes = eml.SaveEml(strInitialFileToSave);
+                                                bool blSaved = false;
+                                                blSaved = eml.SaveEml(strInitialFileToSave);
                                                 // For these two combo targets, a message of 25 MB or
                                                 // more (25 × 1024 × 1024 = 26,214,400 bytes as saved
                                                 // EML) is left out.
-                                                if ((iCurrentComboBoxSavingTypeIndex == 18) || (iCurrentComboBoxSavingTypeIndex == 27))
+                                                if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite))
                                                 {
-                                                    if (blTempRes == true)
+                                                    if (blSaved == true)
                                                     {
-                                                        FileInfo infoTemp = new FileInfo(strInitialFileToSave);
-                                                        if (infoTemp.Length < (25 * 1024 * 1024))
-                                                            blIsZip = true;
+                                                        FileInfo infoEml = new FileInfo(strInitialFileToSave);
+                                                        if (infoEml.Length < (25 * 1024 * 1024))
+                                                            blExport = true;
                                                         else
-                                                            blIsZip = false;
+                                                            blExport = false;
                                                     }
                                                 }
                                             }
@@ -1865,7 +1862,7 @@ namespace QuadeRio
                                         catch
                                         {
                                         }
-                                        if (blIsZip == true)
+                                        if (blExport == true)
                                         {
                                             try
                                             {
@@ -1873,16 +1870,16 @@ namespace QuadeRio
                                                 // set are skipped.
                                                 if (checkBoxUnreadMails.Checked == true)
                                                 {
-                                                    int iRes = clientChilkat.GetMailFlag(eml, "Seen");
-                                                    if (iRes == 1)
-                                                        blIsZip = false;
+                                                    int iSeenFlag = clientChilkat.GetMailFlag(eml, "Seen");
+                                                    if (iSeenFlag == 1)
+                                                        blExport = false;
                                                 }
                                             }
                                             catch
                                             {
                                             }
                                         }
-                                        if (blIsZip == true)
+                                        if (blExport == true)
                                         {
                                             // All targets work from the Aspose message loaded from
                                             // the temporary EML. If SaveEml failed, nothing is
@@ -1957,7 +1954,6 @@ namespace QuadeRio
                                                     // seventh saved message.
                                                     if (System.IO.File.Exists(strMailFile))
                                                     {
-                                                        strMailFile = string.Empty;
                                                         strMailFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".msg";
                                                     }
                                                     try
@@ -1998,7 +1994,6 @@ namespace QuadeRio
                                                         strMailFile = folderPath + "\\" + strMailFileName + ".mht";
                                                         if (System.IO.File.Exists(strMailFile))
                                                         {
-                                                            strMailFile = string.Empty;
                                                             strMailFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".mht";
                                                         }
                                                         try
@@ -2027,21 +2022,18 @@ namespace QuadeRio
                                                         // HTML is built in steps: save as MSG, reload it,
                                                         // and save the reload as HTML. The temporary MSG is
                                                         // deleted once the HTML exists.
-                                                        string strHtml_FilePath = folderPath + "\\" + "Msg" + iCount.ToString() + ".msg";
+                                                        string strTempMsgFile = folderPath + "\\" + "Msg" + iCount.ToString() + ".msg";
 
                                                         Aspose.Email.MsgSaveOptions msgSaveOptions = new Aspose.Email.MsgSaveOptions(Aspose.Email.MailMessageSaveType.OutlookMessageFormatUnicode);
                                                         msgSaveOptions.PreserveOriginalDates = true;
-                                                        message.Save(strHtml_FilePath, msgSaveOptions);
+                                                        message.Save(strTempMsgFile, msgSaveOptions);
                                                         try
                                                         {
-                                                            Aspose.Email.MailMessage message2 = Aspose.Email.MailMessage.Load(strHtml_FilePath);
-                                                            strMailFileName = string.Empty;
-                                                            strMailFile = string.Empty;
+                                                            Aspose.Email.MailMessage messageReloaded = Aspose.Email.MailMessage.Load(strTempMsgFile);
                                                             strMailFileName = GetSavingName(mapiMessage, message, iCount, strTreePath);
                                                             strMailFile = folderPath + "\\" + strMailFileName + ".html";
                                                             if (System.IO.File.Exists(strMailFile))
                                                             {
-                                                                strMailFile = string.Empty;
                                                                 strMailFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".html";
                                                             }
                                                             try
@@ -2059,19 +2051,19 @@ namespace QuadeRio
                                                             else
                                                                 strMailFile = folderPath + "\\" + iCount.ToString() + ".html";
                                                             string strFilePath = strMailFile;
-                                                            message2.Save(strFilePath, Aspose.Email.SaveOptions.DefaultHtml);
-                                                            if (System.IO.File.Exists(strHtml_FilePath))
-                                                                System.IO.File.Delete(strHtml_FilePath);
+                                                            messageReloaded.Save(strFilePath, Aspose.Email.SaveOptions.DefaultHtml);
+                                                            if (System.IO.File.Exists(strTempMsgFile))
+                                                                System.IO.File.Delete(strTempMsgFile);
                                                             // The raw HTML is read back so a header block can be
                                                             // placed in front of it.
                                                             byte[] byteInitial = System.IO.File.ReadAllBytes(strFilePath);
 
-                                                            Aspose.Email.Mapi.MapiMessage mapiMessage2 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(message2, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                                            Aspose.Email.Mapi.MapiMessage mapiMessageReloaded = Aspose.Email.Mapi.MapiMessage.FromMailMessage(messageReloaded, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                                                             string strAttachmentNames = string.Empty;
                                                             // Attachment names are taken from the long name,
                                                             // then the display name, then the short name. Each
                                                             // name is followed by ";" in the header.
-                                                            foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessage2.Attachments)
+                                                            foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessageReloaded.Attachments)
                                                             {
                                                                 string strFileName = string.Empty;
                                                                 if (mapiAttachment.LongFileName != null)
@@ -2100,10 +2092,10 @@ namespace QuadeRio
                                                             {
                                                                 // A missing date (the default DateTime) shows the
                                                                 // delivery date instead.
-                                                                if (message2.Date.ToString().Length > 0)
+                                                                if (messageReloaded.Date.ToString().Length > 0)
                                                                 {
-                                                                    if (message2.Date != DateTime.MinValue)
-                                                                        strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
+                                                                    if (messageReloaded.Date != DateTime.MinValue)
+                                                                        strHtmlContent = strHtmlContent + "<b>Date : " + messageReloaded.Date.ToString() + "</b><br />";
                                                                     else
                                                                         strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
                                                                 }
@@ -2113,40 +2105,40 @@ namespace QuadeRio
                                                             }
                                                             try
                                                             {
-                                                                if (message2.From.ToString().Length > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
+                                                                if (messageReloaded.From.ToString().Length > 0)
+                                                                    strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(messageReloaded.From.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                if (message2.To.ToString().Length > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
+                                                                if (messageReloaded.To.ToString().Length > 0)
+                                                                    strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(messageReloaded.To.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                if (message2.CC.Count > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
+                                                                if (messageReloaded.CC.Count > 0)
+                                                                    strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.CC.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                if (message2.Bcc.Count > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
+                                                                if (messageReloaded.Bcc.Count > 0)
+                                                                    strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Bcc.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
                                                             }
                                                             try
                                                             {
-                                                                if (message2.Subject.ToString().Length > 0)
-                                                                    strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
+                                                                if (messageReloaded.Subject.ToString().Length > 0)
+                                                                    strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Subject.ToString()) + "</b><br />";
                                                             }
                                                             catch
                                                             {
@@ -2177,7 +2169,6 @@ namespace QuadeRio
                                                     strMailFile = folderPath + "\\" + strMailFileName + ".eml";
                                                     if (System.IO.File.Exists(strMailFile))
                                                     {
-                                                        strMailFile = string.Empty;
                                                         strMailFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".eml";
                                                     }
                                                     try
@@ -2226,24 +2217,24 @@ namespace QuadeRio
                                                     message.Save(strMailFile, msgSaveOptions);
                                                     try
                                                     {
-                                                        Aspose.Email.MailMessage message2 = Aspose.Email.MailMessage.Load(strMailFile);
+                                                        Aspose.Email.MailMessage messageReloaded = Aspose.Email.MailMessage.Load(strMailFile);
                                                         try
                                                         {
-                                                            message2.BodyEncoding = System.Text.Encoding.UTF8;
+                                                            messageReloaded.BodyEncoding = System.Text.Encoding.UTF8;
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         string strTempHtmlFile = folderPath + "\\" + "Msg" + iCount.ToString() + ".html";
-                                                        message2.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
+                                                        messageReloaded.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
                                                         if (System.IO.File.Exists(strMailFile))
                                                             System.IO.File.Delete(strMailFile);
 
                                                         byte[] byteInitial = System.IO.File.ReadAllBytes(strTempHtmlFile);
 
-                                                        Aspose.Email.Mapi.MapiMessage mapiMessage2 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(message2, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                                        Aspose.Email.Mapi.MapiMessage mapiMessageReloaded = Aspose.Email.Mapi.MapiMessage.FromMailMessage(messageReloaded, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                                                         string strAttachmentNames = string.Empty;
-                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessage2.Attachments)
+                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessageReloaded.Attachments)
                                                         {
                                                             string strFileName = string.Empty;
                                                             if (mapiAttachment.LongFileName != null)
@@ -2270,10 +2261,10 @@ namespace QuadeRio
                                                         strHtmlContent = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html;charset=" + strCharset + "\"></head><body>";
                                                         try
                                                         {
-                                                            if (message2.Date.ToString().Length > 0)
+                                                            if (messageReloaded.Date.ToString().Length > 0)
                                                             {
-                                                                if (message2.Date != DateTime.MinValue)
-                                                                    strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
+                                                                if (messageReloaded.Date != DateTime.MinValue)
+                                                                    strHtmlContent = strHtmlContent + "<b>Date : " + messageReloaded.Date.ToString() + "</b><br />";
                                                                 else
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
                                                             }
@@ -2283,40 +2274,40 @@ namespace QuadeRio
                                                         }
                                                         try
                                                         {
-                                                            if (message2.From.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
+                                                            if (messageReloaded.From.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(messageReloaded.From.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.To.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
+                                                            if (messageReloaded.To.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(messageReloaded.To.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.CC.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
+                                                            if (messageReloaded.CC.Count > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.CC.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.Bcc.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
+                                                            if (messageReloaded.Bcc.Count > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Bcc.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.Subject.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
+                                                            if (messageReloaded.Subject.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Subject.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2329,41 +2320,40 @@ namespace QuadeRio
                                                         System.IO.File.WriteAllBytes(strTempHtmlFile, System.Text.Encoding.UTF8.GetBytes(strHtmlContent));
 
                                                         string strMailFileName = string.Empty;
-                                                        string strActualPdfpath = string.Empty;
-                                                        strMailFileName = GetSavingName(mapiMessage, message2, iCount, strTreePath);
-                                                        strActualPdfpath = folderPath + "\\" + strMailFileName + ".pdf";
-                                                        if (System.IO.File.Exists(strActualPdfpath))
+                                                        string strPdfFile = string.Empty;
+                                                        strMailFileName = GetSavingName(mapiMessage, messageReloaded, iCount, strTreePath);
+                                                        strPdfFile = folderPath + "\\" + strMailFileName + ".pdf";
+                                                        if (System.IO.File.Exists(strPdfFile))
                                                         {
-                                                            strActualPdfpath = string.Empty;
-                                                            strActualPdfpath = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".pdf";
+                                                            strPdfFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".pdf";
                                                         }
                                                         try
                                                         {
-                                                            using (System.IO.FileStream fs = System.IO.File.Create(strActualPdfpath))
+                                                            using (System.IO.FileStream fs = System.IO.File.Create(strPdfFile))
                                                             {
-                                                                System.IO.File.Create(strActualPdfpath).Close();
+                                                                System.IO.File.Create(strPdfFile).Close();
                                                             }
                                                         }
                                                         catch
                                                         {
                                                         }
-                                                        if (System.IO.File.Exists(strActualPdfpath))
-                                                            System.IO.File.Delete(strActualPdfpath);
+                                                        if (System.IO.File.Exists(strPdfFile))
+                                                            System.IO.File.Delete(strPdfFile);
                                                         else
-                                                            strActualPdfpath = folderPath + "\\" + iCount.ToString() + ".pdf";
+                                                            strPdfFile = folderPath + "\\" + iCount.ToString() + ".pdf";
 
-                                                        string strActualPdfpath3 = strActualPdfpath;
+                                                        string strRenderedPdfFile = strPdfFile;
 
                                                         // When there are attachments, the first PDF goes to
                                                         // "temp.pdf" so the stamped copy can be written to
                                                         // the final name afterwards.
-                                                        if (mapiMessage2.Attachments.Count > 0)
-                                                            strActualPdfpath3 = folderPath + "\\" + "temp" + ".pdf";
+                                                        if (mapiMessageReloaded.Attachments.Count > 0)
+                                                            strRenderedPdfFile = folderPath + "\\" + "temp" + ".pdf";
 
                                                         var htmlConverter = new HtmlToPdfConverter();
                                                         try
                                                         {
-                                                            htmlConverter.GeneratePdfFromFile(strTempHtmlFile, null, strActualPdfpath3);
+                                                            htmlConverter.GeneratePdfFromFile(strTempHtmlFile, null, strRenderedPdfFile);
                                                         }
                                                         catch
                                                         {
@@ -2373,7 +2363,7 @@ namespace QuadeRio
                                                         // is copied to the temporary folder and rendered
                                                         // from there. The result is copied back. Both
                                                         // temporary files are then removed.
-                                                        if (!File.Exists(strActualPdfpath3))
+                                                        if (!File.Exists(strRenderedPdfFile))
                                                         {
                                                             string strTempHtmlRemFile = strTemporaryPath;
                                                             string strTempPdfRemFile = strTemporaryPath;
@@ -2383,19 +2373,19 @@ namespace QuadeRio
                                                                 File.Copy(strTempHtmlFile, strTempHtmlRemFile, true);
                                                             htmlConverter.GeneratePdfFromFile(strTempHtmlRemFile, null, strTempPdfRemFile);
                                                             if (File.Exists(strTempPdfRemFile))
-                                                                File.Copy(strTempPdfRemFile, strActualPdfpath3, true);
+                                                                File.Copy(strTempPdfRemFile, strRenderedPdfFile, true);
                                                             File.Delete(strTempHtmlRemFile);
                                                             File.Delete(strTempPdfRemFile);
                                                         }
 
-                                                        string strActualPdfpath4 = folderPath + "\\" + "temp1" + ".pdf";
+                                                        string strStampedPdfFile = folderPath + "\\" + "temp1" + ".pdf";
                                                         // PdfStamper writes a copy, "temp1.pdf", because the
                                                         // reader still holds the source PDF open.
-                                                        iTextSharp.text.pdf.PdfReader reader = new iTextSharp.text.pdf.PdfReader(strActualPdfpath3);
-                                                        FileStream stamperFileStream = new FileStream(strActualPdfpath4, FileMode.Create);
+                                                        iTextSharp.text.pdf.PdfReader reader = new iTextSharp.text.pdf.PdfReader(strRenderedPdfFile);
+                                                        FileStream stamperFileStream = new FileStream(strStampedPdfFile, FileMode.Create);
                                                         iTextSharp.text.pdf.PdfStamper pdfStamper = new iTextSharp.text.pdf.PdfStamper(reader, stamperFileStream);
                                                         iTextSharp.text.pdf.PdfWriter writer = pdfStamper.Writer;
-                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessage2.Attachments)
+                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessageReloaded.Attachments)
                                                         {
                                                             string strFname = string.Empty;
                                                             if (mapiAttachment.LongFileName != null)
@@ -2412,11 +2402,11 @@ namespace QuadeRio
                                                                     // Each attachment is written to disk only long
                                                                     // enough to embed it, then deleted.
                                                                     mapiAttachment.Save(folderPath + "\\" + strFname);
-                                                                    string strAtt = folderPath + "\\" + strFname;
-                                                                    var fileSpec = iTextSharp.text.pdf.PdfFileSpecification.FileEmbedded(writer, strAtt, strAtt, null);
-                                                                    writer.AddFileAttachment(strAtt, fileSpec);
-                                                                    if (System.IO.File.Exists(strAtt))
-                                                                        System.IO.File.Delete(strAtt);
+                                                                    string strAttachmentPath = folderPath + "\\" + strFname;
+                                                                    var fileSpec = iTextSharp.text.pdf.PdfFileSpecification.FileEmbedded(writer, strAttachmentPath, strAttachmentPath, null);
+                                                                    writer.AddFileAttachment(strAttachmentPath, fileSpec);
+                                                                    if (System.IO.File.Exists(strAttachmentPath))
+                                                                        System.IO.File.Delete(strAttachmentPath);
                                                                 }
                                                             }
                                                             catch
@@ -2452,15 +2442,15 @@ namespace QuadeRio
                                                         // final PDF. Without them, the first PDF was already
                                                         // written to the final name and the stamped copy is
                                                         // discarded.
-                                                        if ((File.Exists(strActualPdfpath4)) && (mapiMessage2.Attachments.Count > 0))
+                                                        if ((File.Exists(strStampedPdfFile)) && (mapiMessageReloaded.Attachments.Count > 0))
                                                         {
-                                                            if (File.Exists(strActualPdfpath3))
-                                                                File.Delete(strActualPdfpath3);
-                                                            File.Copy(strActualPdfpath4, strActualPdfpath);
-                                                            File.Delete(strActualPdfpath4);
+                                                            if (File.Exists(strRenderedPdfFile))
+                                                                File.Delete(strRenderedPdfFile);
+                                                            File.Copy(strStampedPdfFile, strPdfFile);
+                                                            File.Delete(strStampedPdfFile);
                                                         }
-                                                        else if (File.Exists(strActualPdfpath4))
-                                                            File.Delete(strActualPdfpath4);
+                                                        else if (File.Exists(strStampedPdfFile))
+                                                            File.Delete(strStampedPdfFile);
 
                                                         if (File.Exists(strTempHtmlFile))
                                                             System.IO.File.Delete(strTempHtmlFile);
@@ -2489,24 +2479,24 @@ namespace QuadeRio
                                                     message.Save(strMailFile, msgSaveOptions);
                                                     try
                                                     {
-                                                        Aspose.Email.MailMessage message2 = Aspose.Email.MailMessage.Load(strMailFile);
+                                                        Aspose.Email.MailMessage messageReloaded = Aspose.Email.MailMessage.Load(strMailFile);
                                                         try
                                                         {
-                                                            message2.BodyEncoding = System.Text.Encoding.UTF8;
+                                                            messageReloaded.BodyEncoding = System.Text.Encoding.UTF8;
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         string strTempHtmlFile = folderPath + "\\" + "Msg" + iCount.ToString() + ".html";
-                                                        message2.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
+                                                        messageReloaded.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
                                                         if (System.IO.File.Exists(strMailFile))
                                                             System.IO.File.Delete(strMailFile);
 
                                                         byte[] byteInitial = System.IO.File.ReadAllBytes(strTempHtmlFile);
 
-                                                        Aspose.Email.Mapi.MapiMessage mapiMessage2 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(message2, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                                        Aspose.Email.Mapi.MapiMessage mapiMessageReloaded = Aspose.Email.Mapi.MapiMessage.FromMailMessage(messageReloaded, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                                                         string strAttachmentNames = string.Empty;
-                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessage2.Attachments)
+                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessageReloaded.Attachments)
                                                         {
                                                             string strFileName = string.Empty;
                                                             if (mapiAttachment.LongFileName != null)
@@ -2526,8 +2516,8 @@ namespace QuadeRio
                                                             string strFilePath = strAttachmentFolder + "\\" + strFileName;
                                                             if (System.IO.File.Exists(strFilePath))
                                                             {
-                                                                string strOldName = iCount.ToString() + "_" + strFileName;
-                                                                strFileName = strOldName;
+                                                                string strNumberedName = iCount.ToString() + "_" + strFileName;
+                                                                strFileName = strNumberedName;
                                                                 strFilePath = strAttachmentFolder + "\\" + strFileName;
                                                             }
                                                             mapiAttachment.Save(strFilePath);
@@ -2549,10 +2539,10 @@ namespace QuadeRio
                                                         strHtmlContent = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html;charset=" + strCharset + "\"></head><body>";
                                                         try
                                                         {
-                                                            if (message2.Date.ToString().Length > 0)
+                                                            if (messageReloaded.Date.ToString().Length > 0)
                                                             {
-                                                                if (message2.Date != DateTime.MinValue)
-                                                                    strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
+                                                                if (messageReloaded.Date != DateTime.MinValue)
+                                                                    strHtmlContent = strHtmlContent + "<b>Date : " + messageReloaded.Date.ToString() + "</b><br />";
                                                                 else
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
                                                             }
@@ -2562,40 +2552,40 @@ namespace QuadeRio
                                                         }
                                                         try
                                                         {
-                                                            if (message2.From.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
+                                                            if (messageReloaded.From.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(messageReloaded.From.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.To.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
+                                                            if (messageReloaded.To.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(messageReloaded.To.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.CC.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
+                                                            if (messageReloaded.CC.Count > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.CC.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.Bcc.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
+                                                            if (messageReloaded.Bcc.Count > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Bcc.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.Subject.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
+                                                            if (messageReloaded.Subject.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Subject.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2608,38 +2598,37 @@ namespace QuadeRio
                                                         // The combined HTML is written back to the temporary
                                                         // file that Aspose.Words loads, so the header block
                                                         // appears in the document.
-                                                        message2.HtmlBody = strHtmlContent;
+                                                        messageReloaded.HtmlBody = strHtmlContent;
                                                         System.IO.File.WriteAllBytes(strTempHtmlFile, System.Text.Encoding.UTF8.GetBytes(strHtmlContent));
 
                                                         string strMailFileName = string.Empty;
-                                                        string strSaveRtfMail = string.Empty;
-                                                        strMailFileName = GetSavingName(mapiMessage, message2, iCount, strTreePath);
-                                                        strSaveRtfMail = folderPath + "\\" + strMailFileName + ".rtf";
-                                                        if (System.IO.File.Exists(strSaveRtfMail))
+                                                        string strRtfFile = string.Empty;
+                                                        strMailFileName = GetSavingName(mapiMessage, messageReloaded, iCount, strTreePath);
+                                                        strRtfFile = folderPath + "\\" + strMailFileName + ".rtf";
+                                                        if (System.IO.File.Exists(strRtfFile))
                                                         {
-                                                            strSaveRtfMail = string.Empty;
-                                                            strSaveRtfMail = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".rtf";
+                                                            strRtfFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".rtf";
                                                         }
                                                         try
                                                         {
-                                                            using (System.IO.FileStream fs = System.IO.File.Create(strSaveRtfMail))
+                                                            using (System.IO.FileStream fs = System.IO.File.Create(strRtfFile))
                                                             {
-                                                                System.IO.File.Create(strSaveRtfMail).Close();
+                                                                System.IO.File.Create(strRtfFile).Close();
                                                             }
                                                         }
                                                         catch
                                                         {
                                                         }
-                                                        if (System.IO.File.Exists(strSaveRtfMail))
-                                                            System.IO.File.Delete(strSaveRtfMail);
+                                                        if (System.IO.File.Exists(strRtfFile))
+                                                            System.IO.File.Delete(strRtfFile);
                                                         else
-                                                            strSaveRtfMail = folderPath + "\\" + iCount.ToString() + ".rtf";
+                                                            strRtfFile = folderPath + "\\" + iCount.ToString() + ".rtf";
                                                         Aspose.Words.Document doc = null;
 
                                                         doc = new Aspose.Words.Document(strTempHtmlFile);
                                                         // Aspose.Words converts the header-enriched HTML to
                                                         // RTF.
-                                                        doc.Save(strSaveRtfMail, Aspose.Words.SaveFormat.Rtf);
+                                                        doc.Save(strRtfFile, Aspose.Words.SaveFormat.Rtf);
 
                                                         if (System.IO.File.Exists(strTempHtmlFile))
                                                             System.IO.File.Delete(strTempHtmlFile);
@@ -2668,24 +2657,24 @@ namespace QuadeRio
                                                     message.Save(strMailFile, msgSaveOptions);
                                                     try
                                                     {
-                                                        Aspose.Email.MailMessage message2 = Aspose.Email.MailMessage.Load(strMailFile);
+                                                        Aspose.Email.MailMessage messageReloaded = Aspose.Email.MailMessage.Load(strMailFile);
                                                         try
                                                         {
-                                                            message2.BodyEncoding = System.Text.Encoding.UTF8;
+                                                            messageReloaded.BodyEncoding = System.Text.Encoding.UTF8;
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         string strTempHtmlFile = folderPath + "\\" + "Msg" + iCount.ToString() + ".html";
-                                                        message2.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
+                                                        messageReloaded.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
                                                         if (System.IO.File.Exists(strMailFile))
                                                             System.IO.File.Delete(strMailFile);
 
                                                         byte[] byteInitial = System.IO.File.ReadAllBytes(strTempHtmlFile);
 
-                                                        Aspose.Email.Mapi.MapiMessage mapiMessage2 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(message2, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                                        Aspose.Email.Mapi.MapiMessage mapiMessageReloaded = Aspose.Email.Mapi.MapiMessage.FromMailMessage(messageReloaded, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                                                         string strAttachmentNames = string.Empty;
-                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessage2.Attachments)
+                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessageReloaded.Attachments)
                                                         {
                                                             string strFileName = string.Empty;
                                                             if (mapiAttachment.LongFileName != null)
@@ -2702,8 +2691,8 @@ namespace QuadeRio
                                                             string strFilePath = strAttachmentFolder + "\\" + strFileName;
                                                             if (System.IO.File.Exists(strFilePath))
                                                             {
-                                                                string strOldName = iCount.ToString() + "_" + strFileName;
-                                                                strFileName = strOldName;
+                                                                string strNumberedName = iCount.ToString() + "_" + strFileName;
+                                                                strFileName = strNumberedName;
                                                                 strFilePath = strAttachmentFolder + "\\" + strFileName;
                                                             }
                                                             mapiAttachment.Save(strFilePath);
@@ -2725,10 +2714,10 @@ namespace QuadeRio
                                                         strHtmlContent = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html;charset=" + strCharset + "\"></head><body>";
                                                         try
                                                         {
-                                                            if (message2.Date.ToString().Length > 0)
+                                                            if (messageReloaded.Date.ToString().Length > 0)
                                                             {
-                                                                if (message2.Date != DateTime.MinValue)
-                                                                    strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
+                                                                if (messageReloaded.Date != DateTime.MinValue)
+                                                                    strHtmlContent = strHtmlContent + "<b>Date : " + messageReloaded.Date.ToString() + "</b><br />";
                                                                 else
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
                                                             }
@@ -2738,40 +2727,40 @@ namespace QuadeRio
                                                         }
                                                         try
                                                         {
-                                                            if (message2.From.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
+                                                            if (messageReloaded.From.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(messageReloaded.From.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.To.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
+                                                            if (messageReloaded.To.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(messageReloaded.To.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.CC.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
+                                                            if (messageReloaded.CC.Count > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.CC.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.Bcc.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
+                                                            if (messageReloaded.Bcc.Count > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Bcc.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.Subject.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
+                                                            if (messageReloaded.Subject.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Subject.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2781,37 +2770,36 @@ namespace QuadeRio
                                                         strHtmlContent += "\r\n";
                                                         strHtmlContent += System.Text.Encoding.UTF8.GetString(byteInitial);
                                                         strHtmlContent += "</body></html>";
-                                                        message2.HtmlBody = strHtmlContent;
+                                                        messageReloaded.HtmlBody = strHtmlContent;
                                                         System.IO.File.WriteAllBytes(strTempHtmlFile, System.Text.Encoding.UTF8.GetBytes(strHtmlContent));
 
                                                         string strMailFileName = string.Empty;
-                                                        string strSaveRtfMail = string.Empty;
-                                                        strMailFileName = GetSavingName(mapiMessage, message2, iCount, strTreePath);
-                                                        strSaveRtfMail = folderPath + "\\" + strMailFileName + ".doc";
-                                                        if (System.IO.File.Exists(strSaveRtfMail))
+                                                        string strDocFile = string.Empty;
+                                                        strMailFileName = GetSavingName(mapiMessage, messageReloaded, iCount, strTreePath);
+                                                        strDocFile = folderPath + "\\" + strMailFileName + ".doc";
+                                                        if (System.IO.File.Exists(strDocFile))
                                                         {
-                                                            strSaveRtfMail = string.Empty;
-                                                            strSaveRtfMail = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".doc";
+                                                            strDocFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".doc";
                                                         }
                                                         try
                                                         {
-                                                            using (System.IO.FileStream fs = System.IO.File.Create(strSaveRtfMail))
+                                                            using (System.IO.FileStream fs = System.IO.File.Create(strDocFile))
                                                             {
-                                                                System.IO.File.Create(strSaveRtfMail).Close();
+                                                                System.IO.File.Create(strDocFile).Close();
                                                             }
                                                         }
                                                         catch
                                                         {
                                                         }
-                                                        if (System.IO.File.Exists(strSaveRtfMail))
-                                                            System.IO.File.Delete(strSaveRtfMail);
+                                                        if (System.IO.File.Exists(strDocFile))
+                                                            System.IO.File.Delete(strDocFile);
                                                         else
-                                                            strSaveRtfMail = folderPath + "\\" + iCount.ToString() + ".doc";
+                                                            strDocFile = folderPath + "\\" + iCount.ToString() + ".doc";
                                                         Aspose.Words.Document doc = null;
 
                                                         doc = new Aspose.Words.Document(strTempHtmlFile);
                                                         // Same pipeline as RTF, saved in binary Word format.
-                                                        doc.Save(strSaveRtfMail, Aspose.Words.SaveFormat.Doc);
+                                                        doc.Save(strDocFile, Aspose.Words.SaveFormat.Doc);
 
                                                         if (System.IO.File.Exists(strTempHtmlFile))
                                                             System.IO.File.Delete(strTempHtmlFile);
@@ -2840,24 +2828,24 @@ namespace QuadeRio
                                                     message.Save(strMailFile, msgSaveOptions);
                                                     try
                                                     {
-                                                        Aspose.Email.MailMessage message2 = Aspose.Email.MailMessage.Load(strMailFile);
+                                                        Aspose.Email.MailMessage messageReloaded = Aspose.Email.MailMessage.Load(strMailFile);
                                                         try
                                                         {
-                                                            message2.BodyEncoding = System.Text.Encoding.UTF8;
+                                                            messageReloaded.BodyEncoding = System.Text.Encoding.UTF8;
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         string strTempHtmlFile = folderPath + "\\" + "Msg" + iCount.ToString() + ".html";
-                                                        message2.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
+                                                        messageReloaded.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
                                                         if (System.IO.File.Exists(strMailFile))
                                                             System.IO.File.Delete(strMailFile);
 
                                                         byte[] byteInitial = System.IO.File.ReadAllBytes(strTempHtmlFile);
 
-                                                        Aspose.Email.Mapi.MapiMessage mapiMessage2 = Aspose.Email.Mapi.MapiMessage.FromMailMessage(message2, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
+                                                        Aspose.Email.Mapi.MapiMessage mapiMessageReloaded = Aspose.Email.Mapi.MapiMessage.FromMailMessage(messageReloaded, Aspose.Email.Mapi.MapiConversionOptions.UnicodeFormat);
                                                         string strAttachmentNames = string.Empty;
-                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessage2.Attachments)
+                                                        foreach (Aspose.Email.Mapi.MapiAttachment mapiAttachment in mapiMessageReloaded.Attachments)
                                                         {
                                                             string strFileName = string.Empty;
                                                             if (mapiAttachment.LongFileName != null)
@@ -2874,8 +2862,8 @@ namespace QuadeRio
                                                             string strFilePath = strAttachmentFolder + "\\" + strFileName;
                                                             if (System.IO.File.Exists(strFilePath))
                                                             {
-                                                                string strOldName = iCount.ToString() + "_" + strFileName;
-                                                                strFileName = strOldName;
+                                                                string strNumberedName = iCount.ToString() + "_" + strFileName;
+                                                                strFileName = strNumberedName;
                                                                 strFilePath = strAttachmentFolder + "\\" + strFileName;
                                                             }
                                                             mapiAttachment.Save(strFilePath);
@@ -2897,10 +2885,10 @@ namespace QuadeRio
                                                         strHtmlContent = "<html><head><meta http-equiv=\"Content-Type\" content=\"text/html;charset=" + strCharset + "\"></head><body>";
                                                         try
                                                         {
-                                                            if (message2.Date.ToString().Length > 0)
+                                                            if (messageReloaded.Date.ToString().Length > 0)
                                                             {
-                                                                if (message2.Date != DateTime.MinValue)
-                                                                    strHtmlContent = strHtmlContent + "<b>Date : " + message2.Date.ToString() + "</b><br />";
+                                                                if (messageReloaded.Date != DateTime.MinValue)
+                                                                    strHtmlContent = strHtmlContent + "<b>Date : " + messageReloaded.Date.ToString() + "</b><br />";
                                                                 else
                                                                     strHtmlContent = strHtmlContent + "<b>Date : " + mapiMessage.DeliveryTime.Date.ToString() + "</b><br />";
                                                             }
@@ -2910,40 +2898,40 @@ namespace QuadeRio
                                                         }
                                                         try
                                                         {
-                                                            if (message2.From.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(message2.From.ToString()) + "</b><br />";
+                                                            if (messageReloaded.From.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>From : " + System.Net.WebUtility.HtmlEncode(messageReloaded.From.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.To.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(message2.To.ToString()) + "</b><br />";
+                                                            if (messageReloaded.To.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>To : " + System.Net.WebUtility.HtmlEncode(messageReloaded.To.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.CC.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(message2.CC.ToString()) + "</b><br />";
+                                                            if (messageReloaded.CC.Count > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>Cc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.CC.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.Bcc.Count > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(message2.Bcc.ToString()) + "</b><br />";
+                                                            if (messageReloaded.Bcc.Count > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>BCc : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Bcc.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         try
                                                         {
-                                                            if (message2.Subject.ToString().Length > 0)
-                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(message2.Subject.ToString()) + "</b><br />";
+                                                            if (messageReloaded.Subject.ToString().Length > 0)
+                                                                strHtmlContent = strHtmlContent + "<b>Subject : " + System.Net.WebUtility.HtmlEncode(messageReloaded.Subject.ToString()) + "</b><br />";
                                                         }
                                                         catch
                                                         {
@@ -2953,38 +2941,37 @@ namespace QuadeRio
                                                         strHtmlContent += "\r\n";
                                                         strHtmlContent += System.Text.Encoding.UTF8.GetString(byteInitial);
                                                         strHtmlContent += "</body></html>";
-                                                        message2.HtmlBody = strHtmlContent;
+                                                        messageReloaded.HtmlBody = strHtmlContent;
                                                         System.IO.File.WriteAllBytes(strTempHtmlFile, System.Text.Encoding.UTF8.GetBytes(strHtmlContent));
 
                                                         string strMailFileName = string.Empty;
-                                                        string strSaveRtfMail = string.Empty;
-                                                        strMailFileName = GetSavingName(mapiMessage, message2, iCount, strTreePath);
-                                                        strSaveRtfMail = folderPath + "\\" + strMailFileName + ".xps";
-                                                        if (System.IO.File.Exists(strSaveRtfMail))
+                                                        string strXpsFile = string.Empty;
+                                                        strMailFileName = GetSavingName(mapiMessage, messageReloaded, iCount, strTreePath);
+                                                        strXpsFile = folderPath + "\\" + strMailFileName + ".xps";
+                                                        if (System.IO.File.Exists(strXpsFile))
                                                         {
-                                                            strSaveRtfMail = string.Empty;
-                                                            strSaveRtfMail = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".xps";
+                                                            strXpsFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".xps";
                                                         }
                                                         try
                                                         {
-                                                            using (System.IO.FileStream fs = System.IO.File.Create(strSaveRtfMail))
+                                                            using (System.IO.FileStream fs = System.IO.File.Create(strXpsFile))
                                                             {
-                                                                System.IO.File.Create(strSaveRtfMail).Close();
+                                                                System.IO.File.Create(strXpsFile).Close();
                                                             }
                                                         }
                                                         catch
                                                         {
                                                         }
-                                                        if (System.IO.File.Exists(strSaveRtfMail))
-                                                            System.IO.File.Delete(strSaveRtfMail);
+                                                        if (System.IO.File.Exists(strXpsFile))
+                                                            System.IO.File.Delete(strXpsFile);
                                                         else
-                                                            strSaveRtfMail = folderPath + "\\" + iCount.ToString() + ".xps";
+                                                            strXpsFile = folderPath + "\\" + iCount.ToString() + ".xps";
                                                         // XPS is printed from the message whose HtmlBody was
                                                         // set to the combined HTML above, not from the
                                                         // temporary file.
                                                         Aspose.Email.Printing.MailPrinter printer = new Aspose.Email.Printing.MailPrinter();
                                                         printer.FormattingFlags = Aspose.Email.Printing.MessageFormattingFlags.None;
-                                                        printer.Print(message2, strSaveRtfMail, Aspose.Email.Printing.PrintFormat.Xps);
+                                                        printer.Print(messageReloaded, strXpsFile, Aspose.Email.Printing.PrintFormat.Xps);
 
 
                                                         if (System.IO.File.Exists(strTempHtmlFile))
@@ -3005,7 +2992,6 @@ namespace QuadeRio
                                                     strMailFile = folderPath + "\\" + strMailFileName + ".eml";
                                                     if (System.IO.File.Exists(strMailFile))
                                                     {
-                                                        strMailFile = string.Empty;
                                                         strMailFile = folderPath + "\\" + strMailFileName + "_" + iCount.ToString() + ".eml";
                                                     }
                                                     try
@@ -3029,9 +3015,9 @@ namespace QuadeRio
                                                     iSavedCount++;
                                                     try
                                                     {
-                                                        DateTime createdTme = message.Date;
-                                                        if (createdTme != DateTime.MinValue)
-                                                            System.IO.File.SetLastWriteTime(strMailFile, createdTme);
+                                                        DateTime dtMessageDate = message.Date;
+                                                        if (dtMessageDate != DateTime.MinValue)
+                                                            System.IO.File.SetLastWriteTime(strMailFile, dtMessageDate);
                                                         else
                                                         {
                                                             System.IO.File.SetLastWriteTime(strMailFile, mapiMessage.DeliveryTime.Date);
@@ -3058,27 +3044,27 @@ namespace QuadeRio
 
                                                     try
                                                     {
-                                                        Aspose.Email.MailMessage message2 = Aspose.Email.MailMessage.Load(strMailFile);
+                                                        Aspose.Email.MailMessage messageReloaded = Aspose.Email.MailMessage.Load(strMailFile);
                                                         string strTempHtmlFile = strTempFolder + "Msg" + iCount.ToString() + ".html";
-                                                        message2.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
+                                                        messageReloaded.Save(strTempHtmlFile, Aspose.Email.SaveOptions.DefaultHtml);
                                                         if (System.IO.File.Exists(strTempHtmlFile))
                                                         {
                                                             try
                                                             {
-                                                                ArrayList tempSaveArrayAttachment = null;
-                                                                var attachment_list = message.LinkedResources;
-                                                                tempSaveArrayAttachment = new ArrayList();
+                                                                ArrayList lstSavedFiles = null;
+                                                                var linkedResources = message.LinkedResources;
+                                                                lstSavedFiles = new ArrayList();
                                                                 string strInitialPath = strTemporaryPath + "PDS\\";
                                                                 if (!Directory.Exists(strInitialPath))
                                                                     Directory.CreateDirectory(strInitialPath);
 
-                                                                foreach (var attachment in attachment_list)
+                                                                foreach (var attachment in linkedResources)
                                                                 {
                                                                     try
                                                                     {
                                                                         string strLinkedFile = strInitialPath + GetAttachmentLeafName(attachment.ContentType.Name);
                                                                         attachment.Save(strLinkedFile);
-                                                                        tempSaveArrayAttachment.Add(strLinkedFile);
+                                                                        lstSavedFiles.Add(strLinkedFile);
                                                                     }
                                                                     catch
                                                                     {
@@ -3093,8 +3079,8 @@ namespace QuadeRio
                                                                 if (mapiMessage.BodyHtml.Length == 0)
                                                                 {
                                                                     byte[] file_content = System.IO.File.ReadAllBytes(strTempHtmlFile);
-                                                                    string sample = System.Text.Encoding.UTF8.GetString(file_content);
-                                                                    stream.WriteText(sample, EOL_TYPE.EOL_NONE);
+                                                                    string strHtmlBody = System.Text.Encoding.UTF8.GetString(file_content);
+                                                                    stream.WriteText(strHtmlBody, EOL_TYPE.EOL_NONE);
                                                                 }
                                                                 else
                                                                     stream.WriteText(mapiMessage.BodyHtml, EOL_TYPE.EOL_NONE);
@@ -3131,7 +3117,7 @@ namespace QuadeRio
                                                                 }
                                                                 try
                                                                 {
-                                                                    doc.ReplaceItemValue("From", message2.From.ToString());
+                                                                    doc.ReplaceItemValue("From", messageReloaded.From.ToString());
                                                                 }
                                                                 catch
                                                                 {
@@ -3149,24 +3135,24 @@ namespace QuadeRio
                                                                 {
                                                                 }
                                                                 var rtItem = doc.CreateRichTextItem("Attachment");
-                                                                foreach (string DiaryRTF in tempSaveArrayAttachment)
+                                                                foreach (string strSavedFile in lstSavedFiles)
                                                                 {
                                                                     try
                                                                     {
-                                                                        rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", DiaryRTF, "Attachment");
+                                                                        rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", strSavedFile, "Attachment");
                                                                     }
                                                                     catch
                                                                     {
                                                                     }
                                                                 }
-                                                                tempSaveArrayAttachment.Clear();
+                                                                lstSavedFiles.Clear();
                                                                 foreach (Aspose.Email.Attachment attachment in message.Attachments)
                                                                 {
                                                                     try
                                                                     {
                                                                         string attachment_filename = strInitialPath + GetAttachmentLeafName(attachment.Name);
                                                                         attachment.Save(attachment_filename);
-                                                                        tempSaveArrayAttachment.Add(attachment_filename);
+                                                                        lstSavedFiles.Add(attachment_filename);
                                                                         rtItem.EmbedObject(EMBED_TYPE.EMBED_ATTACHMENT, "", attachment_filename, "Attachment");
                                                                     }
                                                                     catch
@@ -3177,11 +3163,11 @@ namespace QuadeRio
                                                                 // Puts the document into a folder named by the path
                                                                 // relative to the account, with creation allowed.
                                                                 doc.PutInFolder(strCurrentFolder, true);
-                                                                foreach (string DiaryRTF in tempSaveArrayAttachment)
+                                                                foreach (string strSavedFile in lstSavedFiles)
                                                                 {
                                                                     try
                                                                     {
-                                                                        File.Delete(DiaryRTF);
+                                                                        File.Delete(strSavedFile);
                                                                     }
                                                                     catch
                                                                     {
@@ -3223,11 +3209,11 @@ namespace QuadeRio
                                                         {
                                                             // The appended message is then flagged as read on
                                                             // the target.
-                                                            string strMessageNameN = Client.AppendMessage(folderInfoTarget.Uri, message);
+                                                            string strMessageUri = Client.AppendMessage(folderInfoTarget.Uri, message);
                                                             iSavedCount++;
                                                             try
                                                             {
-                                                                Client.SetReadFlag(strMessageNameN, true);
+                                                                Client.SetReadFlag(strMessageUri, true);
                                                             }
                                                             catch
                                                             {
@@ -3254,21 +3240,21 @@ namespace QuadeRio
                                                     // same two combo targets.
                                                     if (checkBoxChilkatSave.Checked == true)
                                                     {
-                                                        bool blResult = false;
-                                                        string tempStp = string.Empty;
+                                                        bool blUpload = false;
+                                                        string strTempEmlFile = string.Empty;
                                                         try
                                                         {
-                                                            tempStp = strTemporaryPath;
-                                                            tempStp = (tempStp + "Msg" + iCount.ToString() + ".eml");
-                                                            message.Save(tempStp, Aspose.Email.SaveOptions.DefaultEml);
-                                                            if ((iCurrentComboBoxSavingTypeIndex == 18) || (iCurrentComboBoxSavingTypeIndex == 27))
+                                                            strTempEmlFile = strTemporaryPath;
+                                                            strTempEmlFile = (strTempEmlFile + "Msg" + iCount.ToString() + ".eml");
+                                                            message.Save(strTempEmlFile, Aspose.Email.SaveOptions.DefaultEml);
+                                                            if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite))
                                                             {
-                                                                FileInfo infoTemp = new FileInfo(tempStp);
-                                                                if (infoTemp.Length < (25 * 1024 * 1024))
-                                                                    blResult = true;
+                                                                FileInfo infoEml = new FileInfo(strTempEmlFile);
+                                                                if (infoEml.Length < (25 * 1024 * 1024))
+                                                                    blUpload = true;
                                                             }
                                                             else
-                                                                blResult = true;
+                                                                blUpload = true;
                                                         }
                                                         catch
                                                         {
@@ -3278,31 +3264,31 @@ namespace QuadeRio
                                                         // try again) or Ignore (skip this message).
                                                         while (true)
                                                         {
-                                                            bool blApp = true;
+                                                            bool blAppended = true;
                                                             try
                                                             {
-                                                                if (blResult == true)
+                                                                if (blUpload == true)
                                                                 {
                                                                     Chilkat.Email email = new Chilkat.Email();
-                                                                    bool blTemp = email.LoadEml(tempStp);
-                                                                    if (blTemp == true)
-                                                                        blApp = clientImapTargetChilkat.AppendMail(folderPath, email);
+                                                                    bool blLoaded = email.LoadEml(strTempEmlFile);
+                                                                    if (blLoaded == true)
+                                                                        blAppended = clientImapTargetChilkat.AppendMail(folderPath, email);
                                                                 }
-                                                                // blApp starts as true, so a message that failed the
+                                                                // blAppended starts as true, so a message that failed the
                                                                 // size check or failed to load counts as saved and
                                                                 // leaves the loop.
-                                                                if (blApp == true)
+                                                                if (blAppended == true)
                                                                 {
                                                                     iSavedCount++;
-                                                                    System.IO.File.Delete(tempStp);
+                                                                    System.IO.File.Delete(strTempEmlFile);
                                                                     break;
                                                                 }
                                                             }
                                                             catch
                                                             {
-                                                                blApp = false;
+                                                                blAppended = false;
                                                             }
-                                                            if (blApp == false)
+                                                            if (blAppended == false)
                                                             {
                                                                 string strMessage = "Problem encountered while saving, Connection lost. Try Again ?";
                                                                 MessageBoxButtons buttons = MessageBoxButtons.AbortRetryIgnore;
@@ -3324,8 +3310,8 @@ namespace QuadeRio
                                                                     }
                                                                     try
                                                                     {
-                                                                        bool blTempB = clientImapTargetChilkat.Connect(strHostTarget);
-                                                                        if (blTempB == true)
+                                                                        bool blConnected = clientImapTargetChilkat.Connect(strHostTarget);
+                                                                        if (blConnected == true)
                                                                             clientImapTargetChilkat.Login(strMailUserNameTarget, strMailPasswordTarget);
                                                                     }
                                                                     catch
@@ -3334,7 +3320,7 @@ namespace QuadeRio
                                                                 }
                                                                 else
                                                                 {
-                                                                    System.IO.File.Delete(tempStp);
+                                                                    System.IO.File.Delete(strTempEmlFile);
                                                                     break;
                                                                 }
                                                             }
@@ -3343,21 +3329,21 @@ namespace QuadeRio
                                                     }
                                                     else if (iWritingMethod == 0)
                                                     {
-                                                        bool blApp = false;
+                                                        bool blUpload = false;
                                                         try
                                                         {
-                                                            if ((iCurrentComboBoxSavingTypeIndex == 18) || (iCurrentComboBoxSavingTypeIndex == 27))
+                                                            if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite))
                                                             {
-                                                                string tempStp = strTemporaryPath;
-                                                                tempStp = (tempStp + "Msg" + iCount.ToString() + ".eml");
-                                                                message.Save(tempStp, Aspose.Email.SaveOptions.DefaultEml);
-                                                                FileInfo infoTemp = new FileInfo(tempStp);
-                                                                if (infoTemp.Length < (25 * 1024 * 1024))
-                                                                    blApp = true;
-                                                                System.IO.File.Delete(tempStp);
+                                                                string strTempEmlFile = strTemporaryPath;
+                                                                strTempEmlFile = (strTempEmlFile + "Msg" + iCount.ToString() + ".eml");
+                                                                message.Save(strTempEmlFile, Aspose.Email.SaveOptions.DefaultEml);
+                                                                FileInfo infoEml = new FileInfo(strTempEmlFile);
+                                                                if (infoEml.Length < (25 * 1024 * 1024))
+                                                                    blUpload = true;
+                                                                System.IO.File.Delete(strTempEmlFile);
                                                             }
                                                             else
-                                                                blApp = true;
+                                                                blUpload = true;
                                                         }
                                                         catch
                                                         {
@@ -3366,7 +3352,7 @@ namespace QuadeRio
                                                         {
                                                             try
                                                             {
-                                                                if (blApp == true)
+                                                                if (blUpload == true)
                                                                 {
                                                                     // Aspose IMAP append. Any exception asks the user.
                                                                     // Retry rebuilds the client and selects the folder
@@ -3420,52 +3406,52 @@ namespace QuadeRio
                                                     }
                                                     else
                                                     {
-                                                        bool blApp = false;
+                                                        bool blUpload = false;
                                                         try
                                                         {
-                                                            if ((iCurrentComboBoxSavingTypeIndex == 18) || (iCurrentComboBoxSavingTypeIndex == 27))
+                                                            if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite))
                                                             {
-                                                                string tempStp = strTemporaryPath;
-                                                                tempStp = (tempStp + "Msg" + iCount.ToString() + ".eml");
-                                                                message.Save(tempStp, Aspose.Email.SaveOptions.DefaultEml);
-                                                                FileInfo infoTemp = new FileInfo(tempStp);
-                                                                if (infoTemp.Length < (25 * 1024 * 1024))
-                                                                    blApp = true;
-                                                                System.IO.File.Delete(tempStp);
+                                                                string strTempEmlFile = strTemporaryPath;
+                                                                strTempEmlFile = (strTempEmlFile + "Msg" + iCount.ToString() + ".eml");
+                                                                message.Save(strTempEmlFile, Aspose.Email.SaveOptions.DefaultEml);
+                                                                FileInfo infoEml = new FileInfo(strTempEmlFile);
+                                                                if (infoEml.Length < (25 * 1024 * 1024))
+                                                                    blUpload = true;
+                                                                System.IO.File.Delete(strTempEmlFile);
                                                             }
                                                             else
-                                                                blApp = true;
+                                                                blUpload = true;
                                                         }
                                                         catch
                                                         {
                                                         }
                                                         while (true)
                                                         {
-                                                            bool blApp2 = true;
+                                                            bool blUploaded = true;
                                                             try
                                                             {
-                                                                if (blApp == true)
+                                                                if (blUpload == true)
                                                                 {
-                                                                    MailBee.Mime.MailMessage message2 = new MailBee.Mime.MailMessage();
+                                                                    MailBee.Mime.MailMessage mimeMessage = new MailBee.Mime.MailMessage();
                                                                     // MailBee uploads from the original temporary EML,
                                                                     // marked as Seen and dated by the message's own
                                                                     // date.
-                                                                    if (message2.LoadMessage(strInitialFileToSave))
-                                                                        blApp2 = clientImapTargetX.UploadMessage(message2, folderPath, MailBee.ImapMail.MessageFlagSet.SystemFlagsToString(MailBee.ImapMail.SystemMessageFlags.Seen), message2.Date);
+                                                                    if (mimeMessage.LoadMessage(strInitialFileToSave))
+                                                                        blUploaded = clientImapTargetX.UploadMessage(mimeMessage, folderPath, MailBee.ImapMail.MessageFlagSet.SystemFlagsToString(MailBee.ImapMail.SystemMessageFlags.Seen), mimeMessage.Date);
                                                                 }
-                                                                if (blApp2 == true)
+                                                                if (blUploaded == true)
                                                                 {
                                                                     iSavedCount++;
                                                                     break;
                                                                 }
                                                             }
-                                                            catch (Exception tempE)
+                                                            catch (Exception exUpload)
                                                             {
-                                                                blApp2 = false;
+                                                                blUploaded = false;
                                                                 // A time-out reconnects if the session dropped and
                                                                 // then leaves the loop, so this message is skipped
                                                                 // without asking the user.
-                                                                if (tempE.Message.IndexOf("connection has timed out", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                                if (exUpload.Message.IndexOf("connection has timed out", 0, StringComparison.OrdinalIgnoreCase) != -1)
                                                                 {
 
                                                                     try
@@ -3487,7 +3473,7 @@ namespace QuadeRio
                                                                     break;
                                                                 }
                                                             }
-                                                            if (blApp2 == false)
+                                                            if (blUploaded == false)
                                                             {
                                                                 string strMessage = "Problem encountered while saving, Connection lost. Try Again ?";
                                                                 MessageBoxButtons buttons = MessageBoxButtons.AbortRetryIgnore;
@@ -3564,15 +3550,15 @@ namespace QuadeRio
                                                     #region CSV Save
                                                     try
                                                     {
-                                                        string csvCksName = string.Empty;
-                                                        csvCksName = folderPath + "\\" + "AllItems" + ".csv";
+                                                        string strCsvFile = string.Empty;
+                                                        strCsvFile = folderPath + "\\" + "AllItems" + ".csv";
                                                         // The header row is written only when the CSV is
                                                         // created, so one AllItems.csv per folder collects
                                                         // every message of that folder.
-                                                        if (!System.IO.File.Exists(csvCksName))
+                                                        if (!System.IO.File.Exists(strCsvFile))
                                                         {
                                                             string strMailCSVField = "\"Date\",\"Subject\",\"Body\",\"From:\",\"To:\",\"CC:\",\"Attachments:\",\"Attachments Path:\"";
-                                                            System.IO.File.WriteAllText(csvCksName, strMailCSVField, Encoding.UTF8);
+                                                            System.IO.File.WriteAllText(strCsvFile, strMailCSVField, Encoding.UTF8);
                                                         }
 
                                                         string strFileContent = string.Empty;
@@ -3580,8 +3566,8 @@ namespace QuadeRio
 
                                                         // Each row starts with a line break because the
                                                         // header is written without one.
-                                                        System.IO.File.AppendAllText(csvCksName, "\r\n");
-                                                        System.IO.File.AppendAllText(csvCksName, strFileContent);
+                                                        System.IO.File.AppendAllText(strCsvFile, "\r\n");
+                                                        System.IO.File.AppendAllText(strCsvFile, strFileContent);
                                                         iSavedCount++;
                                                     }
                                                     catch
@@ -3597,11 +3583,11 @@ namespace QuadeRio
                                                     {
                                                         if (blFolder == true)
                                                         {
-                                                            string strMessageNameN = Client.AppendMessage(folderInfoTarget.Uri, message);
+                                                            string strMessageUri = Client.AppendMessage(folderInfoTarget.Uri, message);
                                                             iSavedCount++;
                                                             try
                                                             {
-                                                                Client.SetReadFlag(strMessageNameN, true);
+                                                                Client.SetReadFlag(strMessageUri, true);
                                                             }
                                                             catch
                                                             {
@@ -3618,22 +3604,22 @@ namespace QuadeRio
                                                     #region Only Address
                                                     try
                                                     {
-                                                        string csvCksName = string.Empty;
-                                                        csvCksName = folderPath + "\\" + "AllItems" + ".csv";
+                                                        string strCsvFile = string.Empty;
+                                                        strCsvFile = folderPath + "\\" + "AllItems" + ".csv";
                                                         // The address list writes its header and line break
                                                         // once, and each entry is appended as
                                                         // GetEmailAddressCSVString returns it.
-                                                        if (!System.IO.File.Exists(csvCksName))
+                                                        if (!System.IO.File.Exists(strCsvFile))
                                                         {
                                                             string strMailCSVField = "Email Address";
-                                                            System.IO.File.WriteAllText(csvCksName, strMailCSVField, Encoding.UTF8);
-                                                            System.IO.File.AppendAllText(csvCksName, "\r\n");
+                                                            System.IO.File.WriteAllText(strCsvFile, strMailCSVField, Encoding.UTF8);
+                                                            System.IO.File.AppendAllText(strCsvFile, "\r\n");
                                                         }
 
                                                         string strFileContent = string.Empty;
                                                         strFileContent = GetEmailAddressCSVString(mapiMessage, message, folderPath);
 
-                                                        System.IO.File.AppendAllText(csvCksName, strFileContent);
+                                                        System.IO.File.AppendAllText(strCsvFile, strFileContent);
                                                         iSavedCount++;
                                                     }
                                                     catch
@@ -3648,12 +3634,12 @@ namespace QuadeRio
                                                     {
                                                         try
                                                         {
-                                                            bool blTemp = true;
-                                                            bool isEmbB = false;
+                                                            bool blExtract = true;
+                                                            bool blEmbeddedMessage = false;
                                                             // Embedded messages are saved as ".msg" files, and
                                                             // the extension filter matches them as "*.msg".
                                                             if (attachment.MimeTag == "message/rfc822")
-                                                                isEmbB = true;
+                                                                blEmbeddedMessage = true;
 
                                                             // The extension filter matches "*<ext>" anywhere in
                                                             // the text box, ignoring case. "*.*" lets everything
@@ -3663,57 +3649,57 @@ namespace QuadeRio
                                                             {
                                                                 if (checkBoxExtractAttachmentExtension.Checked == true)
                                                                 {
-                                                                    string strAttchmntName = string.Empty;
+                                                                    string strAttachmentName = string.Empty;
                                                                     if (attachment.LongFileName != null)
-                                                                        strAttchmntName = attachment.LongFileName;
+                                                                        strAttachmentName = attachment.LongFileName;
                                                                     else if (attachment.DisplayName != null)
-                                                                        strAttchmntName = attachment.DisplayName;
+                                                                        strAttachmentName = attachment.DisplayName;
                                                                     else if (attachment.FileName != null)
-                                                                        strAttchmntName = attachment.FileName;
+                                                                        strAttachmentName = attachment.FileName;
 
 
-                                                                    string strExtFind = attachment.Extension;
+                                                                    string strExtension = attachment.Extension;
                                                                     try
                                                                     {
-                                                                        strExtFind = strExtFind.ToLower();
+                                                                        strExtension = strExtension.ToLower();
                                                                     }
                                                                     catch
                                                                     {
-                                                                        strExtFind = string.Empty;
-                                                                        int tempIndex = strAttchmntName.ToString().LastIndexOf('.');
-                                                                        if (tempIndex != -1)
-                                                                            strExtFind = strAttchmntName.ToString().Substring(tempIndex);
+                                                                        strExtension = string.Empty;
+                                                                        int iDotIndex = strAttachmentName.ToString().LastIndexOf('.');
+                                                                        if (iDotIndex != -1)
+                                                                            strExtension = strAttachmentName.ToString().Substring(iDotIndex);
                                                                     }
-                                                                    if (isEmbB == true)
-                                                                        strExtFind = ".msg";
-                                                                    strExtFind = "*" + strExtFind;
-                                                                    string strExtActualFind = textBoxExtractAttachments.Text;
-                                                                    if (strExtActualFind.IndexOf("*.*", 0, StringComparison.OrdinalIgnoreCase) != -1)
-                                                                        blTemp = true;
-                                                                    else if (strExtActualFind.IndexOf(strExtFind, 0, StringComparison.OrdinalIgnoreCase) == -1)
-                                                                        blTemp = false;
+                                                                    if (blEmbeddedMessage == true)
+                                                                        strExtension = ".msg";
+                                                                    strExtension = "*" + strExtension;
+                                                                    string strExtensionFilter = textBoxExtractAttachments.Text;
+                                                                    if (strExtensionFilter.IndexOf("*.*", 0, StringComparison.OrdinalIgnoreCase) != -1)
+                                                                        blExtract = true;
+                                                                    else if (strExtensionFilter.IndexOf(strExtension, 0, StringComparison.OrdinalIgnoreCase) == -1)
+                                                                        blExtract = false;
                                                                 }
                                                             }
 
-                                                            if (blTemp == true)
+                                                            if (blExtract == true)
                                                             {
-                                                                string strAttchmntName = string.Empty;
+                                                                string strAttachmentName = string.Empty;
                                                                 if (attachment.LongFileName != null)
-                                                                    strAttchmntName = attachment.LongFileName;
+                                                                    strAttachmentName = attachment.LongFileName;
                                                                 else if (attachment.DisplayName != null)
-                                                                    strAttchmntName = attachment.DisplayName;
+                                                                    strAttachmentName = attachment.DisplayName;
                                                                 else if (attachment.FileName != null)
-                                                                    strAttchmntName = attachment.FileName;
+                                                                    strAttachmentName = attachment.FileName;
 
-                                                                if (isEmbB == true)
-                                                                    strAttchmntName += ".msg";
-                                                                strAttchmntName = GetAttachmentLeafName(strAttchmntName);
+                                                                if (blEmbeddedMessage == true)
+                                                                    strAttachmentName += ".msg";
+                                                                strAttachmentName = GetAttachmentLeafName(strAttachmentName);
                                                                 string strPathName = folderPath;
                                                                 if (!Directory.Exists(strPathName))
                                                                     Directory.CreateDirectory(strPathName);
                                                                 try
                                                                 {
-                                                                    string strSavingPath = strPathName + "\\" + strAttchmntName;
+                                                                    string strSavingPath = strPathName + "\\" + strAttachmentName;
                                                                     if (System.IO.File.Exists(strSavingPath))
                                                                     {
                                                                         // A clash tries "1-name", then "2-name", and so on
@@ -3721,7 +3707,7 @@ namespace QuadeRio
                                                                         // attachment is not saved.
                                                                         for (int iSuffix = 1; iSuffix < 2000; iSuffix++)
                                                                         {
-                                                                            strSavingPath = strPathName + "\\" + iSuffix.ToString() + "-" + strAttchmntName;
+                                                                            strSavingPath = strPathName + "\\" + iSuffix.ToString() + "-" + strAttachmentName;
                                                                             if (!System.IO.File.Exists(strSavingPath))
                                                                                 break;
                                                                         }
@@ -3754,8 +3740,8 @@ namespace QuadeRio
                                                     #region Mail Sig Save
                                                     // The XML file name is numbered by the messages
                                                     // already saved in this folder.
-                                                    string strFileName2 = folderPath + "\\" + "message_0000" + iSavedCount.ToString() + ".xml";
-                                                    CreateXMLFile(message, mapiMessage, strFileName2, folderPath);
+                                                    string strXmlFile = folderPath + "\\" + "message_0000" + iSavedCount.ToString() + ".xml";
+                                                    CreateXMLFile(message, mapiMessage, strXmlFile, folderPath);
                                                     iSavedCount++;
                                                     #endregion
                                                 }
@@ -3782,20 +3768,20 @@ namespace QuadeRio
                                         {
                                             string strLogMail = "Mail not converted number : " + iMailCount.ToString();
                                             WriteLog(strLogMail);
-                                            if (strErrMailFrom.Length > 0)
+                                            if (strErrMailIdentity.Length > 0)
                                             {
-                                                strLogMail = "Previous Mail converted number(Mail Subject_From_Date): " + strErrMailSubject + "(" + strErrMailFrom + ")";
+                                                strLogMail = "Previous Mail converted number(Mail Subject_From_Date): " + strErrMailNumber + "(" + strErrMailIdentity + ")";
                                                 WriteLog(strLogMail);
                                             }
                                         }
                                         catch
                                         {
                                         }
-                                        isErrorOccured = true;
+                                        blErrorOccured = true;
                                         break;
                                     }
                                 }
-                                if (isErrorOccured == true)
+                                if (blErrorOccured == true)
                                 {
                                     // Wait five seconds before reconnecting so a short network
                                     // drop can clear.
@@ -3812,22 +3798,22 @@ namespace QuadeRio
                                         // Each pass tries two connect-and-login rounds. After the
                                         // first failure the user can stop the whole run (No).
                                         // After the second, Cancel ends only the retry, and blStop
-                                        // is then set because isErrorOccured is still true.
+                                        // is then set because blErrorOccured is still true.
                                         while (true)
                                         {
-                                            bool success2 = true;
-                                            bool success = clientChilkat.Connect(strDomainName);
-                                            if (success == true)
+                                            bool blLoggedIn = true;
+                                            bool blConnected = clientChilkat.Connect(strDomainName);
+                                            if (blConnected == true)
                                             {
-                                                success2 = clientChilkat.Login(strMailUserName, strMailPassword);
-                                                if (success2 == true)
+                                                blLoggedIn = clientChilkat.Login(strMailUserName, strMailPassword);
+                                                if (blLoggedIn == true)
                                                 {
-                                                    isErrorOccured = false;
+                                                    blErrorOccured = false;
                                                     break;
                                                 }
                                             }
 
-                                            if ((success != true) || (success2 != true))
+                                            if ((blConnected != true) || (blLoggedIn != true))
                                             {
                                                 if (MessageBox.Show("Problem encountered while backup, Connection lost. Resume backup ?"
                                                     , strMessageBoxCaption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
@@ -3837,19 +3823,19 @@ namespace QuadeRio
                                                 }
                                             }
 
-                                            success2 = true;
-                                            success = clientChilkat.Connect(strDomainName);
-                                            if (success == true)
+                                            blLoggedIn = true;
+                                            blConnected = clientChilkat.Connect(strDomainName);
+                                            if (blConnected == true)
                                             {
-                                                success2 = clientChilkat.Login(strMailUserName, strMailPassword);
-                                                if (success2 == true)
+                                                blLoggedIn = clientChilkat.Login(strMailUserName, strMailPassword);
+                                                if (blLoggedIn == true)
                                                 {
-                                                    isErrorOccured = false;
+                                                    blErrorOccured = false;
                                                     break;
                                                 }
                                             }
 
-                                            if ((success != true) || (success2 != true))
+                                            if ((blConnected != true) || (blLoggedIn != true))
                                             {
                                                 if (MessageBox.Show("Internet Connection lost. You want to resume backup.", strMessageBoxCaption, MessageBoxButtons.RetryCancel, MessageBoxIcon.Question) != DialogResult.Retry)
                                                 {
@@ -3858,7 +3844,7 @@ namespace QuadeRio
                                             }
 
                                         }
-                                        if (isErrorOccured == true)
+                                        if (blErrorOccured == true)
                                             this.blStop = true;
                                     }
                                     catch
