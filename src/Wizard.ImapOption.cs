@@ -29,30 +29,30 @@ namespace QuadeRio
                 // contacted.
                 if (textBoxOffice365Email.Text.Trim() == string.Empty || textBoxOffice365Pwd.Text.Trim() == string.Empty)
                 {
-                    string strTemp = string.Empty;
+                    string strMessage = string.Empty;
 
                     // The prompt is picked by the selected saving-type index (18, 27, 20, 21, 28,
                     // 29, 30, 31). Any other index leaves the message empty, but the box is still
                     // shown and the form still resets.
-                    if (iCurrentComboBoxSavingTypeIndex == 18)
-                        strTemp = "Please enter valid Gmail Address & its Password";
-                    else if (iCurrentComboBoxSavingTypeIndex == 27)
-                        strTemp = "Please enter valid G Suite Address & its Password";
-                    else if (iCurrentComboBoxSavingTypeIndex == 20)
-                        strTemp = "Please enter valid Yahoo Address & its Password";
-                    else if (iCurrentComboBoxSavingTypeIndex == 21)
-                        strTemp = "Please enter valid Rediffmail Address & its Password";
-                    else if (iCurrentComboBoxSavingTypeIndex == 28)
-                        strTemp = "Please enter valid IBM Verse Address & its Password";
-                    else if (iCurrentComboBoxSavingTypeIndex == 29)
-                        strTemp = "Please enter valid Amazon WorkMail Address & its Password";
-                    else if (iCurrentComboBoxSavingTypeIndex == 30)
-                        strTemp = "Please enter valid IceWarp Address & its Password";
-                    else if (iCurrentComboBoxSavingTypeIndex == 31)
-                        strTemp = "Please enter valid Email Address & its Password";
+                    if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail)
+                        strMessage = "Please enter valid Gmail Address & its Password";
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
+                        strMessage = "Please enter valid G Suite Address & its Password";
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
+                        strMessage = "Please enter valid Yahoo Address & its Password";
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
+                        strMessage = "Please enter valid Rediffmail Address & its Password";
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                        strMessage = "Please enter valid IBM Verse Address & its Password";
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
+                        strMessage = "Please enter valid Amazon WorkMail Address & its Password";
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp)
+                        strMessage = "Please enter valid IceWarp Address & its Password";
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
+                        strMessage = "Please enter valid Email Address & its Password";
 
                     MessageBoxButtons buttons = MessageBoxButtons.OK;
-                    MessageBox.Show(strTemp, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                    MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
 
                     // Batch mode is cleared before ResetAll on every early exit in this method, so
                     // a failed check never leaves a batch run armed.
@@ -68,7 +68,7 @@ namespace QuadeRio
                 // For index 21 the name is rewritten with underscores in place of hyphens and
                 // spaces. For example, "My Mail-2024" becomes "My_Mail_2024". Every other provider
                 // gets the text unchanged.
-                if (iCurrentComboBoxSavingTypeIndex == 21)
+                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                 {
                     strRemoteFolderName = txtPath.Text;
                     strRemoteFolderName = strRemoteFolderName.Replace("-", "_");
@@ -98,58 +98,58 @@ namespace QuadeRio
                     // Connect and Login block the UI thread.
                     MessageStatus(-1);
 
-                    string strTemp = string.Empty;
+                    string strMessage = string.Empty;
 
                     // Indexes 18 and 27 share one host. Every fixed-host provider uses port 993,
                     // which matches the Ssl flag set below.
-                    if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                    if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                     {
                         strHostTarget = "imap.gmail.com";
                         iPortNoTarget = 993;
                     }
-                    else if (iCurrentComboBoxSavingTypeIndex == 20)
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
                     {
                         strHostTarget = "imap.mail.yahoo.com";
                         iPortNoTarget = 993;
                     }
-                    else if (iCurrentComboBoxSavingTypeIndex == 21)
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                     {
                         strHostTarget = "imap.rediffmailpro.com";
                         iPortNoTarget = 993;
                     }
-                    else if (iCurrentComboBoxSavingTypeIndex == 28)
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                     {
                         strHostTarget = "imap.notes.na.collabserv.com";
                         iPortNoTarget = 993;
                     }
-                    else if (iCurrentComboBoxSavingTypeIndex == 29)
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
                     {
                         strHostTarget = "imap.mail.us-east-1.awsapps.com";
                         iPortNoTarget = 993;
                     }
-                    else if (iCurrentComboBoxSavingTypeIndex == 30)
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp)
                     {
                         int iIndex = textBoxOffice365Email.Text.IndexOf('@');
                         if (iIndex != -1)
                             strHostTarget = textBoxOffice365Email.Text.Substring(iIndex + 1);
                         iPortNoTarget = 993;
                     }
-                    else if (iCurrentComboBoxSavingTypeIndex == 31)
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                     {
                         // Only index 31 reads host and port from the form. A blank host is
                         // reported first. A port that is not blank but fails to parse leaves
                         // iPortNoTarget at 0, because TryParse writes 0 on failure.
                         if (textBoxIMAP.Text.Trim() == string.Empty || textBoxPortNo.Text.Trim() == string.Empty)
                         {
-                            strTemp = string.Empty;
+                            strMessage = string.Empty;
 
                             if (textBoxIMAP.Text.Trim() == string.Empty)
-                                strTemp = "Please enter valid IMAP Host";
+                                strMessage = "Please enter valid IMAP Host";
                             else
-                                strTemp = "Please enter valid IMAP Port No.";
+                                strMessage = "Please enter valid IMAP Port No.";
 
-                            MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                            MessageBox.Show(strTemp, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                            MessageBoxButtons buttons = MessageBoxButtons.OK;
+                            MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
 
                             checkBoxBatchModeTarget.Checked = false;
                             ResetAll();
@@ -208,7 +208,7 @@ namespace QuadeRio
                         // carry an "INBOX." prefix from an earlier attempt.
                         if (blMailbox == false)
                         {
-                            if (iCurrentComboBoxSavingTypeIndex == 29)
+                            if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
                             {
                                 strHostTarget = "imap.mail.eu-west-1.awsapps.com";
                                 iPortNoTarget = 993;
@@ -269,13 +269,13 @@ namespace QuadeRio
                     // depends on the provider group, and the form is reset.
                     if (success == false || blMailbox == false)
                     {
-                        MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                        if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
-                            MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\n" + "Make sure these setting should be \"turn on\", If not Open below link :\r\n\r\n" + "https://www.google.com/settings/security/lesssecureapps & \"turn on\" access", strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
-                        else if (iCurrentComboBoxSavingTypeIndex == 20)
-                            MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\n" + "Make sure these setting should be \"turn on\", If not Open below link :\r\n\r\n" + "https://login.yahoo.com/account/security & " + "Go to Allow apps that use less secure sign-in & \"turn on\" access", strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
-                        else if (iCurrentComboBoxSavingTypeIndex == 21 || iCurrentComboBoxSavingTypeIndex == 28 || iCurrentComboBoxSavingTypeIndex == 29 || iCurrentComboBoxSavingTypeIndex == 30 || iCurrentComboBoxSavingTypeIndex == 31)
-                            MessageBox.Show("Error authenticating. Please enter valid email address, password, " + "IMAP Host & IMAP Port No.\r\n" + "Please check respective help by clicking [?] option." + "\r\n\n" + "Make sure IMAP settings are enabled.", strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                        MessageBoxButtons buttons = MessageBoxButtons.OK;
+                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
+                            MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\n" + "Make sure these setting should be \"turn on\", If not Open below link :\r\n\r\n" + "https://www.google.com/settings/security/lesssecureapps & \"turn on\" access", strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
+                            MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\n" + "Make sure these setting should be \"turn on\", If not Open below link :\r\n\r\n" + "https://login.yahoo.com/account/security & " + "Go to Allow apps that use less secure sign-in & \"turn on\" access", strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
+                            MessageBox.Show("Error authenticating. Please enter valid email address, password, " + "IMAP Host & IMAP Port No.\r\n" + "Please check respective help by clicking [?] option." + "\r\n\n" + "Make sure IMAP settings are enabled.", strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
                         checkBoxBatchModeTarget.Checked = false;
                         ResetAll();
                         return;
@@ -287,13 +287,13 @@ namespace QuadeRio
 
                 catch
                 {
-                    MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                    if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
-                        MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\n" + "Make sure these setting should be \"turn on\", If not Open below link :\r\n\r\n" + "https://www.google.com/settings/security/lesssecureapps & \"turn on\" access", strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
-                    else if (iCurrentComboBoxSavingTypeIndex == 20)
-                        MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\n" + "Make sure these setting should be \"turn on\", If not Open below link :\r\n\r\n" + "https://login.yahoo.com/account/security & " + "Go to Allow apps that use less secure sign-in & \"turn on\" access", strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
-                    else if (iCurrentComboBoxSavingTypeIndex == 21 || iCurrentComboBoxSavingTypeIndex == 28 || iCurrentComboBoxSavingTypeIndex == 29 || iCurrentComboBoxSavingTypeIndex == 30 || iCurrentComboBoxSavingTypeIndex == 31)
-                        MessageBox.Show("Error authenticating. Please enter valid email address, password, " + "IMAP Host & IMAP Port No.\r\n" + "Please check respective help by clicking [?] option." + "\r\n\n" + "Make sure IMAP settings are enabled.", strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                    MessageBoxButtons buttons = MessageBoxButtons.OK;
+                    if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
+                        MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\n" + "Make sure these setting should be \"turn on\", If not Open below link :\r\n\r\n" + "https://www.google.com/settings/security/lesssecureapps & \"turn on\" access", strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
+                        MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\n" + "Make sure these setting should be \"turn on\", If not Open below link :\r\n\r\n" + "https://login.yahoo.com/account/security & " + "Go to Allow apps that use less secure sign-in & \"turn on\" access", strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                    else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
+                        MessageBox.Show("Error authenticating. Please enter valid email address, password, " + "IMAP Host & IMAP Port No.\r\n" + "Please check respective help by clicking [?] option." + "\r\n\n" + "Make sure IMAP settings are enabled.", strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
                     checkBoxBatchModeTarget.Checked = false;
                     ResetAll();
                     return;
@@ -313,8 +313,8 @@ namespace QuadeRio
             catch
             {
                 string strMessage = "Error Initializing. Contact Support.";
-                MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                MessageBox.Show(strMessage, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                MessageBoxButtons buttons = MessageBoxButtons.OK;
+                MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
                 ResetAll();
             }
 
@@ -391,27 +391,27 @@ namespace QuadeRio
 
             if (textBoxOffice365Email.Text.Trim() == string.Empty || textBoxOffice365Pwd.Text.Trim() == string.Empty)
             {
-                string strTemp = string.Empty;
+                string strMessage = string.Empty;
 
-                if (iCurrentComboBoxSavingTypeIndex == 18)
-                    strTemp = "Please enter valid Gmail Address & its Password";
-                else if (iCurrentComboBoxSavingTypeIndex == 27)
-                    strTemp = "Please enter valid G Suite Address & its Password";
-                else if (iCurrentComboBoxSavingTypeIndex == 20)
-                    strTemp = "Please enter valid Yahoo Address & its Password";
-                else if (iCurrentComboBoxSavingTypeIndex == 21)
-                    strTemp = "Please enter valid Rediffmail Address & its Password";
-                else if (iCurrentComboBoxSavingTypeIndex == 28)
-                    strTemp = "Please enter valid IBM Verse Address & its Password";
-                else if (iCurrentComboBoxSavingTypeIndex == 29)
-                    strTemp = "Please enter valid Amazon WorkMail Address & its Password";
-                else if (iCurrentComboBoxSavingTypeIndex == 30)
-                    strTemp = "Please enter valid IceWarp Address & its Password";
-                else if (iCurrentComboBoxSavingTypeIndex == 31)
-                    strTemp = "Please enter valid Email Address & its Password";
+                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail)
+                    strMessage = "Please enter valid Gmail Address & its Password";
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
+                    strMessage = "Please enter valid G Suite Address & its Password";
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
+                    strMessage = "Please enter valid Yahoo Address & its Password";
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
+                    strMessage = "Please enter valid Rediffmail Address & its Password";
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
+                    strMessage = "Please enter valid IBM Verse Address & its Password";
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
+                    strMessage = "Please enter valid Amazon WorkMail Address & its Password";
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp)
+                    strMessage = "Please enter valid IceWarp Address & its Password";
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
+                    strMessage = "Please enter valid Email Address & its Password";
 
                 MessageBoxButtons buttons = MessageBoxButtons.OK;
-                MessageBox.Show(strTemp, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
+                MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
 
                 ResetAll();
                 return false;
@@ -419,7 +419,7 @@ namespace QuadeRio
 
             string strRemoteFolderName = txtPath.Text;
 
-            if (iCurrentComboBoxSavingTypeIndex == 21)
+            if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
             {
                 strRemoteFolderName = txtPath.Text;
                 strRemoteFolderName = strRemoteFolderName.Replace("-", "_");
@@ -435,37 +435,37 @@ namespace QuadeRio
                 // strTemp holds a domain suffix that is appended to a bare user name at login.
                 // Providers without a fixed domain use "", and any string contains "", so those
                 // log in with the name exactly as typed.
-                if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                 {
                     strTemp = "@gmail.com";
                     strHostTarget = "imap.gmail.com";
                     iPortNoTarget = 993;
                 }
-                else if (iCurrentComboBoxSavingTypeIndex == 20)
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
                 {
                     strTemp = "@yahoo.com";
                     strHostTarget = "imap.mail.yahoo.com";
                     iPortNoTarget = 993;
                 }
-                else if (iCurrentComboBoxSavingTypeIndex == 21)
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                 {
                     strTemp = "@rediffmailpro.com";
                     strHostTarget = "imap.rediffmailpro.com";
                     iPortNoTarget = 993;
                 }
-                else if (iCurrentComboBoxSavingTypeIndex == 28)
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                 {
                     strTemp = "";
                     strHostTarget = "imap.notes.na.collabserv.com";
                     iPortNoTarget = 993;
                 }
-                else if (iCurrentComboBoxSavingTypeIndex == 29)
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
                 {
                     strTemp = "";
                     strHostTarget = "imap.mail.us-east-1.awsapps.com";
                     iPortNoTarget = 993;
                 }
-                else if (iCurrentComboBoxSavingTypeIndex == 30)
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp)
                 {
                     strTemp = "";
                     int iIndex = textBoxOffice365Email.Text.IndexOf('@');
@@ -473,7 +473,7 @@ namespace QuadeRio
                         strHostTarget = textBoxOffice365Email.Text.Substring(iIndex + 1);
                     iPortNoTarget = 993;
                 }
-                else if (iCurrentComboBoxSavingTypeIndex == 31)
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                 {
                     if (textBoxIMAP.Text.Trim() == string.Empty || textBoxPortNo.Text.Trim() == string.Empty)
                     {
@@ -484,8 +484,8 @@ namespace QuadeRio
                         else
                             strTemp = "Please enter valid IMAP Port No.";
 
-                        MessageBoxButtons buttons1 = MessageBoxButtons.OK;
-                        MessageBox.Show(strTemp, strMessageBoxCaption, buttons1, MessageBoxIcon.Warning);
+                        MessageBoxButtons buttons = MessageBoxButtons.OK;
+                        MessageBox.Show(strTemp, strMessageBoxCaption, buttons, MessageBoxIcon.Warning);
 
                         ResetAll();
                         return false;
@@ -524,12 +524,12 @@ namespace QuadeRio
 
                         // Index 21 skips folder lookup and creation entirely. For that provider, a
                         // successful login alone counts as success.
-                        if (iCurrentComboBoxSavingTypeIndex != 21)
+                        if (iCurrentComboBoxSavingTypeIndex != (int)OutputSaveType.Rediffmail)
                         {
                             // Folders are listed first so an existing folder is reused rather than
                             // created again. An empty result means the folder does not exist yet.
-                            MailBee.ImapMail.FolderCollection tColls = objImap.DownloadFolders(false, null, strRemoteFolderName);
-                            if (tColls.Count == 0)
+                            MailBee.ImapMail.FolderCollection matchingFolders = objImap.DownloadFolders(false, null, strRemoteFolderName);
+                            if (matchingFolders.Count == 0)
                             {
                                 if (objImap.CreateFolder(strRemoteFolderName) == false)
                                     blError = true;
@@ -549,14 +549,14 @@ namespace QuadeRio
                                 // still missing, a "Folders/" prefix is tried on top of the
                                 // current name, which may already start with "INBOX.". That
                                 // attempt clears the error only if the folder then shows up.
-                                tColls = objImap.DownloadFolders(false, null, strRemoteFolderName);
-                                if (tColls.Count == 0)
+                                matchingFolders = objImap.DownloadFolders(false, null, strRemoteFolderName);
+                                if (matchingFolders.Count == 0)
                                 {
                                     strRemoteFolderName = "Folders/" + strRemoteFolderName;
                                     if (objImap.CreateFolder(strRemoteFolderName) == true)
                                     {
-                                        tColls = objImap.DownloadFolders(false, null, strRemoteFolderName);
-                                        if (tColls.Count > 0)
+                                        matchingFolders = objImap.DownloadFolders(false, null, strRemoteFolderName);
+                                        if (matchingFolders.Count > 0)
                                         {
                                             blError = false;
                                             UpdatePath(strRemoteFolderName);
@@ -604,12 +604,12 @@ namespace QuadeRio
             // unmodified path text.
             if (blError == true)
             {
-                if (iCurrentComboBoxSavingTypeIndex == 28)
+                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                 {
                     strHostTarget = "imap.notes.ap.collabserv.com";
                     iPortNoTarget = 993;
                 }
-                else if (iCurrentComboBoxSavingTypeIndex == 29)
+                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
                 {
                     strHostTarget = "imap.mail.eu-west-1.awsapps.com";
                     iPortNoTarget = 993;
@@ -619,7 +619,7 @@ namespace QuadeRio
 
                 try
                 {
-                    MessageStatusConnect(0);
+                    MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
 
                     strRemoteFolderName = txtPath.Text;
 
@@ -637,10 +637,10 @@ namespace QuadeRio
                         {
                             blMailbox = objImap.SelectFolder("Inbox");
 
-                            if (iCurrentComboBoxSavingTypeIndex != 21)
+                            if (iCurrentComboBoxSavingTypeIndex != (int)OutputSaveType.Rediffmail)
                             {
-                                MailBee.ImapMail.FolderCollection tColls = objImap.DownloadFolders(false, null, strRemoteFolderName);
-                                if (tColls.Count == 0)
+                                MailBee.ImapMail.FolderCollection matchingFolders = objImap.DownloadFolders(false, null, strRemoteFolderName);
+                                if (matchingFolders.Count == 0)
                                 {
                                     if (objImap.CreateFolder(strRemoteFolderName) == false)
                                         blError = true;
@@ -675,9 +675,9 @@ namespace QuadeRio
 
             // The third attempt, on us-west-2, is for index 29 only. It reuses strRemoteFolderName
             // as left by the second attempt, which may already carry "INBOX.".
-            if (blError == true && iCurrentComboBoxSavingTypeIndex == 29)
+            if (blError == true && iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
             {
-                if (iCurrentComboBoxSavingTypeIndex == 29)
+                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
                 {
                     strHostTarget = "imap.mail.us-west-2.awsapps.com";
                     iPortNoTarget = 993;
@@ -687,7 +687,7 @@ namespace QuadeRio
 
                 try
                 {
-                    MessageStatusConnect(0);
+                    MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
 
                     string strUserName = strMailUserNameTarget;
 
@@ -701,10 +701,10 @@ namespace QuadeRio
                         {
                             blMailbox = objImap.SelectFolder("Inbox");
 
-                            if (iCurrentComboBoxSavingTypeIndex != 21)
+                            if (iCurrentComboBoxSavingTypeIndex != (int)OutputSaveType.Rediffmail)
                             {
-                                MailBee.ImapMail.FolderCollection tColls = objImap.DownloadFolders(false, null, strRemoteFolderName);
-                                if (tColls.Count == 0)
+                                MailBee.ImapMail.FolderCollection matchingFolders = objImap.DownloadFolders(false, null, strRemoteFolderName);
+                                if (matchingFolders.Count == 0)
                                 {
                                     if (objImap.CreateFolder(strRemoteFolderName) == false)
                                         blError = true;

@@ -17,11 +17,11 @@ namespace QuadeRio
 	public partial class Wizard : Form
 	{
 		/// <summary>
-		/// Status callback for the sign-in step, marshalled to the UI thread. Total 0 means
+		/// Status callback for the sign-in step, marshalled to the UI thread. iStatus 0 means
 		/// connecting, 1 means login succeeded, -1 means the credentials failed and -2 means a
 		/// retry is in progress.
 		/// </summary>
-		private void MessageStatusConnect(int Total)
+		private void MessageStatusConnect(int iStatus)
 		{
 			try
 			{
@@ -29,19 +29,19 @@ namespace QuadeRio
 				{
 					//Using Multithreader to show the message
 					_MessageStatusConnect dCallBack = new _MessageStatusConnect(MessageStatusConnect);
-					object[] oParam = { Total };
+					object[] oParam = { iStatus };
 					this.Invoke(dCallBack, oParam);
 				}
 				else
 				{
-					if (Total == 0)
+					if (iStatus == 0)
 					{
 						ProgressText.Visible = true;
 						ProgressText.Text = "Connecting. Please wait...";
 					}
 					else
 					{
-						if (Total == 1)
+						if (iStatus == 1)
 						{
 							if ((blIMAPProduct) && ProductRegistryValue == "GodaddyBkpWizard")
 							{
@@ -150,7 +150,7 @@ namespace QuadeRio
 							toolStripButtonSource.Enabled = true;
 							if (blSuccessAuth)
 							{
-								TabPage targetPage = null;
+								TabPage targetPage;
 								if (checkBoxBatchMode.Checked)
 									targetPage = tabControlMsg.TabPages[2];
 								else
@@ -165,7 +165,7 @@ namespace QuadeRio
 								}
 								targetPage.Enabled = true;
 
-								TabPage tabPage = null;
+								TabPage tabPage;
 								if (checkBoxBatchMode.Checked)
 									tabPage = tabControlMsg.TabPages[3];
 								else
@@ -214,7 +214,7 @@ namespace QuadeRio
 
 							}
 						}
-						else if (Total == -1)
+						else if (iStatus == -1)
 						{
 							buttonNext.Enabled = true;
 							textBoxEmailId.Enabled = true;
@@ -225,7 +225,7 @@ namespace QuadeRio
 							ProgressText.Visible = true;
 							ProgressText.Text = "Unable to connect. Enter proper credentials.";
 						}
-						else if (Total == -2)
+						else if (iStatus == -2)
 						{
 							ProgressText.Visible = true;
 							ProgressText.Text = "Re-trying connection. Please wait...";
@@ -269,7 +269,7 @@ namespace QuadeRio
 							contextMenuStrip.Items.Clear();
 							tabExchangeUsers.Text = "Exchange Admin Users";
 							this.propertiesGroupBox.Text = " Exchange Admin Users Impersonation ";
-							if (iCurrentComboBoxSavingTypeIndex == 24)
+							if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Microsoft365)
 								dataGridView.Columns[1].HeaderText = "Office 365 Users";
 							else if (iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26)
 								dataGridView.Columns[1].HeaderText = "Exchange Users";
@@ -282,7 +282,7 @@ namespace QuadeRio
 						}
 						else if (Total == 1)
 						{
-							if (iCurrentComboBoxSavingTypeIndex == 24 || iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26)
+							if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Microsoft365 || iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26)
 							{
 								List<string> strDisplayName = new List<string>();
 								List<string> strMailBoxes = new List<string>();
@@ -339,11 +339,10 @@ namespace QuadeRio
 											if ((strAccountValue.IndexOf("SPO", 0, StringComparison.OrdinalIgnoreCase) == 0) && (MailboxesTargetAdmin[iIndex].EmailAddresses.Count > 1))
 												strAccountValue = MailboxesTargetAdmin[iIndex].EmailAddresses[1].Address;
 
-											string strSMTPAnyWord = strAccountValue;
 											string[] strSplitedArray;
 											ListViewItem listItem = new ListViewItem();
 
-											strSplitedArray = strSMTPAnyWord.Split(new Char[] { ',' });
+											strSplitedArray = strAccountValue.Split(new Char[] { ',' });
 											string strWord = MailboxesTargetAdmin[iIndex].DisplayName + " (" + strSplitedArray[0] + ")";
 											strTargetAccountsSelected.Add(strWord);
 										}
@@ -387,9 +386,9 @@ namespace QuadeRio
 									}
 								}
 
-								if (iCurrentComboBoxSavingTypeIndex == 24 || iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26)
+								if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Microsoft365 || iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26)
 								{
-									ToolStripMenuItem toolStripMenuItem = null;
+									ToolStripMenuItem toolStripMenuItem;
 									for (int iIndex = 0; iIndex < strTargetAccountsSelected.Count; iIndex++)
 									{
 										try
@@ -478,7 +477,7 @@ namespace QuadeRio
 
 									}
 								}
-								ToolStripMenuItem toolStripMenuItem = null;
+								ToolStripMenuItem toolStripMenuItem;
 								for (int iIndex = 0; iIndex < strBatchEmailIDTargets.Count; iIndex++)
 								{
 									try
@@ -689,7 +688,7 @@ namespace QuadeRio
 					else if (Total == 1)
 					{
 						labelMessagesConverted.Visible = true;
-						string strTotal = string.Empty;
+						string strTotal;
 						if (iCurrentComboBoxSavingTypeIndex == 23)
 							strTotal = "Attachments Extracted : " + Total.ToString();
 						else
@@ -704,7 +703,7 @@ namespace QuadeRio
 					else
 					{
 						labelMessagesConverted.Visible = true;
-						string strTotal = string.Empty;
+						string strTotal;
 						if (iCurrentComboBoxSavingTypeIndex == 23)
 							strTotal = "Attachments Extracted : " + Total.ToString();
 						else
@@ -901,7 +900,7 @@ namespace QuadeRio
 		{
 			try
 			{
-				bool blStatus = false;
+				bool blThreadRunning = false;
 				if (thread != null)
 				{
 					try
@@ -909,7 +908,7 @@ namespace QuadeRio
 						if (thread.IsAlive)
 						{
 							thread.Suspend();
-							blStatus = true;
+							blThreadRunning = true;
 
 							string messageBoxText = "Conversion is in progress. Click on Stop button first if you want to close the software";
 							MessageBoxButtons button = MessageBoxButtons.OK;
@@ -920,10 +919,10 @@ namespace QuadeRio
 					}
 					catch
 					{
-						blStatus = false;
+						blThreadRunning = false;
 					}
 				}
-				if (blStatus == false)
+				if (blThreadRunning == false)
 				{
 					string messageBoxText = "Do you want to Exit.";
 					MessageBoxButtons button = MessageBoxButtons.YesNo;

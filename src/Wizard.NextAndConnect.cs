@@ -19,9 +19,9 @@ namespace QuadeRio
             {
                 if (textBoxProxyAddress.Text == string.Empty || textBoxProxyPortNo.Text == string.Empty)
                 {
-                    string text = "Please Enter Proxy Address & Proxy Port No.";
+                    string strMessage = "Please Enter Proxy Address & Proxy Port No.";
                     MessageBoxButtons buttons = MessageBoxButtons.OK;
-                    MessageBox.Show(text, strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
+                    MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                     return;
                 }
             }
@@ -36,9 +36,9 @@ namespace QuadeRio
                     textBoxPassword.Text = strBatchPasswords[0];
                     if (textBoxEmailId.Text == string.Empty || textBoxPassword.Text == string.Empty)
                     {
-                        string text2 = "Please Enter Correct Login Details to go to Next Step !";
-                        MessageBoxButtons buttons2 = MessageBoxButtons.OK;
-                        MessageBox.Show(text2, strMessageBoxCaption, buttons2, MessageBoxIcon.Exclamation);
+                        string strMessage = "Please Enter Correct Login Details to go to Next Step !";
+                        MessageBoxButtons buttons = MessageBoxButtons.OK;
+                        MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                         return;
                     }
                     try
@@ -47,8 +47,8 @@ namespace QuadeRio
                         // is sent to the help page instead of connecting.
                         if (iListViewSelectedIndex == 34 && textBoxIMAPSource.Text == "gator####.hostgator.com")
                         {
-                            MessageBoxButtons buttons3 = MessageBoxButtons.OK;
-                            MessageBox.Show("Please check your IMAP Server Name & change it from gator####.hostgator.com to your server name.\r\nPlease check respective help by clicking [?] option.", strMessageBoxCaption, buttons3, MessageBoxIcon.Exclamation);
+                            MessageBoxButtons buttons = MessageBoxButtons.OK;
+                            MessageBox.Show("Please check your IMAP Server Name & change it from gator####.hostgator.com to your server name.\r\nPlease check respective help by clicking [?] option.", strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                             Process.Start(new ProcessStartInfo("https://www.vendor-help.example/delete-all-email-messages/help/hostgator.html"));
                         }
                         else
@@ -65,9 +65,9 @@ namespace QuadeRio
                             {
                                 if (textBoxPortNoSource.Text == string.Empty)
                                 {
-                                    string text3 = "Please Enter IMAP Port No. to go to Next Step !";
-                                    MessageBoxButtons buttons4 = MessageBoxButtons.OK;
-                                    MessageBox.Show(text3, strMessageBoxCaption, buttons4, MessageBoxIcon.Exclamation);
+                                    string strMessage = "Please Enter IMAP Port No. to go to Next Step !";
+                                    MessageBoxButtons buttons = MessageBoxButtons.OK;
+                                    MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                                     buttonNext.Enabled = true;
                                     textBoxEmailId.Enabled = true;
                                     textBoxPassword.Enabled = true;
@@ -83,11 +83,11 @@ namespace QuadeRio
                             strMailPassword = textBoxPassword.Text.Trim();
                             try
                             {
-                                string text4 = textBoxIMAPSource.Text;
-                                if (text4.Length > 0)
+                                string strHost = textBoxIMAPSource.Text;
+                                if (strHost.Length > 0)
                                 {
-                                    text4 = textBoxIMAPSource.Text.Trim();
-                                    textBoxIMAPSource.Text = text4;
+                                    strHost = textBoxIMAPSource.Text.Trim();
+                                    textBoxIMAPSource.Text = strHost;
                                 }
                             }
                             catch
@@ -100,11 +100,11 @@ namespace QuadeRio
                             strMailPassword = textBoxPassword.Text.Trim();
                             try
                             {
-                                string text5 = textBoxIMAPSource.Text;
-                                if (text5.Length > 0)
+                                string strHost = textBoxIMAPSource.Text;
+                                if (strHost.Length > 0)
                                 {
-                                    text5 = textBoxIMAPSource.Text.Trim();
-                                    textBoxIMAPSource.Text = text5;
+                                    strHost = textBoxIMAPSource.Text.Trim();
+                                    textBoxIMAPSource.Text = strHost;
                                 }
                             }
                             catch
@@ -132,17 +132,17 @@ namespace QuadeRio
                 // both fields.
                 if (iListViewSelectedIndex == 5 && textBoxEmailId.Text == string.Empty)
                 {
-                    string text9 = "Please Enter Correct Login Details to go to Next Step !";
-                    MessageBoxButtons buttons9 = MessageBoxButtons.OK;
-                    MessageBox.Show(text9, strMessageBoxCaption, buttons9, MessageBoxIcon.Exclamation);
+                    string strMessage = "Please Enter Correct Login Details to go to Next Step !";
+                    MessageBoxButtons buttons = MessageBoxButtons.OK;
+                    MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                 }
                 else
                 {
                     if (iListViewSelectedIndex != 5 && (textBoxEmailId.Text == string.Empty || textBoxPassword.Text == string.Empty))
                     {
-                        string text10 = "Please Enter Correct Login Details to go to Next Step !";
-                        MessageBoxButtons buttons10 = MessageBoxButtons.OK;
-                        MessageBox.Show(text10, strMessageBoxCaption, buttons10, MessageBoxIcon.Exclamation);
+                        string strMessage = "Please Enter Correct Login Details to go to Next Step !";
+                        MessageBoxButtons buttons = MessageBoxButtons.OK;
+                        MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                     }
                     else
                     {
@@ -150,8 +150,8 @@ namespace QuadeRio
                         {
                             if (iListViewSelectedIndex == 34 && textBoxIMAPSource.Text == "gator####.hostgator.com")
                             {
-                                MessageBoxButtons buttons11 = MessageBoxButtons.OK;
-                                MessageBox.Show("Please check your IMAP Server Name & change it from gator####.hostgator.com to your server name.\r\nPlease check respective help by clicking [?] option.", strMessageBoxCaption, buttons11, MessageBoxIcon.Exclamation);
+                                MessageBoxButtons buttons = MessageBoxButtons.OK;
+                                MessageBox.Show("Please check your IMAP Server Name & change it from gator####.hostgator.com to your server name.\r\nPlease check respective help by clicking [?] option.", strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                                 Process.Start(new ProcessStartInfo("https://www.vendor-help.example/delete-all-email-messages/help/hostgator.html"));
                             }
                             else
@@ -166,9 +166,9 @@ namespace QuadeRio
                                 {
                                     if (textBoxPortNoSource.Text == string.Empty)
                                     {
-                                        string text11 = "Please Enter IMAP Port No. to go to Next Step !";
-                                        MessageBoxButtons buttons12 = MessageBoxButtons.OK;
-                                        MessageBox.Show(text11, strMessageBoxCaption, buttons12, MessageBoxIcon.Exclamation);
+                                        string strMessage = "Please Enter IMAP Port No. to go to Next Step !";
+                                        MessageBoxButtons buttons = MessageBoxButtons.OK;
+                                        MessageBox.Show(strMessage, strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                                         buttonNext.Enabled = true;
                                         textBoxEmailId.Enabled = true;
                                         textBoxPassword.Enabled = true;
@@ -188,11 +188,11 @@ namespace QuadeRio
                                 strMailPassword = textBoxPassword.Text.Trim();
                                 try
                                 {
-                                    string text12 = textBoxIMAPSource.Text;
-                                    if (text12.Length > 0)
+                                    string strHost = textBoxIMAPSource.Text;
+                                    if (strHost.Length > 0)
                                     {
-                                        text12 = textBoxIMAPSource.Text.Trim();
-                                        textBoxIMAPSource.Text = text12;
+                                        strHost = textBoxIMAPSource.Text.Trim();
+                                        textBoxIMAPSource.Text = strHost;
                                     }
                                 }
                                 catch
@@ -223,12 +223,12 @@ namespace QuadeRio
             if (iReadingMethod == 1)
             {
                 MailBee.Global.LicenseKey = "YOUR-MAILBEE-LICENSE-KEY";
-                MailBee.Pop3Mail.Pop3 pop = null;
+                MailBee.Pop3Mail.Pop3 pop;
                 bool isError = false;
                 try
                 {
                     MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                    string text = strMailUserName;
+                    string strUserName = strMailUserName;
                     pop = new MailBee.Pop3Mail.Pop3();
                     if (checkBoxProxy.Checked)
                     {
@@ -241,24 +241,24 @@ namespace QuadeRio
                     // on to the next form.
                     if (pop.Connect(textBoxIMAPSource.Text, iPortNoSource))
                     {
-                        bool flag = false;
+                        bool blLoggedIn;
                         // The configured suffix is appended only when the entered name does not
                         // already contain it. Example: "jane" becomes "jane" + strEmailEnding. The
                         // suffixed form is what gets saved back to strMailUserName on success.
                         if (strMailUserName.ToLower().Trim().Contains(strEmailEnding))
                         {
-                            flag = pop.Login(text, strMailPassword);
+                            blLoggedIn = pop.Login(strUserName, strMailPassword);
                         }
                         else
                         {
-                            flag = pop.Login(text + strEmailEnding, strMailPassword);
-                            text += strEmailEnding;
+                            blLoggedIn = pop.Login(strUserName + strEmailEnding, strMailPassword);
+                            strUserName += strEmailEnding;
                         }
-                        if (flag)
+                        if (blLoggedIn)
                         {
                             if (pop.InboxMessageCount > 0)
                             {
-                                strMailUserName = text;
+                                strMailUserName = strUserName;
                                 strSourceIMAP = textBoxIMAPSource.Text;
                                 ResetAllConnect();
                                 MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -286,19 +286,19 @@ namespace QuadeRio
                     try
                     {
                         MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                        string text2 = strMailUserName;
+                        string strUserName = strMailUserName;
                         if (iListViewSelectedIndex != 15 && iListViewSelectedIndex != 16 && iListViewSelectedIndex != 80 && iListViewSelectedIndex != 81 && iListViewSelectedIndex != 82)
                         {
                             if (iListViewSelectedIndex == 85)
                             {
                                 try
                                 {
-                                    int num = text2.IndexOf('@');
-                                    if (num != -1)
+                                    int iAtPos = strUserName.IndexOf('@');
+                                    if (iAtPos != -1)
                                     {
-                                        text2 = text2.Substring(0, num);
+                                        strUserName = strUserName.Substring(0, iAtPos);
                                     }
-                                    text2 += "@bigpond.com";
+                                    strUserName += "@bigpond.com";
                                 }
                                 catch
                                 {
@@ -309,10 +309,10 @@ namespace QuadeRio
                         {
                             try
                             {
-                                int num2 = text2.IndexOf('@');
-                                if (num2 != -1)
+                                int iAtPos = strUserName.IndexOf('@');
+                                if (iAtPos != -1)
                                 {
-                                    text2 = text2.Substring(0, num2);
+                                    strUserName = strUserName.Substring(0, iAtPos);
                                 }
                             }
                             catch
@@ -328,11 +328,11 @@ namespace QuadeRio
                         }
                         if (pop.Connect(textBoxIMAPSource.Text, iPortNoSource))
                         {
-                            if (pop.Login(text2, strMailPassword))
+                            if (pop.Login(strUserName, strMailPassword))
                             {
                                 if (pop.InboxMessageCount > 0)
                                 {
-                                    strMailUserName = text2;
+                                    strMailUserName = strUserName;
                                     strSourceIMAP = textBoxIMAPSource.Text;
                                     ResetAllConnect();
                                     MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -362,17 +362,17 @@ namespace QuadeRio
                     try
                     {
                         MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                        string text3 = strMailUserName;
+                        string strUserName = strMailUserName;
                         if (iListViewSelectedIndex == 85)
                         {
                             try
                             {
-                                int num3 = text3.IndexOf('@');
-                                if (num3 != -1)
+                                int iAtPos = strUserName.IndexOf('@');
+                                if (iAtPos != -1)
                                 {
-                                    text3 = text3.Substring(0, num3);
+                                    strUserName = strUserName.Substring(0, iAtPos);
                                 }
-                                text3 += "@bigpond.net.au";
+                                strUserName += "@bigpond.net.au";
                             }
                             catch
                             {
@@ -387,11 +387,11 @@ namespace QuadeRio
                         }
                         if (pop.Connect(textBoxIMAPSource.Text, iPortNoSource))
                         {
-                            if (pop.Login(text3, strMailPassword))
+                            if (pop.Login(strUserName, strMailPassword))
                             {
                                 if (pop.InboxMessageCount > 0)
                                 {
-                                    strMailUserName = text3;
+                                    strMailUserName = strUserName;
                                     strSourceIMAP = textBoxIMAPSource.Text;
                                     ResetAllConnect();
                                     MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -438,7 +438,7 @@ namespace QuadeRio
             if (iReadingMethod == 1)
             {
                 MailBee.Global.LicenseKey = "YOUR-MAILBEE-LICENSE-KEY";
-                MailBee.ImapMail.Imap imap = null;
+                MailBee.ImapMail.Imap imap;
                 bool isError = false;
                 // Entries 7, 8 and 40 try fixed regional hosts in turn. Only the first host
                 // applies the suffix rule. The later hosts log in with strMailUserName as it
@@ -448,7 +448,7 @@ namespace QuadeRio
                     try
                     {
                         MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                        string text = strMailUserName;
+                        string strUserName = strMailUserName;
                         imap = new MailBee.ImapMail.Imap();
                         if (checkBoxProxy.Checked)
                         {
@@ -458,23 +458,23 @@ namespace QuadeRio
                         }
                         if (imap.Connect("imap.secureserver.net", iPortNoSource))
                         {
-                            bool flag = false;
+                            bool blLoggedIn;
                             if (strMailUserName.ToLower().Trim().Contains(strEmailEnding))
                             {
-                                flag = imap.Login(text, strMailPassword);
+                                blLoggedIn = imap.Login(strUserName, strMailPassword);
                             }
                             else
                             {
-                                flag = imap.Login(text + strEmailEnding, strMailPassword);
-                                text += strEmailEnding;
+                                blLoggedIn = imap.Login(strUserName + strEmailEnding, strMailPassword);
+                                strUserName += strEmailEnding;
                             }
-                            if (flag)
+                            if (blLoggedIn)
                             {
                                 // Selecting Inbox confirms that the session can actually open the
                                 // mailbox. If it throws, the catch below records the attempt as
                                 // failed.
                                 imap.SelectFolder("Inbox");
-                                strMailUserName = text;
+                                strMailUserName = strUserName;
                                 strSourceIMAP = "imap.secureserver.net";
                                 ResetAllConnect();
                                 MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -496,7 +496,7 @@ namespace QuadeRio
                         try
                         {
                             MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                            string text2 = strMailUserName;
+                            string strUserName = strMailUserName;
                             imap = new MailBee.ImapMail.Imap();
                             if (checkBoxProxy.Checked)
                             {
@@ -506,10 +506,10 @@ namespace QuadeRio
                             }
                             if (imap.Connect("imap.europe.secureserver.net", iPortNoSource))
                             {
-                                if (imap.Login(text2, strMailPassword))
+                                if (imap.Login(strUserName, strMailPassword))
                                 {
                                     imap.SelectFolder("Inbox");
-                                    strMailUserName = text2;
+                                    strMailUserName = strUserName;
                                     strSourceIMAP = "imap.europe.secureserver.net";
                                     ResetAllConnect();
                                     MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -532,7 +532,7 @@ namespace QuadeRio
                         try
                         {
                             MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                            string text3 = strMailUserName;
+                            string strUserName = strMailUserName;
                             imap = new MailBee.ImapMail.Imap();
                             if (checkBoxProxy.Checked)
                             {
@@ -542,10 +542,10 @@ namespace QuadeRio
                             }
                             if (imap.Connect("imap.asia.secureserver.net", iPortNoSource))
                             {
-                                if (imap.Login(text3, strMailPassword))
+                                if (imap.Login(strUserName, strMailPassword))
                                 {
                                     imap.SelectFolder("Inbox");
-                                    strMailUserName = text3;
+                                    strMailUserName = strUserName;
                                     strSourceIMAP = "imap.asia.secureserver.net";
                                     ResetAllConnect();
                                     MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -575,7 +575,7 @@ namespace QuadeRio
                         try
                         {
                             MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                            string text4 = strMailUserName;
+                            string strUserName = strMailUserName;
                             imap = new MailBee.ImapMail.Imap();
                             if (checkBoxProxy.Checked)
                             {
@@ -585,20 +585,20 @@ namespace QuadeRio
                             }
                             if (imap.Connect("imap.mail.us-east-1.awsapps.com", iPortNoSource))
                             {
-                                bool flag4 = false;
+                                bool blLoggedIn;
                                 if (strMailUserName.ToLower().Trim().Contains(strEmailEnding))
                                 {
-                                    flag4 = imap.Login(text4, strMailPassword);
+                                    blLoggedIn = imap.Login(strUserName, strMailPassword);
                                 }
                                 else
                                 {
-                                    flag4 = imap.Login(text4 + strEmailEnding, strMailPassword);
-                                    text4 += strEmailEnding;
+                                    blLoggedIn = imap.Login(strUserName + strEmailEnding, strMailPassword);
+                                    strUserName += strEmailEnding;
                                 }
-                                if (flag4)
+                                if (blLoggedIn)
                                 {
                                     imap.SelectFolder("Inbox");
-                                    strMailUserName = text4;
+                                    strMailUserName = strUserName;
                                     strSourceIMAP = "imap.mail.us-east-1.awsapps.com";
                                     ResetAllConnect();
                                     MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -620,7 +620,7 @@ namespace QuadeRio
                             try
                             {
                                 MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                string text5 = strMailUserName;
+                                string strUserName = strMailUserName;
                                 imap = new MailBee.ImapMail.Imap();
                                 if (checkBoxProxy.Checked)
                                 {
@@ -630,10 +630,10 @@ namespace QuadeRio
                                 }
                                 if (imap.Connect("imap.mail.us-west-2.awsapps.com", iPortNoSource))
                                 {
-                                    if (imap.Login(text5, strMailPassword))
+                                    if (imap.Login(strUserName, strMailPassword))
                                     {
                                         imap.SelectFolder("Inbox");
-                                        strMailUserName = text5;
+                                        strMailUserName = strUserName;
                                         strSourceIMAP = "imap.mail.us-west-2.awsapps.com";
                                         ResetAllConnect();
                                         MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -656,7 +656,7 @@ namespace QuadeRio
                             try
                             {
                                 MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                string text6 = strMailUserName;
+                                string strUserName = strMailUserName;
                                 imap = new MailBee.ImapMail.Imap();
                                 if (checkBoxProxy.Checked)
                                 {
@@ -666,10 +666,10 @@ namespace QuadeRio
                                 }
                                 if (imap.Connect("imap.mail.eu-west-1.awsapps.com", iPortNoSource))
                                 {
-                                    if (imap.Login(text6, strMailPassword))
+                                    if (imap.Login(strUserName, strMailPassword))
                                     {
                                         imap.SelectFolder("Inbox");
-                                        strMailUserName = text6;
+                                        strMailUserName = strUserName;
                                         strSourceIMAP = "imap.mail.eu-west-1.awsapps.com";
                                         ResetAllConnect();
                                         MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -699,7 +699,7 @@ namespace QuadeRio
                             try
                             {
                                 MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                string text7 = strMailUserName;
+                                string strUserName = strMailUserName;
                                 imap = new MailBee.ImapMail.Imap();
                                 if (checkBoxProxy.Checked)
                                 {
@@ -709,20 +709,20 @@ namespace QuadeRio
                                 }
                                 if (imap.Connect("imap.notes.na.collabserv.com", iPortNoSource))
                                 {
-                                    bool flag7 = false;
+                                    bool blLoggedIn;
                                     if (strMailUserName.ToLower().Trim().Contains(strEmailEnding))
                                     {
-                                        flag7 = imap.Login(text7, strMailPassword);
+                                        blLoggedIn = imap.Login(strUserName, strMailPassword);
                                     }
                                     else
                                     {
-                                        flag7 = imap.Login(text7 + strEmailEnding, strMailPassword);
-                                        text7 += strEmailEnding;
+                                        blLoggedIn = imap.Login(strUserName + strEmailEnding, strMailPassword);
+                                        strUserName += strEmailEnding;
                                     }
-                                    if (flag7)
+                                    if (blLoggedIn)
                                     {
                                         imap.SelectFolder("Inbox");
-                                        strMailUserName = text7;
+                                        strMailUserName = strUserName;
                                         strSourceIMAP = "imap.notes.na.collabserv.com";
                                         ResetAllConnect();
                                         MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -744,7 +744,7 @@ namespace QuadeRio
                                 try
                                 {
                                     MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                    string text8 = strMailUserName;
+                                    string strUserName = strMailUserName;
                                     imap = new MailBee.ImapMail.Imap();
                                     if (checkBoxProxy.Checked)
                                     {
@@ -754,10 +754,10 @@ namespace QuadeRio
                                     }
                                     if (imap.Connect("imap.notes.ap.collabserv.com", iPortNoSource))
                                     {
-                                        if (imap.Login(text8, strMailPassword))
+                                        if (imap.Login(strUserName, strMailPassword))
                                         {
                                             imap.SelectFolder("Inbox");
-                                            strMailUserName = text8;
+                                            strMailUserName = strUserName;
                                             strSourceIMAP = "imap.notes.ap.collabserv.com";
                                             ResetAllConnect();
                                             MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -780,7 +780,7 @@ namespace QuadeRio
                                 try
                                 {
                                     MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                    string text9 = strMailUserName;
+                                    string strUserName = strMailUserName;
                                     imap = new MailBee.ImapMail.Imap();
                                     if (checkBoxProxy.Checked)
                                     {
@@ -790,10 +790,10 @@ namespace QuadeRio
                                     }
                                     if (imap.Connect("imap.notes.ce.collabserv.com", iPortNoSource))
                                     {
-                                        if (imap.Login(text9, strMailPassword))
+                                        if (imap.Login(strUserName, strMailPassword))
                                         {
                                             imap.SelectFolder("Inbox");
-                                            strMailUserName = text9;
+                                            strMailUserName = strUserName;
                                             strSourceIMAP = "imap.notes.ce.collabserv.com";
                                             ResetAllConnect();
                                             MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -820,19 +820,19 @@ namespace QuadeRio
                         {
                             if (iListViewSelectedIndex == 33 || iListViewSelectedIndex == 34 || iListViewSelectedIndex == 35 || iListViewSelectedIndex == 36 || iListViewSelectedIndex == 37 || iListViewSelectedIndex == 71 || iListViewSelectedIndex == 73 || iListViewSelectedIndex == 76 || iListViewSelectedIndex == 77 || iListViewSelectedIndex == 79 || iListViewSelectedIndex == 83 || iListViewSelectedIndex == 84 || iListViewSelectedIndex == 89 || iListViewSelectedIndex == 11)
                             {
-                                // text10 keeps the bare domain for the port loop further down. If
-                                // the address has no '@', text10 stays the full username and
+                                // strDomain keeps the bare domain for the port loop further down. If
+                                // the address has no '@', strDomain stays the full username and
                                 // strLoginName keeps its previous value.
-                                string text10 = strMailUserName;
+                                string strDomain = strMailUserName;
                                 try
                                 {
                                     MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                     string mailAddress = strMailUserName;
-                                    int num = mailAddress.IndexOf('@');
-                                    if (num != -1)
+                                    int iAtPos = mailAddress.IndexOf('@');
+                                    if (iAtPos != -1)
                                     {
-                                        strLoginName = mailAddress.Substring(num + 1);
-                                        text10 = strLoginName;
+                                        strLoginName = mailAddress.Substring(iAtPos + 1);
+                                        strDomain = strLoginName;
                                     }
                                     strLoginName = "mail." + strLoginName;
                                     imap = new MailBee.ImapMail.Imap();
@@ -844,17 +844,17 @@ namespace QuadeRio
                                     }
                                     if (imap.Connect(strLoginName, iPortNoSource))
                                     {
-                                        bool flag10 = false;
+                                        bool blLoggedIn;
                                         if (strMailUserName.ToLower().Trim().Contains(strEmailEnding))
                                         {
-                                            flag10 = imap.Login(mailAddress, strMailPassword);
+                                            blLoggedIn = imap.Login(mailAddress, strMailPassword);
                                         }
                                         else
                                         {
-                                            flag10 = imap.Login(mailAddress + strEmailEnding, strMailPassword);
+                                            blLoggedIn = imap.Login(mailAddress + strEmailEnding, strMailPassword);
                                             mailAddress += strEmailEnding;
                                         }
-                                        if (flag10)
+                                        if (blLoggedIn)
                                         {
                                             imap.SelectFolder("Inbox");
                                             strMailUserName = mailAddress;
@@ -879,7 +879,7 @@ namespace QuadeRio
                                     try
                                     {
                                         MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                        string text11 = strMailUserName;
+                                        string strUserName = strMailUserName;
                                         imap = new MailBee.ImapMail.Imap();
                                         if (checkBoxProxy.Checked)
                                         {
@@ -892,10 +892,10 @@ namespace QuadeRio
                                         strLoginName = strLoginName.Substring("mail.".Length);
                                         if (imap.Connect(strLoginName, iPortNoSource))
                                         {
-                                            if (imap.Login(text11, strMailPassword))
+                                            if (imap.Login(strUserName, strMailPassword))
                                             {
                                                 imap.SelectFolder("Inbox");
-                                                strMailUserName = text11;
+                                                strMailUserName = strUserName;
                                                 strSourceIMAP = strLoginName;
                                                 ResetAllConnect();
                                                 MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -937,7 +937,7 @@ namespace QuadeRio
                                                 try
                                                 {
                                                     MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                                    string text12 = strMailUserName;
+                                                    string strUserName = strMailUserName;
                                                     imap = new MailBee.ImapMail.Imap();
                                                     if (checkBoxProxy.Checked)
                                                     {
@@ -945,13 +945,13 @@ namespace QuadeRio
                                                         imap.Proxy.Port = Convert.ToInt32(strProxyPortNo);
                                                         imap.Proxy.Protocol = MailBee.Proxy.ProxyProtocol.Http;
                                                     }
-                                                    strLoginName = text10;
+                                                    strLoginName = strDomain;
                                                     if (imap.Connect(strLoginName, iPortNoSource))
                                                     {
-                                                        if (imap.Login(text12, strMailPassword))
+                                                        if (imap.Login(strUserName, strMailPassword))
                                                         {
                                                             imap.SelectFolder("Inbox");
-                                                            strMailUserName = text12;
+                                                            strMailUserName = strUserName;
                                                             strSourceIMAP = strLoginName;
                                                             ResetAllConnect();
                                                             MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -982,7 +982,7 @@ namespace QuadeRio
                                 try
                                 {
                                     MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                    string text13 = strMailUserName;
+                                    string strUserName = strMailUserName;
                                     imap = new MailBee.ImapMail.Imap();
                                     if (checkBoxProxy.Checked)
                                     {
@@ -992,20 +992,20 @@ namespace QuadeRio
                                     }
                                     if (imap.Connect(textBoxIMAPSource.Text, iPortNoSource))
                                     {
-                                        bool flag13 = false;
+                                        bool blLoggedIn;
                                         if (strMailUserName.ToLower().Trim().Contains(strEmailEnding))
                                         {
-                                            flag13 = imap.Login(text13, strMailPassword);
+                                            blLoggedIn = imap.Login(strUserName, strMailPassword);
                                         }
                                         else
                                         {
-                                            flag13 = imap.Login(text13 + strEmailEnding, strMailPassword);
-                                            text13 += strEmailEnding;
+                                            blLoggedIn = imap.Login(strUserName + strEmailEnding, strMailPassword);
+                                            strUserName += strEmailEnding;
                                         }
-                                        if (flag13)
+                                        if (blLoggedIn)
                                         {
                                             imap.SelectFolder("Inbox");
-                                            strMailUserName = text13;
+                                            strMailUserName = strUserName;
                                             strSourceIMAP = textBoxIMAPSource.Text;
                                             ResetAllConnect();
                                             MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -1027,7 +1027,7 @@ namespace QuadeRio
                                     try
                                     {
                                         MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                        string text14 = strMailUserName;
+                                        string strUserName = strMailUserName;
                                         // Same username rewriting as the POP3 path: local part
                                         // only for entries 15, 16, 80, 81 and 82, a fixed domain
                                         // for 85, unchanged otherwise.
@@ -1037,12 +1037,12 @@ namespace QuadeRio
                                             {
                                                 try
                                                 {
-                                                    int num2 = text14.IndexOf('@');
-                                                    if (num2 != -1)
+                                                    int iAtPos = strUserName.IndexOf('@');
+                                                    if (iAtPos != -1)
                                                     {
-                                                        text14 = text14.Substring(0, num2);
+                                                        strUserName = strUserName.Substring(0, iAtPos);
                                                     }
-                                                    text14 += "@bigpond.com";
+                                                    strUserName += "@bigpond.com";
                                                 }
                                                 catch
                                                 {
@@ -1053,10 +1053,10 @@ namespace QuadeRio
                                         {
                                             try
                                             {
-                                                int num3 = text14.IndexOf('@');
-                                                if (num3 != -1)
+                                                int iAtPos = strUserName.IndexOf('@');
+                                                if (iAtPos != -1)
                                                 {
-                                                    text14 = text14.Substring(0, num3);
+                                                    strUserName = strUserName.Substring(0, iAtPos);
                                                 }
                                             }
                                             catch
@@ -1072,10 +1072,10 @@ namespace QuadeRio
                                         }
                                         if (imap.Connect(textBoxIMAPSource.Text, iPortNoSource))
                                         {
-                                            if (imap.Login(text14, strMailPassword))
+                                            if (imap.Login(strUserName, strMailPassword))
                                             {
                                                 imap.SelectFolder("Inbox");
-                                                strMailUserName = text14;
+                                                strMailUserName = strUserName;
                                                 strSourceIMAP = textBoxIMAPSource.Text;
                                                 ResetAllConnect();
                                                 MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
@@ -1099,17 +1099,17 @@ namespace QuadeRio
                                     try
                                     {
                                         MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
-                                        string text15 = strMailUserName;
+                                        string strUserName = strMailUserName;
                                         if (iListViewSelectedIndex == 85)
                                         {
                                             try
                                             {
-                                                int num4 = text15.IndexOf('@');
-                                                if (num4 != -1)
+                                                int iAtPos = strUserName.IndexOf('@');
+                                                if (iAtPos != -1)
                                                 {
-                                                    text15 = text15.Substring(0, num4);
+                                                    strUserName = strUserName.Substring(0, iAtPos);
                                                 }
-                                                text15 += "@bigpond.net.au";
+                                                strUserName += "@bigpond.net.au";
                                             }
                                             catch
                                             {
@@ -1124,10 +1124,10 @@ namespace QuadeRio
                                         }
                                         if (imap.Connect(textBoxIMAPSource.Text, iPortNoSource))
                                         {
-                                            if (imap.Login(text15, strMailPassword))
+                                            if (imap.Login(strUserName, strMailPassword))
                                             {
                                                 imap.SelectFolder("Inbox");
-                                                strMailUserName = text15;
+                                                strMailUserName = strUserName;
                                                 strSourceIMAP = textBoxIMAPSource.Text;
                                                 ResetAllConnect();
                                                 MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);

@@ -28,28 +28,28 @@ namespace QuadeRio
                 // TLS 1.2 is forced only when the current setting is non-zero. A value of 0 leaves
                 // the operating system default in place. When forced, TLS 1.2 replaces any other
                 // protocols that were enabled, rather than being added to them.
-                int SecurityProtocol = (int)ServicePointManager.SecurityProtocol;
+                int iSecurityProtocol = (int)ServicePointManager.SecurityProtocol;
                 try
                 {
-                    if (SecurityProtocol != 0)
+                    if (iSecurityProtocol != 0)
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 }
                 catch { }
-                IEWSClient ewsClient = null;
+                IEWSClient ewsClient;
                 try
                 {
-                    MessageStatusConnect(0);
+                    MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                     string strExchangeServerURIName = "https://" + textBoxIMAPSource.Text + "/ews/exchange.asmx";
                     // This finds the first backslash, not the last. "CORP\jdoe" gives the domain
                     // "CORP" and the user "jdoe". A name without a backslash keeps an empty
                     // domain.
-                    int lastIndexOf = strMailUserName.IndexOf("\\");
-                    string temp_UserName = string.Empty;
+                    int iBackslashIndex = strMailUserName.IndexOf("\\");
+                    string temp_UserName;
                     string temp_DomainName = string.Empty;
-                    if (lastIndexOf != -1)
+                    if (iBackslashIndex != -1)
                     {
-                        temp_DomainName = strMailUserName.Substring(0, lastIndexOf);
-                        temp_UserName = strMailUserName.Substring(lastIndexOf + 1);
+                        temp_DomainName = strMailUserName.Substring(0, iBackslashIndex);
+                        temp_UserName = strMailUserName.Substring(iBackslashIndex + 1);
                     }
                     else
                     {
@@ -73,13 +73,13 @@ namespace QuadeRio
                     strExchangeDomainName = temp_DomainName;
                     strExchangeURIName = strExchangeServerURIName;
                     ResetAllConnect();
-                    MessageStatusConnect(1);
+                    MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                 }
                 catch (Exception ew)
                 {
                     // The raw exception text is shown first, then the generic guidance.
                     MessageBox.Show(ew.Message);
-                    MessageStatusConnect(-1);
+                    MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                     MessageBoxButtons button = MessageBoxButtons.OK;
                     MessageBox.Show("Error authenticating. Please enter valid email address & its password.", strMessageBoxCaption, button, MessageBoxIcon.Warning);
                     ResetAllConnect();
@@ -87,7 +87,7 @@ namespace QuadeRio
             }
             else if (iListViewSelectedIndex == 5 || iListViewSelectedIndex == 6 || iListViewSelectedIndex == 74)
             {
-                IEWSClient ewsClientOne = null;
+                IEWSClient ewsClient = null;
                 try
                 {
                     // Status -2 marks an attempt that may switch to the IMAP route automatically
@@ -95,12 +95,12 @@ namespace QuadeRio
                     if (blIMAPProduct && (ProductRegistryValue == "GodaddyBkpWizard" || ProductRegistryValue == "ADRGODADDYBKP") && iAutoSwitchingGodaddy == 1)
                         MessageStatusConnect(-2);
                     else
-                        MessageStatusConnect(0);
+                        MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                     // The entered name is restored after success, so this route never rewrites it.
                     string temp_strMailUserName = strMailUserName;
                     // The same TLS rule applies as above: a zero setting is left alone.
-                    int SecurityProtocolOne = (int)ServicePointManager.SecurityProtocol;
-                    if (SecurityProtocolOne != 0)
+                    int iSecurityProtocol = (int)ServicePointManager.SecurityProtocol;
+                    if (iSecurityProtocol != 0)
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                     // Only selection 5 signs in interactively and uses a token. The other
                     // selections here send the user name and password directly.
@@ -109,14 +109,14 @@ namespace QuadeRio
                         // Sign-in goes to the "common" authority, so any work or school tenant can
                         // authenticate. If the user cancels or the sign-in fails, an exception is
                         // thrown and handled by the catch below.
-                        IPublicClientApplication publicClientAppOne = PublicClientApplicationBuilder.Create(strAppID).WithRedirectUri("http://localhost:80").WithAuthority(AzureCloudInstance.AzurePublic, "common", true).Build();
-                        string[] scopesOne = { "https://outlook.office.com/EWS.AccessAsUser.All" };
-                        AuthenticationResult resultOne = await publicClientAppOne.AcquireTokenInteractive(scopesOne).ExecuteAsync();
-                        string oAuthTokenOne = resultOne.AccessToken;
-                        credentialsSource = new OAuthNetworkCredential(oAuthTokenOne);
+                        IPublicClientApplication publicClientApp = PublicClientApplicationBuilder.Create(strAppID).WithRedirectUri("http://localhost:80").WithAuthority(AzureCloudInstance.AzurePublic, "common", true).Build();
+                        string[] scopes = { "https://outlook.office.com/EWS.AccessAsUser.All" };
+                        AuthenticationResult result = await publicClientApp.AcquireTokenInteractive(scopes).ExecuteAsync();
+                        string oAuthToken = result.AccessToken;
+                        credentialsSource = new OAuthNetworkCredential(oAuthToken);
                         // The client application is kept so the same sign-in session can be
                         // reached after this method returns.
-                        publicClientAppBkpSource = publicClientAppOne;
+                        publicClientAppBkpSource = publicClientApp;
                     }
                     // Endpoints are tried in list order, and the first one repeats, so it gets two
                     // attempts.
@@ -128,38 +128,38 @@ namespace QuadeRio
                     officeURIList.Add("https://outlook-dod.office365.us/EWS/Exchange.asmx");
                     officeURIList.Add("https://outlook.office365.us/EWS/Exchange.asmx");
                     // The loop stops at the first endpoint for which a client can be created, and
-                    // records it in strOffice365URIName. If every endpoint throws, ewsClientOne
+                    // records it in strOffice365URIName. If every endpoint throws, ewsClient
                     // stays null, the inbox call below throws, and the outer catch handles it.
                     for (int i = 0; i < officeURIList.Count; i++)
                     {
                         try
                         {
                             if (iListViewSelectedIndex == 5)
-                                ewsClientOne = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(officeURIList[i], credentialsSource);
+                                ewsClient = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(officeURIList[i], credentialsSource);
                             else
-                                ewsClientOne = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(officeURIList[i], strMailUserName, strMailPassword);
+                                ewsClient = Aspose.Email.Clients.Exchange.WebService.EWSClient.GetEWSClient(officeURIList[i], strMailUserName, strMailPassword);
                             strOffice365URIName = officeURIList[i];
                             break;
                         }
-                        catch (Exception e) { }
+                        catch (Exception) { }
                     }
                     if (iListViewSelectedIndex == 5)
                     {
                         if (checkBoxOffice365Impersonation.Checked)
                         {
-                            try { MailboxesAdmin = ewsClientOne.GetMailboxes(); }
+                            try { MailboxesAdmin = ewsClient.GetMailboxes(); }
                             catch { }
                         }
                     }
                     // The inbox lookup is the real sign-in check. Building the client alone is not
                     // taken as proof.
-                    ewsClientOne.GetFolderInfo(ewsClientOne.GetMailboxInfo().InboxUri);
-                    ewsClientOne.Dispose();
+                    ewsClient.GetFolderInfo(ewsClient.GetMailboxInfo().InboxUri);
+                    ewsClient.Dispose();
                     strMailUserName = temp_strMailUserName;
                     ResetAllConnect();
-                    MessageStatusConnect(1);
+                    MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                 }
-                catch (Exception eww)
+                catch (Exception)
                 {
                     // With auto-switching on for these two registry values, a failure only changes
                     // the selection to 7. No message is shown.
@@ -172,7 +172,7 @@ namespace QuadeRio
                     // The warning is suppressed when the selection has been switched to 7.
                     if (iListViewSelectedIndex != 7)
                     {
-                        MessageStatusConnect(-1);
+                        MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                         MessageBoxButtons button = MessageBoxButtons.OK;
                         MessageBox.Show("Error authenticating. Please enter valid email address & its password.", strMessageBoxCaption, button, MessageBoxIcon.Warning);
                         ResetAllConnect();
@@ -191,7 +191,7 @@ namespace QuadeRio
                     ImapClient client = null;
                     try
                     {
-                        MessageStatusConnect(0);
+                        MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                         string temp_strMailUserName = strMailUserName;
                         // Three regional hosts are tried in order, each with a 10-second timeout.
                         // The first inbox lookup that succeeds stops the chain, and strSourceIMAP
@@ -209,13 +209,13 @@ namespace QuadeRio
                         client.Dispose();
                         strSourceIMAP = "imap.secureserver.net";
                         ResetAllConnect();
-                        MessageStatusConnect(1);
+                        MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                     }
                     catch
                     {
                         try
                         {
-                            MessageStatusConnect(0);
+                            MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                             client.Dispose();
                             client = new ImapClient("imap.europe.secureserver.net", iPortNoSource, strMailUserName, strMailPassword);
                             client.Timeout = 10000;
@@ -228,13 +228,13 @@ namespace QuadeRio
                             client.Dispose();
                             strSourceIMAP = "imap.europe.secureserver.net";
                             ResetAllConnect();
-                            MessageStatusConnect(1);
+                            MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                         }
                         catch
                         {
                             try
                             {
-                                MessageStatusConnect(0);
+                                MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                 client.Dispose();
                                 client = new ImapClient("imap.asia.secureserver.net", iPortNoSource, strMailUserName, strMailPassword);
                                 client.Timeout = 10000;
@@ -247,7 +247,7 @@ namespace QuadeRio
                                 client.Dispose();
                                 strSourceIMAP = "imap.asia.secureserver.net";
                                 ResetAllConnect();
-                                MessageStatusConnect(1);
+                                MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                             }
                             catch
                             {
@@ -266,11 +266,11 @@ namespace QuadeRio
                                         // these settings. Seeing 7 here therefore means both
                                         // routes failed.
                                         if (iListViewSelectedIndex == 7)
-                                            MessageStatusConnect(-1);
+                                            MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                     }
                                     else
                                     {
-                                        MessageStatusConnect(-1);
+                                        MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                         MessageBoxButtons button = MessageBoxButtons.OK;
                                         MessageBox.Show("Error authenticating. Please enter full email address along with \"@yourdomain.com\" & its password.\r\nMake sure IMAP setting should be \"turn on\".", strMessageBoxCaption, button, MessageBoxIcon.Warning);
                                         ResetAllConnect();
@@ -278,7 +278,7 @@ namespace QuadeRio
                                 }
                                 else
                                 {
-                                    MessageStatusConnect(-1);
+                                    MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                     MessageBoxButtons button = MessageBoxButtons.OK;
                                     MessageBox.Show("Error authenticating. Please enter full email address along with \"@yourdomain.com\" & its password.\r\nMake sure IMAP setting should be \"turn on\".", strMessageBoxCaption, button, MessageBoxIcon.Warning);
                                     ResetAllConnect();
@@ -297,7 +297,7 @@ namespace QuadeRio
                     ImapClient client = null;
                     try
                     {
-                        MessageStatusConnect(0);
+                        MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                         string temp_strMailUserName = strMailUserName;
                         // Three regional hosts are tried in order, and strSourceIMAP records the
                         // first one that answers the inbox lookup.
@@ -312,13 +312,13 @@ namespace QuadeRio
                         client.Dispose();
                         strSourceIMAP = "imap.mail.us-east-1.awsapps.com";
                         ResetAllConnect();
-                        MessageStatusConnect(1);
+                        MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                     }
                     catch
                     {
                         try
                         {
-                            MessageStatusConnect(0);
+                            MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                             client.Dispose();
                             client = new ImapClient("imap.mail.us-west-2.awsapps.com", iPortNoSource, strMailUserName, strMailPassword);
                             client.Timeout = 10000;
@@ -331,13 +331,13 @@ namespace QuadeRio
                             client.Dispose();
                             strSourceIMAP = "imap.mail.us-west-2.awsapps.com";
                             ResetAllConnect();
-                            MessageStatusConnect(1);
+                            MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                         }
                         catch
                         {
                             try
                             {
-                                MessageStatusConnect(0);
+                                MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                 client.Dispose();
                                 client = new ImapClient("imap.mail.eu-west-1.awsapps.com", iPortNoSource, strMailUserName, strMailPassword);
                                 client.Timeout = 10000;
@@ -350,12 +350,12 @@ namespace QuadeRio
                                 client.Dispose();
                                 strSourceIMAP = "imap.mail.eu-west-1.awsapps.com";
                                 ResetAllConnect();
-                                MessageStatusConnect(1);
+                                MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                             }
                             catch
                             {
                                 // The message appears only after every host has failed.
-                                MessageStatusConnect(-1);
+                                MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                 MessageBoxButtons button = MessageBoxButtons.OK;
                                 MessageBox.Show("Error authenticating. Please enter full email address along with \"@yourdomain.com\" & its password.\r\nMake sure IMAP setting should be \"turn on\".", strMessageBoxCaption, button, MessageBoxIcon.Warning);
                                 ResetAllConnect();
@@ -389,7 +389,7 @@ namespace QuadeRio
                         {
                             if (iListViewSelectedIndex == 19)
                             {
-                                MessageStatusConnect(0);
+                                MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                 string temp_strMailUserName = strMailUserName;
                                 // This route always uses SSL, on the port taken from the source
                                 // settings.
@@ -403,9 +403,9 @@ namespace QuadeRio
                                     strLoginName = "myworldclient.com";
                                 // The host comes straight from the server box, and strDomainName
                                 // keeps it on success.
-                                bool success1 = clientImapChilkat.Connect(textBoxIMAPSource.Text);
+                                bool successConnect = clientImapChilkat.Connect(textBoxIMAPSource.Text);
                                 bool successForLogin = true;
-                                if (success1)
+                                if (successConnect)
                                 {
                                     successForLogin = clientImapChilkat.Login(strMailUserName, strMailPassword);
                                     if (successForLogin)
@@ -417,12 +417,12 @@ namespace QuadeRio
                                         strMailUserName = temp_strMailUserName;
                                         strDomainName = textBoxIMAPSource.Text;
                                         ResetAllConnect();
-                                        MessageStatusConnect(1);
+                                        MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                                     }
                                 }
                                 // A failed connect and a failed login show the same guidance. Both
                                 // end with status -1.
-                                if (success1)
+                                if (successConnect)
                                 {
                                     if (!successForLogin)
                                     {
@@ -434,7 +434,7 @@ namespace QuadeRio
                                         }
                                         catch { }
                                         ResetAllConnect();
-                                        MessageStatusConnect(-1);
+                                        MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                         return;
                                     }
                                 }
@@ -448,7 +448,7 @@ namespace QuadeRio
                                     }
                                     catch { }
                                     ResetAllConnect();
-                                    MessageStatusConnect(-1);
+                                    MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                     return;
                                 }
                             }
@@ -456,12 +456,12 @@ namespace QuadeRio
                             {
                                 // There are two passes. Pass 0 uses the configured port. Pass 1
                                 // retries on port 143 and still requests SSL.
-                                for (int matchIMAPisWork = 0; matchIMAPisWork < 2; matchIMAPisWork++)
+                                for (int iPass = 0; iPass < 2; iPass++)
                                 {
-                                    MessageStatusConnect(0);
+                                    MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                     string temp_strMailUserName = strMailUserName;
                                     clientImapChilkat.Ssl = true;
-                                    if (matchIMAPisWork == 1)
+                                    if (iPass == 1)
                                         clientImapChilkat.Port = 143;
                                     else
                                         clientImapChilkat.Port = iPortNoSource;
@@ -473,9 +473,9 @@ namespace QuadeRio
                                         strLoginName = "myworldclient.com";
                                     // The fixed webmail host is tried first. The domain-derived
                                     // hosts are tried only if it fails.
-                                    bool success1 = clientImapChilkat.Connect("webmail01.myworldclient.com");
+                                    bool successConnect = clientImapChilkat.Connect("webmail01.myworldclient.com");
                                     bool successForLogin = true;
-                                    if (success1)
+                                    if (successConnect)
                                     {
                                         if (strMailUserName.ToLower().Trim().Contains("@" + strLoginName))
                                             successForLogin = clientImapChilkat.Login(strMailUserName, strMailPassword);
@@ -491,26 +491,26 @@ namespace QuadeRio
                                             strMailUserName = temp_strMailUserName;
                                             strDomainName = ("webmail01.myworldclient.com");
                                             ResetAllConnect();
-                                            MessageStatusConnect(1);
+                                            MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                                             break;
                                         }
                                     }
                                     // After a failure on the fixed host, "mail.<domain>" is tried,
                                     // then "imap.<domain>". strDomainName records whichever one
                                     // connects.
-                                    if (!success1 || !successForLogin)
+                                    if (!successConnect || !successForLogin)
                                     {
                                         try { clientImapChilkat.Disconnect(); } catch { }
-                                        success1 = clientImapChilkat.Connect("mail." + strLoginName);
-                                        if (success1)
+                                        successConnect = clientImapChilkat.Connect("mail." + strLoginName);
+                                        if (successConnect)
                                             strDomainName = "mail." + strLoginName;
                                         else
                                         {
-                                            success1 = clientImapChilkat.Connect("imap." + strLoginName);
-                                            if (success1)
+                                            successConnect = clientImapChilkat.Connect("imap." + strLoginName);
+                                            if (successConnect)
                                                 strDomainName = "imap." + strLoginName;
                                         }
-                                        if (success1)
+                                        if (successConnect)
                                         {
                                             if (strMailUserName.ToLower().Trim().Contains("@" + strLoginName))
                                                 successForLogin = clientImapChilkat.Login(strMailUserName, strMailPassword);
@@ -523,9 +523,9 @@ namespace QuadeRio
                                             // mailbox listing below decides whether pass 1 runs.
                                             if (!successForLogin)
                                             {
-                                                if (matchIMAPisWork == 1)
+                                                if (iPass == 1)
                                                 {
-                                                    MessageStatusConnect(-1);
+                                                    MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                                     MessageBoxButtons button = MessageBoxButtons.OK;
                                                     MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\nMake sure IMAP setting should be \"turn on\".", strMessageBoxCaption, button, MessageBoxIcon.Warning);
                                                     ResetAllConnect();
@@ -542,7 +542,7 @@ namespace QuadeRio
                                             {
                                                 // A success on pass 1 saves port 143 as the source
                                                 // port for later connections.
-                                                if (matchIMAPisWork == 1)
+                                                if (iPass == 1)
                                                     iPortNoSource = 143;
                                             }
                                             Chilkat.Mailboxes mailboxList = clientImapChilkat.ListMailboxes("", "*");
@@ -552,9 +552,8 @@ namespace QuadeRio
                                             { continue; }
                                             clientImapChilkat.Disconnect();
                                             strMailUserName = temp_strMailUserName;
-                                            strDomainName = strDomainName;
                                             ResetAllConnect();
-                                            MessageStatusConnect(1);
+                                            MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                                             break;
                                         }
                                         else
@@ -562,7 +561,7 @@ namespace QuadeRio
                                             // Only the second pass reports a connection failure. A
                                             // failure on the first pass simply starts the port 143
                                             // pass.
-                                            if (matchIMAPisWork == 1)
+                                            if (iPass == 1)
                                             {
                                                 MessageBoxButtons button = MessageBoxButtons.OK;
                                                 MessageBox.Show("Unable to connect. Check your internet connection. If still problem persists you need to off Windows Firewall.", strMessageBoxCaption, button, MessageBoxIcon.Error);
@@ -573,7 +572,7 @@ namespace QuadeRio
                                                 catch
                                                 { }
                                                 ResetAllConnect();
-                                                MessageStatusConnect(-1);
+                                                MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                                 return;
                                             }
                                         }
@@ -593,7 +592,7 @@ namespace QuadeRio
                             }
                             catch { }
                             ResetAllConnect();
-                            MessageStatusConnect(-1);
+                            MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                             return;
                         }
                     }
@@ -610,17 +609,17 @@ namespace QuadeRio
                         return;
                     iReadingMethod = 0;
                     ImapClient client = null;
-                    string temp_strMailUserName1 = strMailUserName;
+                    string strEmailDomain = strMailUserName;
                     try
                     {
                         string domain = string.Empty;
-                        MessageStatusConnect(0);
+                        MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                         string temp_strMailUserName = strMailUserName;
                         int indexOfAT = temp_strMailUserName.IndexOf('@');
                         if (indexOfAT != -1)
                         {
                             domain = temp_strMailUserName.Substring(indexOfAT + 1);
-                            temp_strMailUserName1 = domain;
+                            strEmailDomain = domain;
                         }
                         domain = "mail." + domain;
                         client = new ImapClient(domain, iPortNoSource, temp_strMailUserName, strMailPassword);
@@ -637,13 +636,13 @@ namespace QuadeRio
                         strMailUserName = temp_strMailUserName;
                         strSourceIMAP = domain;
                         ResetAllConnect();
-                        MessageStatusConnect(1);
+                        MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                     }
                     catch
                     {
                         try
                         {
-                            MessageStatusConnect(0);
+                            MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                             client.Dispose();
                             // The second try uses strLoginName as it is currently held, with a
                             // leading "mail." removed from it.
@@ -659,16 +658,16 @@ namespace QuadeRio
                             client.Dispose();
                             strSourceIMAP = strLoginName;
                             ResetAllConnect();
-                            MessageStatusConnect(1);
+                            MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                         }
                         catch
                         {
                             try
                             {
-                                MessageStatusConnect(0);
+                                MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                 client.Dispose();
                                 // The third try connects to the bare email domain taken above.
-                                strLoginName = temp_strMailUserName1;
+                                strLoginName = strEmailDomain;
                                 client = new ImapClient(strLoginName, iPortNoSource, strMailUserName, strMailPassword);
                                 client.Timeout = 15000;
                                 if (checkBoxProxy.Checked)
@@ -680,11 +679,11 @@ namespace QuadeRio
                                 client.Dispose();
                                 strSourceIMAP = strLoginName;
                                 ResetAllConnect();
-                                MessageStatusConnect(1);
+                                MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                             }
                             catch
                             {
-                                MessageStatusConnect(-1);
+                                MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                 MessageBoxButtons button = MessageBoxButtons.OK;
                                 // The guidance text depends on the selected provider. Selection 34
                                 // gets the server-name hint.
@@ -712,7 +711,7 @@ namespace QuadeRio
                     ImapClient client = null;
                     try
                     {
-                        MessageStatusConnect(0);
+                        MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                         string temp_strMailUserName = strMailUserName;
                         client = new ImapClient("imap.notes.na.collabserv.com", iPortNoSource, strMailUserName, strMailPassword);
                         client.Timeout = 10000;
@@ -727,13 +726,13 @@ namespace QuadeRio
                         client.Dispose();
                         strSourceIMAP = "imap.notes.na.collabserv.com";
                         ResetAllConnect();
-                        MessageStatusConnect(1);
+                        MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                     }
                     catch
                     {
                         try
                         {
-                            MessageStatusConnect(0);
+                            MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                             client.Dispose();
                             client = new ImapClient("imap.notes.ap.collabserv.com", iPortNoSource, strMailUserName, strMailPassword);
                             client.Timeout = 10000;
@@ -747,13 +746,13 @@ namespace QuadeRio
                             client.Dispose();
                             strSourceIMAP = "imap.notes.ap.collabserv.com";
                             ResetAllConnect();
-                            MessageStatusConnect(1);
+                            MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                         }
                         catch
                         {
                             try
                             {
-                                MessageStatusConnect(0);
+                                MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                 client.Dispose();
                                 client = new ImapClient("imap.notes.ce.collabserv.com", iPortNoSource, strMailUserName, strMailPassword);
                                 client.Timeout = 10000;
@@ -767,11 +766,11 @@ namespace QuadeRio
                                 client.Dispose();
                                 strSourceIMAP = "imap.notes.ce.collabserv.com";
                                 ResetAllConnect();
-                                MessageStatusConnect(1);
+                                MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                             }
                             catch
                             {
-                                MessageStatusConnect(-1);
+                                MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                 MessageBoxButtons button = MessageBoxButtons.OK;
                                 MessageBox.Show("Error authenticating. Please enter full email address along with \"@yourdomain.com\" & its password.\r\nMake sure IMAP setting should be \"turn on\".", strMessageBoxCaption, button, MessageBoxIcon.Warning);
                                 ResetAllConnect();
@@ -794,7 +793,7 @@ namespace QuadeRio
                             Pop3Client client = null;
                             try
                             {
-                                MessageStatusConnect(0);
+                                MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                 string temp_strMailUserName = strMailUserName;
                                 if (strMailUserName.ToLower().Trim().Contains(strEmailEnding))
                                     client = new Pop3Client(textBoxIMAPSource.Text, iPortNoSource, temp_strMailUserName, strMailPassword);
@@ -815,14 +814,14 @@ namespace QuadeRio
                                 strMailUserName = temp_strMailUserName;
                                 strSourceIMAP = textBoxIMAPSource.Text;
                                 ResetAllConnect();
-                                MessageStatusConnect(1);
+                                MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                             }
 
-                            catch (Exception ex)
+                            catch (Exception)
                             {
                                 try
                                 {
-                                    MessageStatusConnect(0);
+                                    MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                     client.Dispose();
                                     // The retry uses the name exactly as entered, so an ending the
                                     // server rejected is dropped.
@@ -837,11 +836,11 @@ namespace QuadeRio
                                     client.Dispose();
                                     strSourceIMAP = textBoxIMAPSource.Text;
                                     ResetAllConnect();
-                                    MessageStatusConnect(1);
+                                    MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                                 }
-                                catch (Exception exP)
+                                catch (Exception)
                                 {
-                                    MessageStatusConnect(-1);
+                                    MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                     MessageBoxButtons button = MessageBoxButtons.OK;
                                     MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\nPlease check respective help by clicking [?] option.\r\n\nMake sure POP3 settings are enabled.", strMessageBoxCaption, button, MessageBoxIcon.Warning);
                                     // After the warning, a help page for the selected provider
@@ -870,7 +869,7 @@ namespace QuadeRio
                             ImapClient client = null;
                             try
                             {
-                                MessageStatusConnect(0);
+                                MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                 string temp_strMailUserName = strMailUserName;
                                 // The ending rule is the same as for POP3: it is appended only
                                 // when missing, and the longer name is kept on success.
@@ -891,14 +890,14 @@ namespace QuadeRio
                                 strMailUserName = temp_strMailUserName;
                                 strSourceIMAP = textBoxIMAPSource.Text;
                                 ResetAllConnect();
-                                MessageStatusConnect(1);
+                                MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                             }
 
-                            catch (Exception ex)
+                            catch (Exception)
                             {
                                 try
                                 {
-                                    MessageStatusConnect(0);
+                                    MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                     client.Dispose();
                                     // The second try uses the unmodified name, and adds the
                                     // combined SSL options when a proxy is used.
@@ -913,11 +912,11 @@ namespace QuadeRio
                                     client.Dispose();
                                     strSourceIMAP = textBoxIMAPSource.Text;
                                     ResetAllConnect();
-                                    MessageStatusConnect(1);
+                                    MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                                 }
-                                catch (Exception exP)
+                                catch (Exception)
                                 {
-                                    MessageStatusConnect(-1);
+                                    MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                     MessageBoxButtons button = MessageBoxButtons.OK;
                                     if (iListViewSelectedIndex == 0 || iListViewSelectedIndex == 1)
                                     {
@@ -956,7 +955,7 @@ namespace QuadeRio
                         ImapClient client = null;
                         try
                         {
-                            MessageStatusConnect(0);
+                            MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                             string temp_strMailUserName = strMailUserName;
                             // This path is the same as the IMAP product path: the ending is
                             // appended first, and the name as typed is tried second.
@@ -977,14 +976,14 @@ namespace QuadeRio
                             strMailUserName = temp_strMailUserName;
                             strSourceIMAP = textBoxIMAPSource.Text;
                             ResetAllConnect();
-                            MessageStatusConnect(1);
+                            MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                         }
 
-                        catch (Exception ex)
+                        catch (Exception)
                         {
                             try
                             {
-                                MessageStatusConnect(0);
+                                MessageStatusConnect(ConnectStatusType.ConnectingMailServer);
                                 client.Dispose();
                                 client = new ImapClient(textBoxIMAPSource.Text, iPortNoSource, strMailUserName, strMailPassword);
                                 if (checkBoxProxy.Checked)
@@ -997,11 +996,11 @@ namespace QuadeRio
                                 client.Dispose();
                                 strSourceIMAP = textBoxIMAPSource.Text;
                                 ResetAllConnect();
-                                MessageStatusConnect(1);
+                                MessageStatusConnect(ConnectStatusType.ConnectSuccessfully);
                             }
-                            catch (Exception exP)
+                            catch (Exception)
                             {
-                                MessageStatusConnect(-1);
+                                MessageStatusConnect(ConnectStatusType.ConnectingIMAPError);
                                 MessageBoxButtons button = MessageBoxButtons.OK;
                                 if (iListViewSelectedIndex == 0 || iListViewSelectedIndex == 1)
                                 {

@@ -51,7 +51,7 @@ namespace QuadeRio
             }
             else
             {
-                ImapClient Client = null;
+                ImapClient client = null;
                 iWritingMethod = 0;
                 try
                 {
@@ -62,21 +62,21 @@ namespace QuadeRio
                         // The prompt depends on the account type index. For an index not listed
                         // here, the box is shown with an empty message.
                         string strMsg = string.Empty;
-                        if (iCurrentComboBoxSavingTypeIndex == 18)
+                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail)
                             strMsg = "Please enter valid Gmail Address & its Password";
-                        else if (iCurrentComboBoxSavingTypeIndex == 27)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                             strMsg = "Please enter valid G Suite Address & its Password";
-                        else if (iCurrentComboBoxSavingTypeIndex == 20)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
                             strMsg = "Please enter valid Yahoo Address & its Password";
-                        else if (iCurrentComboBoxSavingTypeIndex == 21)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                             strMsg = "Please enter valid Rediffmail Address & its Password";
-                        else if (iCurrentComboBoxSavingTypeIndex == 28)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                             strMsg = "Please enter valid IBM Verse Address & its Password";
-                        else if (iCurrentComboBoxSavingTypeIndex == 29)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
                             strMsg = "Please enter valid Amazon WorkMail Address & its Password";
-                        else if (iCurrentComboBoxSavingTypeIndex == 30)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp)
                             strMsg = "Please enter valid IceWarp Address & its Password";
-                        else if (iCurrentComboBoxSavingTypeIndex == 31)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                             strMsg = "Please enter valid Email Address & its Password";
 
                         MessageBoxButtons btnO = MessageBoxButtons.OK;
@@ -92,7 +92,7 @@ namespace QuadeRio
                     // For index 21 the folder name has hyphens and spaces replaced with
                     // underscores. For example, "My-Mail Box" becomes "My_Mail_Box". This rewrite
                     // is not repeated in the fallback attempts.
-                    if (iCurrentComboBoxSavingTypeIndex == 21)
+                    if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                     {
                         strFolderName = txtPath.Text;
                         strFolderName = strFolderName.Replace("-", "_");
@@ -103,51 +103,51 @@ namespace QuadeRio
                     {
                         MessageStatus(-1);
 
-                        string strEmailAdd = string.Empty;
+                        string strEmailSuffix = string.Empty;
 
-                        if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                         {
-                            strEmailAdd = "@gmail.com";
+                            strEmailSuffix = "@gmail.com";
                             strHostTarget = "imap.gmail.com";
                             iPortNoTarget = 993;
                         }
-                        else if (iCurrentComboBoxSavingTypeIndex == 20)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
                         {
-                            strEmailAdd = "@yahoo.com";
+                            strEmailSuffix = "@yahoo.com";
                             strHostTarget = "imap.mail.yahoo.com";
                             iPortNoTarget = 993;
                         }
-                        else if (iCurrentComboBoxSavingTypeIndex == 21)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
                         {
-                            strEmailAdd = "@rediffmailpro.com";
+                            strEmailSuffix = "@rediffmailpro.com";
                             strHostTarget = "imap.rediffmailpro.com";
                             iPortNoTarget = 993;
                         }
-                        else if (iCurrentComboBoxSavingTypeIndex == 28)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                         {
-                            strEmailAdd = "";
+                            strEmailSuffix = "";
                             strHostTarget = "imap.notes.na.collabserv.com";
                             iPortNoTarget = 993;
                         }
-                        else if (iCurrentComboBoxSavingTypeIndex == 29)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
                         {
-                            strEmailAdd = "";
+                            strEmailSuffix = "";
                             strHostTarget = "imap.mail.us-east-1.awsapps.com";
                             iPortNoTarget = 993;
                         }
-                        else if (iCurrentComboBoxSavingTypeIndex == 30)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp)
                         {
-                            strEmailAdd = "";
+                            strEmailSuffix = "";
                             int iIndex = textBoxOffice365Email.Text.IndexOf('@');
                             if (iIndex != -1)
                                 strHostTarget = textBoxOffice365Email.Text.Substring(iIndex + 1);
                             iPortNoTarget = 993;
                         }
-                        else if (iCurrentComboBoxSavingTypeIndex == 31)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                         {
                             if (textBoxIMAP.Text.Trim() == String.Empty || textBoxPortNo.Text.Trim() == String.Empty)
                             {
-                                string strMsg = string.Empty;
+                                string strMsg;
                                 if (textBoxIMAP.Text.Trim() == String.Empty)
                                     strMsg = "Please enter valid IMAP Host";
                                 else
@@ -159,7 +159,7 @@ namespace QuadeRio
                                 ResetAll();
                                 return;
                             }
-                            strEmailAdd = "";
+                            strEmailSuffix = "";
                             strHostTarget = textBoxIMAP.Text;
                             // TryParse leaves iPortNoTarget at 0 when the text is not numeric. The
                             // check above only rejects blank text.
@@ -170,34 +170,34 @@ namespace QuadeRio
                         strMailPasswordTarget = textBoxOffice365Pwd.Text;
 
                         string strUserName = strMailUserNameTarget;
-                        if (strMailUserNameTarget.ToLower().Trim().Contains(strEmailAdd))
+                        if (strMailUserNameTarget.ToLower().Trim().Contains(strEmailSuffix))
                         {
-                            Client = new ImapClient(strHostTarget, iPortNoTarget, strUserName, strMailPasswordTarget);
+                            client = new ImapClient(strHostTarget, iPortNoTarget, strUserName, strMailPasswordTarget);
                         }
                         else
                         {
-                            Client = new ImapClient(strHostTarget, iPortNoTarget, strUserName + strEmailAdd, strMailPasswordTarget);
+                            client = new ImapClient(strHostTarget, iPortNoTarget, strUserName + strEmailSuffix, strMailPasswordTarget);
                             // Keeps the completed address, so that strMailUserNameTarget holds the
                             // full sign-in name for the fallback attempts and once authentication
                             // succeeds.
-                            strUserName += strEmailAdd;
+                            strUserName += strEmailSuffix;
                             strMailUserNameTarget = strUserName;
                         }
 
                         // Timeout in milliseconds (15 seconds), so a host that is unreachable
                         // fails over to the next attempt instead of hanging.
-                        Client.Timeout = 15000;
+                        client.Timeout = 15000;
 
                         // This is the first server round trip, so bad credentials or a bad host
                         // throw here and go to the fallback path.
-                        Client.GetFolderInfo("inbox");
+                        client.GetFolderInfo("inbox");
 
                         /* Create Folder if not exist */
-                        if (iCurrentComboBoxSavingTypeIndex != 21 && !Client.ExistFolder(strFolderName))
+                        if (iCurrentComboBoxSavingTypeIndex != (int)OutputSaveType.Rediffmail && !client.ExistFolder(strFolderName))
                         {
                             try
                             {
-                                Client.CreateFolder(strFolderName);
+                                client.CreateFolder(strFolderName);
                             }
                             catch
                             {
@@ -207,14 +207,14 @@ namespace QuadeRio
                                 // uses the prefixed name. For example, a path of "Backup" becomes
                                 // "INBOX.Backup".
                                 strFolderName = "INBOX." + strFolderName;
-                                Client.CreateFolder(strFolderName);
+                                client.CreateFolder(strFolderName);
                                 UpdatePath(strFolderName);
                                 blFlatFolderHierarchy = true;
                             }
 
                         }
 
-                        Client.Dispose();
+                        client.Dispose();
                         /// End Authentication
 
                         strMailUserNameTarget = strUserName;
@@ -224,12 +224,12 @@ namespace QuadeRio
                         // First fallback. For indexes 28 and 29, the host moves to another
                         // regional server. Every other index retries the same host and port once
                         // more.
-                        if (iCurrentComboBoxSavingTypeIndex == 28)
+                        if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
                         {
                             strHostTarget = "imap.notes.ap.collabserv.com";
                             iPortNoTarget = 993;
                         }
-                        else if (iCurrentComboBoxSavingTypeIndex == 29)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
                         {
                             strHostTarget = "imap.mail.eu-west-1.awsapps.com";
                             iPortNoTarget = 993;
@@ -242,43 +242,43 @@ namespace QuadeRio
                             // index 21.
                             strFolderName = txtPath.Text;
 
-                            Client.Dispose();
-                            Client = new ImapClient(strHostTarget, iPortNoTarget, strMailUserNameTarget, strMailPasswordTarget);
-                            Client.Timeout = 15000;
+                            client.Dispose();
+                            client = new ImapClient(strHostTarget, iPortNoTarget, strMailUserNameTarget, strMailPasswordTarget);
+                            client.Timeout = 15000;
 
-                            Client.GetFolderInfo("inbox");
+                            client.GetFolderInfo("inbox");
 
                             /* Create Folder if not exist */
-                            if (iCurrentComboBoxSavingTypeIndex != 21 && !Client.ExistFolder(strFolderName))
+                            if (iCurrentComboBoxSavingTypeIndex != (int)OutputSaveType.Rediffmail && !client.ExistFolder(strFolderName))
                             {
                                 try
                                 {
-                                    Client.CreateFolder(strFolderName);
+                                    client.CreateFolder(strFolderName);
                                 }
                                 catch
                                 {
                                     strFolderName = "INBOX." + strFolderName;
-                                    Client.CreateFolder(strFolderName);
+                                    client.CreateFolder(strFolderName);
                                     UpdatePath(strFolderName);
                                     blFlatFolderHierarchy = true;
                                 }
 
                             }
 
-                            Client.Dispose();
+                            client.Dispose();
                             /// End Authentication
                         }
                         catch (Exception)
                         {
                             /* us-west-2 */
-                            if (iCurrentComboBoxSavingTypeIndex != 29)
+                            if (iCurrentComboBoxSavingTypeIndex != (int)OutputSaveType.Amazon_WorkMail)
                             {
                                 MessageBoxButtons btnO = MessageBoxButtons.OK;
-                                if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                     MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\nMake sure these setting should be \"turn on\", If not Open below link :\r\n\r\nhttps://www.google.com/settings/security/lesssecureapps & \"turn on\" access", strMessageBoxCaption, btnO, MessageBoxIcon.Exclamation);
-                                else if (iCurrentComboBoxSavingTypeIndex == 20)
+                                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
                                     MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\nMake sure these setting should be \"turn on\", If not Open below link :\r\n\r\nhttps://login.yahoo.com/account/security & Go to Allow apps that use less secure sign-in & \"turn on\" access", strMessageBoxCaption, btnO, MessageBoxIcon.Exclamation);
-                                else if (iCurrentComboBoxSavingTypeIndex == 21 || iCurrentComboBoxSavingTypeIndex == 28 || iCurrentComboBoxSavingTypeIndex == 29 || iCurrentComboBoxSavingTypeIndex == 30 || iCurrentComboBoxSavingTypeIndex == 31)
+                                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                                     MessageBox.Show("Error authenticating. Please enter valid email address, password, IMAP Host & IMAP Port No.\r\nPlease check respective help by clicking [?] option.\r\n\nMake sure IMAP settings are enabled.", strMessageBoxCaption, btnO, MessageBoxIcon.Exclamation);
 
                                 checkBoxBatchModeTarget.Checked = false;
@@ -290,40 +290,40 @@ namespace QuadeRio
                             iPortNoTarget = 993;
                             try
                             {
-                                Client.Dispose();
-                                Client = new ImapClient(strHostTarget, iPortNoTarget, strMailUserNameTarget, strMailPasswordTarget);
-                                Client.Timeout = 15000;
+                                client.Dispose();
+                                client = new ImapClient(strHostTarget, iPortNoTarget, strMailUserNameTarget, strMailPasswordTarget);
+                                client.Timeout = 15000;
 
-                                Client.GetFolderInfo("inbox");
+                                client.GetFolderInfo("inbox");
 
                                 /* Create Folder if not exist */
-                                if (iCurrentComboBoxSavingTypeIndex != 21 && !Client.ExistFolder(strFolderName))
+                                if (iCurrentComboBoxSavingTypeIndex != (int)OutputSaveType.Rediffmail && !client.ExistFolder(strFolderName))
                                 {
                                     try
                                     {
-                                        Client.CreateFolder(strFolderName);
+                                        client.CreateFolder(strFolderName);
                                     }
                                     catch
                                     {
                                         strFolderName = "INBOX." + strFolderName;
-                                        Client.CreateFolder(strFolderName);
+                                        client.CreateFolder(strFolderName);
                                         UpdatePath(strFolderName);
                                         blFlatFolderHierarchy = true;
                                     }
 
                                 }
 
-                                Client.Dispose();
+                                client.Dispose();
                                 /// End Authentication
                             }
                             catch
                             {
                                 MessageBoxButtons btnO = MessageBoxButtons.OK;
-                                if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27)
+                                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
                                     MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\nMake sure these setting should be \"turn on\", If not Open below link :\r\n\r\nhttps://www.google.com/settings/security/lesssecureapps & \"turn on\" access", strMessageBoxCaption, btnO, MessageBoxIcon.Exclamation);
-                                else if (iCurrentComboBoxSavingTypeIndex == 20)
+                                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
                                     MessageBox.Show("Error authenticating. Please enter valid email address & its password.\r\nMake sure these setting should be \"turn on\", If not Open below link :\r\n\r\nhttps://login.yahoo.com/account/security & Go to Allow apps that use less secure sign-in & \"turn on\" access", strMessageBoxCaption, btnO, MessageBoxIcon.Exclamation);
-                                else if (iCurrentComboBoxSavingTypeIndex == 21 || iCurrentComboBoxSavingTypeIndex == 28 || iCurrentComboBoxSavingTypeIndex == 29 || iCurrentComboBoxSavingTypeIndex == 30 || iCurrentComboBoxSavingTypeIndex == 31)
+                                else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                                     MessageBox.Show("Error authenticating. Please enter valid email address, password, IMAP Host & IMAP Port No.\r\nPlease check respective help by clicking [?] option.\r\n\nMake sure IMAP settings are enabled.", strMessageBoxCaption, btnO, MessageBoxIcon.Exclamation);
 
                                 checkBoxBatchModeTarget.Checked = false;
@@ -417,17 +417,17 @@ namespace QuadeRio
         {
             try
             {
-                if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 27 ||
-                    iCurrentComboBoxSavingTypeIndex == 20 || iCurrentComboBoxSavingTypeIndex == 21 ||
-                    iCurrentComboBoxSavingTypeIndex == 28 || iCurrentComboBoxSavingTypeIndex == 29 ||
-                    iCurrentComboBoxSavingTypeIndex == 30 || iCurrentComboBoxSavingTypeIndex == 31)
+                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite ||
+                    iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail ||
+                    iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail ||
+                    iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                 {
                     if (!checkBoxChilkatSave.Checked)
                         GmailOption();
                     else
                         IMAPOption();
                 }
-                else if (iCurrentComboBoxSavingTypeIndex == 19 || iCurrentComboBoxSavingTypeIndex == 24)
+                else if (iCurrentComboBoxSavingTypeIndex == 19 || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Microsoft365)
                     Office365Option();
                 else if (iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26)
                     ExchangeServerOption();
@@ -548,12 +548,12 @@ namespace QuadeRio
                     }
                     checkBoxChilkatSave.Enabled = true;
                     /// Office365/GMail Options - To Make it Same when Reseting
-                    if (iCurrentComboBoxSavingTypeIndex == 18 || iCurrentComboBoxSavingTypeIndex == 19 ||
-                        iCurrentComboBoxSavingTypeIndex == 20 || iCurrentComboBoxSavingTypeIndex == 21 ||
-                        iCurrentComboBoxSavingTypeIndex == 24 || 
+                    if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail || iCurrentComboBoxSavingTypeIndex == 19 ||
+                        iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail ||
+                        iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Microsoft365 || 
                         iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26 ||
-                        iCurrentComboBoxSavingTypeIndex == 27 || iCurrentComboBoxSavingTypeIndex == 28 ||
-                        iCurrentComboBoxSavingTypeIndex == 29 || iCurrentComboBoxSavingTypeIndex == 30 || iCurrentComboBoxSavingTypeIndex == 31)
+                        iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM ||
+                        iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp || iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                     {
                         Client = null;
                         TypePST = "Multiple";
@@ -586,7 +586,7 @@ namespace QuadeRio
                             labelPortNo.Visible = false;
                             textBoxPortNo.Visible = false;
                         }
-                        else if (iCurrentComboBoxSavingTypeIndex == 31)
+                        else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                         {
                             labelIMAP.Visible = true;
                             labelPortNo.Visible = true;
@@ -612,7 +612,7 @@ namespace QuadeRio
                         textBoxOffice365Pwd.Visible = false;
                         labelEmailOffice365.Visible = false;
                         labelPwdOffice365.Visible = false;
-                        if(iCurrentComboBoxSavingTypeIndex == 31)
+                        if(iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                         {
                             textBoxIMAP.Visible = false;
                             textBoxPortNo.Visible = false;
@@ -750,7 +750,7 @@ namespace QuadeRio
                     else
                         MessageStatus(-1);
 
-                    NetworkCredential nc = new NetworkCredential(textBoxOffice365Email.Text, textBoxOffice365Pwd.Text, "");
+                    NetworkCredential credentials = new NetworkCredential(textBoxOffice365Email.Text, textBoxOffice365Pwd.Text, "");
                     List<string> exchangeDomains = new List<string>();
                     exchangeDomains.Add("https://outlook.office365.com/EWS/Exchange.asmx");
                     exchangeDomains.Add("https://outlook.office.de/EWS/Exchange.asmx");
@@ -765,7 +765,7 @@ namespace QuadeRio
                     {
                         try
                         {
-                            Client = EWSClient.GetEWSClient(exchangeDomains[i], nc);
+                            Client = EWSClient.GetEWSClient(exchangeDomains[i], credentials);
                             break;
                         }
                         catch
@@ -887,7 +887,7 @@ namespace QuadeRio
                     string strUrl = "https://" + textBoxIMAP.Text + "/ews/exchange.asmx";
 
                     int index = textBoxOffice365Email.Text.IndexOf("\\");
-                    string strUserName = string.Empty;
+                    string strUserName;
                     string strDomain = string.Empty;
                     if (index != -1)
                     {
