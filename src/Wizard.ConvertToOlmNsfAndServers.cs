@@ -52,11 +52,11 @@ namespace QuadeRio
                     // one source. Each gets its own archive and cleanup.
                     if ((blOffice365Admin) || (checkBoxBatchMode.Checked))
                     {
-                        string[] subSubdirectoryEntries = Directory.GetDirectories(strSourcePath, "*.*", System.IO.SearchOption.TopDirectoryOnly);
-                        for (int iCurrentSubSubdirectory = 0; iCurrentSubSubdirectory < subSubdirectoryEntries.Length; iCurrentSubSubdirectory++)
+                        string[] subdirectoryEntries = Directory.GetDirectories(strSourcePath, "*.*", System.IO.SearchOption.TopDirectoryOnly);
+                        for (int iCurrentSubdirectory = 0; iCurrentSubdirectory < subdirectoryEntries.Length; iCurrentSubdirectory++)
                         {
-                            string oOutputPath = string.Empty;
-                            strSourcePath = subSubdirectoryEntries[iCurrentSubSubdirectory];
+                            string strOutputPath = string.Empty;
+                            strSourcePath = subdirectoryEntries[iCurrentSubdirectory];
                             MessageStatusZimbra(-1);
                             try
                             {
@@ -64,11 +64,11 @@ namespace QuadeRio
                                 // same minute, at the same hour on either side of noon, produce
                                 // the same file name.
                                 string filename = "Outlook for Mac Archive_" + DateTime.Now.ToString("dd-MM-yyyy hh-mm") + ".olm";
-                                oOutputPath = strSourcePath + "\\" + filename;
+                                strOutputPath = strSourcePath + "\\" + filename;
 
                                 // A failure for one subfolder ends the run before its working
                                 // folder is deleted, and is shown by the outer handler.
-                                CreateOLMFile(strSourcePath, oOutputPath);
+                                CreateOLMFile(strSourcePath, strOutputPath);
                             }
                             catch { throw; }
 
@@ -127,7 +127,7 @@ namespace QuadeRio
                     strConvertTo = "Conversion aborted.";
                 else
                     strConvertTo = "Conversion completed successfully.";
-                string strDestinationPath = string.Empty;
+                string strDestinationPath;
                 if ((blOffice365Admin) || (checkBoxBatchMode.Checked))
                 {
                     strConvertTo += " Please check destination folder " + txtPath.Text.ToString();
@@ -188,7 +188,7 @@ namespace QuadeRio
             try
             {
                 string strMailPath = string.Empty;
-                string strMailNsfFormat = string.Empty;
+                string strMailTemplate = string.Empty;
                 strActualVersion = string.Empty;
                 try
                 {
@@ -218,7 +218,7 @@ namespace QuadeRio
                     ResetAll();
                     return;
                 }
-                NotesDatabase nNotesDatabase = null;
+                NotesDatabase templateDatabase = null;
                 try
                 {
                     m_Contact = null;
@@ -228,17 +228,17 @@ namespace QuadeRio
                         strMailPath = txtPath.Text;
                         // The template name comes from the installed Notes version computed above.
                         // A single database is made from it only outside batch mode.
-                        strMailNsfFormat = "mail" + strActualVersion + ".ntf";
-                        nNotesDatabase = m_Nsfsession.GetDatabase("", strMailNsfFormat, true);
-                        m_Mail = nNotesDatabase.CreateFromTemplate("", strMailPath, true);
+                        strMailTemplate = "mail" + strActualVersion + ".ntf";
+                        templateDatabase = m_Nsfsession.GetDatabase("", strMailTemplate, true);
+                        m_Mail = templateDatabase.CreateFromTemplate("", strMailPath, true);
                         // The Default entry gets reader access on the new mail database.
                         m_Mail.GrantAccess("Default", ACLLEVEL.ACLLEVEL_READER);
                     }
                 }
                 catch 
                 {
-                    string strErrorNsfCrete = "Unable to create Lotus Notes Mail Nsf. Kindly contact support.";
-                    TopMostMessageBox.Show(strErrorNsfCrete, strMessageBoxCaption, MessageBoxButtons.OK);
+                    string strErrorNsfCreate = "Unable to create Lotus Notes Mail Nsf. Kindly contact support.";
+                    TopMostMessageBox.Show(strErrorNsfCreate, strMessageBoxCaption, MessageBoxButtons.OK);
                     ResetAll();
                     return;
                 }
@@ -250,7 +250,7 @@ namespace QuadeRio
                     // through them.
                     m_Contact = null;
                     m_Mail = null;
-                    nNotesDatabase = null;
+                    templateDatabase = null;
                     m_Nsfsession = null;
                 }
                 catch { }
@@ -259,8 +259,8 @@ namespace QuadeRio
                     strConvertTo = "Conversion aborted.";
                 else
                     strConvertTo = "Conversion completed successfully.";
-                string strLogPath = txtPath.Text.Trim();
-                strConvertTo += " Please check destination folder " + strLogPath;
+                string strTargetPath = txtPath.Text.Trim();
+                strConvertTo += " Please check destination folder " + strTargetPath;
                 #region Writing log in text file
                 try
                 {
@@ -280,11 +280,11 @@ namespace QuadeRio
                     // The destination is the folder holding the NSF path, kept with its trailing
                     // backslash. For example, "C:\Out\mail.nsf" gives "C:\Out\". With no backslash
                     // it stays empty, so Explorer is not opened for it.
-                    int intIndex = txtPath.Text.LastIndexOf('\\');
-                    if (intIndex != -1)
+                    int iLastBackslash = txtPath.Text.LastIndexOf('\\');
+                    if (iLastBackslash != -1)
                     {
                         strDestinationPath = txtPath.Text.Substring(0);
-                        strDestinationPath = strDestinationPath.Remove(intIndex + 1);
+                        strDestinationPath = strDestinationPath.Remove(iLastBackslash + 1);
                     }
                 }
                 else strDestinationPath = txtPath.Text;
@@ -376,7 +376,7 @@ namespace QuadeRio
                     clientImapTargetCK.Port = iPortNoTarget;
 
                     bool bTargetSuccess = clientImapTargetCK.Connect(strHostTarget);
-                    bool bTargetSuccess1 = true;
+                    bool bFolderCreated = true;
 
                     if (bTargetSuccess != true)
                     {
@@ -420,7 +420,7 @@ namespace QuadeRio
 
                             // For these three target indexes, no per-user subfolder or creation
                             // happens. The typed path is used unchanged.
-                            if ((iCurrentComboBoxSavingTypeIndex == 21) || (iCurrentComboBoxSavingTypeIndex == 28) || (iCurrentComboBoxSavingTypeIndex == 31))
+                            if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail))
                             {
                                 if (checkBoxCloudDefaultFoldersSave.Checked == false)
                                     strTargetFolderName = txtPath.Text.ToString();
@@ -443,7 +443,7 @@ namespace QuadeRio
                                 // folder that already exists does not stop the connection from
                                 // counting as ready.
                                 if (checkBoxCloudDefaultFoldersSave.Checked == false)
-                                    bTargetSuccess1 = clientImapTargetCK.CreateMailbox(strTargetFolderName);
+                                    bFolderCreated = clientImapTargetCK.CreateMailbox(strTargetFolderName);
                                 else
                                 {
                                     try
@@ -466,7 +466,7 @@ namespace QuadeRio
                     string strMailbox = string.Empty;
                     if (iWritingMethod == 0)
                     {
-                        clientImapTargetAsp = new ImapClient(strHostTarget, iPortNoTarget, strMailUserNameTarget, strMailPasswordTarget) as ImapClient;
+                        clientImapTargetAsp = new ImapClient(strHostTarget, iPortNoTarget, strMailUserNameTarget, strMailPasswordTarget);
                         // 400000 ms is a 400-second timeout.
                         clientImapTargetAsp.Timeout = 400000;
                         // Auto lets the library choose the security mode for the target port.
@@ -488,7 +488,7 @@ namespace QuadeRio
                                 }
                                
 
-                                if ((iCurrentComboBoxSavingTypeIndex == 21) || (iCurrentComboBoxSavingTypeIndex == 28) || (iCurrentComboBoxSavingTypeIndex==31))
+                                if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM) || (iCurrentComboBoxSavingTypeIndex==(int)OutputSaveType.SmarterMail))
                                 {
                                     if (checkBoxCloudDefaultFoldersSave.Checked == false)
                                         strTargetFolderName = txtPath.Text.ToString();
@@ -572,8 +572,8 @@ namespace QuadeRio
                                                 // Folders are listed with the target name as a
                                                 // filter. An empty result means the folder is
                                                 // missing, so it is created.
-                                                FolderCollection fTempFolders = clientImapTargetX.DownloadFolders(false, null, strTargetFolderName);
-                                                if (fTempFolders.Count == 0)
+                                                FolderCollection matchingFolders = clientImapTargetX.DownloadFolders(false, null, strTargetFolderName);
+                                                if (matchingFolders.Count == 0)
                                                     clientImapTargetX.CreateFolder(strTargetFolderName);
                                             }
                                             else
@@ -654,8 +654,8 @@ namespace QuadeRio
                     {
                         if (checkBoxCloudDefaultFoldersSave.Checked == false)
                         {
-                            FolderCollection fTempFolders = clientImapTargetX.DownloadFolders(false, null, strTargetFolderName);
-                            if (fTempFolders.Count == 0)
+                            FolderCollection matchingFolders = clientImapTargetX.DownloadFolders(false, null, strTargetFolderName);
+                            if (matchingFolders.Count == 0)
                                 clientImapTargetX.CreateFolder(strTargetFolderName);
                         }
                         else
@@ -689,13 +689,13 @@ namespace QuadeRio
                     // and, otherwise, by iWritingMethod.
                     if (checkBoxChilkatSave.Checked == true)
                     {
-                        Chilkat.Imap CK = null;
+                        Chilkat.Imap clientImapTargetCK = null;
                         try
                         {
 
-                            CK = new Chilkat.Imap();
+                            clientImapTargetCK = new Chilkat.Imap();
                             bool success;
-                            success = CK.UnlockComponent("YOUR_CHILKAT_UNLOCK_CODE");
+                            success = clientImapTargetCK.UnlockComponent("YOUR_CHILKAT_UNLOCK_CODE");
                         }
                         catch
                         {
@@ -703,15 +703,15 @@ namespace QuadeRio
                             MessageBox.Show("Error initializing. Please contact support.", strMessageBoxCaption, btn, MessageBoxIcon.Error);
                             return;
                         }
-                        CK.Ssl = true;
-                        CK.Port = iPortNoTarget;
+                        clientImapTargetCK.Ssl = true;
+                        clientImapTargetCK.Port = iPortNoTarget;
 
-                        bool bTargetSuccess = CK.Connect(strHostTarget);
-                        bool bTargetSuccess1 = true;
+                        bool bTargetSuccess = clientImapTargetCK.Connect(strHostTarget);
+                        bool bFolderCreated = true;
 
                         //  Authenticate by sending the IMAP LOGIN command.
                         if (bTargetSuccess == true)
-                            bTargetSuccess = CK.Login(strMailUserNameTarget, strMailPasswordTarget);
+                            bTargetSuccess = clientImapTargetCK.Login(strMailUserNameTarget, strMailPasswordTarget);
                         if (bTargetSuccess == true)
                         {
                             string strTargetFolderName = txtPath.Text.ToString();
@@ -734,7 +734,7 @@ namespace QuadeRio
                                     }
 
 
-                                    if ((iCurrentComboBoxSavingTypeIndex == 21) || (iCurrentComboBoxSavingTypeIndex == 28) || (iCurrentComboBoxSavingTypeIndex == 31))
+                                    if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail))
                                     {
                                         if (checkBoxCloudDefaultFoldersSave.Checked == false)
                                             strTargetFolderName = txtPath.Text.ToString();
@@ -742,7 +742,7 @@ namespace QuadeRio
                                         {
                                             try
                                             {
-                                                CK.DeleteMailbox(strTargetFolderName);
+                                                clientImapTargetCK.DeleteMailbox(strTargetFolderName);
                                             }
                                             catch { }
                                             strTargetFolderName = string.Empty;
@@ -751,12 +751,12 @@ namespace QuadeRio
                                     else
                                     {
                                         if (checkBoxCloudDefaultFoldersSave.Checked == false)
-                                            bTargetSuccess1 = CK.CreateMailbox(strTargetFolderName);
+                                            bFolderCreated = clientImapTargetCK.CreateMailbox(strTargetFolderName);
                                         else
                                         {
                                             try
                                             {
-                                                CK.DeleteMailbox(strTargetFolderName);
+                                                clientImapTargetCK.DeleteMailbox(strTargetFolderName);
                                             }
                                             catch { }
                                             strTargetFolderName = string.Empty;
@@ -769,18 +769,18 @@ namespace QuadeRio
                             {
                                 try
                                 {
-                                    CK.DeleteMailbox(strTargetFolderName);
+                                    clientImapTargetCK.DeleteMailbox(strTargetFolderName);
                                 }
                                 catch { }
                             }
                             // Mode 13 is the IMAP upload. The folder name passed may be empty,
                             // which means the default folders.
-                            ReadFolderStructure(13, null, null, strTargetFolderName, "", "", null, CK, null);
+                            ReadFolderStructure(13, null, null, strTargetFolderName, "", "", null, clientImapTargetCK, null);
                             try
                             {
                                 // The connection is closed after the walk. A failure to close is
                                 // ignored.
-                                CK.Disconnect();
+                                clientImapTargetCK.Disconnect();
                             }
                             catch { }
                         }
@@ -799,7 +799,7 @@ namespace QuadeRio
                         if (iWritingMethod == 0)
                         {
 
-                            clientImapTargetAsp = new ImapClient(strHostTarget, iPortNoTarget, strMailUserNameTarget, strMailPasswordTarget) as ImapClient;
+                            clientImapTargetAsp = new ImapClient(strHostTarget, iPortNoTarget, strMailUserNameTarget, strMailPasswordTarget);
                             clientImapTargetAsp.Timeout = 400000;
                             clientImapTargetAsp.SecurityOptions = SecurityOptions.Auto;
                             if (checkBoxBatchMode.Checked == false && checkBoxBatchModeTarget.Checked == false)
@@ -818,7 +818,7 @@ namespace QuadeRio
                                             strTargetFolderName = strTargetFolderName + "/" + strMailUserName;
                                     }
                                   
-                                    if ((iCurrentComboBoxSavingTypeIndex == 21) || (iCurrentComboBoxSavingTypeIndex == 28) || (iCurrentComboBoxSavingTypeIndex == 31))
+                                    if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail))
                                     {
                                         if (checkBoxCloudDefaultFoldersSave.Checked == false)
                                             strTargetFolderName = txtPath.Text.ToString();
@@ -887,7 +887,7 @@ namespace QuadeRio
                                             }
                                             
 
-                                            if ((iCurrentComboBoxSavingTypeIndex == 21) || (iCurrentComboBoxSavingTypeIndex == 28) || (iCurrentComboBoxSavingTypeIndex == 31))
+                                            if ((iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM) || (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail))
                                             {
                                                 if (checkBoxCloudDefaultFoldersSave.Checked == false)
                                                     strTargetFolderName = txtPath.Text.ToString();
@@ -905,8 +905,8 @@ namespace QuadeRio
                                             {
                                                 if (checkBoxCloudDefaultFoldersSave.Checked == false)
                                                 {
-                                                    FolderCollection fTempFolders = clientImapTargetX.DownloadFolders(false, null, strTargetFolderName);
-                                                    if (fTempFolders.Count == 0)
+                                                    FolderCollection matchingFolders = clientImapTargetX.DownloadFolders(false, null, strTargetFolderName);
+                                                    if (matchingFolders.Count == 0)
                                                         clientImapTargetX.CreateFolder(strTargetFolderName);
                                                 }
                                                 else
@@ -964,10 +964,10 @@ namespace QuadeRio
                     strConvertTo = "Conversion aborted.";
                 else
                     strConvertTo = "Conversion completed successfully.";
-                string strLogPath = txtPath.Text.Trim();
+                string strTargetPath = txtPath.Text.Trim();
                 try
                 {
-                    string strLog = string.Empty;
+                    string strLog;
                     // When default folders are chosen, the log line carries no path, because no
                     // target folder was made.
                     if (checkBoxCloudDefaultFoldersSave.Checked == false)
@@ -1005,21 +1005,21 @@ namespace QuadeRio
                 else
                 {
                     if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Gmail)
-                        strConvertTo += " Please login to your Gmail account & check for converted folder " + strLogPath;
+                        strConvertTo += " Please login to your Gmail account & check for converted folder " + strTargetPath;
                     else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.G_Suite)
-                        strConvertTo += " Please login to your G Suite account & check for converted folder " + strLogPath;
+                        strConvertTo += " Please login to your G Suite account & check for converted folder " + strTargetPath;
                     else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Yahoo)
-                        strConvertTo += " Please login to your Yahoo account & check for converted folder " + strLogPath;
+                        strConvertTo += " Please login to your Yahoo account & check for converted folder " + strTargetPath;
                     else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Rediffmail)
-                        strConvertTo += " Please login to your Rediffmail account & check for converted folder " + strLogPath;
+                        strConvertTo += " Please login to your Rediffmail account & check for converted folder " + strTargetPath;
                     else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IBM)
-                        strConvertTo += " Please login to your IBM Verse account & check for converted folder " + strLogPath;
+                        strConvertTo += " Please login to your IBM Verse account & check for converted folder " + strTargetPath;
                     else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Amazon_WorkMail)
-                        strConvertTo += " Please login to your Amazon WorkMail account & check for converted folder " + strLogPath;
+                        strConvertTo += " Please login to your Amazon WorkMail account & check for converted folder " + strTargetPath;
                     else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.IceWarp)
-                        strConvertTo += " Please login to your IceWarp account & check for converted folder " + strLogPath;
+                        strConvertTo += " Please login to your IceWarp account & check for converted folder " + strTargetPath;
                     else if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
-                        strConvertTo += " Please login to your Account & check for converted folder " + strLogPath;
+                        strConvertTo += " Please login to your Account & check for converted folder " + strTargetPath;
                 }
                 ResetAll();
 
@@ -1064,7 +1064,7 @@ namespace QuadeRio
                 // In batch mode no root folder is created here.
                 if (checkBoxBatchMode.Checked == false)
                 {
-                    string strPath = string.Empty;
+                    string strPath;
                     // The target folder is the typed path plus the source user name. It is empty
                     // when default folders are chosen.
                     if (checkBoxCloudDefaultFoldersSave.Checked == false)
@@ -1075,7 +1075,7 @@ namespace QuadeRio
                     strOffice365Path = strPath;
                     IEWSClient client = Client;
 
-                    string strRootUri = string.Empty;
+                    string strRootUri;
                     // With the primary-mailbox option, folders go under that mailbox's root.
                     // Otherwise they go under the archive root.
                     if (checkBoxPMailbox.Checked)
@@ -1099,7 +1099,7 @@ namespace QuadeRio
                 #region Writing log in text file
                 try
                 {
-                    string strLog = string.Empty;
+                    string strLog;
                     strLog = "Destination path : " + txtPath.Text.Trim();
                     WriteLog(strLog);
                     if (blStop == true)
@@ -1160,7 +1160,7 @@ namespace QuadeRio
         {
             try
             {
-                string strPath = string.Empty;
+                string strPath;
                 if (checkBoxCloudDefaultFoldersSave.Checked == false)
                     strPath = txtPath.Text.ToString() + "/" + strMailUserName;
                 else
@@ -1169,7 +1169,7 @@ namespace QuadeRio
                 strOffice365Path = strPath;
                 IEWSClient client = Client;
 
-                string strRootUri = string.Empty;
+                string strRootUri;
                 if (checkBoxPMailbox.Checked)
                     strRootUri = mailboxInfo.RootUri;
                 else
@@ -1189,7 +1189,7 @@ namespace QuadeRio
                 #region Writing log in text file
                 try
                 {
-                    string strLog = string.Empty;
+                    string strLog;
                     strLog = "Destination path : " + txtPath.Text.Trim();
                     WriteLog(strLog);
                     if (blStop == true)

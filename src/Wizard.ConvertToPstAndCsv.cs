@@ -104,15 +104,15 @@ namespace QuadeRio
                 // The final text reads "<status> Please check destination folder <path>".
                 strStatusMsg = strStatusMsg + " Please check destination folder " + strResPath;
 
-                string strLogPath;
+                string strLogLine;
 
                 // Logging failures are ignored so that they cannot stop the completion message or
                 // ResetAll from running.
                 try
                 {
-                    strLogPath = "Destination path : " + strResPath;
+                    strLogLine = "Destination path : " + strResPath;
 
-                    WriteLog(strLogPath);
+                    WriteLog(strLogLine);
 
                     // The logged status mirrors the message box status and uses the same blStop
                     // test.
@@ -134,7 +134,7 @@ namespace QuadeRio
                 // This path is only used to open Explorer at the end. It stays empty when no
                 // backslash is found, and Directory.Exists then returns false, so nothing is
                 // opened.
-                string strModePath = string.Empty;
+                string strExplorerPath = string.Empty;
                 if(!(checkBoxBatchMode.Checked)) //if user not selected batch mode
                 {
                     // This uses the same trim to the last backslash as above, but applies to every
@@ -142,15 +142,15 @@ namespace QuadeRio
                     int intPos = txtPath.Text.LastIndexOf('\\');
                     if(intPos!=-1) //get folder path
                     {
-                        strModePath = txtPath.Text.Substring(0);
-                        strModePath = strModePath.Remove(intPos + 1);
+                        strExplorerPath = txtPath.Text.Substring(0);
+                        strExplorerPath = strExplorerPath.Remove(intPos + 1);
                     }
                 }
                 else
                 {
                     // In batch mode txtPath is expected to be the destination directory itself, so
                     // it is used without trimming.
-                    strModePath = txtPath.Text; //else the user give path of batch mode
+                    strExplorerPath = txtPath.Text; //else the user give path of batch mode
                 }
                 // ResetAll runs before the message boxes, so all paths needed afterwards have
                 // already been copied into local strings.
@@ -172,7 +172,7 @@ namespace QuadeRio
                 if (System.IO.File.Exists(strLogFile)) System.Diagnostics.Process.Start("Explorer.exe", strLogFile);
                 
                 //the file will be converted to destination path and destination path will open
-                if (System.IO.Directory.Exists(strModePath)) System.Diagnostics.Process.Start("Explorer.exe", strModePath);
+                if (System.IO.Directory.Exists(strExplorerPath)) System.Diagnostics.Process.Start("Explorer.exe", strExplorerPath);
             }
             catch (Exception er)
             {
@@ -278,7 +278,7 @@ namespace QuadeRio
         /// </summary>
         private string ReturnLanguageText(ref string strText)
         {
-            string strTmpText = string.Empty;
+            string strLocalizedName = string.Empty;
             if (iLanguageComboSelected == 1) //Dutch special folders
             {
                 // This first block is case-sensitive and matches on the suffix. The whole strText
@@ -298,15 +298,15 @@ namespace QuadeRio
                 // "inbox" is tested before "outbox", but "outbox" does not end with "inbox", so
                 // the two never collide. A name that merely ends in "sent" also maps to the sent
                 // items folder.
-                if((strText.ToLower().EndsWith("deleted items"))) strTmpText = "Verwijderde items";
-                else if ((strText.ToLower().EndsWith("inbox"))) strTmpText = "Postvak IN";
-                else if((strText.ToLower().EndsWith("outbox"))) strTmpText = "Postvak UIT";
-                else if((strText.ToLower().EndsWith("drafts"))) strTmpText = "Concepten";
-                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strTmpText = "Verzonden items";
-                else if((strText.ToLower().EndsWith("contacts"))) strTmpText = "Contactpersonen";
-                else if((strText.ToLower().EndsWith("calendar"))) strTmpText = "Agenda";
-                else if((strText.ToLower().EndsWith("tasks"))) strTmpText = "Taken";
-                else if((strText.ToLower().EndsWith("notes"))) strTmpText = "Notities";
+                if((strText.ToLower().EndsWith("deleted items"))) strLocalizedName = "Verwijderde items";
+                else if ((strText.ToLower().EndsWith("inbox"))) strLocalizedName = "Postvak IN";
+                else if((strText.ToLower().EndsWith("outbox"))) strLocalizedName = "Postvak UIT";
+                else if((strText.ToLower().EndsWith("drafts"))) strLocalizedName = "Concepten";
+                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strLocalizedName = "Verzonden items";
+                else if((strText.ToLower().EndsWith("contacts"))) strLocalizedName = "Contactpersonen";
+                else if((strText.ToLower().EndsWith("calendar"))) strLocalizedName = "Agenda";
+                else if((strText.ToLower().EndsWith("tasks"))) strLocalizedName = "Taken";
+                else if((strText.ToLower().EndsWith("notes"))) strLocalizedName = "Notities";
             }
             else if (iLanguageComboSelected == 2) //French special folders
             {
@@ -320,15 +320,15 @@ namespace QuadeRio
                 else if((strText.EndsWith("Calendrier"))) strText = "calendar";
                 else if((strText.EndsWith("Tâches"))) strText = "tasks";
                 else if((strText.EndsWith("Notes"))) strText = "notes";
-                if((strText.ToLower().EndsWith("deleted items"))) strTmpText = "Éléments supprimés";
-                else if((strText.ToLower().EndsWith("inbox"))) strTmpText = "Boîte de réception";
-                else if((strText.ToLower().EndsWith("outbox"))) strTmpText = "Boîte d'envoi";
-                else if((strText.ToLower().EndsWith("drafts"))) strTmpText = "Brouillons";
-                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strTmpText = "Éléments envoyés";
-                else if((strText.ToLower().EndsWith("contacts"))) strTmpText = "Contacts";
-                else if((strText.ToLower().EndsWith("calendar"))) strTmpText = "Calendrier";
-                else if((strText.ToLower().EndsWith("tasks"))) strTmpText = "Tâches";
-                else if((strText.ToLower().EndsWith("notes"))) strTmpText = "Notes";
+                if((strText.ToLower().EndsWith("deleted items"))) strLocalizedName = "Éléments supprimés";
+                else if((strText.ToLower().EndsWith("inbox"))) strLocalizedName = "Boîte de réception";
+                else if((strText.ToLower().EndsWith("outbox"))) strLocalizedName = "Boîte d'envoi";
+                else if((strText.ToLower().EndsWith("drafts"))) strLocalizedName = "Brouillons";
+                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strLocalizedName = "Éléments envoyés";
+                else if((strText.ToLower().EndsWith("contacts"))) strLocalizedName = "Contacts";
+                else if((strText.ToLower().EndsWith("calendar"))) strLocalizedName = "Calendrier";
+                else if((strText.ToLower().EndsWith("tasks"))) strLocalizedName = "Tâches";
+                else if((strText.ToLower().EndsWith("notes"))) strLocalizedName = "Notes";
             }
             else if (iLanguageComboSelected == 3) //German special folders
             {
@@ -343,15 +343,15 @@ namespace QuadeRio
                 else if((strText.EndsWith("Kalender"))) strText = "calendar";
                 else if((strText.EndsWith("Aufgaben"))) strText = "tasks";
                 else if((strText.EndsWith("Notizen"))) strText = "notes";
-                if((strText.ToLower().EndsWith("deleted items"))) strTmpText = "Gelöschte Elemente";
-                else if((strText.ToLower().EndsWith("inbox"))) strTmpText = "Posteingang";
-                else if((strText.ToLower().EndsWith("outbox"))) strTmpText = "Postausgang";
-                else if((strText.ToLower().EndsWith("drafts"))) strTmpText = "Entwürfe";
-                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strTmpText = "Gesendete Elemente";
-                else if((strText.ToLower().EndsWith("contacts"))) strTmpText = "Kontakte";
-                else if((strText.ToLower().EndsWith("calendar"))) strTmpText = "Kalender";
-                else if((strText.ToLower().EndsWith("tasks"))) strTmpText = "Aufgaben";
-                else if((strText.ToLower().EndsWith("notes"))) strTmpText = "Notizen";
+                if((strText.ToLower().EndsWith("deleted items"))) strLocalizedName = "Gelöschte Elemente";
+                else if((strText.ToLower().EndsWith("inbox"))) strLocalizedName = "Posteingang";
+                else if((strText.ToLower().EndsWith("outbox"))) strLocalizedName = "Postausgang";
+                else if((strText.ToLower().EndsWith("drafts"))) strLocalizedName = "Entwürfe";
+                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strLocalizedName = "Gesendete Elemente";
+                else if((strText.ToLower().EndsWith("contacts"))) strLocalizedName = "Kontakte";
+                else if((strText.ToLower().EndsWith("calendar"))) strLocalizedName = "Kalender";
+                else if((strText.ToLower().EndsWith("tasks"))) strLocalizedName = "Aufgaben";
+                else if((strText.ToLower().EndsWith("notes"))) strLocalizedName = "Notizen";
             }
             else if (iLanguageComboSelected == 4) //Spanish special folders
             {
@@ -365,15 +365,15 @@ namespace QuadeRio
                 else if((strText.EndsWith("Calendario"))) strText = "calendar";
                 else if((strText.EndsWith("Tareas"))) strText = "tasks";
                 else if((strText.EndsWith("Notas"))) strText = "notes";
-                if((strText.ToLower().EndsWith("deleted items"))) strTmpText = "Elementos eliminados";
-                else if((strText.ToLower().EndsWith("inbox"))) strTmpText = "Bandeja de entrada";
-                else if((strText.ToLower().EndsWith("outbox"))) strTmpText = "Bandeja de salida";
-                else if((strText.ToLower().EndsWith("drafts"))) strTmpText = "Borrador";
-                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strTmpText = "Elementos enviados";
-                else if((strText.ToLower().EndsWith("contacts"))) strTmpText = "Contactos";
-                else if((strText.ToLower().EndsWith("calendar"))) strTmpText = "Calendario";
-                else if((strText.ToLower().EndsWith("tasks"))) strTmpText = "Tareas";
-                else if((strText.ToLower().EndsWith("notes"))) strTmpText = "Notas";
+                if((strText.ToLower().EndsWith("deleted items"))) strLocalizedName = "Elementos eliminados";
+                else if((strText.ToLower().EndsWith("inbox"))) strLocalizedName = "Bandeja de entrada";
+                else if((strText.ToLower().EndsWith("outbox"))) strLocalizedName = "Bandeja de salida";
+                else if((strText.ToLower().EndsWith("drafts"))) strLocalizedName = "Borrador";
+                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strLocalizedName = "Elementos enviados";
+                else if((strText.ToLower().EndsWith("contacts"))) strLocalizedName = "Contactos";
+                else if((strText.ToLower().EndsWith("calendar"))) strLocalizedName = "Calendario";
+                else if((strText.ToLower().EndsWith("tasks"))) strLocalizedName = "Tareas";
+                else if((strText.ToLower().EndsWith("notes"))) strLocalizedName = "Notas";
             }
             else if (iLanguageComboSelected == 5) //Swedish special folders
             {
@@ -388,15 +388,15 @@ namespace QuadeRio
                 else if((strText.EndsWith("Kalender"))) strText = "calendar";
                 else if((strText.EndsWith("Uppgifter"))) strText = "tasks";
                 else if((strText.EndsWith("Anteckningar"))) strText = "notes";
-                if((strText.ToLower().EndsWith("deleted items"))) strTmpText = "Papperskorg";
-                else if((strText.ToLower().EndsWith("inbox"))) strTmpText = "Inkorg";
-                else if((strText.ToLower().EndsWith("outbox"))) strTmpText = "Utkorg";
-                else if((strText.ToLower().EndsWith("drafts"))) strTmpText = "Utkast";
-                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strTmpText = "Skickat";
-                else if((strText.ToLower().EndsWith("contacts"))) strTmpText = "Kontakter";
-                else if((strText.ToLower().EndsWith("calendar"))) strTmpText = "Kalender";
-                else if((strText.ToLower().EndsWith("tasks"))) strTmpText = "Uppgifter";
-                else if((strText.ToLower().EndsWith("notes"))) strTmpText = "Anteckningar";
+                if((strText.ToLower().EndsWith("deleted items"))) strLocalizedName = "Papperskorg";
+                else if((strText.ToLower().EndsWith("inbox"))) strLocalizedName = "Inkorg";
+                else if((strText.ToLower().EndsWith("outbox"))) strLocalizedName = "Utkorg";
+                else if((strText.ToLower().EndsWith("drafts"))) strLocalizedName = "Utkast";
+                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strLocalizedName = "Skickat";
+                else if((strText.ToLower().EndsWith("contacts"))) strLocalizedName = "Kontakter";
+                else if((strText.ToLower().EndsWith("calendar"))) strLocalizedName = "Kalender";
+                else if((strText.ToLower().EndsWith("tasks"))) strLocalizedName = "Uppgifter";
+                else if((strText.ToLower().EndsWith("notes"))) strLocalizedName = "Anteckningar";
             }
             else if (iLanguageComboSelected == 6) //Norwegian special folders
             {
@@ -410,15 +410,15 @@ namespace QuadeRio
                 else if((strText.EndsWith("Kalender"))) strText = "calendar";
                 else if((strText.EndsWith("Oppgaver"))) strText = "tasks";
                 else if((strText.EndsWith("Notater"))) strText = "notes";
-                if((strText.ToLower().EndsWith("deleted items"))) strTmpText = "Slettede Elementer";
-                else if((strText.ToLower().EndsWith("inbox"))) strTmpText = "Innboks";
-                else if((strText.ToLower().EndsWith("outbox"))) strTmpText = "Utboks";
-                else if((strText.ToLower().EndsWith("drafts"))) strTmpText = "Kladd";
-                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strTmpText = "Sendte Elementer";
-                else if((strText.ToLower().EndsWith("contacts"))) strTmpText = "Kontakter";
-                else if((strText.ToLower().EndsWith("calendar"))) strTmpText = "Kalender";
-                else if((strText.ToLower().EndsWith("tasks"))) strTmpText = "Oppgaver";
-                else if((strText.ToLower().EndsWith("notes"))) strTmpText = "Notater";
+                if((strText.ToLower().EndsWith("deleted items"))) strLocalizedName = "Slettede Elementer";
+                else if((strText.ToLower().EndsWith("inbox"))) strLocalizedName = "Innboks";
+                else if((strText.ToLower().EndsWith("outbox"))) strLocalizedName = "Utboks";
+                else if((strText.ToLower().EndsWith("drafts"))) strLocalizedName = "Kladd";
+                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strLocalizedName = "Sendte Elementer";
+                else if((strText.ToLower().EndsWith("contacts"))) strLocalizedName = "Kontakter";
+                else if((strText.ToLower().EndsWith("calendar"))) strLocalizedName = "Kalender";
+                else if((strText.ToLower().EndsWith("tasks"))) strLocalizedName = "Oppgaver";
+                else if((strText.ToLower().EndsWith("notes"))) strLocalizedName = "Notater";
             }
             else if (iLanguageComboSelected == 7) //Italian special folders
             {
@@ -433,15 +433,15 @@ namespace QuadeRio
                 else if((strText.EndsWith("Calendario"))) strText = "calendar";
                 else if((strText.EndsWith("Attività"))) strText = "tasks";
                 else if((strText.EndsWith("Note"))) strText = "notes";
-                if((strText.ToLower().EndsWith("deleted items"))) strTmpText = "Cestino";
-                else if((strText.ToLower().EndsWith("inbox"))) strTmpText = "Posta in Arrivo";
-                else if((strText.ToLower().EndsWith("outbox"))) strTmpText = "Posta in Uscita";
-                else if((strText.ToLower().EndsWith("drafts"))) strTmpText = "Bozze";
-                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strTmpText = "Posta inviata";
-                else if((strText.ToLower().EndsWith("contacts"))) strTmpText = "Contatti";
-                else if((strText.ToLower().EndsWith("calendar"))) strTmpText = "Calendario";
-                else if((strText.ToLower().EndsWith("tasks"))) strTmpText = "Attività";
-                else if((strText.ToLower().EndsWith("notes"))) strTmpText = "Note";
+                if((strText.ToLower().EndsWith("deleted items"))) strLocalizedName = "Cestino";
+                else if((strText.ToLower().EndsWith("inbox"))) strLocalizedName = "Posta in Arrivo";
+                else if((strText.ToLower().EndsWith("outbox"))) strLocalizedName = "Posta in Uscita";
+                else if((strText.ToLower().EndsWith("drafts"))) strLocalizedName = "Bozze";
+                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strLocalizedName = "Posta inviata";
+                else if((strText.ToLower().EndsWith("contacts"))) strLocalizedName = "Contatti";
+                else if((strText.ToLower().EndsWith("calendar"))) strLocalizedName = "Calendario";
+                else if((strText.ToLower().EndsWith("tasks"))) strLocalizedName = "Attività";
+                else if((strText.ToLower().EndsWith("notes"))) strLocalizedName = "Note";
             }
             else if (iLanguageComboSelected == 8) //Finnish special folders
             {
@@ -455,26 +455,26 @@ namespace QuadeRio
                 else if((strText.EndsWith("Kalenteri"))) strText = "calendar";
                 else if((strText.EndsWith("Tehtävät"))) strText = "tasks";
                 else if((strText.EndsWith("Huomautuksia"))) strText = "notes";
-                if((strText.ToLower().EndsWith("deleted items"))) strTmpText = "Poistetut";
-                else if((strText.ToLower().EndsWith("inbox"))) strTmpText = "Saapuneet";
-                else if((strText.ToLower().EndsWith("outbox"))) strTmpText = "Lähtevät";
-                else if((strText.ToLower().EndsWith("drafts"))) strTmpText = "Luonnokset";
-                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strTmpText = "Lähetetyt";
-                else if((strText.ToLower().EndsWith("contacts"))) strTmpText = "Yhteystiedot";
-                else if((strText.ToLower().EndsWith("calendar"))) strTmpText = "Kalenteri";
-                else if((strText.ToLower().EndsWith("tasks"))) strTmpText = "Tehtävät";
-                else if((strText.ToLower().EndsWith("notes"))) strTmpText = "Huomautuksia";
+                if((strText.ToLower().EndsWith("deleted items"))) strLocalizedName = "Poistetut";
+                else if((strText.ToLower().EndsWith("inbox"))) strLocalizedName = "Saapuneet";
+                else if((strText.ToLower().EndsWith("outbox"))) strLocalizedName = "Lähtevät";
+                else if((strText.ToLower().EndsWith("drafts"))) strLocalizedName = "Luonnokset";
+                else if((strText.ToLower().EndsWith("sent items") || strText.ToLower().EndsWith("sent"))) strLocalizedName = "Lähetetyt";
+                else if((strText.ToLower().EndsWith("contacts"))) strLocalizedName = "Yhteystiedot";
+                else if((strText.ToLower().EndsWith("calendar"))) strLocalizedName = "Kalenteri";
+                else if((strText.ToLower().EndsWith("tasks"))) strLocalizedName = "Tehtävät";
+                else if((strText.ToLower().EndsWith("notes"))) strLocalizedName = "Huomautuksia";
             }
             // The result is empty when nothing matched. Callers must treat empty as "not a special
             // folder".
-            return strTmpText;
+            return strLocalizedName;
         }
 
 
 
          #region Return CSV
         //Function to return in CSV format
-        private string GetCSVString(MapiContact mapiMessageItem)
+        private string GetCSVString(MapiContact mapiContact)
         {
             // Builds one CSV row for a contact, with a fixed column layout. Columns that are not
             // exported are written as bare commas, so each later value stays in its position. The
@@ -494,11 +494,11 @@ namespace QuadeRio
                     // Values are wrapped in double quotes, with each quote inside doubled, so that
                     // commas, quotes and line breaks inside a value do not split the field. A null
                     // property is concatenated as an empty string, giving "".
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.DisplayNamePrefix?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.GivenName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.MiddleName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.Surname?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.NameInfo.Generation?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.NameInfo.DisplayNamePrefix?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.NameInfo.GivenName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.NameInfo.MiddleName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.NameInfo.Surname?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.NameInfo.Generation?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -512,9 +512,9 @@ namespace QuadeRio
                 // This group covers the company, department and job title columns.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.CompanyName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.DepartmentName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ProfessionalInfo.Title?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.ProfessionalInfo.CompanyName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.ProfessionalInfo.DepartmentName?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.ProfessionalInfo.Title?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -527,7 +527,7 @@ namespace QuadeRio
                 // columns before the city.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.Street?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.WorkAddress.Street?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -540,10 +540,10 @@ namespace QuadeRio
                 // Business city, state, postal code and country, in this fixed order.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.City?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.StateOrProvince?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.PostalCode?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.WorkAddress.Country?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.WorkAddress.City?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.WorkAddress.StateOrProvince?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.WorkAddress.PostalCode?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.WorkAddress.Country?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -556,7 +556,7 @@ namespace QuadeRio
                 // Home street, followed by two empty address-line columns.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.Street?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.HomeAddress.Street?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -569,10 +569,10 @@ namespace QuadeRio
                 // Home city, state, postal code and country.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.City?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.StateOrProvince?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.PostalCode?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PhysicalAddresses.HomeAddress.Country?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.HomeAddress.City?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.HomeAddress.StateOrProvince?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.HomeAddress.PostalCode?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PhysicalAddresses.HomeAddress.Country?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -597,8 +597,8 @@ namespace QuadeRio
                 // empty.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ElectronicAddresses.BusinessFax.FaxNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.BusinessTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.ElectronicAddresses.BusinessFax.FaxNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.Telephones.BusinessTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -615,7 +615,7 @@ namespace QuadeRio
 
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.HomeTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.Telephones.HomeTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -628,7 +628,7 @@ namespace QuadeRio
 
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.Telephones.MobileTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.Telephones.MobileTelephoneNumber?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -661,7 +661,7 @@ namespace QuadeRio
                 {
                     // The primary email address. It is always followed by the fixed type "SMTP"
                     // and an empty quoted display field.
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.ElectronicAddresses.Email1.EmailAddress?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.ElectronicAddresses.Email1.EmailAddress?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -680,7 +680,7 @@ namespace QuadeRio
                 // Gender is concatenated as the value's default string form.
                 try
                 {
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PersonalInfo.Gender + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PersonalInfo.Gender + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -702,7 +702,7 @@ namespace QuadeRio
                 try
                 {
                     // Notes is the last column, and it also ends with a separator.
-                    strCSVString = strCSVString + chValueEnclose + mapiMessageItem.PersonalInfo.Notes?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
+                    strCSVString = strCSVString + chValueEnclose + mapiContact.PersonalInfo.Notes?.Replace("\"", "\"\"") + chValueEnclose + chValueSeperator;
                 }
                 catch
                 {
@@ -720,7 +720,7 @@ namespace QuadeRio
         /// mileage. Every field has its own try block, so one unreadable property leaves just that
         /// column empty.
         /// </summary>
-        private string GetCalendarCSVString(MapiCalendar mapiMessageItem)
+        private string GetCalendarCSVString(MapiCalendar mapiCalendar)
         {
             string strCSVString = string.Empty;
             try
@@ -729,7 +729,7 @@ namespace QuadeRio
                 char chrCSVSeperator = ',';
                 try
                 {
-                    strCSVString = strCSVString + chrCSVEscape + mapiMessageItem.Subject?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
+                    strCSVString = strCSVString + chrCSVEscape + mapiCalendar.Subject?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
                 {
@@ -740,7 +740,7 @@ namespace QuadeRio
                     // Dates are converted with Convert.ToDateTime and written in the current
                     // culture's default DateTime format. The row's date text therefore depends on
                     // the machine's regional settings.
-                    DateTime dtStartDate = Convert.ToDateTime(mapiMessageItem.StartDate);
+                    DateTime dtStartDate = Convert.ToDateTime(mapiCalendar.StartDate);
                     strCSVString = strCSVString + chrCSVEscape + dtStartDate + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
@@ -749,7 +749,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    DateTime dtEndDate = Convert.ToDateTime(mapiMessageItem.EndDate);
+                    DateTime dtEndDate = Convert.ToDateTime(mapiCalendar.EndDate);
                     strCSVString = strCSVString + chrCSVEscape + dtEndDate + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
@@ -758,7 +758,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    bool blAllDay = mapiMessageItem.IsAllDay;
+                    bool blAllDay = mapiCalendar.IsAllDay;
                     // The bool is written as "True" or "False".
                     strCSVString = strCSVString + chrCSVEscape + blAllDay + chrCSVEscape + chrCSVSeperator;
                 }
@@ -769,7 +769,7 @@ namespace QuadeRio
                 try
                 {
                     // The reminder state is written as "ON" or "OFF", not as a bool.
-                    if (mapiMessageItem.ReminderSet) strCSVString = strCSVString + chrCSVEscape + "ON" + chrCSVEscape + chrCSVSeperator;
+                    if (mapiCalendar.ReminderSet) strCSVString = strCSVString + chrCSVEscape + "ON" + chrCSVEscape + chrCSVSeperator;
                     else strCSVString = strCSVString + chrCSVEscape + "OFF" + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
@@ -778,7 +778,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    string strReminderTime = mapiMessageItem.ReminderFileParameter;
+                    string strReminderTime = mapiCalendar.ReminderFileParameter;
                     strCSVString = strCSVString + chrCSVEscape + strReminderTime?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
@@ -790,7 +790,7 @@ namespace QuadeRio
                 strCSVString = strCSVString + chrCSVSeperator;
                 try
                 {
-                    string strBilling = mapiMessageItem.Billing;
+                    string strBilling = mapiCalendar.Billing;
                     strCSVString = strCSVString + chrCSVEscape + strBilling?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
@@ -799,7 +799,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    string[] strCategory = mapiMessageItem.Categories;
+                    string[] strCategory = mapiCalendar.Categories;
                     // Only the first category is exported. A null or empty Categories array throws
                     // here, and the catch writes an empty field.
                     strCSVString = strCSVString + chrCSVEscape + strCategory[0]?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
@@ -810,7 +810,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    string strLocation = mapiMessageItem.Location;
+                    string strLocation = mapiCalendar.Location;
                     strCSVString = strCSVString + chrCSVEscape + strLocation?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }
                 catch
@@ -819,7 +819,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    string strMileage = mapiMessageItem.Mileage;
+                    string strMileage = mapiCalendar.Mileage;
                     // Mileage is the last column and is followed by a trailing separator.
                     strCSVString = strCSVString + chrCSVEscape + strMileage?.Replace("\"", "\"\"") + chrCSVEscape + chrCSVSeperator;
                 }

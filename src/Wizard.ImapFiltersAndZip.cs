@@ -27,7 +27,7 @@ namespace QuadeRio
         /// With no filter checked, every message passes. When the MailBee message is not null, its
         /// headers are used; otherwise they come from the Aspose message info.
         /// </summary>
-        bool CheckMessageSaveUsingPOP3(Aspose.Email.Clients.Pop3.Pop3MessageInfo objImapMessageInfo, MailBee.Mime.MailMessage objImapMessageInfoMailBee)
+        bool CheckMessageSaveUsingPOP3(Aspose.Email.Clients.Pop3.Pop3MessageInfo objPop3MessageInfo, MailBee.Mime.MailMessage objMailBeeMessage)
         {
 
             //Define variable to store any header
@@ -37,10 +37,10 @@ namespace QuadeRio
             try
             {
                 //Get Subject of message
-                if (objImapMessageInfoMailBee != null)
-                    strSubject = objImapMessageInfoMailBee.Subject;
+                if (objMailBeeMessage != null)
+                    strSubject = objMailBeeMessage.Subject;
                 else
-                    strSubject = objImapMessageInfo.Subject;
+                    strSubject = objPop3MessageInfo.Subject;
             }
             catch
             {
@@ -54,17 +54,17 @@ namespace QuadeRio
             {
                 // The MailBee sender is written as "DisplayName, Email". The filter text is
                 // matched against this combined string, so it can match either part.
-                if (objImapMessageInfoMailBee != null)
-                    strFrom = objImapMessageInfoMailBee.From.DisplayName + ", " + objImapMessageInfoMailBee.From.Email;
+                if (objMailBeeMessage != null)
+                    strFrom = objMailBeeMessage.From.DisplayName + ", " + objMailBeeMessage.From.Email;
                 else
                 {
                     // The inner catch keeps whatever senders were joined before a failure. Each
                     // sender is followed by ";".
                     try
                     {
-                        for (int i = 0; i < objImapMessageInfo.From.Count; i++)
+                        for (int i = 0; i < objPop3MessageInfo.From.Count; i++)
                         {
-                            strFrom += objImapMessageInfo.From[i].ToString();
+                            strFrom += objPop3MessageInfo.From[i].ToString();
                             strFrom += ";";
                         }
                     }
@@ -84,14 +84,14 @@ namespace QuadeRio
             string strTo = string.Empty;
             // Recipients are joined as "DisplayName, Email;" for each entry. With no recipients
             // the string stays empty, so the To filter cannot match.
-            if (objImapMessageInfoMailBee != null)
+            if (objMailBeeMessage != null)
             {
                 try
                 {
-                    for (int i = 0; i < objImapMessageInfoMailBee.To.Count; i++)
+                    for (int i = 0; i < objMailBeeMessage.To.Count; i++)
                     {
-                        string displayName = objImapMessageInfoMailBee.To[i].DisplayName;
-                        string emailAddress = objImapMessageInfoMailBee.To[i].Email;
+                        string displayName = objMailBeeMessage.To[i].DisplayName;
+                        string emailAddress = objMailBeeMessage.To[i].Email;
                         strTo = strTo + displayName + ", " + emailAddress;
                         strTo += ";";
                     }
@@ -105,9 +105,9 @@ namespace QuadeRio
             {
                 try
                 {
-                    for (int i = 0; i < objImapMessageInfo.To.Count; i++)
+                    for (int i = 0; i < objPop3MessageInfo.To.Count; i++)
                     {
-                        strTo += objImapMessageInfo.To[i].ToString();
+                        strTo += objPop3MessageInfo.To[i].ToString();
                         strTo += ";";
                     }
                 }
@@ -126,10 +126,10 @@ namespace QuadeRio
             try
             {
                 //Get Date of message
-                if (objImapMessageInfoMailBee != null)
-                    dtMessageDate = objImapMessageInfoMailBee.Date;
+                if (objMailBeeMessage != null)
+                    dtMessageDate = objMailBeeMessage.Date;
                 else
-                    dtMessageDate = objImapMessageInfo.Date;
+                    dtMessageDate = objPop3MessageInfo.Date;
             }
             catch
             {
@@ -167,11 +167,11 @@ namespace QuadeRio
                         (strSubject) = (strSubject).Replace('\n', '_');
                         (strSubject) = (strSubject).Replace('\r', '_');
                     }
-                    string strTempSubject = textBoxSubject.Text.ToString();
+                    string strSubjectFilter = textBoxSubject.Text.ToString();
 
                     // The match is a case-insensitive substring test. An empty subject or empty
                     // filter text counts as a failed condition, not a pass.
-                    if (((strSubject).Length > 0 && strTempSubject.Length > 0) && ((strSubject).ToLower().IndexOf(strTempSubject.ToLower(), 0) != -1))
+                    if (((strSubject).Length > 0 && strSubjectFilter.Length > 0) && ((strSubject).ToLower().IndexOf(strSubjectFilter.ToLower(), 0) != -1))
                     {
                         intTotalSuccessConditions = intTotalSuccessConditions + 1;
                     }
@@ -204,9 +204,9 @@ namespace QuadeRio
                         (strFrom) = (strFrom).Replace('\t', '_');
                         (strFrom) = (strFrom).Replace('\n', '_');
                     }
-                    string strTempFrom = textBoxFrom.Text.ToString();
+                    string strFromFilter = textBoxFrom.Text.ToString();
 
-                    if (((strFrom).Length > 0 && strTempFrom.Length > 0) && ((strFrom).ToLower().IndexOf(strTempFrom.ToLower(), 0) != -1))
+                    if (((strFrom).Length > 0 && strFromFilter.Length > 0) && ((strFrom).ToLower().IndexOf(strFromFilter.ToLower(), 0) != -1))
                     {
                         intTotalSuccessConditions = intTotalSuccessConditions + 1;
                     }
@@ -239,10 +239,10 @@ namespace QuadeRio
                         (strTo) = (strTo).Replace('\t', '_');
                         (strTo) = (strTo).Replace('\n', '_');
                     }
-                    string strTempTo = textBoxTo.Text.ToString();
+                    string strToFilter = textBoxTo.Text.ToString();
                     // Same substring rule, applied to the whole joined recipient list. A match on
                     // any one recipient satisfies the condition.
-                    if (((strTo).Length > 0 && strTempTo.Length > 0) && ((strTo).ToLower().IndexOf(strTempTo.ToLower(), 0) != -1))
+                    if (((strTo).Length > 0 && strToFilter.Length > 0) && ((strTo).ToLower().IndexOf(strToFilter.ToLower(), 0) != -1))
                     {
                         intTotalSuccessConditions = intTotalSuccessConditions + 1;
                     }
@@ -265,13 +265,13 @@ namespace QuadeRio
                     // 00:01 does not.
                     DateTime dtFrom = dateTimePickerFrom.Value;
                     DateTime dtTo = dateTimePickerTo.Value;
-                    DateTime datetimefrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day);
-                    DateTime messagedate = new DateTime(dtMessageDate.Year, dtMessageDate.Month, dtMessageDate.Day);
-                    int intDateComp = DateTime.Compare(messagedate, datetimefrom);
+                    DateTime dtFromDay = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day);
+                    DateTime dtMessageDay = new DateTime(dtMessageDate.Year, dtMessageDate.Month, dtMessageDate.Day);
+                    int intDateComp = DateTime.Compare(dtMessageDay, dtFromDay);
                     if (intDateComp >= 0)
                     {
-                        DateTime datetimeto = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day);
-                        intDateComp = DateTime.Compare(messagedate, datetimeto);
+                        DateTime dtToDay = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day);
+                        intDateComp = DateTime.Compare(dtMessageDay, dtToDay);
                         if (intDateComp < 0)
                             intTotalSuccessConditions = intTotalSuccessConditions + 1;
 
@@ -284,21 +284,21 @@ namespace QuadeRio
 
             // The picker value is in megabytes and is converted to bytes. Example: 5 gives 5 *
             // 1024 * 1024 = 5242880 bytes.
-            int intTempSize = (int)numericUpDownEmailSize.Value * 1024 * 1024;
+            int intSizeLimit = (int)numericUpDownEmailSize.Value * 1024 * 1024;
             if (checkBoxEmailSize.Checked)
             {
                 try
                 {
                     intTotalConditions++;
-                    int intMessageSize = 0;
-                    if (objImapMessageInfoMailBee != null)
-                        intMessageSize = objImapMessageInfoMailBee.Size;
+                    int intMessageSize;
+                    if (objMailBeeMessage != null)
+                        intMessageSize = objMailBeeMessage.Size;
                     else
-                        intMessageSize = (int)objImapMessageInfo.Size;
+                        intMessageSize = (int)objPop3MessageInfo.Size;
 
                     // Only a message strictly larger than the limit matches. A message of exactly
                     // 5242880 bytes does not match a limit of 5.
-                    if (intMessageSize > intTempSize)
+                    if (intMessageSize > intSizeLimit)
                         intTotalSuccessConditions = intTotalSuccessConditions + 1;
                 }
                 catch
@@ -310,7 +310,7 @@ namespace QuadeRio
             }
 
 
-            int intTempOld = (int)numericUpDownEmailOlder.Value;
+            int intMonthsLimit = (int)numericUpDownEmailOlder.Value;
 
             if (checkBoxEmailMonths.Checked)
             {
@@ -320,9 +320,9 @@ namespace QuadeRio
                     DateTime dtCurrentDate = System.DateTime.Now;
                     // Ages are measured in whole calendar months up to the current local time. A
                     // message matches only if it is strictly older than the set number of months.
-                    int month = GetMonthsBetween(dtMessageDate, dtCurrentDate);
+                    int intMonths = GetMonthsBetween(dtMessageDate, dtCurrentDate);
 
-                    if (month > intTempOld)
+                    if (intMonths > intMonthsLimit)
                         intTotalSuccessConditions = intTotalSuccessConditions + 1;
                 }
                 catch
@@ -346,8 +346,8 @@ namespace QuadeRio
 
                     for (int i = 0; i < listBoxSocial.Items.Count; i++)
                     {
-                        string emailID = listBoxSocial.Items[i].ToString();
-                        if (strFrom.IndexOf(emailID, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                        string strSocialAddress = listBoxSocial.Items[i].ToString();
+                        if (strFrom.IndexOf(strSocialAddress, 0, StringComparison.OrdinalIgnoreCase) != -1)
                         {
                             intTotalSuccessConditions = intTotalSuccessConditions + 1;
                             break;
@@ -409,7 +409,7 @@ namespace QuadeRio
         /// differences: when MailBee is not used, the date comes from InternalDate rather than the
         /// header Date, and any failure outside the individual filter checks lets the message pass.
         /// </summary>
-        bool CheckMessageSave(Aspose.Email.Clients.Imap.ImapMessageInfo objImapMessageInfo, MailBee.Mime.MailMessage objImapMessageInfoMailBee)
+        bool CheckMessageSave(Aspose.Email.Clients.Imap.ImapMessageInfo objImapMessageInfo, MailBee.Mime.MailMessage objMailBeeMessage)
         {
             try
             {
@@ -418,8 +418,8 @@ namespace QuadeRio
                 try
                 {
                     //Get Subject of message
-                    if (objImapMessageInfoMailBee != null)
-                        strSubject = objImapMessageInfoMailBee.Subject;
+                    if (objMailBeeMessage != null)
+                        strSubject = objMailBeeMessage.Subject;
                     else
                         strSubject = objImapMessageInfo.Subject;
                 }
@@ -433,8 +433,8 @@ namespace QuadeRio
                 //Get From of message
                 try
                 {
-                    if (objImapMessageInfoMailBee != null)
-                        strFrom = objImapMessageInfoMailBee.From.DisplayName + ", " + objImapMessageInfoMailBee.From.Email;
+                    if (objMailBeeMessage != null)
+                        strFrom = objMailBeeMessage.From.DisplayName + ", " + objMailBeeMessage.From.Email;
                     else
                     {
                         try
@@ -459,14 +459,14 @@ namespace QuadeRio
 
                 //Get To of message
                 string strTo = string.Empty;
-                if (objImapMessageInfoMailBee != null)
+                if (objMailBeeMessage != null)
                 {
                     try
                     {
-                        for (int i = 0; i < objImapMessageInfoMailBee.To.Count; i++)
+                        for (int i = 0; i < objMailBeeMessage.To.Count; i++)
                         {
-                            string displayName = objImapMessageInfoMailBee.To[i].DisplayName;
-                            string emailAddress = objImapMessageInfoMailBee.To[i].Email;
+                            string displayName = objMailBeeMessage.To[i].DisplayName;
+                            string emailAddress = objMailBeeMessage.To[i].Email;
                             strTo = strTo + displayName + ", " + emailAddress;
                             strTo += ";";
                         }
@@ -498,8 +498,8 @@ namespace QuadeRio
                 try
                 {
                     //Get Date of message
-                    if (objImapMessageInfoMailBee != null)
-                        dtMessageDate = objImapMessageInfoMailBee.Date;
+                    if (objMailBeeMessage != null)
+                        dtMessageDate = objMailBeeMessage.Date;
                     else
                         dtMessageDate = objImapMessageInfo.InternalDate;
                 }
@@ -534,9 +534,9 @@ namespace QuadeRio
                             (strSubject) = (strSubject).Replace('\n', '_');
                             (strSubject) = (strSubject).Replace('\r', '_');
                         }
-                        string strTempSubject = textBoxSubject.Text.ToString();
+                        string strSubjectFilter = textBoxSubject.Text.ToString();
 
-                        if (((strSubject).Length > 0 && strTempSubject.Length > 0) && ((strSubject).ToLower().IndexOf(strTempSubject.ToLower(), 0) != -1))
+                        if (((strSubject).Length > 0 && strSubjectFilter.Length > 0) && ((strSubject).ToLower().IndexOf(strSubjectFilter.ToLower(), 0) != -1))
                         {
                             intTotalSuccessConditions = intTotalSuccessConditions + 1;
                         }
@@ -569,9 +569,9 @@ namespace QuadeRio
                             (strFrom) = (strFrom).Replace('\t', '_');
                             (strFrom) = (strFrom).Replace('\n', '_');
                         }
-                        string strTempFrom = textBoxFrom.Text.ToString();
+                        string strFromFilter = textBoxFrom.Text.ToString();
 
-                        if (((strFrom).Length > 0 && strTempFrom.Length > 0) && ((strFrom).ToLower().IndexOf(strTempFrom.ToLower(), 0) != -1))
+                        if (((strFrom).Length > 0 && strFromFilter.Length > 0) && ((strFrom).ToLower().IndexOf(strFromFilter.ToLower(), 0) != -1))
                         {
                             intTotalSuccessConditions = intTotalSuccessConditions + 1;
                         }
@@ -604,8 +604,8 @@ namespace QuadeRio
                             (strTo) = (strTo).Replace('\t', '_');
                             (strTo) = (strTo).Replace('\n', '_');
                         }
-                        string strTempTo = textBoxTo.Text.ToString();
-                        if (((strTo).Length > 0 && strTempTo.Length > 0) && ((strTo).ToLower().IndexOf(strTempTo.ToLower(), 0) != -1))
+                        string strToFilter = textBoxTo.Text.ToString();
+                        if (((strTo).Length > 0 && strToFilter.Length > 0) && ((strTo).ToLower().IndexOf(strToFilter.ToLower(), 0) != -1))
                         {
                             intTotalSuccessConditions = intTotalSuccessConditions + 1;
                         }
@@ -624,13 +624,13 @@ namespace QuadeRio
 
                         DateTime dtFrom = dateTimePickerFrom.Value;
                         DateTime dtTo = dateTimePickerTo.Value;
-                        DateTime datetimefrom = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day);
-                        DateTime messagedate = new DateTime(dtMessageDate.Year, dtMessageDate.Month, dtMessageDate.Day);
-                        int intDateComp = DateTime.Compare(messagedate, datetimefrom);
+                        DateTime dtFromDay = new DateTime(dtFrom.Year, dtFrom.Month, dtFrom.Day);
+                        DateTime dtMessageDay = new DateTime(dtMessageDate.Year, dtMessageDate.Month, dtMessageDate.Day);
+                        int intDateComp = DateTime.Compare(dtMessageDay, dtFromDay);
                         if (intDateComp >= 0)
                         {
-                            DateTime datetimeto = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day);
-                            intDateComp = DateTime.Compare(messagedate, datetimeto);
+                            DateTime dtToDay = new DateTime(dtTo.Year, dtTo.Month, dtTo.Day);
+                            intDateComp = DateTime.Compare(dtMessageDay, dtToDay);
                             if (intDateComp < 0)
                                 intTotalSuccessConditions = intTotalSuccessConditions + 1;
 
@@ -641,20 +641,20 @@ namespace QuadeRio
                 {
                 }
 
-                int intTempSize = (int)numericUpDownEmailSize.Value * 1024 * 1024;
+                int intSizeLimit = (int)numericUpDownEmailSize.Value * 1024 * 1024;
                 if (checkBoxEmailSize.Checked)
                 {
                     try
                     {
                         intTotalConditions++;
-                        int intMessageSize = 0;
-                        if (objImapMessageInfoMailBee != null)
-                            intMessageSize = objImapMessageInfoMailBee.Size;
+                        int intMessageSize;
+                        if (objMailBeeMessage != null)
+                            intMessageSize = objMailBeeMessage.Size;
                         else
                             intMessageSize = (int)objImapMessageInfo.Size;
                         // Strictly greater than the limit, as in the POP3 check. A size read
                         // failure rejects the message.
-                        if (intMessageSize > intTempSize)
+                        if (intMessageSize > intSizeLimit)
                             intTotalSuccessConditions = intTotalSuccessConditions + 1;
                     }
                     catch
@@ -664,7 +664,7 @@ namespace QuadeRio
                 }
 
 
-                int intTempOld = (int)numericUpDownEmailOlder.Value;
+                int intMonthsLimit = (int)numericUpDownEmailOlder.Value;
 
                 if (checkBoxEmailMonths.Checked)
                 {
@@ -672,9 +672,9 @@ namespace QuadeRio
                     {
                         intTotalConditions++;
                         DateTime dtCurrentDate = System.DateTime.Now;
-                        int month = GetMonthsBetween(dtMessageDate, dtCurrentDate);
+                        int intMonths = GetMonthsBetween(dtMessageDate, dtCurrentDate);
 
-                        if (month > intTempOld)
+                        if (intMonths > intMonthsLimit)
                             intTotalSuccessConditions = intTotalSuccessConditions + 1;
                     }
                     catch
@@ -695,8 +695,8 @@ namespace QuadeRio
 
                         for (int i = 0; i < listBoxSocial.Items.Count; i++)
                         {
-                            string emailID = listBoxSocial.Items[i].ToString();
-                            if (strFrom.IndexOf(emailID, 0, StringComparison.OrdinalIgnoreCase) != -1)
+                            string strSocialAddress = listBoxSocial.Items[i].ToString();
+                            if (strFrom.IndexOf(strSocialAddress, 0, StringComparison.OrdinalIgnoreCase) != -1)
                             {
                                 intTotalSuccessConditions = intTotalSuccessConditions + 1;
                                 break;
@@ -742,35 +742,35 @@ namespace QuadeRio
                 // include what that step produces.
                 ReadFolderStructure(9, null, null, txtPath.Text, "", "", null, null, null);
                 string strDestinationPath = string.Empty;
-                string strdirpath;
-                string strNextDir;
+                string strSourceDir;
+                string strParentDir;
 
                 try
                 {
-                    strdirpath = txtPath.Text;
-                    strNextDir = txtPath.Text;
+                    strSourceDir = txtPath.Text;
+                    strParentDir = txtPath.Text;
                     // In Office 365 admin mode with the PST option shown and checked, every
                     // top-level subfolder gets its own archive. Otherwise, the whole txtPath
                     // folder becomes one archive.
                     if (blOffice365Admin && checkBoxPST.Checked && checkBoxPST.Visible)
                     {
-                        string[] Tarfolder = System.IO.Directory.GetDirectories(strNextDir, "*.*", SearchOption.TopDirectoryOnly);
+                        string[] subfolders = System.IO.Directory.GetDirectories(strParentDir, "*.*", SearchOption.TopDirectoryOnly);
 
-                        for (int k = 0; k < Tarfolder.Length; k++)
+                        for (int k = 0; k < subfolders.Length; k++)
                         {
-                            string strTarGzOutputFile12 = string.Empty;
-                            strNextDir = Tarfolder[k];
-                            strdirpath = strNextDir;
-                            string FolderNameAsTGZname = string.Empty;
+                            string strZipOutputFile = string.Empty;
+                            strParentDir = subfolders[k];
+                            strSourceDir = strParentDir;
+                            string strArchiveName = string.Empty;
                             // The archive goes into the parent folder and is named after the
                             // folder itself. Example: "C:\Out\User.A" gives "C:\Out\User.zip". A
                             // path without a backslash leaves the name empty.
-                            int index = strdirpath.LastIndexOf('\\');
+                            int index = strSourceDir.LastIndexOf('\\');
 
                             if (index != -1)
                             {
-                                strNextDir = strNextDir.Substring(0, index);
-                                FolderNameAsTGZname = strdirpath.Substring(index + 1);
+                                strParentDir = strParentDir.Substring(0, index);
+                                strArchiveName = strSourceDir.Substring(index + 1);
                             }
 
                             MessageStatusZimbra(-1);
@@ -785,26 +785,26 @@ namespace QuadeRio
 
                                 // Only the text after the last dot is removed, so "a.b.c" becomes
                                 // "a.b".
-                                int intTempIndex = FolderNameAsTGZname.LastIndexOf('.');
-                                if (intTempIndex != -1)
+                                int intDotIndex = strArchiveName.LastIndexOf('.');
+                                if (intDotIndex != -1)
                                 {
-                                    FolderNameAsTGZname = FolderNameAsTGZname.Remove(intTempIndex, FolderNameAsTGZname.Length - intTempIndex);
+                                    strArchiveName = strArchiveName.Remove(intDotIndex, strArchiveName.Length - intDotIndex);
                                 }
-                                strTarGzOutputFile12 = strNextDir + @"\" + FolderNameAsTGZname + ".zip";
-                                success = zip.NewZip(strTarGzOutputFile12);
+                                strZipOutputFile = strParentDir + @"\" + strArchiveName + ".zip";
+                                success = zip.NewZip(strZipOutputFile);
                                 if (success == true)
                                 {
                                     // The trailing "\*" with recursion adds the folder's contents,
                                     // not the folder itself, so the entries in the archive start
                                     // inside the folder.
-                                    success = zip.AppendFiles(strdirpath + @"\*", true);
+                                    success = zip.AppendFiles(strSourceDir + @"\*", true);
                                     if (success == true)
                                     {
                                         success = zip.WriteZipAndClose();
                                         // A failed write keeps the source folder and is reported
                                         // by the outer handler instead of the success message.
                                         if (success != true)
-                                            throw new IOException("The archive " + strTarGzOutputFile12 + " could not be written.");
+                                            throw new IOException("The archive " + strZipOutputFile + " could not be written.");
                                         MessageStatusZimbra(-2);
 
                                         try
@@ -812,7 +812,7 @@ namespace QuadeRio
                                             // The source folder is removed only after the archive
                                             // was written. If the deletion fails, the folder is
                                             // simply left in place.
-                                            System.IO.Directory.Delete(strdirpath, true);
+                                            System.IO.Directory.Delete(strSourceDir, true);
                                         }
                                         catch
                                         {
@@ -825,11 +825,11 @@ namespace QuadeRio
                             }
                             // This path is logged even when unlocking or creating the archive
                             // failed, in which case it is empty.
-                            strDestinationPath = strTarGzOutputFile12;
+                            strDestinationPath = strZipOutputFile;
                             try
                             {
-                                string strTempLog11 = "Destination path : " + strDestinationPath;
-                                WriteLog(strTempLog11);
+                                string strLog = "Destination path : " + strDestinationPath;
+                                WriteLog(strLog);
                             }
                             catch
                             {
@@ -838,13 +838,13 @@ namespace QuadeRio
                     }
                     else
                     {
-                        string FolderNameAsTGZname = string.Empty;
-                        int index = strdirpath.LastIndexOf('\\');
+                        string strArchiveName = string.Empty;
+                        int index = strSourceDir.LastIndexOf('\\');
 
                         if (index != -1)
                         {
-                            strNextDir = strNextDir.Substring(0, index);
-                            FolderNameAsTGZname = strdirpath.Substring(index + 1);
+                            strParentDir = strParentDir.Substring(0, index);
+                            strArchiveName = strSourceDir.Substring(index + 1);
                         }
 
                         MessageStatusZimbra(-1);
@@ -854,33 +854,33 @@ namespace QuadeRio
 
                         success = zip.UnlockComponent("CHILKAT_ZIP_UNLOCK_CODE");
                         // As in the per-folder branch, the path is set once the last-dot part is
-                        // removed from FolderNameAsTGZname.
-                        string strTarGzOutputFile = string.Empty;
+                        // removed from strArchiveName.
+                        string strZipOutputFile = string.Empty;
                         if (success == true)
                         {
 
 
-                            int intTempIndex = FolderNameAsTGZname.LastIndexOf('.');
-                            if (intTempIndex != -1)
+                            int intDotIndex = strArchiveName.LastIndexOf('.');
+                            if (intDotIndex != -1)
                             {
-                                FolderNameAsTGZname = FolderNameAsTGZname.Remove(intTempIndex, FolderNameAsTGZname.Length - intTempIndex);
+                                strArchiveName = strArchiveName.Remove(intDotIndex, strArchiveName.Length - intDotIndex);
                             }
-                            strTarGzOutputFile = strNextDir + @"\" + FolderNameAsTGZname + ".zip";
+                            strZipOutputFile = strParentDir + @"\" + strArchiveName + ".zip";
 
-                            success = zip.NewZip(strTarGzOutputFile);
+                            success = zip.NewZip(strZipOutputFile);
                             if (success == true)
                             {
-                                success = zip.AppendFiles(strdirpath + @"\*", true);
+                                success = zip.AppendFiles(strSourceDir + @"\*", true);
                                 if (success == true)
                                 {
                                     success = zip.WriteZipAndClose();
                                     if (success != true)
-                                        throw new IOException("The archive " + strTarGzOutputFile + " could not be written.");
+                                        throw new IOException("The archive " + strZipOutputFile + " could not be written.");
                                     MessageStatusZimbra(-2);
 
                                     try
                                     {
-                                        System.IO.Directory.Delete(strdirpath, true);
+                                        System.IO.Directory.Delete(strSourceDir, true);
                                     }
                                     catch
                                     {
@@ -891,11 +891,11 @@ namespace QuadeRio
 
                             }
                         }
-                        strDestinationPath = strTarGzOutputFile;
+                        strDestinationPath = strZipOutputFile;
                         try
                         {
-                            string strTempLog1 = "Destination path : " + strDestinationPath;
-                            WriteLog(strTempLog1);
+                            string strLog = "Destination path : " + strDestinationPath;
+                            WriteLog(strLog);
                             if (blStop)
                                 WriteLog("Status : Conversion " + "aborted");
                             else
@@ -918,7 +918,7 @@ namespace QuadeRio
 
                 // A failed listing or archive write is thrown above; otherwise the message
                 // depends only on blStop.
-                string strMessageBoxText = string.Empty;
+                string strMessageBoxText;
 
                 if (blStop)
                     strMessageBoxText = "Conversion aborted.";
@@ -950,11 +950,11 @@ namespace QuadeRio
 
                     // The folder opened afterwards is txtPath cut just after the position of the
                     // last backslash in strZipDirPath. It keeps the trailing backslash.
-                    int IndexParent = strZipDirPath.LastIndexOf('\\');
-                    if (IndexParent != -1)
+                    int intParentIndex = strZipDirPath.LastIndexOf('\\');
+                    if (intParentIndex != -1)
                     {
                         strFolderPath = txtPath.Text.Substring(0);
-                        strFolderPath = strFolderPath.Remove(IndexParent + 1);
+                        strFolderPath = strFolderPath.Remove(intParentIndex + 1);
                     }
                 }
 
@@ -977,11 +977,11 @@ namespace QuadeRio
                     TopMostMessageBox.Show(strMessageBoxText, strMessageBoxCaption);
 
                 }
-                string LogFile = strInstallationPath + @"\" + "SavingLog.txt";
+                string strLogFile = strInstallationPath + @"\" + "SavingLog.txt";
                 // The log and the destination folder are opened in Explorer only if they exist on
                 // disk.
-                if (System.IO.File.Exists(@LogFile))
-                    System.Diagnostics.Process.Start("Explorer.exe", @LogFile);
+                if (System.IO.File.Exists(@strLogFile))
+                    System.Diagnostics.Process.Start("Explorer.exe", @strLogFile);
 
                 if (System.IO.Directory.Exists(strFolderPath))
                     System.Diagnostics.Process.Start("Explorer.exe", @strFolderPath);
@@ -1008,29 +1008,29 @@ namespace QuadeRio
 
                 ReadFolderStructure(9, null, null, txtPath.Text, "", "", null, null, null);
                 string strDestinationPath = string.Empty;
-                string strdirpath;
-                string strNextDir;
+                string strSourceDir;
+                string strParentDir;
 
                 try
                 {
-                    strdirpath = txtPath.Text;
-                    strNextDir = txtPath.Text;
+                    strSourceDir = txtPath.Text;
+                    strParentDir = txtPath.Text;
                     if (blOffice365Admin && checkBoxPST.Checked && checkBoxPST.Visible)
                     {
-                        string[] Tarfolder = System.IO.Directory.GetDirectories(strNextDir, "*.*", SearchOption.TopDirectoryOnly);
+                        string[] subfolders = System.IO.Directory.GetDirectories(strParentDir, "*.*", SearchOption.TopDirectoryOnly);
 
-                        for (int k = 0; k < Tarfolder.Length; k++)
+                        for (int k = 0; k < subfolders.Length; k++)
                         {
-                            string strTarGzOutputFile12 = string.Empty;
-                            strNextDir = Tarfolder[k];
-                            strdirpath = strNextDir;
-                            string FolderNameAsTGZname = string.Empty;
-                            int index = strdirpath.LastIndexOf('\\');
+                            string strTarGzOutputFile = string.Empty;
+                            strParentDir = subfolders[k];
+                            strSourceDir = strParentDir;
+                            string strArchiveName = string.Empty;
+                            int index = strSourceDir.LastIndexOf('\\');
 
                             if (index != -1)
                             {
-                                strNextDir = strNextDir.Substring(0, index);
-                                FolderNameAsTGZname = strdirpath.Substring(index + 1);
+                                strParentDir = strParentDir.Substring(0, index);
+                                strArchiveName = strSourceDir.Substring(index + 1);
                             }
 
                             MessageStatusZimbra(-1);
@@ -1047,26 +1047,26 @@ namespace QuadeRio
                                 tar.WriteFormat = "gnu";
                                 // AddDirRoot only records the root folder here. The files are read
                                 // when WriteTarGz runs, so the folder must still exist until then.
-                                success = tar.AddDirRoot(strdirpath);
+                                success = tar.AddDirRoot(strSourceDir);
                                 if (success == true)
                                 {
-                                    int intTempIndex = FolderNameAsTGZname.LastIndexOf('.');
-                                    if (intTempIndex != -1)
+                                    int intDotIndex = strArchiveName.LastIndexOf('.');
+                                    if (intDotIndex != -1)
                                     {
-                                        FolderNameAsTGZname = FolderNameAsTGZname.Remove(intTempIndex, FolderNameAsTGZname.Length - intTempIndex);
+                                        strArchiveName = strArchiveName.Remove(intDotIndex, strArchiveName.Length - intDotIndex);
                                     }
-                                    strTarGzOutputFile12 = strNextDir + @"\" + FolderNameAsTGZname + ".tgz";
+                                    strTarGzOutputFile = strParentDir + @"\" + strArchiveName + ".tgz";
                                     // The source folder is deleted only when WriteTarGz reports
                                     // success. A failed write leaves the exported folder
                                     // untouched.
-                                    success = tar.WriteTarGz(@strTarGzOutputFile12);
+                                    success = tar.WriteTarGz(@strTarGzOutputFile);
                                     if (success == true)
                                     {
                                         MessageStatusZimbra(-2);
 
                                         try
                                         {
-                                            System.IO.Directory.Delete(strdirpath, true);
+                                            System.IO.Directory.Delete(strSourceDir, true);
                                         }
                                         catch
                                         {
@@ -1075,16 +1075,16 @@ namespace QuadeRio
 
                                     }
                                     else
-                                        throw new IOException("The archive " + strTarGzOutputFile12 + " could not be written.");
+                                        throw new IOException("The archive " + strTarGzOutputFile + " could not be written.");
                                 }
                             }
                             // The logged path is empty if unlocking or adding the folder failed
                             // before the path was set.
-                            strDestinationPath = strTarGzOutputFile12;
+                            strDestinationPath = strTarGzOutputFile;
                             try
                             {
-                                string strTempLog11 = "Destination path : " + strDestinationPath;
-                                WriteLog(strTempLog11);
+                                string strLog = "Destination path : " + strDestinationPath;
+                                WriteLog(strLog);
                             }
                             catch
                             {
@@ -1093,13 +1093,13 @@ namespace QuadeRio
                     }
                     else
                     {
-                        string FolderNameAsTGZname = string.Empty;
-                        int index = strdirpath.LastIndexOf('\\');
+                        string strArchiveName = string.Empty;
+                        int index = strSourceDir.LastIndexOf('\\');
 
                         if (index != -1)
                         {
-                            strNextDir = strNextDir.Substring(0, index);
-                            FolderNameAsTGZname = strdirpath.Substring(index + 1);
+                            strParentDir = strParentDir.Substring(0, index);
+                            strArchiveName = strSourceDir.Substring(index + 1);
                         }
 
                         MessageStatusZimbra(-1);
@@ -1112,15 +1112,15 @@ namespace QuadeRio
                         if (success == true)
                         {
                             tar.WriteFormat = "gnu";
-                            success = tar.AddDirRoot(strdirpath);
+                            success = tar.AddDirRoot(strSourceDir);
                             if (success == true)
                             {
-                                int intTempIndex = FolderNameAsTGZname.LastIndexOf('.');
-                                if (intTempIndex != -1)
+                                int intDotIndex = strArchiveName.LastIndexOf('.');
+                                if (intDotIndex != -1)
                                 {
-                                    FolderNameAsTGZname = FolderNameAsTGZname.Remove(intTempIndex, FolderNameAsTGZname.Length - intTempIndex);
+                                    strArchiveName = strArchiveName.Remove(intDotIndex, strArchiveName.Length - intDotIndex);
                                 }
-                                string strTarGzOutputFile = strNextDir + @"\" + FolderNameAsTGZname + ".tgz";
+                                string strTarGzOutputFile = strParentDir + @"\" + strArchiveName + ".tgz";
                                 // The destination is recorded before the write. A failed
                                 // WriteTarGz is thrown and shown by the outer handler.
                                 strDestinationPath = strTarGzOutputFile;
@@ -1131,7 +1131,7 @@ namespace QuadeRio
 
                                     try
                                     {
-                                        System.IO.Directory.Delete(strdirpath, true);
+                                        System.IO.Directory.Delete(strSourceDir, true);
                                     }
                                     catch
                                     {
@@ -1144,8 +1144,8 @@ namespace QuadeRio
                         }
                         try
                         {
-                            string strTempLog11 = "Destination path : " + strDestinationPath;
-                            WriteLog(strTempLog11);
+                            string strLog = "Destination path : " + strDestinationPath;
+                            WriteLog(strLog);
                             if (blStop)
                                 WriteLog("Status : Conversion " + "aborted");
                             else
@@ -1166,7 +1166,7 @@ namespace QuadeRio
                 }
 
 
-                string strMessageBoxText = string.Empty;
+                string strMessageBoxText;
 
                 if (blStop)
                     strMessageBoxText = "Conversion aborted.";
@@ -1198,11 +1198,11 @@ namespace QuadeRio
 
                     // Same folder-to-open rule as the ZIP version, but the index comes from
                     // strZimbraDirPath.
-                    int IndexParent = strZimbraDirPath.LastIndexOf('\\');
-                    if (IndexParent != -1)
+                    int intParentIndex = strZimbraDirPath.LastIndexOf('\\');
+                    if (intParentIndex != -1)
                     {
                         strFolderPath = txtPath.Text.Substring(0);
-                        strFolderPath = strFolderPath.Remove(IndexParent + 1);
+                        strFolderPath = strFolderPath.Remove(intParentIndex + 1);
                     }
                 }
 
@@ -1221,9 +1221,9 @@ namespace QuadeRio
                     TopMostMessageBox.Show(strMessageBoxText, strMessageBoxCaption);
 
                 }
-                string LogFile = strInstallationPath + @"\" + "SavingLog.txt";
-                if (System.IO.File.Exists(@LogFile))
-                    System.Diagnostics.Process.Start("Explorer.exe", @LogFile);
+                string strLogFile = strInstallationPath + @"\" + "SavingLog.txt";
+                if (System.IO.File.Exists(@strLogFile))
+                    System.Diagnostics.Process.Start("Explorer.exe", @strLogFile);
 
                 if (System.IO.Directory.Exists(strFolderPath))
                     System.Diagnostics.Process.Start("Explorer.exe", @strFolderPath);

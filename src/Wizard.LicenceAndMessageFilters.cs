@@ -396,7 +396,7 @@ namespace QuadeRio
             if (checkBoxSubject.Checked == false && checkBoxFrom.Checked == false && checkBoxTo.Checked == false && checkBoxDate.Checked == false && checkBoxEmailSize.Checked == false && checkBoxEmailMonths.Checked == false && checkBoxSocialNotification.Checked == false)
                 return true;
 
-            int iEmailSize = (int)numericUpDownEmailSize.Value * 1024 * 1024;
+            int iEmailSizeLimit = (int)numericUpDownEmailSize.Value * 1024 * 1024;
 
             if (objImapTaskInfo != null)
             {
@@ -404,7 +404,7 @@ namespace QuadeRio
 					return true;
 
 				string strMsgSubject = objImapTaskInfo.Subject;
-				System.DateTime strMsgDate = objImapTaskInfo.StartDate;
+				System.DateTime dtMsgDate = objImapTaskInfo.StartDate;
 
                 int iCheckProperties = 0;
                 int iResultProperties = 0;
@@ -453,14 +453,14 @@ namespace QuadeRio
 
                         System.DateTime dtseldatefrom = dateTimePickerFrom.Value;
                         System.DateTime dtseldateto = dateTimePickerTo.Value;
-                        System.DateTime toDateFrom = new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
-                        System.DateTime fromDateFrom = new System.DateTime(strMsgDate.Year, strMsgDate.Month, strMsgDate.Day);
-                        int compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateFrom);
-                        if (compareDateFrom >= 0)
+                        System.DateTime dtFromDay = new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
+                        System.DateTime dtMsgDay = new System.DateTime(dtMsgDate.Year, dtMsgDate.Month, dtMsgDate.Day);
+                        int iCompare = System.DateTime.Compare(dtMsgDay, dtFromDay);
+                        if (iCompare >= 0)
                         {
-                            System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
-                            compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateTo);
-                            if (compareDateFrom <= 0)
+                            System.DateTime dtToDay = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
+                            iCompare = System.DateTime.Compare(dtMsgDay, dtToDay);
+                            if (iCompare <= 0)
                                 iResultProperties++;
                         }
                     }
@@ -476,9 +476,9 @@ namespace QuadeRio
                     {
                         iCheckProperties++;
                        
-                        System.DateTime myToDateFormat = System.DateTime.Now;                     
+                        System.DateTime dtNow = System.DateTime.Now;                     
                        
-                        int months = GetMonthsBetween(strMsgDate, myToDateFormat);
+                        int months = GetMonthsBetween(dtMsgDate, dtNow);
 
                         if (months > iMonths)
                             iResultProperties++;
@@ -502,7 +502,7 @@ namespace QuadeRio
                     return true;
 
                 string strMsgSubject = objImapAppointmentInfo.Summary;
-                System.DateTime strMsgDate = objImapAppointmentInfo.StartDate;
+                System.DateTime dtMsgDate = objImapAppointmentInfo.StartDate;
 
                 int iCheckProperties = 0;
                 int iResultProperties = 0;
@@ -551,14 +551,14 @@ namespace QuadeRio
 
                         System.DateTime dtseldatefrom = dateTimePickerFrom.Value;
                         System.DateTime dtseldateto = dateTimePickerTo.Value;
-                        System.DateTime toDateFrom = new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
-                        System.DateTime fromDateFrom = new System.DateTime(strMsgDate.Year, strMsgDate.Month, strMsgDate.Day);
-                        int compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateFrom);
-                        if (compareDateFrom >= 0)
+                        System.DateTime dtFromDay = new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
+                        System.DateTime dtMsgDay = new System.DateTime(dtMsgDate.Year, dtMsgDate.Month, dtMsgDate.Day);
+                        int iCompare = System.DateTime.Compare(dtMsgDay, dtFromDay);
+                        if (iCompare >= 0)
                         {
-                            System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
-                            compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateTo);
-                            if (compareDateFrom <= 0)
+                            System.DateTime dtToDay = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
+                            iCompare = System.DateTime.Compare(dtMsgDay, dtToDay);
+                            if (iCompare <= 0)
                                 iResultProperties++;
                         }
                     }
@@ -574,9 +574,9 @@ namespace QuadeRio
                     {
                         iCheckProperties++;
                       
-                        System.DateTime myToDateFormat = System.DateTime.Now;                        
+                        System.DateTime dtNow = System.DateTime.Now;                        
                        
-                        int months = GetMonthsBetween(strMsgDate, myToDateFormat);
+                        int months = GetMonthsBetween(dtMsgDate, dtNow);
 
                         if (months > iMonths)
                             iResultProperties++;
@@ -623,7 +623,7 @@ namespace QuadeRio
                 catch
                 {
                 }
-                System.DateTime strMsgDate = objImapMessageInfo.InternalDate;
+                System.DateTime dtMsgDate = objImapMessageInfo.InternalDate;
 
                 int iCheckProperties = 0;
                 int iResultProperties = 0;
@@ -742,14 +742,14 @@ namespace QuadeRio
 
 						System.DateTime dtseldatefrom = dateTimePickerFrom.Value;
 						System.DateTime dtseldateto   = dateTimePickerTo.Value;
-						System.DateTime toDateFrom= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
-						System.DateTime fromDateFrom = new System.DateTime(strMsgDate.Year, strMsgDate.Month, strMsgDate.Day); 
-						int compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateFrom);
-						if(compareDateFrom >= 0)
+						System.DateTime dtFromDay= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
+						System.DateTime dtMsgDay = new System.DateTime(dtMsgDate.Year, dtMsgDate.Month, dtMsgDate.Day); 
+						int iCompare = System.DateTime.Compare(dtMsgDay, dtFromDay);
+						if(iCompare >= 0)
 						{
-							System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
-							compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateTo);
-							if(compareDateFrom <= 0)
+							System.DateTime dtToDay = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
+							iCompare = System.DateTime.Compare(dtMsgDay, dtToDay);
+							if(iCompare <= 0)
                                 iResultProperties++;
 						}
 					}
@@ -758,16 +758,15 @@ namespace QuadeRio
 				{
 				}
 
-                int iEmailSz;
+                int iEmailSize;
                 if (checkBoxEmailSize.Checked)
                 {
                     try
                     {
                         iCheckProperties++;
 
-                        iEmailSz = 0;
-                        iEmailSz = (int)objImapMessageInfo.Size;
-                        if (iEmailSz > iEmailSize)
+                        iEmailSize = (int)objImapMessageInfo.Size;
+                        if (iEmailSize > iEmailSizeLimit)
                             iResultProperties++;
                     }
                     catch
@@ -783,9 +782,9 @@ namespace QuadeRio
                     {
                         iCheckProperties++;
                        
-                        System.DateTime myToDateFormat = System.DateTime.Now;                      
+                        System.DateTime dtNow = System.DateTime.Now;                      
                        
-                        int months = GetMonthsBetween(strMsgDate, myToDateFormat);
+                        int months = GetMonthsBetween(dtMsgDate, dtNow);
 
                         if (months > iMonths)
                             iResultProperties++;
@@ -831,8 +830,7 @@ namespace QuadeRio
         private bool CheckMessageSave( Chilkat.Email objImapMessageInfo )
 		{
 		
-			string strMsgSubject = "";
-			strMsgSubject = objImapMessageInfo.Subject;
+			string strMsgSubject = objImapMessageInfo.Subject;
 
 			string strMsgFrom = string.Empty;
 			try
@@ -860,7 +858,7 @@ namespace QuadeRio
 
 			}
 
-			System.DateTime strMsgDate = objImapMessageInfo.EmailDate;
+			System.DateTime dtMsgDate = objImapMessageInfo.EmailDate;
 
 			int iCheckProperties = 0;
 			int iResultProperties = 0;
@@ -979,14 +977,14 @@ namespace QuadeRio
 
 					System.DateTime dtseldatefrom = dateTimePickerFrom.Value;
 					System.DateTime dtseldateto   = dateTimePickerTo.Value;
-					System.DateTime toDateFrom= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
-					System.DateTime fromDateFrom = new System.DateTime(strMsgDate.Year, strMsgDate.Month, strMsgDate.Day); 
-					int compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateFrom);
-					if(compareDateFrom >= 0)
+					System.DateTime dtFromDay= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
+					System.DateTime dtMsgDay = new System.DateTime(dtMsgDate.Year, dtMsgDate.Month, dtMsgDate.Day); 
+					int iCompare = System.DateTime.Compare(dtMsgDay, dtFromDay);
+					if(iCompare >= 0)
 					{
-						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
-						compareDateFrom = System.DateTime.Compare(fromDateFrom, toDateTo);
-						if(compareDateFrom <= 0)
+						System.DateTime dtToDay = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
+						iCompare = System.DateTime.Compare(dtMsgDay, dtToDay);
+						if(iCompare <= 0)
                             iResultProperties++;
 					}
 				}
@@ -1003,8 +1001,7 @@ namespace QuadeRio
 				{
                     iCheckProperties++;
 
-					iEmailSize = 0;
-                    iEmailSize = (int)objImapMessageInfo.Size;
+                    iEmailSize = objImapMessageInfo.Size;
                     if (iEmailSize > iEmailSizeLimit)
                         iResultProperties++;
 				}
@@ -1021,9 +1018,9 @@ namespace QuadeRio
 				{
                     iCheckProperties++;
 
-                    System.DateTime myToDateFormat = System.DateTime.Now;                    
+                    System.DateTime dtNow = System.DateTime.Now;                    
 
-                    int months = GetMonthsBetween(strMsgDate, myToDateFormat);
+                    int months = GetMonthsBetween(dtMsgDate, dtNow);
 
                     if (months > iMonths)
                         iResultProperties++;
@@ -1064,10 +1061,10 @@ namespace QuadeRio
 			return false;
 		}
 
-		bool CheckTaskSave(MapiTask mapiMessage)
+		bool CheckTaskSave(MapiTask mapiTask)
 		{
-			System.DateTime StartDate = mapiMessage.StartDate;
-			System.DateTime DueDate = mapiMessage.DueDate;
+			System.DateTime dtStart = mapiTask.StartDate;
+			System.DateTime dtDue = mapiTask.DueDate;
 
 			int iCheckProperties = 0;
 			int iResultProperties = 0;
@@ -1080,14 +1077,14 @@ namespace QuadeRio
 
 					System.DateTime dtseldatefrom = dateTimePickerFrom.Value;
 					System.DateTime dtseldateto   = dateTimePickerTo.Value;
-					System.DateTime toDate= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
-					System.DateTime fromDate = new System.DateTime(StartDate.Year, StartDate.Month, StartDate.Day); 
-					int compareDate = System.DateTime.Compare(fromDate, toDate);
-					if(compareDate >= 0)
+					System.DateTime dtFromDay= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
+					System.DateTime dtTaskDay = new System.DateTime(dtStart.Year, dtStart.Month, dtStart.Day); 
+					int iCompare = System.DateTime.Compare(dtTaskDay, dtFromDay);
+					if(iCompare >= 0)
 					{
-						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
-						compareDate = System.DateTime.Compare(fromDate, toDateTo);
-						if(compareDate <= 0)
+						System.DateTime dtToDay = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
+						iCompare = System.DateTime.Compare(dtTaskDay, dtToDay);
+						if(iCompare <= 0)
                             iResultProperties++;
 					}
 				}
@@ -1104,14 +1101,14 @@ namespace QuadeRio
 
 					System.DateTime dtseldatefrom = dateTimePickerFrom.Value;
 					System.DateTime dtseldateto   = dateTimePickerTo.Value;
-					System.DateTime toDate= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
-					System.DateTime fromDate = new System.DateTime(DueDate.Year, DueDate.Month, DueDate.Day); 
-					int compareDate = System.DateTime.Compare(fromDate, toDate);
-					if(compareDate >= 0)
+					System.DateTime dtFromDay= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
+					System.DateTime dtTaskDay = new System.DateTime(dtDue.Year, dtDue.Month, dtDue.Day); 
+					int iCompare = System.DateTime.Compare(dtTaskDay, dtFromDay);
+					if(iCompare >= 0)
 					{
-						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
-						compareDate = System.DateTime.Compare(fromDate, toDateTo);
-						if(compareDate <= 0)
+						System.DateTime dtToDay = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
+						iCompare = System.DateTime.Compare(dtTaskDay, dtToDay);
+						if(iCompare <= 0)
                             iResultProperties++;
 					}
 				}
@@ -1130,10 +1127,10 @@ namespace QuadeRio
 			return false;
 		}
 
-		bool CheckCalendarSave(MapiCalendar mapiMessage)
+		bool CheckCalendarSave(MapiCalendar mapiCalendar)
 		{
-			System.DateTime StartDate = mapiMessage.StartDate;
-			System.DateTime EndDate = mapiMessage.EndDate;
+			System.DateTime dtStart = mapiCalendar.StartDate;
+			System.DateTime dtEnd = mapiCalendar.EndDate;
 
 			int iCheckProperties = 0;
 			int iResultProperties = 0;
@@ -1146,14 +1143,14 @@ namespace QuadeRio
 
 					System.DateTime dtseldatefrom = dateTimePickerFrom.Value;
 					System.DateTime dtseldateto   = dateTimePickerTo.Value;
-					System.DateTime toDate= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
-					System.DateTime fromDate = new System.DateTime(StartDate.Year, StartDate.Month, StartDate.Day); 
-					int compareDate = System.DateTime.Compare(fromDate, toDate);
-					if(compareDate >= 0)
+					System.DateTime dtFromDay= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
+					System.DateTime dtCalendarDay = new System.DateTime(dtStart.Year, dtStart.Month, dtStart.Day); 
+					int iCompare = System.DateTime.Compare(dtCalendarDay, dtFromDay);
+					if(iCompare >= 0)
 					{
-						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
-						compareDate = System.DateTime.Compare(fromDate, toDateTo);
-						if(compareDate <= 0)
+						System.DateTime dtToDay = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
+						iCompare = System.DateTime.Compare(dtCalendarDay, dtToDay);
+						if(iCompare <= 0)
                             iResultProperties++;
 					}
 				}
@@ -1170,14 +1167,14 @@ namespace QuadeRio
 
 					System.DateTime dtseldatefrom = dateTimePickerFrom.Value;
 					System.DateTime dtseldateto   = dateTimePickerTo.Value;
-					System.DateTime toDate= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
-					System.DateTime fromDate = new System.DateTime(EndDate.Year, EndDate.Month, EndDate.Day); 
-					int compareDate = System.DateTime.Compare(fromDate, toDate);
-					if(compareDate >= 0)
+					System.DateTime dtFromDay= new System.DateTime(dtseldatefrom.Year, dtseldatefrom.Month, dtseldatefrom.Day);
+					System.DateTime dtCalendarDay = new System.DateTime(dtEnd.Year, dtEnd.Month, dtEnd.Day); 
+					int iCompare = System.DateTime.Compare(dtCalendarDay, dtFromDay);
+					if(iCompare >= 0)
 					{
-						System.DateTime toDateTo = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
-						compareDate = System.DateTime.Compare(fromDate, toDateTo);
-						if(compareDate <= 0)
+						System.DateTime dtToDay = new System.DateTime(dtseldateto.Year, dtseldateto.Month, dtseldateto.Day);
+						iCompare = System.DateTime.Compare(dtCalendarDay, dtToDay);
+						if(iCompare <= 0)
                             iResultProperties++;
 					}
 				}

@@ -70,18 +70,18 @@ namespace QuadeRio
 
                 try
                 {
-                    string strTemp = mapiMessageItem.Body;
+                    string strBody = mapiMessageItem.Body;
                     // Embedded quotes are removed instead of being doubled, because fields are
                     // written inside plain quotes with no escaping. Commas stay inside the quotes,
                     // but line breaks in the body are written as they are.
-                    strTemp = strTemp.Replace("\"", ""); // Replace Quote to Null string
+                    strBody = strBody.Replace("\"", ""); // Replace Quote to Null string
                     // The body is cut to 32,500 characters after quotes are removed, keeping one
                     // field under the 32,767-character cell limit of spreadsheet programs that
                     // open the CSV.
-                    if (strTemp.Length > 32500)
-                        strTemp = strTemp.Remove(32500);
+                    if (strBody.Length > 32500)
+                        strBody = strBody.Remove(32500);
 
-                    strEmailCSVString = strEmailCSVString + chQuote + strTemp + chQuote + chComma;
+                    strEmailCSVString = strEmailCSVString + chQuote + strBody + chQuote + chComma;
                 }
                 catch { strEmailCSVString = strEmailCSVString + chQuote + chQuote + chComma; }
 
@@ -89,35 +89,35 @@ namespace QuadeRio
 
                 try
                 {
-                    string strTemp = mapiMessageItem.SenderEmailAddress;
-                    strTemp = strTemp.Replace("\"", ""); // Replace Quote to Null string
+                    string strSender = mapiMessageItem.SenderEmailAddress;
+                    strSender = strSender.Replace("\"", ""); // Replace Quote to Null string
                     // Commas are turned into semicolons in the address fields, so a list of
                     // addresses stays readable as a single field.
-                    strTemp = strTemp.Replace(",", ";");
-                    strEmailCSVString = strEmailCSVString + chQuote + strTemp + chQuote + chComma;
+                    strSender = strSender.Replace(",", ";");
+                    strEmailCSVString = strEmailCSVString + chQuote + strSender + chQuote + chComma;
                 }
                 catch { strEmailCSVString = strEmailCSVString + chQuote + chQuote + chComma; }
 
 
                 try
                 {
-                    string strTemp = String.Empty;
+                    string strTo = String.Empty;
                     // mailMessage.To[0] throws when the list is empty or mailMessage is null; in
                     // that case the MAPI DisplayTo string is used instead. Only the first To
                     // recipient is written in the first case.
                     try
                     {
-                        strTemp = mailMessage.To[0].ToString();
+                        strTo = mailMessage.To[0].ToString();
                     }
                     catch
                     {
                         // If DisplayTo is null, the Replace call below throws and the outer catch
                         // writes an empty field.
-                        strTemp = mapiMessageItem.DisplayTo;
+                        strTo = mapiMessageItem.DisplayTo;
                     }
-                    strTemp = strTemp.Replace("\"", ""); // Replace Quote to Null string
-                    strTemp = strTemp.Replace(",", ";");
-                    strEmailCSVString = strEmailCSVString + chQuote + strTemp + chQuote + chComma;
+                    strTo = strTo.Replace("\"", ""); // Replace Quote to Null string
+                    strTo = strTo.Replace(",", ";");
+                    strEmailCSVString = strEmailCSVString + chQuote + strTo + chQuote + chComma;
                 }
                 catch { strEmailCSVString = strEmailCSVString + chQuote + chQuote + chComma; }
 
@@ -125,10 +125,10 @@ namespace QuadeRio
 
                 try
                 {
-                    string strTemp = mapiMessageItem.DisplayCc;
-                    strTemp = strTemp.Replace("\"", ""); // Replace Quote to Null string
-                    strTemp = strTemp.Replace(",", ";");
-                    strEmailCSVString = strEmailCSVString + chQuote + strTemp + chQuote + chComma;
+                    string strCc = mapiMessageItem.DisplayCc;
+                    strCc = strCc.Replace("\"", ""); // Replace Quote to Null string
+                    strCc = strCc.Replace(",", ";");
+                    strEmailCSVString = strEmailCSVString + chQuote + strCc + chQuote + chComma;
                 }
                 catch { strEmailCSVString = strEmailCSVString + chQuote + chQuote + chComma; }
 
@@ -163,7 +163,7 @@ namespace QuadeRio
                 // Attachment
                 try
                 {
-                    string strPath = String.Empty;
+                    string strSavedFolder = String.Empty;
                     foreach (Aspose.Email.Mapi.MapiAttachment attachment in mapiMessageItem.Attachments)
                     {
                         string fileName = String.Empty;
@@ -179,30 +179,30 @@ namespace QuadeRio
                                 // is met, and every message writes into the same folder, so an
                                 // attachment with the same name as an earlier one is saved as
                                 // "1-name", "2-name" and so on.
-                                string strPathTemp = strFolderPath + "\\" + "Attachments";
-                                if (!Directory.Exists(strPathTemp))
-                                    Directory.CreateDirectory(strPathTemp);
+                                string strAttachmentsFolder = strFolderPath + "\\" + "Attachments";
+                                if (!Directory.Exists(strAttachmentsFolder))
+                                    Directory.CreateDirectory(strAttachmentsFolder);
 
                                 // Path.GetFileName keeps only the last segment of the attachment
                                 // name, and GetFullPath resolves it; the check below saves only
                                 // when the resolved parent folder is exactly the Attachments
                                 // folder. A name like "..\x.txt" reduces to "x.txt", and anything
                                 // that still resolves elsewhere is skipped without saving.
-                                string strAttachmentFile = Path.GetFullPath(Path.Combine(strPathTemp, Path.GetFileName(fileName)));
+                                string strAttachmentFile = Path.GetFullPath(Path.Combine(strAttachmentsFolder, Path.GetFileName(fileName)));
                                 for (int iSuffix = 1; File.Exists(strAttachmentFile); iSuffix++)
-                                    strAttachmentFile = Path.GetFullPath(Path.Combine(strPathTemp, iSuffix.ToString() + "-" + Path.GetFileName(fileName)));
+                                    strAttachmentFile = Path.GetFullPath(Path.Combine(strAttachmentsFolder, iSuffix.ToString() + "-" + Path.GetFileName(fileName)));
                                 // TrimEnd('\\') matters because Path.GetDirectoryName never
                                 // returns a trailing backslash, so without it the comparison would
                                 // fail when strFolderPath ends with one.
-                                string strAttachmentDir = Path.GetFullPath(strPathTemp).TrimEnd('\\');
+                                string strAttachmentDir = Path.GetFullPath(strAttachmentsFolder).TrimEnd('\\');
                                 if (String.Equals(Path.GetDirectoryName(strAttachmentFile), strAttachmentDir, StringComparison.OrdinalIgnoreCase))
                                 {
                                     attachment.Save(strAttachmentFile);
-                                    // strPath is set only after a successful save, so the column
+                                    // strSavedFolder is set only after a successful save, so the column
                                     // stays empty when a message has no attachments or none could
                                     // be saved; a failed save is logged by the inner catch and
                                     // the loop moves on to the next attachment.
-                                    strPath = strPathTemp;
+                                    strSavedFolder = strAttachmentsFolder;
                                 }
                             }
                         }
@@ -211,7 +211,7 @@ namespace QuadeRio
                             WriteLog("Attachment not saved : " + fileName + " : " + ex.Message);
                         }
                     }
-                    strEmailCSVString = strEmailCSVString + chQuote + strPath + chQuote + chComma;
+                    strEmailCSVString = strEmailCSVString + chQuote + strSavedFolder + chQuote + chComma;
 
                 }
                 catch { strEmailCSVString = strEmailCSVString + chQuote + chQuote + chComma; }
@@ -289,8 +289,8 @@ namespace QuadeRio
                                 bool bDuplicated = false;
                                 for (int i = 0; i < strEmailAddressExtracted.Count; i++)
                                 {
-                                    string strTemp = strEmailAddressExtracted[i].ToString();
-                                    if (String.Equals(strTemp, strEmailAddress, StringComparison.OrdinalIgnoreCase))
+                                    string strExtracted = strEmailAddressExtracted[i].ToString();
+                                    if (String.Equals(strExtracted, strEmailAddress, StringComparison.OrdinalIgnoreCase))
                                     {
                                         bDuplicated = true;
                                         break;
@@ -302,7 +302,7 @@ namespace QuadeRio
                                         // also treated as a duplicate.
                                         if (strDisplayName.Length > 0)
                                         {
-                                            if (String.Equals(strTemp, strDisplayName, StringComparison.OrdinalIgnoreCase))
+                                            if (String.Equals(strExtracted, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bDuplicated = true;
                                                 break;
@@ -357,8 +357,8 @@ namespace QuadeRio
                                         bool bDuplicated = false;
                                         for (int j = 0; j < strEmailAddressExtracted.Count; j++)
                                         {
-                                            string strTemp = strEmailAddressExtracted[j].ToString();
-                                            if (String.Equals(strTemp, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
+                                            string strExtracted = strEmailAddressExtracted[j].ToString();
+                                            if (String.Equals(strExtracted, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bDuplicated = true;
                                                 break;
@@ -367,7 +367,7 @@ namespace QuadeRio
                                             {
                                                 if (strDisplayName.Length > 0)
                                                 {
-                                                    if (String.Equals(strTemp, strDisplayName, StringComparison.OrdinalIgnoreCase))
+                                                    if (String.Equals(strExtracted, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                                     {
                                                         bDuplicated = true;
                                                         break;
@@ -419,8 +419,8 @@ namespace QuadeRio
                                         bool bDuplicated = false;
                                         for (int j = 0; j < strEmailAddressExtracted.Count; j++)
                                         {
-                                            string strTemp = strEmailAddressExtracted[j].ToString();
-                                            if (String.Equals(strTemp, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
+                                            string strExtracted = strEmailAddressExtracted[j].ToString();
+                                            if (String.Equals(strExtracted, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bDuplicated = true;
                                                 break;
@@ -429,7 +429,7 @@ namespace QuadeRio
                                             {
                                                 if (strDisplayName.Length > 0)
                                                 {
-                                                    if (String.Equals(strTemp, strDisplayName, StringComparison.OrdinalIgnoreCase))
+                                                    if (String.Equals(strExtracted, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                                     {
                                                         bDuplicated = true;
                                                         break;
@@ -483,8 +483,8 @@ namespace QuadeRio
                                         bool bDuplicated = false;
                                         for (int j = 0; j < strEmailAddressExtracted.Count; j++)
                                         {
-                                            string strTemp = strEmailAddressExtracted[j].ToString();
-                                            if (String.Equals(strTemp, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
+                                            string strExtracted = strEmailAddressExtracted[j].ToString();
+                                            if (String.Equals(strExtracted, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
                                             {
                                                 bDuplicated = true;
                                                 break;
@@ -493,7 +493,7 @@ namespace QuadeRio
                                             {
                                                 if (strDisplayName.Length > 0)
                                                 {
-                                                    if (String.Equals(strTemp, strDisplayName, StringComparison.OrdinalIgnoreCase))
+                                                    if (String.Equals(strExtracted, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                                     {
                                                         bDuplicated = true;
                                                         break;
@@ -523,14 +523,14 @@ namespace QuadeRio
                     {
                         if (checkBoxExtractEmailBody.Checked == true)
                         {
-                            string strTemp = mapiMessageItem.Body;
+                            string strBody = mapiMessageItem.Body;
                             // Quotes are removed before scanning, although the pattern cannot
                             // match a quote anyway; a null body throws here and skips only the
                             // Body part.
-                            strTemp = strTemp.Replace("\"", ""); // Replace Quote to Null string
+                            strBody = strBody.Replace("\"", ""); // Replace Quote to Null string
                             try
                             {
-                                List<string> emailLists = ExtractEmails(strTemp);
+                                List<string> emailLists = ExtractEmails(strBody);
                                 for (int i = 0; i < emailLists.Count; i++)
                                 {
                                     try
@@ -555,8 +555,8 @@ namespace QuadeRio
                                             bool bDuplicated = false;
                                             for (int j = 0; j < strEmailAddressExtracted.Count; j++)
                                             {
-                                                string strTemp2 = strEmailAddressExtracted[j].ToString();
-                                                if (String.Equals(strTemp2, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
+                                                string strExtracted = strEmailAddressExtracted[j].ToString();
+                                                if (String.Equals(strExtracted, strDisplayEmailAddress, StringComparison.OrdinalIgnoreCase))
                                                 {
                                                     bDuplicated = true;
                                                     break;
@@ -565,7 +565,7 @@ namespace QuadeRio
                                                 {
                                                     if (strDisplayName.Length > 0)
                                                     {
-                                                        if (String.Equals(strTemp2, strDisplayName, StringComparison.OrdinalIgnoreCase))
+                                                        if (String.Equals(strExtracted, strDisplayName, StringComparison.OrdinalIgnoreCase))
                                                         {
                                                             bDuplicated = true;
                                                             break;

@@ -46,7 +46,7 @@ namespace QuadeRio
                 // The time format uses dashes instead of colons because a colon is not allowed in
                 // Windows file names. "hh" gives the hour on a 12-hour clock.
                 string strDateTime = System.DateTime.Now.ToString("dd-MM-yyyy hh-mm");
-                string strFileName = string.Empty;
+                string strFileName;
                 // IMAP builds start the name with strProductDest, and all other builds use a fixed
                 // prefix.
                 if(blIMAPProduct)
@@ -60,15 +60,14 @@ namespace QuadeRio
             {
                 // For the Office 365 admin mode, the file name is only the timestamp, with no
                 // product prefix.
-                string strDateTime2 = System.DateTime.Now.ToString("dd-MM-yyyy hh-mm");
-                string strFileName2 = strDateTime2;
-                saveFileDialogDestination.FileName = strFileName2;
-                txtPath.Text = txtPath.Text + @"\" + strFileName2 + ".pst";
+                string strDateTime = System.DateTime.Now.ToString("dd-MM-yyyy hh-mm");
+                saveFileDialogDestination.FileName = strDateTime;
+                txtPath.Text = txtPath.Text + @"\" + strDateTime + ".pst";
             }
             else
             {
                 string strDateTime = System.DateTime.Now.ToString("dd-MM-yyyy hh-mm");
-                string strFileName = string.Empty;
+                string strFileName;
                 if (blIMAPProduct)
                     strFileName = strProductDest + "_" + strDateTime;
                 else
@@ -132,16 +131,16 @@ namespace QuadeRio
         /// a part that fails stays empty and the rest are still used. The Filename parameter is not
         /// read.
         /// </summary>
-        private string GetSavingName(MapiMessage mapiMessage, Aspose.Email.MailMessage mailMessages, int iFileNo, string Filename)
+        private string GetSavingName(MapiMessage mapiMessage, Aspose.Email.MailMessage mailMessage, int iFileNo, string Filename)
         {
-            string strFileName = string.Empty, strSubject = string.Empty, strFrom = string.Empty, iHour = string.Empty, iMinute = string.Empty, iSecond = string.Empty, iDay = string.Empty, iMonth = string.Empty, iYear = string.Empty;
+            string strFileName = string.Empty, strSubject = string.Empty, strFrom = string.Empty, strHour = string.Empty, strMinute = string.Empty, strSecond = string.Empty, strDay = string.Empty, strMonth = string.Empty, strYear = string.Empty;
             try
             {
                 // Characters that Windows forbids in file names, along with tabs and line breaks,
                 // are replaced with underscores so the subject can go into a path.
-                if (mailMessages.Subject.ToString().Length > 0)
+                if (mailMessage.Subject.ToString().Length > 0)
                 {
-                    strSubject = mailMessages.Subject.ToString();
+                    strSubject = mailMessage.Subject.ToString();
                     strSubject = strSubject.Trim();
                     strSubject = strSubject.Replace(':', '_');
                     strSubject = strSubject.Replace('*', '_');
@@ -164,9 +163,9 @@ namespace QuadeRio
             try
             {
                 // The sender text gets the same character replacement as the subject.
-                if (mailMessages.From.ToString().Length > 0)
+                if (mailMessage.From.ToString().Length > 0)
                 {
-                    strFrom = mailMessages.From.ToString();
+                    strFrom = mailMessage.From.ToString();
                     strFrom = strFrom.Trim();
                     strFrom = strFrom.Replace(':', '_');
                     strFrom = strFrom.Replace('*', '_');
@@ -188,24 +187,24 @@ namespace QuadeRio
             try
             {
                 // A missing date (the default DateTime) falls back to the MAPI delivery time.
-                if (mailMessages.Date != DateTime.MinValue)
+                if (mailMessage.Date != DateTime.MinValue)
                 {
                     // Parts are not zero-padded, so day 5 of month 3 gives "5-3".
-                    iDay = mailMessages.Date.Day.ToString();
-                    iMonth = mailMessages.Date.Month.ToString();
-                    iYear = mailMessages.Date.Year.ToString();
-                    iHour = mailMessages.Date.Hour.ToString();
-                    iMinute = mailMessages.Date.Minute.ToString();
-                    iSecond = mailMessages.Date.Second.ToString();
+                    strDay = mailMessage.Date.Day.ToString();
+                    strMonth = mailMessage.Date.Month.ToString();
+                    strYear = mailMessage.Date.Year.ToString();
+                    strHour = mailMessage.Date.Hour.ToString();
+                    strMinute = mailMessage.Date.Minute.ToString();
+                    strSecond = mailMessage.Date.Second.ToString();
                 }
                 else
                 {
-                    iDay = mapiMessage.DeliveryTime.Date.Day.ToString();
-                    iMonth = mapiMessage.DeliveryTime.Date.Month.ToString();
-                    iYear = mapiMessage.DeliveryTime.Date.Year.ToString();
-                    iHour = mapiMessage.DeliveryTime.Hour.ToString();
-                    iMinute = mapiMessage.DeliveryTime.Minute.ToString();
-                    iSecond = mapiMessage.DeliveryTime.Second.ToString();
+                    strDay = mapiMessage.DeliveryTime.Date.Day.ToString();
+                    strMonth = mapiMessage.DeliveryTime.Date.Month.ToString();
+                    strYear = mapiMessage.DeliveryTime.Date.Year.ToString();
+                    strHour = mapiMessage.DeliveryTime.Hour.ToString();
+                    strMinute = mapiMessage.DeliveryTime.Minute.ToString();
+                    strSecond = mapiMessage.DeliveryTime.Second.ToString();
                 }
             }
             catch
@@ -216,23 +215,23 @@ namespace QuadeRio
             // returns an empty string. For example, index 0 with subject "Hi", day 5 and month 3
             // starts "Hi_5-3-".
             if (iCurrentComboBoxFileNamingIndex == 0)
-                strFileName = strSubject + "_" + iDay + "-" + iMonth + "-" + iYear;
+                strFileName = strSubject + "_" + strDay + "-" + strMonth + "-" + strYear;
             else if (iCurrentComboBoxFileNamingIndex == 1)
-                strFileName = strFrom + "_" + strSubject + "_" + iYear + "-" + iMonth + "-" + iDay;
+                strFileName = strFrom + "_" + strSubject + "_" + strYear + "-" + strMonth + "-" + strDay;
             else if (iCurrentComboBoxFileNamingIndex == 2)
-                strFileName = strFrom + "_" + strSubject + "_" + iDay + "-" + iMonth + "-" + iYear;
+                strFileName = strFrom + "_" + strSubject + "_" + strDay + "-" + strMonth + "-" + strYear;
             else if (iCurrentComboBoxFileNamingIndex == 3)
-                strFileName = iDay + "-" + iMonth + "-" + iYear + "_" + strFrom + "_" + strSubject;
+                strFileName = strDay + "-" + strMonth + "-" + strYear + "_" + strFrom + "_" + strSubject;
             else if (iCurrentComboBoxFileNamingIndex == 4)
-                strFileName = iYear + "-" + iMonth + "-" + iDay + " " + iHour + "_" + iMinute + "_" + iSecond + "_" + strFrom + "_" + strSubject;
+                strFileName = strYear + "-" + strMonth + "-" + strDay + " " + strHour + "_" + strMinute + "_" + strSecond + "_" + strFrom + "_" + strSubject;
             else if (iCurrentComboBoxFileNamingIndex == 5)
-                strFileName = iYear + "-" + iMonth + "-" + iDay + "-" + iHour + iMinute;
+                strFileName = strYear + "-" + strMonth + "-" + strDay + "-" + strHour + strMinute;
             else if (iCurrentComboBoxFileNamingIndex == 6)
-                strFileName = strFrom + "_" + iYear + "-" + iMonth + "-" + iDay + "-" + iHour + iMinute;
+                strFileName = strFrom + "_" + strYear + "-" + strMonth + "-" + strDay + "-" + strHour + strMinute;
             else if (iCurrentComboBoxFileNamingIndex == 7)
-                strFileName = iMonth + "-" + iDay + "-" + iYear + "_" + strSubject + "_" + strFrom;
+                strFileName = strMonth + "-" + strDay + "-" + strYear + "_" + strSubject + "_" + strFrom;
             else if (iCurrentComboBoxFileNamingIndex == 8)
-                strFileName = iYear + "-" + iMonth + "-" + iDay + "_" + strFrom + "_" + strSubject;
+                strFileName = strYear + "-" + strMonth + "-" + strDay + "_" + strFrom + "_" + strSubject;
             else if (iCurrentComboBoxFileNamingIndex == 9)
                 strFileName = iFileNo.ToString();
             return strFileName;
