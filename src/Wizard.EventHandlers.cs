@@ -53,20 +53,20 @@ namespace QuadeRio
                 // sit one index later than in single mode.
                 if (checkBoxBatchMode.Checked)
                 {
-                    TabPage TB3 = tabControlMsg.TabPages[2];
-                    TB3.Enabled = false;
+                    TabPage firstPage = tabControlMsg.TabPages[2];
+                    firstPage.Enabled = false;
 
-                    TabPage TB4 = tabControlMsg.TabPages[3];
-                    TB4.Enabled = false;
+                    TabPage secondPage = tabControlMsg.TabPages[3];
+                    secondPage.Enabled = false;
 
                 }
                 else
                 {
-                    TabPage TB1 = tabControlMsg.TabPages[1];
-                    TB1.Enabled = false;
+                    TabPage firstPage = tabControlMsg.TabPages[1];
+                    firstPage.Enabled = false;
 
-                    TabPage TB2 = tabControlMsg.TabPages[2];
-                    TB2.Enabled = false;
+                    TabPage secondPage = tabControlMsg.TabPages[2];
+                    secondPage.Enabled = false;
                 }
                 // The proxy page shifts the later pages by one more index, so the pages disabled
                 // here are one step further along than those above.
@@ -74,19 +74,19 @@ namespace QuadeRio
                 {
                     if (checkBoxBatchMode.Checked)
                     {
-                        TabPage TB3 = tabControlMsg.TabPages[3];
-                        TB3.Enabled = false;
+                        TabPage firstPage = tabControlMsg.TabPages[3];
+                        firstPage.Enabled = false;
 
-                        TabPage TB4 = tabControlMsg.TabPages[4];
-                        TB4.Enabled = false;
+                        TabPage secondPage = tabControlMsg.TabPages[4];
+                        secondPage.Enabled = false;
                     }
                     else
                     {
-                        TabPage TB1 = tabControlMsg.TabPages[2];
-                        TB1.Enabled = false;
+                        TabPage firstPage = tabControlMsg.TabPages[2];
+                        firstPage.Enabled = false;
 
-                        TabPage TB2 = tabControlMsg.TabPages[3];
-                        TB2.Enabled = false;
+                        TabPage secondPage = tabControlMsg.TabPages[3];
+                        secondPage.Enabled = false;
                     }
                 }
             }
@@ -210,16 +210,16 @@ namespace QuadeRio
                 }
                 else
                 {
-                    List<string> ListOfSelectedTags = new List<string>();
-                    // CheckedNames returns the checked folder paths and fills ListOfSelectedTags
+                    List<string> lstSelectedTags = new List<string>();
+                    // CheckedNames returns the checked folder paths and fills lstSelectedTags
                     // through the ref argument. Both lists are stored so the worker can match each
                     // path to its tag.
-                    List<string> strSelectedFolders = CheckedNames(treeViewMail.Nodes, ref ListOfSelectedTags);
+                    List<string> lstSelectedFolders = CheckedNames(treeViewMail.Nodes, ref lstSelectedTags);
 
 
                     // With nothing checked, the trial build shows its deletion limits in place of
                     // the plain "select folders" prompt, and no run starts.
-                    if (strSelectedFolders.Count == 0)
+                    if (lstSelectedFolders.Count == 0)
                     {
                         string strSent;
                     
@@ -235,12 +235,12 @@ namespace QuadeRio
                     // srcMboxFiles is cleared first so that folders from an earlier run are not
                     // processed again.
                     srcMboxFiles.Clear();
-                    ListSelectedTags = ListOfSelectedTags;
+                    ListSelectedTags = lstSelectedTags;
 
-                    ListSelectedPath = strSelectedFolders;
+                    ListSelectedPath = lstSelectedFolders;
 
-                    for (int i = 0; i < strSelectedFolders.Count; i++)
-                        srcMboxFiles.Add(strSelectedFolders[i].ToString());
+                    for (int i = 0; i < lstSelectedFolders.Count; i++)
+                        srcMboxFiles.Add(lstSelectedFolders[i].ToString());
 
 
                     strBkpSourceDir = strSourceDirectory;
@@ -334,11 +334,11 @@ namespace QuadeRio
                         // "hh" is a 12-hour clock, so morning and afternoon runs at the same clock
                         // time produce the same stamp. The hyphens keep the text usable in file
                         // and folder names.
-                        string strBkpUTCDateTime = DateTime.Now.ToString("dd-MM-yyyy hh-mm");
+                        string strBkpStartDateTime = DateTime.Now.ToString("dd-MM-yyyy hh-mm");
                         // The start stamp is kept in strBkpDateTime so later steps can refer to
                         // this run by the same time.
-                        strBkpDateTime = strBkpUTCDateTime;
-                        string strBkpStart = "Start Date & Time : " + strBkpUTCDateTime;
+                        strBkpDateTime = strBkpStartDateTime;
+                        string strBkpStart = "Start Date & Time : " + strBkpStartDateTime;
                         WriteLog("------------------------------------------------------------------------------");
                         WriteLog(strBkpStart);
                         WriteLog("------------------------------------------------------------------------------");
@@ -608,7 +608,7 @@ namespace QuadeRio
                         else
                         {
                             string strMailDateTime = DateTime.Now.ToString("dd-MM-yyyy hh-mm");
-                            string strFileName = string.Empty;
+                            string strFileName;
 
                             if (blIMAPProduct)
                                 strFileName = strProductDest + "_" + strMailDateTime;
@@ -655,7 +655,7 @@ namespace QuadeRio
                         // This branch builds its stamp month-first, while the other branches put
                         // the day first.
                         string strMailDateTime = DateTime.Now.ToString("MM-dd-yyyy hh-mm");
-                        string strFileName = string.Empty;
+                        string strFileName;
 
                         if (blIMAPProduct)
                             strFileName = strProductDest + "_" + strMailDateTime;
@@ -994,7 +994,7 @@ namespace QuadeRio
             {
                 // For an admin login, saving types 24 to 26 open the impersonation help. Every
                 // other case opens the default-folders help.
-                if (iCurrentComboBoxSavingTypeIndex == 24 || iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26)
+                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.Microsoft365 || iCurrentComboBoxSavingTypeIndex == 25 || iCurrentComboBoxSavingTypeIndex == 26)
                 {
                     System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://mailhelp.example/help/admin-impersonation.html"));
                     
@@ -1120,7 +1120,7 @@ namespace QuadeRio
                 labelPwdOffice365.Visible = false;
 
                 // Saving type 31 also hides the server and port fields in batch target mode.
-                if (iCurrentComboBoxSavingTypeIndex == 31)
+                if (iCurrentComboBoxSavingTypeIndex == (int)OutputSaveType.SmarterMail)
                 {
                     textBoxIMAP.Visible = false;
                     textBoxPortNo.Visible = false;

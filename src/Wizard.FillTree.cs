@@ -52,7 +52,7 @@ namespace QuadeRio
 								{
 									client.ImpersonateUser(ItemChoice.SmtpAddress, strAccountsSelected[i]);
 								}
-								catch (Exception exex)
+								catch (Exception)
 								{
 									throw;
 								}
@@ -106,20 +106,20 @@ namespace QuadeRio
 											// by ref to InsertTreeFiles, as is the parent node.
 											InsertTreeFiles(strDisplayName, ref treeNodeAccountMail, ref position, subFolder.Uri, "");
 
-											ExchangeFolderInfoCollection subFolderss = client.ListSubFolders(subFolder);
+											ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subFolder);
 											// For Exchange sources CheckSubFolder gets the EWS
 											// client and the listed children, with the IMAP client
 											// null. It attaches them under the node
 											// InsertTreeFiles just inserted.
-											CheckSubFolder(string.Empty, treeNodeInserted, null, client, subFolderss);
+											CheckSubFolder(string.Empty, treeNodeInserted, null, client, childFolders);
 										}
-										catch (Exception ee)
+										catch (Exception)
 										{
 
 										}
 									}
 								}
-								catch (Exception ee)
+								catch (Exception)
 								{
 
 								}
@@ -150,16 +150,16 @@ namespace QuadeRio
 											string strDisplayName = subFolder.DisplayName + " (" + subFolder.TotalCount + ")";
 											InsertTreeFiles(strDisplayName, ref treeNodeAccountMail, ref position, subFolder.Uri, "");
 
-											ExchangeFolderInfoCollection subFolderss = client.ListSubFolders(subFolder);
-											CheckSubFolder(string.Empty, treeNodeInserted, null, client, subFolderss);
+											ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subFolder);
+											CheckSubFolder(string.Empty, treeNodeInserted, null, client, childFolders);
 										}
-										catch (Exception ee)
+										catch (Exception)
 										{
 
 										}
 									}
 								}
-								catch (Exception ee)
+								catch (Exception)
 								{
 
 								}
@@ -191,8 +191,8 @@ namespace QuadeRio
 					}
 					// Single-mailbox path. A failure creating the client or reading mailbox info
 					// falls through to the outermost catch, which shows the generic message.
-					IEWSClient client1 = EWSClient.GetEWSClient(strExchangeURIName, strMailUserName, strMailPassword, strExchangeDomainName);
-					ExchangeMailboxInfo mailboxInfo1 = client1.GetMailboxInfo();
+					IEWSClient clientExchange = EWSClient.GetEWSClient(strExchangeURIName, strMailUserName, strMailPassword, strExchangeDomainName);
+					ExchangeMailboxInfo mailboxInfoExchange = clientExchange.GetMailboxInfo();
 					try
 					{
 						treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { null, "ExchangeServer", 0, 0 });
@@ -200,30 +200,30 @@ namespace QuadeRio
 						treeNodeExchangeServer.Tag = "ExchangeServer";
 						try
 						{
-							uriCalendarList = client1.ListItems(mailboxInfo1.CalendarUri);
+							uriCalendarList = clientExchange.ListItems(mailboxInfoExchange.CalendarUri);
 						}
 						catch
 						{
 						}
 						try
 						{
-							uriContactsList = client1.ListItems(mailboxInfo1.ContactsUri);
+							uriContactsList = clientExchange.ListItems(mailboxInfoExchange.ContactsUri);
 						}
 						catch
 						{
 						}
 						try
 						{
-							uriTaskList = client1.ListItems(mailboxInfo1.TasksUri);
+							uriTaskList = clientExchange.ListItems(mailboxInfoExchange.TasksUri);
 						}
 						catch
 						{
 						}
-						string uri = mailboxInfo1.RootUri;
+						string uri = mailboxInfoExchange.RootUri;
 						try
 						{
-							ExchangeFolderInfo folderInfo = client1.GetFolderInfo(uri);
-							ExchangeFolderInfoCollection subFolders = client1.ListSubFolders(folderInfo);
+							ExchangeFolderInfo folderInfo = clientExchange.GetFolderInfo(uri);
+							ExchangeFolderInfoCollection subFolders = clientExchange.ListSubFolders(folderInfo);
 							foreach (ExchangeFolderInfo subFolder in subFolders)
 							{
 								try
@@ -234,17 +234,17 @@ namespace QuadeRio
 									string strDisplayName = subFolder.DisplayName + " (" + subFolder.TotalCount + ")";
 									InsertTreeFiles(strDisplayName, ref treeNodeExchangeServer, ref position, subFolder.Uri, "");
 
-									ExchangeFolderInfoCollection subFolderss = client1.ListSubFolders(subFolder);
-									CheckSubFolder(string.Empty, treeNodeInserted, null, client1, subFolderss);
+									ExchangeFolderInfoCollection childFolders = clientExchange.ListSubFolders(subFolder);
+									CheckSubFolder(string.Empty, treeNodeInserted, null, clientExchange, childFolders);
 
 								}
-								catch (Exception ee)
+								catch (Exception)
 								{
 
 								}
 							}
 						}
-						catch (Exception ee)
+						catch (Exception)
 						{
 
 						}
@@ -253,8 +253,8 @@ namespace QuadeRio
 						uri = "archivemsgfolderroot";
 						try
 						{
-							ExchangeFolderInfo folderInfo = client1.GetFolderInfo(uri);
-							ExchangeFolderInfoCollection subFolders = client1.ListSubFolders(folderInfo);
+							ExchangeFolderInfo folderInfo = clientExchange.GetFolderInfo(uri);
+							ExchangeFolderInfoCollection subFolders = clientExchange.ListSubFolders(folderInfo);
 
 							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { treeNodeExchangeServer, "Personal Archive", 6, 6 });
 							// Same re-pointing as in the admin path: archive folders go under the
@@ -272,16 +272,16 @@ namespace QuadeRio
 									string strDisplayName = subFolder.DisplayName + " (" + subFolder.TotalCount + ")";
 									InsertTreeFiles(strDisplayName, ref treeNodeExchangeServer, ref position, subFolder.Uri, "");
 
-									ExchangeFolderInfoCollection subFolderss = client1.ListSubFolders(subFolder);
-									CheckSubFolder(string.Empty, treeNodeInserted, null, client1, subFolderss);
+									ExchangeFolderInfoCollection childFolders = clientExchange.ListSubFolders(subFolder);
+									CheckSubFolder(string.Empty, treeNodeInserted, null, clientExchange, childFolders);
 								}
-								catch (Exception ee)
+								catch (Exception)
 								{
 
 								}
 							}
 						}
-						catch (Exception ee)
+						catch (Exception)
 						{
 
 						}
@@ -289,7 +289,7 @@ namespace QuadeRio
 
 						ResetAll();
 					}
-					catch (Exception ee)
+					catch (Exception)
 					{
 						System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
 						System.Windows.Forms.MessageBox.Show("Some Error encountered during mail folder enumeration. Try again or contact Support.", strMessageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
@@ -297,7 +297,7 @@ namespace QuadeRio
 					}
 					try
 					{
-						client1.Dispose();
+						clientExchange.Dispose();
 					}
 					catch
 					{
@@ -335,7 +335,7 @@ namespace QuadeRio
 								{
 									client.ImpersonateUser(ItemChoice.SmtpAddress, strAccountsSelected[i]);
 								}
-								catch (Exception exex)
+								catch (Exception)
 								{
 									throw;
 								}
@@ -376,16 +376,16 @@ namespace QuadeRio
 											string strDisplayName = subFolder.DisplayName + " (" + subFolder.TotalCount + ")";
 											InsertTreeFiles(strDisplayName, ref treeNodeAccountMail, ref position, subFolder.Uri, "");
 
-											ExchangeFolderInfoCollection subFolderss = client.ListSubFolders(subFolder);
-											CheckSubFolder(string.Empty, treeNodeInserted, null, client, subFolderss);
+											ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subFolder);
+											CheckSubFolder(string.Empty, treeNodeInserted, null, client, childFolders);
 										}
-										catch (Exception ee)
+										catch (Exception)
 										{
 
 										}
 									}
 								}
-								catch (Exception ee)
+								catch (Exception)
 								{
 
 								}
@@ -410,16 +410,16 @@ namespace QuadeRio
 											string strDisplayName = subFolder.DisplayName + " (" + subFolder.TotalCount + ")";
 											InsertTreeFiles(strDisplayName, ref treeNodeAccountMail, ref position, subFolder.Uri, "");
 
-											ExchangeFolderInfoCollection subFolderss = client.ListSubFolders(subFolder);
-											CheckSubFolder(string.Empty, treeNodeInserted, null, client, subFolderss);
+											ExchangeFolderInfoCollection childFolders = client.ListSubFolders(subFolder);
+											CheckSubFolder(string.Empty, treeNodeInserted, null, client, childFolders);
 										}
-										catch (Exception ee)
+										catch (Exception)
 										{
 
 										}
 									}
 								}
-								catch (Exception ee)
+								catch (Exception)
 								{
 
 								}
@@ -442,15 +442,15 @@ namespace QuadeRio
 						}
 						return;
 					}
-					IEWSClient client0 = null;
+					IEWSClient clientOffice365 = null;
 
 					// A stored credentials object takes priority over the user name and password.
 					if (credentialsSource != null)
-						client0 = EWSClient.GetEWSClient(strOffice365URIName, credentialsSource);
+						clientOffice365 = EWSClient.GetEWSClient(strOffice365URIName, credentialsSource);
 					else
-						client0 = EWSClient.GetEWSClient(strOffice365URIName, strMailUserName, strMailPassword);
+						clientOffice365 = EWSClient.GetEWSClient(strOffice365URIName, strMailUserName, strMailPassword);
 
-					ExchangeMailboxInfo mailboxInfo0 = client0.GetMailboxInfo();
+					ExchangeMailboxInfo mailboxInfoOffice365 = clientOffice365.GetMailboxInfo();
 
 					try
 					{
@@ -473,31 +473,31 @@ namespace QuadeRio
 						}
 						try
 						{
-							uriCalendarList = client0.ListItems(mailboxInfo0.CalendarUri);
+							uriCalendarList = clientOffice365.ListItems(mailboxInfoOffice365.CalendarUri);
 						}
 						catch
 						{
 						}
 						try
 						{
-							uriContactsList = client0.ListItems(mailboxInfo0.ContactsUri);
+							uriContactsList = clientOffice365.ListItems(mailboxInfoOffice365.ContactsUri);
 						}
 						catch
 						{
 						}
 						try
 						{
-							uriTaskList = client0.ListItems(mailboxInfo0.TasksUri);
+							uriTaskList = clientOffice365.ListItems(mailboxInfoOffice365.TasksUri);
 						}
 						catch
 						{
 						}
-						string uri = mailboxInfo0.RootUri;
+						string uri = mailboxInfoOffice365.RootUri;
 						try
 						{
 
-							ExchangeFolderInfo folderInfo = client0.GetFolderInfo(uri);
-							ExchangeFolderInfoCollection subFolders = client0.ListSubFolders(folderInfo);
+							ExchangeFolderInfo folderInfo = clientOffice365.GetFolderInfo(uri);
+							ExchangeFolderInfoCollection subFolders = clientOffice365.ListSubFolders(folderInfo);
 							foreach (ExchangeFolderInfo subFolder in subFolders)
 							{
 								try
@@ -508,17 +508,17 @@ namespace QuadeRio
 									string strDisplayName = subFolder.DisplayName + " (" + subFolder.TotalCount + ")";
 									InsertTreeFiles(strDisplayName, ref treeNodeofOffice365, ref position, subFolder.Uri, "");
 
-									ExchangeFolderInfoCollection subFolderss = client0.ListSubFolders(subFolder);
-									CheckSubFolder(string.Empty, treeNodeInserted, null, client0, subFolderss);
+									ExchangeFolderInfoCollection childFolders = clientOffice365.ListSubFolders(subFolder);
+									CheckSubFolder(string.Empty, treeNodeInserted, null, clientOffice365, childFolders);
 
 								}
-								catch (Exception ee)
+								catch (Exception)
 								{
 
 								}
 							}
 						}
-						catch (Exception ee)
+						catch (Exception)
 						{
 
 						}
@@ -527,8 +527,8 @@ namespace QuadeRio
 						uri = "archivemsgfolderroot";
 						try
 						{
-							ExchangeFolderInfo folderInfo = client0.GetFolderInfo(uri);
-							ExchangeFolderInfoCollection subFolders = client0.ListSubFolders(folderInfo);
+							ExchangeFolderInfo folderInfo = clientOffice365.GetFolderInfo(uri);
+							ExchangeFolderInfoCollection subFolders = clientOffice365.ListSubFolders(folderInfo);
 
 							treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), new object[] { treeNodeofOffice365, "Personal Archive", 6, 6 });
 							treeNodeofOffice365 = treeNodeInserted;
@@ -544,16 +544,16 @@ namespace QuadeRio
 									string strDisplayName = subFolder.DisplayName + " (" + subFolder.TotalCount + ")";
 									InsertTreeFiles(strDisplayName, ref treeNodeofOffice365, ref position, subFolder.Uri, "");
 
-									ExchangeFolderInfoCollection subFolderss = client0.ListSubFolders(subFolder);
-									CheckSubFolder(string.Empty, treeNodeInserted, null, client0, subFolderss);
+									ExchangeFolderInfoCollection childFolders = clientOffice365.ListSubFolders(subFolder);
+									CheckSubFolder(string.Empty, treeNodeInserted, null, clientOffice365, childFolders);
 								}
-								catch (Exception ee)
+								catch (Exception)
 								{
 
 								}
 							}
 						}
-						catch (Exception ee)
+						catch (Exception)
 						{
 
 						}
@@ -561,7 +561,7 @@ namespace QuadeRio
 
 						ResetAll();
 					}
-					catch (Exception ee)
+					catch (Exception)
 					{
 						System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
 						System.Windows.Forms.MessageBox.Show("Some Error encountered during mail folder enumeration. Try again or contact Support.", strMessageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
@@ -569,7 +569,7 @@ namespace QuadeRio
 					}
 					try
 					{
-						client0.Dispose();
+						clientOffice365.Dispose();
 					}
 					catch
 					{
@@ -596,19 +596,19 @@ namespace QuadeRio
 				}
 				try
 				{
-					bool success = clientImapChilkat.Connect(strDomainName);
+					bool blConnected = clientImapChilkat.Connect(strDomainName);
 
-					// bSuccess starts true so that, when Connect fails, the check below fails on
-					// success alone without a Login attempt.
-					bool bSuccess = true;
+					// blLoggedIn starts true so that, when Connect fails, the check below fails on
+					// blConnected alone without a Login attempt.
+					bool blLoggedIn = true;
 
-					if (success == true)
-						bSuccess = clientImapChilkat.Login(strMailUserName, strMailPassword);
+					if (blConnected == true)
+						blLoggedIn = clientImapChilkat.Login(strMailUserName, strMailPassword);
 
-					if (success != true || bSuccess != true)
+					if (blConnected != true || blLoggedIn != true)
 					{
-						System.Windows.Forms.MessageBoxButtons buttonss = MessageBoxButtons.OK;
-						System.Windows.Forms.MessageBox.Show("Unable to connect. Check your internet connection.", strMessageBoxCaption, buttonss, System.Windows.Forms.MessageBoxIcon.Stop);
+						System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
+						System.Windows.Forms.MessageBox.Show("Unable to connect. Check your internet connection.", strMessageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Stop);
 						try
 						{
 							clientImapChilkat.Disconnect();
@@ -647,11 +647,11 @@ namespace QuadeRio
 
 								// The server hierarchy separator is replaced with "/", e.g.
 								// "INBOX.Sent" with separator "." becomes "INBOX/Sent".
-								var allmboxes = mboxes.GetName(i).Split(sep);
+								var nameParts = mboxes.GetName(i).Split(sep);
 
-								string strMailboxName = allmboxes[0];
-								for (int j = 1; j < allmboxes.Length; j++)
-									strMailboxName = strMailboxName + "/" + allmboxes[j];
+								string strMailboxName = nameParts[0];
+								for (int j = 1; j < nameParts.Length; j++)
+									strMailboxName = strMailboxName + "/" + nameParts[j];
 
 								// Only mailboxes that can be selected are listed, because the
 								// count comes from NumMessages of the selected mailbox.
@@ -679,7 +679,7 @@ namespace QuadeRio
 							ResetAll();
 
 					}
-					catch (Exception ee)
+					catch (Exception)
 					{
 						System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
 						System.Windows.Forms.MessageBox.Show("Some Error encountered during mail folder enumeration. Try again or contact Support.", strMessageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
@@ -712,7 +712,7 @@ namespace QuadeRio
 					{
 						client.SecurityOptions = SecurityOptions.Auto;
 						SocksProxy proxy = new SocksProxy(strProxyAddress, System.Convert.ToInt32(strProxyPortNo));
-						client.Proxy = (Aspose.Email.Clients.Proxy)proxy;
+						client.Proxy = proxy;
 					}
 
 					try
@@ -743,7 +743,7 @@ namespace QuadeRio
 							strDetail = strDetail.Replace("INBOX.", "");
 							InsertTreeFiles(strDetail, ref InfoNode, ref position, strDisplayDetail, "");
 						}
-						catch (Exception ee)
+						catch (Exception)
 						{
 
 						}
@@ -751,7 +751,7 @@ namespace QuadeRio
 						if (checkBoxBatchMode.Checked == false)
 							ResetAll();
 					}
-					catch (Exception ee)
+					catch (Exception)
 					{
 						System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
 						System.Windows.Forms.MessageBox.Show("Some Error encountered during mail folder enumeration. Try again or contact Support.", strMessageBoxCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
@@ -789,7 +789,7 @@ namespace QuadeRio
 					{
 						client.SecurityOptions = SecurityOptions.Auto;
 						SocksProxy proxy = new SocksProxy(strProxyAddress, System.Convert.ToInt32(strProxyPortNo));
-						client.Proxy = (Aspose.Email.Clients.Proxy)proxy;
+						client.Proxy = proxy;
 					}
 
 					ImapFolderInfo folderInfo = null;

@@ -18,17 +18,17 @@ namespace QuadeRio
         /// Insert tree nodes--->TreeView
         /// </summary>
         /// <param name="strFolPath">Folder path--->string</param>
-        /// <param name="treeNodes">Treenode--->TreeNode</param>
+        /// <param name="parentNode">Treenode--->TreeNode</param>
         /// <param name="iCount">Count--->int</param>
         /// <param name="strFullPath">Full path--->string</param>
         /// <param name="strDelimiter">Delimiter--->string</param>
-        private void InsertTreeFiles(string strFolPath, ref TreeNode treeNodes, ref int iCount, string strFullPath, string strDelimiter)
+        private void InsertTreeFiles(string strFolPath, ref TreeNode parentNode, ref int iCount, string strFullPath, string strDelimiter)
         {
             // Walks a delimited folder path one segment at a time, finding or creating a tree node
             // per segment. Exceptions are swallowed, so a failing path just stops adding nodes.
             try
             {
-                string strFol = string.Empty;
+                string strFolder = string.Empty;
                 bool blTryAgain = true;
                 while (blTryAgain)
                 {
@@ -50,17 +50,16 @@ namespace QuadeRio
                     if (iIndex != -1)
                     {
                         blTryAgain = true;
-                        strFol = strFolPath.Substring(0, iIndex);
+                        strFolder = strFolPath.Substring(0, iIndex);
                     }
                     else
                     {
                         blTryAgain = false;
-                        strFol = strFolPath;
+                        strFolder = strFolPath;
                     }
                     
                     // A "." segment ends the whole insertion, so nothing under it is added.
-                    if (strFol == ".") return;
-                    string strFolder = strFol;
+                    if (strFolder == ".") return;
                     int iImageIndex = 6;
 
                     // Order matters: contacts and calendar names are excluded when they also
@@ -87,13 +86,13 @@ namespace QuadeRio
                         iImageIndex = 18;
                     
                     
-                    TreeNode tree = null;
+                    TreeNode folderNode = null;
                     // On the first level only, a segment containing the bracketed parent label
                     // reuses the passed node instead of adding a child. This keeps a "[label]"
                     // prefix from making an extra level.
-                    string strlabel = "[" + strParentFolder + "]";
-                    if (iCount == 0 && strFolder.ToLower().Trim().Contains(strlabel.ToLower()))
-                        tree = treeNodes;
+                    string strParentLabel = "[" + strParentFolder + "]";
+                    if (iCount == 0 && strFolder.ToLower().Trim().Contains(strParentLabel.ToLower()))
+                        folderNode = parentNode;
                     else
                     {
                         bool blRename = false;
@@ -103,9 +102,9 @@ namespace QuadeRio
                         // "Inbox (3)" and "Inbox (5)" count as the same folder. When no " (" is
                         // present, LastIndexOf gives -1, Substring throws, and the catch keeps the
                         // full name.
-                        for (intIndex = 0; intIndex < treeNodes.Nodes.Count; intIndex++)
+                        for (intIndex = 0; intIndex < parentNode.Nodes.Count; intIndex++)
                         {
-                            string strTreeName = treeNodes.Nodes[intIndex].Text;
+                            string strTreeName = parentNode.Nodes[intIndex].Text;
                             try
                             {
                                 strTreeName = strTreeName.Substring(0, strTreeName.LastIndexOf(" ("));
@@ -130,7 +129,7 @@ namespace QuadeRio
                                 {
                                     try
                                     {
-                                        treeViewMail.Invoke(new _RenameTreeNode(this.RenameTreeNode), treeNodes.Nodes[intIndex], strFolder, strFullPath);
+                                        treeViewMail.Invoke(new _RenameTreeNode(this.RenameTreeNode), parentNode.Nodes[intIndex], strFolder, strFullPath);
                                     }
                                     catch (Exception)
                                     {
@@ -146,30 +145,30 @@ namespace QuadeRio
                             // The node is added on the UI thread, and the new node is read back
                             // from treeNodeInserted. That field must be set by AddTreeNode before Invoke
                             // returns.
-                            treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), treeNodes, strFolder, iImageIndex, iImageIndex);
-                            tree = treeNodeInserted;
+                            treeViewMail.Invoke(new _AddTreeNode(AddTreeNode), parentNode, strFolder, iImageIndex, iImageIndex);
+                            folderNode = treeNodeInserted;
                             // Only the last segment gets the full path as its Tag. Intermediate
                             // nodes created along the way stay untagged.
                             if (!blTryAgain)
-                                tree.Tag = strFullPath;
+                                folderNode.Tag = strFullPath;
                         }
-                        else tree = treeNodes.Nodes[intIndex];
+                        else folderNode = parentNode.Nodes[intIndex];
                     }
                     // Callers hang a folder's subfolders under treeNodeInserted, so it names the node
                     // this segment ended on, whether found or added.
-                    treeNodeInserted = tree;
+                    treeNodeInserted = folderNode;
                     
                     if (blTryAgain)
                     {
                         // Skips the segment and one delimiter character. A delimiter longer than
                         // one character leaves its remaining characters at the start of the next
                         // segment.
-                        strFol = strFolPath.Remove(0, iIndex + 1);
+                        strFolder = strFolPath.Remove(0, iIndex + 1);
                         
-                        if (strFol.Length > 0)
+                        if (strFolder.Length > 0)
                         {
                             iCount++;
-                            InsertTreeFiles(strFol, ref tree, ref iCount, strFullPath, strDelimiter);
+                            InsertTreeFiles(strFolder, ref folderNode, ref iCount, strFullPath, strDelimiter);
                             
                             // The recursive call finishes the path, so the loop must not run again
                             // at this level.
@@ -189,9 +188,9 @@ namespace QuadeRio
         /// <param name="strFolderName">Folder name--->string</param>
         /// <param name="treeNodesRoot">Tree root node--->TreeNode</param>
         /// <param name="clientImap">ImapClient</param>
-        /// <param name="clientImapExchange">IEWSClient for Exchange server</param>
+        /// <param name="clientExchange">IEWSClient for Exchange server</param>
         /// <param name="exchangeFolderInfoCollection">Exchnage folder information collection</param>
-        private void CheckSubFolder(string strFolderName, TreeNode treeNodesRoot, ImapClient clientImap, IEWSClient clientImapExchange, ExchangeFolderInfoCollection exchangeFolderInfoCollection)
+        private void CheckSubFolder(string strFolderName, TreeNode treeNodesRoot, ImapClient clientImap, IEWSClient clientExchange, ExchangeFolderInfoCollection exchangeFolderInfoCollection)
         {
             // Fills the tree from the server's folders. Exchange selections list folders from the
             // given collection; all other selections use IMAP and recurse by folder name.
@@ -219,11 +218,11 @@ namespace QuadeRio
                             string strFolderNameExchange = exchangeFolderInfo.DisplayName + " (" + exchangeFolderInfo.TotalCount + ")";
                             InsertTreeFiles(strFolderNameExchange, ref treeNodesRoot, ref iCount, exchangeFolderInfo.Uri, "");
                             
-                            ExchangeFolderInfoCollection exchangeFolderInfoCollection2 = clientImapExchange.ListSubFolders(exchangeFolderInfo);
+                            ExchangeFolderInfoCollection subFolders = clientExchange.ListSubFolders(exchangeFolderInfo);
                             // Subfolders hang under the folder's node, which InsertTreeFiles
                             // leaves in treeNodeInserted whether it added the node or found an
                             // existing one.
-                            CheckSubFolder(string.Empty, treeNodeInserted, clientImap, clientImapExchange, exchangeFolderInfoCollection2);
+                            CheckSubFolder(string.Empty, treeNodeInserted, clientImap, clientExchange, subFolders);
                         }
                         catch
                         {
@@ -234,7 +233,7 @@ namespace QuadeRio
                 {
                     ImapFolderInfo imapFolder = null;
                     ImapFolderInfoCollection imapFolderInfoCollection = clientImap.ListFolders(strFolderName, true);
-                    foreach (ImapFolderInfo imapFolderInfo1 in imapFolderInfoCollection)
+                    foreach (ImapFolderInfo imapFolderInfo in imapFolderInfoCollection)
                     {
                         try
                         {
@@ -248,14 +247,14 @@ namespace QuadeRio
                             {
                                 // If folder info cannot be read, the folder is still shown, with a
                                 // count of 0.
-                                imapFolder = clientImap.GetFolderInfo(imapFolderInfo1.Name);
+                                imapFolder = clientImap.GetFolderInfo(imapFolderInfo.Name);
                             }
                             catch
                             {
                             }
                             string strFolder = string.Empty;
                             if (imapFolder == null)
-                                strFolder = imapFolderInfo1.Name + " (" + "0" + ")";
+                                strFolder = imapFolderInfo.Name + " (" + "0" + ")";
                             else
                                 strFolder = imapFolder.Name + " (" + imapFolder.TotalMessageCount + ")";
                             // The Tag keeps the unstripped name. The displayed path drops every
@@ -268,7 +267,7 @@ namespace QuadeRio
                             // Recursion uses the server name, so the listing goes down level by
                             // level. All results are still inserted from the root node, because
                             // the full path rebuilds the nesting.
-                            CheckSubFolder(imapFolderInfo1.Name, treeNodesRoot, clientImap, clientImapExchange, null);
+                            CheckSubFolder(imapFolderInfo.Name, treeNodesRoot, clientImap, clientExchange, null);
                             
                         }
                         catch { }
@@ -399,7 +398,7 @@ namespace QuadeRio
                                 targetFolderNode.Tag = strParentFolder;
                                 MailBee.ImapMail.FolderCollection folderCollection = otherImap.DownloadFolders();
 
-                                foreach (MailBee.ImapMail.Folder folderFol in folderCollection)
+                                foreach (MailBee.ImapMail.Folder folder in folderCollection)
                                 {
                                     try
                                     {
@@ -414,16 +413,16 @@ namespace QuadeRio
                                             // Selecting each folder costs one round trip per
                                             // folder. A failed select leaves the count at 0 rather
                                             // than skipping the folder.
-                                            if (otherImap.SelectFolder(folderFol.Name))
+                                            if (otherImap.SelectFolder(folder.Name))
                                                 intMessageCount = otherImap.MessageCount;
                                         }
                                         catch (Exception) { }
-                                        string strFolder = folderFol.Name + " (" + intMessageCount + ")";
+                                        string strFolder = folder.Name + " (" + intMessageCount + ")";
                                         string strFullPath = strFolder;
                                         strFolder = strFolder.Replace("INBOX.", "");
                                         // Each folder supplies its own delimiter, which overrides
                                         // the default split character in InsertTreeFiles.
-                                        InsertTreeFiles(strFolder, ref targetFolderNode, ref iCount, strFullPath, folderFol.Delimiter);
+                                        InsertTreeFiles(strFolder, ref targetFolderNode, ref iCount, strFullPath, folder.Delimiter);
                                     }
                                     catch { }
                                 }

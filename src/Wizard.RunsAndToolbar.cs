@@ -755,8 +755,8 @@ namespace QuadeRio
         /// </summary>
         string ReturnFolderPath(string path)
         {
-            int pos1 = path.LastIndexOf(@"\");
-            return (pos1 != -1) ? path.Substring(0, pos1) : path;
+            int iLastBackslash = path.LastIndexOf(@"\");
+            return (iLastBackslash != -1) ? path.Substring(0, iLastBackslash) : path;
         }
 
         /// <summary>
@@ -1029,13 +1029,13 @@ namespace QuadeRio
             }
             // The list items are assumed to share their index with attachmentList, so the selected
             // row picks the attachment at the same position.
-            MapiAttachment file = attachmentList[listViewAttachments.Items.IndexOf(listViewAttachments.SelectedItems[0])];
+            MapiAttachment attachment = attachmentList[listViewAttachments.Items.IndexOf(listViewAttachments.SelectedItems[0])];
             // The filter label and its pattern both come from the extension of FileName.
-            saveFileDialog.Filter = Path.GetExtension(file.FileName) + "|*" + Path.GetExtension(file.FileName);
-            saveFileDialog.FileName = Path.GetFileName(file.FileName);
+            saveFileDialog.Filter = Path.GetExtension(attachment.FileName) + "|*" + Path.GetExtension(attachment.FileName);
+            saveFileDialog.FileName = Path.GetFileName(attachment.FileName);
 
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
-                file.Save(saveFileDialog.FileName);
+                attachment.Save(saveFileDialog.FileName);
         }
         /// <summary>
         /// Checking or unchecking a node sets all of its direct children to the same state. Each of
@@ -1052,18 +1052,18 @@ namespace QuadeRio
                     UncheckChildNodes(e.Node);
             }
         }
-        void CheckAllChildNodes(TreeNode treeNodeAdv)
+        void CheckAllChildNodes(TreeNode parentNode)
         {
-            foreach (TreeNode tn in treeNodeAdv.Nodes)
+            foreach (TreeNode childNode in parentNode.Nodes)
             {
-                tn.Checked = treeNodeAdv.Checked;
+                childNode.Checked = parentNode.Checked;
             }
         }
-        void UncheckChildNodes(TreeNode treeNodeAdv)
+        void UncheckChildNodes(TreeNode parentNode)
         {
-            foreach (TreeNode tn in treeNodeAdv.Nodes)
+            foreach (TreeNode childNode in parentNode.Nodes)
             {
-                tn.Checked = treeNodeAdv.Checked;
+                childNode.Checked = parentNode.Checked;
             }
         }
         /// <summary>
@@ -1084,8 +1084,8 @@ namespace QuadeRio
             if (blSavingProcess == true)
             {
                 string strCaption = "Are you sure you want to stop ?";
-                MessageBoxButtons msgButon = MessageBoxButtons.YesNo;
-                DialogResult drMessageBoxResult = MessageBox.Show(strCaption, strMessageBoxCaption, msgButon, MessageBoxIcon.Question);
+                MessageBoxButtons msgButtons = MessageBoxButtons.YesNo;
+                DialogResult drMessageBoxResult = MessageBox.Show(strCaption, strMessageBoxCaption, msgButtons, MessageBoxIcon.Question);
                 if (drMessageBoxResult == DialogResult.Yes)
                 {
                     this.blStopButton = true;
@@ -1115,10 +1115,10 @@ namespace QuadeRio
                             blStatus = true;
 
                             string strCaption = "Conversion is in progress. Click on Stop button first if you want to close the software";
-                            MessageBoxButtons buttonsT = MessageBoxButtons.OK;
-                            DialogResult resultT;
+                            MessageBoxButtons buttons = MessageBoxButtons.OK;
+                            DialogResult result;
 
-                            resultT = MessageBox.Show(strCaption, strMessageBoxCaption, buttonsT, MessageBoxIcon.Exclamation);
+                            result = MessageBox.Show(strCaption, strMessageBoxCaption, buttons, MessageBoxIcon.Exclamation);
                             blPauseWorker = false;
                             // Closing is always cancelled while the worker is alive, so the form
                             // can only close after the job ends or Stop is used.
@@ -1165,12 +1165,12 @@ namespace QuadeRio
         /// Errors are swallowed, so a node that was already removed or disposed leaves the tree
         /// unchanged.
         /// </summary>
-        public void RenameTreeNode(System.Windows.Forms.TreeNode treeNodes, string strNodeText, string strFullPath)
+        public void RenameTreeNode(System.Windows.Forms.TreeNode treeNode, string strNodeText, string strFullPath)
         {
             try
             {
-                treeNodes.Text = strNodeText;
-                treeNodes.Tag = strFullPath;
+                treeNode.Text = strNodeText;
+                treeNode.Tag = strFullPath;
             }
             catch (Exception)
             {
@@ -1181,21 +1181,21 @@ namespace QuadeRio
         #region Add TreeNode
         /// <summary>
         /// The first node added becomes the root and is selected. Every later node goes under
-        /// treeNodes, and the tree is then expanded fully, or only at the root for impersonation or
+        /// parentNode, and the tree is then expanded fully, or only at the root for impersonation or
         /// batch mode so that large trees stay collapsed.
         /// </summary>
-        public void AddTreeNode(System.Windows.Forms.TreeNode treeNodes, string strSource, int iImage, int yImage)
+        public void AddTreeNode(System.Windows.Forms.TreeNode parentNode, string strSource, int iImageIndex, int iSelectedImageIndex)
         {
             labelTree.Text = strSource + " Added. Please wait...";
             if (this.treeViewMail.Nodes.Count == 0)
             {
-                treeNodeInserted = treeViewMail.Nodes.Add(strSource, strSource, iImage, yImage);
+                treeNodeInserted = treeViewMail.Nodes.Add(strSource, strSource, iImageIndex, iSelectedImageIndex);
                 this.treeViewMail.SelectedNode = this.treeViewMail.Nodes[0];
                 this.treeViewMail.Focus();
             }
             else
             {
-                treeNodeInserted = treeNodes.Nodes.Add(strSource, strSource, iImage, yImage);
+                treeNodeInserted = parentNode.Nodes.Add(strSource, strSource, iImageIndex, iSelectedImageIndex);
                 // For these four source types the impersonation option decides how far to expand;
                 // for all other types the batch mode option decides.
                 if (this.iListViewSelectedIndex == 5 || this.iListViewSelectedIndex == 41 || this.iListViewSelectedIndex == 75 || this.iListViewSelectedIndex == 90)

@@ -257,13 +257,13 @@ namespace QuadeRio
         /// Any failure is passed on to the caller, whose reference may then still be the client
         /// that was just disposed.
         /// </summary>
-        private void RefreshOffice365SourceOnlyClient(ref IEWSClient objImapClient)
+        private void RefreshOffice365SourceOnlyClient(ref IEWSClient objEwsClient)
         {
             try
             {
                 // Dispose errors are ignored so that a broken or already-closed client does not
                 // stop the reconnect.
-                try { objImapClient.Dispose(); } catch { }
+                try { objEwsClient.Dispose(); } catch { }
                 // List selection 5 is the only path that fetches a fresh OAuth token here. On
                 // other selections, any value already held in credentialsSource is reused.
                 if (iListViewSelectedIndex == 5)
@@ -284,9 +284,9 @@ namespace QuadeRio
                 // still wins over the user name and password. The password path is used only while
                 // that field is null.
                 if (credentialsSource != null)
-                    objImapClient = EWSClient.GetEWSClient(strOffice365URIName, credentialsSource);
+                    objEwsClient = EWSClient.GetEWSClient(strOffice365URIName, credentialsSource);
                 else
-                    objImapClient = EWSClient.GetEWSClient(strOffice365URIName, strMailUserName, strMailPassword);
+                    objEwsClient = EWSClient.GetEWSClient(strOffice365URIName, strMailUserName, strMailPassword);
             }
             catch { throw; }
         }
@@ -295,12 +295,12 @@ namespace QuadeRio
         /// the client to act for strUserEmailAdd. Failures are passed on in the same way, the
         /// failed impersonation included.
         /// </summary>
-        private void RefreshOffice365SourceToken(ref IEWSClient objImapClient, string strUserEmailAdd)
+        private void RefreshOffice365SourceToken(ref IEWSClient objEwsClient, string strUserEmailAdd)
         {
             try
             {
                 // Dispose errors are ignored so that the reconnect still goes ahead.
-                try { objImapClient.Dispose(); } catch { }
+                try { objEwsClient.Dispose(); } catch { }
                 if (iListViewSelectedIndex == 5)
                 {
                     string[] scopes = new string[1];
@@ -317,9 +317,9 @@ namespace QuadeRio
                 // A credential kept from an earlier call is used even when list selection 5 is not
                 // chosen.
                 if (credentialsSource != null)
-                    objImapClient = EWSClient.GetEWSClient(strOffice365URIName, credentialsSource);
+                    objEwsClient = EWSClient.GetEWSClient(strOffice365URIName, credentialsSource);
                 else
-                    objImapClient = EWSClient.GetEWSClient(strOffice365URIName, strMailUserName, strMailPassword);
+                    objEwsClient = EWSClient.GetEWSClient(strOffice365URIName, strMailUserName, strMailPassword);
                 // Impersonation happens only after the new client exists, because it applies to
                 // that client instance. A client built without this step works on the signed-in
                 // user's own mailbox.
@@ -328,7 +328,7 @@ namespace QuadeRio
                     // The target mailbox is identified by its SMTP address. If impersonation
                     // fails, the error is passed on, so the caller is not left believing that the
                     // client, still acting for the signed-in user, now acts for strUserEmailAdd.
-                    try { objImapClient.ImpersonateUser(ItemChoice.SmtpAddress, strUserEmailAdd); }
+                    try { objEwsClient.ImpersonateUser(ItemChoice.SmtpAddress, strUserEmailAdd); }
                     catch (System.Exception)
                     { throw; }
                 }
