@@ -752,7 +752,7 @@ namespace QuadeRio
             this.objectListViewSavingOptions.View = System.Windows.Forms.View.Details;
             this.objectListViewSavingOptions.Visible = false;
             this.objectListViewSavingOptions.CellClick += new System.EventHandler<BrightIdeasSoftware.CellClickEventArgs>(this.objectListViewSavingOptions_CellClick);
-            this.objectListViewSavingOptions.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.objectListViewSavingOptions_Click);
+            this.objectListViewSavingOptions.ColumnClick += new System.Windows.Forms.ColumnClickEventHandler(this.objectListViewSavingOptions_ColumnClick);
             this.objectListViewSavingOptions.ItemActivate += new System.EventHandler(this.objectListViewSavingOptions_ItemActivate);
             this.objectListViewSavingOptions.SelectedIndexChanged += new System.EventHandler(this.objectListViewSavingOptions_SelectedIndexChanged);
             this.objectListViewSavingOptions.Click += new System.EventHandler(this.objectListViewSavingOptions_Click);

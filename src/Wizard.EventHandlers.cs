@@ -935,7 +935,7 @@ namespace QuadeRio
 
         }
 
-        private void objectListViewSavingOptions_Click(object sender, ColumnClickEventArgs e)
+        private void objectListViewSavingOptions_ColumnClick(object sender, ColumnClickEventArgs e)
         {
            
                

@@ -80,7 +80,7 @@ namespace QuadeRio
         delegate void _AfterOffice365Option();
         delegate void _AfterExchangeServerOption();
         delegate void _AfterIMAPOption();
-        delegate void _AddTreeNode(TreeNode treeNodes, string strSource, int iImage, int yImage);
-        delegate void _RenameTreeNode(TreeNode treeNodes, string strNodeText, string strFullPath);
+        delegate void _AddTreeNode(TreeNode parentNode, string strSource, int iImageIndex, int iSelectedImageIndex);
+        delegate void _RenameTreeNode(TreeNode treeNode, string strNodeText, string strFullPath);
     }
 }

@@ -515,14 +515,14 @@ namespace QuadeRio
                                 {
                                     // mbox layout: an empty file named after the account, beside a
                                     // .sbd directory of the same name that holds its subfolders.
-                                    strSavingDateTime = txtPath.Text.Trim() + "\\" + strMailUserName;
-                                    File.Create(strSavingDateTime).Close();
+                                    strMboxFilePath = txtPath.Text.Trim() + "\\" + strMailUserName;
+                                    File.Create(strMboxFilePath).Close();
 
-                                    strSavingDateTime = txtPath.Text.Trim() + "\\" + strMailUserName + ".sbd";
-                                    if (!System.IO.Directory.Exists(strSavingDateTime))
-                                        System.IO.Directory.CreateDirectory(strSavingDateTime);
+                                    strMboxFilePath = txtPath.Text.Trim() + "\\" + strMailUserName + ".sbd";
+                                    if (!System.IO.Directory.Exists(strMboxFilePath))
+                                        System.IO.Directory.CreateDirectory(strMboxFilePath);
 
-                                    folderPath = strSavingDateTime;
+                                    folderPath = strMboxFilePath;
                                     folderPathTemp = folderPath;
                                 }
                                 else if (iSavingType != 27)
@@ -2215,18 +2215,18 @@ namespace QuadeRio
                                             // yet, so existing mbox files are never reopened.
                                             if (!System.IO.Directory.Exists(folderPath + '\\' + strSrcFldr))
                                             {
-                                                strSavingDateTime = folderPath + "\\" + strSrcFldr;
+                                                strMboxFilePath = folderPath + "\\" + strSrcFldr;
                                                 folderPath = folderPath + "\\" + strSrcFldr + ".sbd";
 
                                                 System.IO.Directory.CreateDirectory(folderPath);
-                                                if (!File.Exists(strSavingDateTime))
+                                                if (!File.Exists(strMboxFilePath))
                                                 {
                                                     if (mboxrdStorageWriter != null)
                                                     {
                                                         mboxrdStorageWriter.Dispose();
                                                         mboxrdStorageWriter = null;
                                                     }
-                                                    mboxrdStorageWriter = new MboxrdStorageWriter(strSavingDateTime, false);
+                                                    mboxrdStorageWriter = new MboxrdStorageWriter(strMboxFilePath, false);
                                                 }
                                             }
                                             else
@@ -2244,18 +2244,18 @@ namespace QuadeRio
                                             catch
                                             { }
                                             strSrcFldr = strSrcFldr.Trim();
-                                            strSavingDateTime = folderPath + "\\" + strSrcFldr;
+                                            strMboxFilePath = folderPath + "\\" + strSrcFldr;
                                             folderPath = folderPath + "\\" + strSrcFldr + ".sbd";
 
                                             System.IO.Directory.CreateDirectory(folderPath);
-                                            if (!File.Exists(strSavingDateTime))
+                                            if (!File.Exists(strMboxFilePath))
                                             {
                                                 if (mboxrdStorageWriter != null)
                                                 {
                                                     mboxrdStorageWriter.Dispose();
                                                     mboxrdStorageWriter = null;
                                                 }
-                                                mboxrdStorageWriter = new MboxrdStorageWriter(strSavingDateTime, false);
+                                                mboxrdStorageWriter = new MboxrdStorageWriter(strMboxFilePath, false);
                                             }
                                             break;
                                         }

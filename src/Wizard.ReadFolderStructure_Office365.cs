@@ -1954,18 +1954,18 @@ namespace QuadeRio
                                                 string strMboxFile = folderPath + "\\" + str;
                                                 folderPath = folderPath + '\\' + str + ".sbd";
                                                 Directory.CreateDirectory(folderPath);
-                                                strSavingDateTime = strMboxFile;
+                                                strMboxFilePath = strMboxFile;
                                                 // A writer is opened only when the mbox file does
                                                 // not exist yet. An existing file keeps whatever
                                                 // writer state was already there.
-                                                if (!File.Exists(strSavingDateTime))
+                                                if (!File.Exists(strMboxFilePath))
                                                 {
                                                     if (mboxrdStorageWriter != null)
                                                     {
                                                         mboxrdStorageWriter.Dispose();
                                                         mboxrdStorageWriter = null;
                                                     }
-                                                    mboxrdStorageWriter = new MboxrdStorageWriter(strSavingDateTime, false);
+                                                    mboxrdStorageWriter = new MboxrdStorageWriter(strMboxFilePath, false);
                                                 }
                                             }
                                             else
@@ -1986,15 +1986,15 @@ namespace QuadeRio
                                             string strMboxFile = folderPath + "\\" + str;
                                             folderPath = folderPath + '\\' + str + ".sbd";
                                             Directory.CreateDirectory(folderPath);
-                                            strSavingDateTime = strMboxFile;
-                                            if (!File.Exists(strSavingDateTime))
+                                            strMboxFilePath = strMboxFile;
+                                            if (!File.Exists(strMboxFilePath))
                                             {
                                                 if (mboxrdStorageWriter != null)
                                                 {
                                                     mboxrdStorageWriter.Dispose();
                                                     mboxrdStorageWriter = null;
                                                 }
-                                                mboxrdStorageWriter = new MboxrdStorageWriter(strSavingDateTime, false);
+                                                mboxrdStorageWriter = new MboxrdStorageWriter(strMboxFilePath, false);
                                             }
                                             break;
                                         }

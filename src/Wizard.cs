@@ -110,7 +110,7 @@ namespace QuadeRio
         List<FolderInfoClass> lstFolderInfo = new List<FolderInfoClass>();
         List<MapiTask> Tasks_MapiTasks = new List<MapiTask>();
 
-        string strSavingDateTime = String.Empty;
+        string strMboxFilePath = String.Empty;
 
 
         public ArrayList srcMboxFiles = new ArrayList();

@@ -1561,17 +1561,17 @@ namespace QuadeRio
                                                 string strMailFile = folderPath + '\\' + strFolderTemp;
                                                 folderPath = folderPath + '\\' + strFolderTemp + ".sbd";
                                                 Directory.CreateDirectory(folderPath);
-                                                // strSavingDateTime is a field and is left holding
+                                                // strMboxFilePath is a field and is left holding
                                                 // the path of the last mbox file opened.
-                                                strSavingDateTime = strMailFile;
-                                                if (!System.IO.File.Exists(strSavingDateTime))
+                                                strMboxFilePath = strMailFile;
+                                                if (!System.IO.File.Exists(strMboxFilePath))
                                                 {
                                                     if (mboxrdStorageWriter != null)
                                                     {
                                                         mboxrdStorageWriter.Dispose();
                                                         mboxrdStorageWriter = null;
                                                     }
-                                                    mboxrdStorageWriter = new MboxrdStorageWriter(strSavingDateTime, false);
+                                                    mboxrdStorageWriter = new MboxrdStorageWriter(strMboxFilePath, false);
                                                 }
                                             }
                                             else
@@ -1596,15 +1596,15 @@ namespace QuadeRio
                                             string strMailFile = folderPath + '\\' + strFolderTemp;
                                             folderPath = folderPath + '\\' + strFolderTemp + ".sbd";
                                             Directory.CreateDirectory(folderPath);
-                                            strSavingDateTime = strMailFile;
-                                            if (!System.IO.File.Exists(strSavingDateTime) || new FileInfo(strSavingDateTime).Length == 0)
+                                            strMboxFilePath = strMailFile;
+                                            if (!System.IO.File.Exists(strMboxFilePath) || new FileInfo(strMboxFilePath).Length == 0)
                                             {
                                                 if (mboxrdStorageWriter != null)
                                                 {
                                                     mboxrdStorageWriter.Dispose();
                                                     mboxrdStorageWriter = null;
                                                 }
-                                                mboxrdStorageWriter = new MboxrdStorageWriter(strSavingDateTime, false);
+                                                mboxrdStorageWriter = new MboxrdStorageWriter(strMboxFilePath, false);
                                             }
 
                                             break;
