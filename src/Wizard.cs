@@ -586,7 +586,7 @@ namespace QuadeRio
             // The callback returns true only when SslPolicyErrors is None, so only certificates
             // with no chain, name or availability errors are accepted. Using += adds one more
             // delegate to the static callback on every call.
-            System.Net.ServicePointManager.ServerCertificateValidationCallback += ((sender1, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None);
+            System.Net.ServicePointManager.ServerCertificateValidationCallback += ((sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None);
         }
 
         private void Wizard_Load(object sender, EventArgs e)
